@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Jalsato.Service.Noraneco
+{
+/// <summary>
+/// ボスＨＰゲージを挿げるコントローラ
+/// </summary>
+public class BattleBossHpGaugeController : NoranecoViewController
+{
+}
+}

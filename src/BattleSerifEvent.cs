@@ -1,0 +1,61 @@
+using System.Collections;
+using UnityEngine;
+using System.Collections.Generic;
+using Jalsato.Service.Common;
+
+namespace Jalsato.Service.Noraneco {
+
+/// <summary>
+/// バトル シナリオ 会話
+/// </summary>
+public class BattleSerifEvent : UIEvent
+{
+    int characterId;
+    string serifText;
+    BattleCharaSerifController battleSerif;
+    
+    public BattleSerifEvent (int characterId, string serifText)
+        : base((int)SceneBitFlag.Battle)
+    {
+        this.characterId = characterId;
+        this.serifText = serifText;
+    }
+
+	public override void SetFinish ()
+	{
+        // A new iterator is passed here rather than the running one.
+        UIEventManager.Instance.StopCoroutine (CoroutineExec ());
+		if (battleSerif != null) {
+            battleSerif.Cancel ();
+        }
+		base.SetFinish ();
+	}
+
+    public override void Execute ()
+    {
+        UIEventManager.Instance.StartCoroutine (CoroutineExec ());
+    }
+
+    IEnumerator CoroutineExec ()
+    {
+        battleSerif = UIManager.instance.GetView ("battleCharaSerif") as BattleCharaSerifController;
+        // With no serif view the coroutine ends without calling SetFinish.
+        if (battleSerif == null) {
+            Debug.LogWarning ("battleCharaSerifController not found");
+            yield break;
+        }
+
+        battleSerif.ShowMessageInPlay (characterId, serifText);
+        
+        // Waits frame by frame until the speech is no longer showing, then hides it before
+        // finishing.
+        while(battleSerif.IsShowInPlay()) {
+            yield return null;
+        }
+        battleSerif.Hide ();
+
+        SetFinish ();
+    }
+}
+
+}

@@ -1,0 +1,16 @@
+using UnityEngine;
+using Jalsato.Service.Common;
+using unitychan.Jalsato.Service.Noraneco;
+
+namespace Jalsato.Service.Noraneco
+{
+	/// <summary>
+	/// Holds the navigation character's text and talk writer references.
+	/// </summary>
+	public class ExpeditionTeamListNaviCharaWidget : Widget 
+	{
+		public UIText naviText;
+		public UIText naviCharaNameValue;
+		public UITalkTextWriter talkTextWriter;
+	}
+}

@@ -1,0 +1,14 @@
+using Jalsato.Service.Common;
+
+namespace Jalsato.Service.Noraneco
+{
+    /// <summary>
+    /// Holds the title background, text and icon for the draw index.
+    /// </summary>
+    public class GachaIndexTitleWidget : Widget
+    {
+        public UIImage titleBg;
+        public UIText titleVaule;
+        public UIImage titleIcon;
+    }
+}

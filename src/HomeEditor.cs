@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Jalsato.Service.Noraneco
+{
+/// <summary>
+/// Has no members; only its presence on a GameObject matters.
+/// </summary>
+public class HomeEditor : MonoBehaviour
+{
+}
+}

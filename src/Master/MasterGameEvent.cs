@@ -1,0 +1,15 @@
+#pragma warning disable 162
+#pragma warning disable 219
+#pragma warning disable 414
+namespace Jalsato.Service.Noraneco.Master
+{
+    /// <summary>
+    /// Cached wrapper for game events.
+    /// </summary>
+    public class MasterGameEvent : Jalsato.Master.MasterWrapperBase<GameEvent, GameEvent.Element, int>
+    {
+    }
+}
+#pragma warning restore 162
+#pragma warning restore 219
+#pragma warning restore 414

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+
+/// <summary>
+/// メモリプロファイラ
+/// </summary>
+public class MemoryProfiler : MonoBehaviour
+{
+}

@@ -1,0 +1,23 @@
+using Enviroment = Jalsato.Service.Common.Environment;
+using Session = Jalsato.Service.Session.Session;
+using SessionCtrl = Jalsato.Service.Session.SessionController;
+using SessionState = Jalsato.Service.Session.SessionController.State;
+using UnityEngine;
+using UnityEngine.UI;
+using Izanagi;
+using Jalsato.Service.Common;
+
+namespace Jalsato.Service.Noraneco
+{
+	/// <summary>
+	/// ExecuteInEditMode makes lifecycle methods also run in the editor.
+	/// </summary>
+	[ExecuteInEditMode]
+	public class UILoader : MonoBehaviour 
+	{
+		// Use this for initialization
+		void Start () 
+		{
+		}
+	}
+}

@@ -1,0 +1,21 @@
+namespace Jalsato.Service.Noraneco
+{
+	/// <summary>
+	/// Values are stable integers and may be stored or compared, so renumbering changes existing
+	/// selections.
+	/// </summary>
+	public enum WeaponSortType
+	{
+		Level = 0,
+		Rarity = 1,
+		Category = 2,
+		Id = 3,
+		Attack = 4,
+		Defense = 5,
+		Critical = 6,
+		SkillNum = 7,
+		TimeStamp = 8,
+		Deck = 9,
+		Tutorial = 10
+	}
+}

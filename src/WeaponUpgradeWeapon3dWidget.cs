@@ -1,0 +1,13 @@
+using Jalsato.Service.Common;
+using Jalsato.Service.Noraneco;
+using Jalsato.Service.Noraneco.GameData;
+using Jalsato.Service.Noraneco.Master;
+using Jalsato.Service.Noraneco.Definition;
+
+namespace Jalsato.Service.Noraneco
+{	
+	public class WeaponUpgradeWeapon3dWidget : Widget
+	{
+		public UIImage weapon3dImage;
+	}
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+using System;
+
+namespace com.adjust.sdk
+{
+    /// <summary>
+    /// Type tags for values in binary JSON.
+    /// </summary>
+    public enum JSONBinaryTag {
+        Array = 1,
+        Class = 2,
+        Value = 3,
+        IntValue = 4,
+        DoubleValue = 5,
+        BoolValue = 6,
+        FloatValue = 7,
+    }
+}
