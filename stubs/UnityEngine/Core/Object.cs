@@ -32,6 +32,8 @@ namespace UnityEngine
         public static implicit operator bool(Object o) { return !IsNull(o); }
 
         internal Object ShallowClone() { var o = (Object)MemberwiseClone(); o.SetNewId(); return o; }
+        /// <summary>The copy Instantiate makes of an object that is not a GameObject or Component; types holding tables override it.</summary>
+        internal virtual Object CloneObject() { return ShallowClone(); }
         void SetNewId() { typeof(Object).GetField("instanceId", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(this, nextId++); }
 
         internal virtual void DestroyNow() { destroyed = true; }
@@ -101,7 +103,7 @@ namespace UnityEngine
             GameObject srcGo = original as GameObject ?? (original as Component)?.gameObject;
             if (srcGo == null)
             {
-                var copy = original.ShallowClone();
+                var copy = original.CloneObject();
                 copy.name = original.name + "(Clone)";
                 return copy;
             }

@@ -1,0 +1,132 @@
+// Stand-in for UnityEngine.Animator and AnimatorStateInfo: parameters kept, the played state and its time tracked (no clips exist, so a state lasts 1 second).
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum AnimatorCullingMode { AlwaysAnimate, CullUpdateTransforms, CullCompletely }
+
+    public struct AnimatorStateInfo
+    {
+        internal int fullPath, shortName;
+        internal float time, len;
+        internal bool looping;
+
+        public bool IsName(string name) { int h = Animator.StringToHash(name); return h == fullPath || h == shortName; }
+        public bool IsTag(string tag) { return false; }
+        public int fullPathHash { get { return fullPath; } }
+        public int nameHash { get { return fullPath; } }
+        public int shortNameHash { get { return shortName; } }
+        public int tagHash { get { return 0; } }
+        public float normalizedTime { get { return time; } }
+        public float length { get { return len; } }
+        public float speed { get { return 1f; } }
+        public float speedMultiplier { get { return 1f; } }
+        public bool loop { get { return looping; } }
+    }
+
+    public class Animator : Behaviour
+    {
+        /// <summary>The length every state is given, in seconds (there are no clips to measure).</summary>
+        public const float StateLength = 1f;
+
+        Dictionary<int, object> parameters = new Dictionary<int, object>();
+        int stateFullHash, stateShortHash;
+        bool stopped;
+        // normalized time at markTime; it grows with speed from there
+        float normalizedAtMark, markTime = Time.time;
+        float speedValue = 1f;
+
+        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+        public AnimatorCullingMode cullingMode { get; set; }
+        public bool fireEvents { get; set; } = true;
+        public bool applyRootMotion { get; set; }
+        public bool isInitialized { get { return isActiveAndEnabled; } }
+        public bool hasBoundPlayables { get { return runtimeAnimatorController != null; } }
+        public int layerCount { get { return 1; } }
+        public float speed
+        {
+            get { return speedValue; }
+            set { Mark(); speedValue = value; }
+        }
+
+        internal override Component CloneFor(GameObject go)
+        {
+            var a = (Animator)base.CloneFor(go);
+            a.parameters = new Dictionary<int, object>(parameters);
+            return a;
+        }
+
+        /// <summary>Unity's hash of a state or parameter name (CRC-32 of the text).</summary>
+        public static int StringToHash(string name) { return (int)Crc32.Of(name ?? ""); }
+
+        float Normalized { get { return normalizedAtMark + (enabled && !stopped ? (Time.time - markTime) * speedValue / StateLength : 0f); } }
+        void Mark() { normalizedAtMark = Normalized; markTime = Time.time; }
+
+        public void Play(string stateName) { Play(stateName, -1, float.NegativeInfinity); }
+        public void Play(string stateName, int layer) { Play(stateName, layer, float.NegativeInfinity); }
+        public void Play(string stateName, int layer, float normalizedTime)
+        {
+            int dot = stateName.LastIndexOf('.');
+            stateFullHash = StringToHash(dot < 0 ? "Base Layer." + stateName : stateName);
+            stateShortHash = StringToHash(dot < 0 ? stateName : stateName.Substring(dot + 1));
+            Start(normalizedTime);
+        }
+        public void Play(int stateNameHash) { Play(stateNameHash, -1, float.NegativeInfinity); }
+        public void Play(int stateNameHash, int layer) { Play(stateNameHash, layer, float.NegativeInfinity); }
+        public void Play(int stateNameHash, int layer, float normalizedTime)
+        {
+            stateFullHash = stateShortHash = stateNameHash;
+            Start(normalizedTime);
+        }
+        public void CrossFade(string stateName, float transitionDuration) { Play(stateName); }
+        public void CrossFade(string stateName, float transitionDuration, int layer, float normalizedTime = float.NegativeInfinity) { Play(stateName, layer, normalizedTime); }
+        void Start(float normalizedTime)
+        {
+            stopped = false;
+            normalizedAtMark = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime;
+            markTime = Time.time;
+        }
+
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+        {
+            return new AnimatorStateInfo { fullPath = stateFullHash, shortName = stateShortHash, time = Normalized, len = StateLength };
+        }
+        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) { return default(AnimatorStateInfo); }
+        public bool IsInTransition(int layerIndex) { return false; }
+
+        /// <summary>Advances the current state by deltaTime, as a manual update does.</summary>
+        public void Update(float deltaTime) { Mark(); normalizedAtMark += deltaTime * speedValue / StateLength; }
+        public void Rebind()
+        {
+            parameters.Clear();
+            stateFullHash = stateShortHash = 0;
+            Start(0f);
+        }
+        public void Stop() { Mark(); stopped = true; }
+        public void StopPlayback() { }
+
+        T Get<T>(int id) { object v; return parameters.TryGetValue(id, out v) && v is T ? (T)v : default(T); }
+
+        public void SetBool(string name, bool value) { parameters[StringToHash(name)] = value; }
+        public void SetBool(int id, bool value) { parameters[id] = value; }
+        public bool GetBool(string name) { return Get<bool>(StringToHash(name)); }
+        public bool GetBool(int id) { return Get<bool>(id); }
+        public void SetInteger(string name, int value) { parameters[StringToHash(name)] = value; }
+        public void SetInteger(int id, int value) { parameters[id] = value; }
+        public int GetInteger(string name) { return Get<int>(StringToHash(name)); }
+        public int GetInteger(int id) { return Get<int>(id); }
+        public void SetFloat(string name, float value) { parameters[StringToHash(name)] = value; }
+        public void SetFloat(int id, float value) { parameters[id] = value; }
+        public float GetFloat(string name) { return Get<float>(StringToHash(name)); }
+        public float GetFloat(int id) { return Get<float>(id); }
+        public void SetTrigger(string name) { parameters[StringToHash(name)] = true; }
+        public void SetTrigger(int id) { parameters[id] = true; }
+        public void ResetTrigger(string name) { parameters[StringToHash(name)] = false; }
+        public void ResetTrigger(int id) { parameters[id] = false; }
+    }
+
+    public class RuntimeAnimatorController : Object
+    {
+        public AnimationClip[] animationClips { get; set; } = new AnimationClip[0];
+    }
+}

@@ -1,0 +1,101 @@
+// Stand-in for UnityEngine.ParticleSystem: play state, main module settings and emitted particles kept; nothing is simulated.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class ParticleSystem : Component
+    {
+        public struct Particle
+        {
+            public Vector3 position { get; set; }
+            public Vector3 velocity { get; set; }
+            public float startSize { get; set; }
+            public float startLifetime { get; set; }
+            public float remainingLifetime { get; set; }
+            public Color32 startColor { get; set; }
+        }
+
+        public struct MinMaxGradient
+        {
+            public MinMaxGradient(Color color) { this.color = color; }
+            public Color color { get; set; }
+            public static implicit operator MinMaxGradient(Color color) { return new MinMaxGradient(color); }
+        }
+
+        /// <summary>The main module: a view on its system's settings (writes go to the system, as in Unity).</summary>
+        public struct MainModule
+        {
+            readonly ParticleSystem ps;
+            internal MainModule(ParticleSystem ps) { this.ps = ps; }
+            public bool loop { get { return ps.loop; } set { ps.loop = value; } }
+            public float duration { get { return ps.duration; } set { ps.duration = value; } }
+            public float simulationSpeed { get { return ps.simulationSpeed; } set { ps.simulationSpeed = value; } }
+            public int maxParticles { get { return ps.maxParticles; } set { ps.maxParticles = value; } }
+            public bool playOnAwake { get { return ps.playOnAwake; } set { ps.playOnAwake = value; } }
+            public MinMaxGradient startColor { get { return ps.startColor; } set { ps.startColor = value; } }
+        }
+
+        bool loop = true, playOnAwake = true;
+        float duration = 5f, simulationSpeed = 1f;
+        int maxParticles = 1000;
+        MinMaxGradient startColor = Color.white;
+        List<Particle> particles = new List<Particle>();
+        bool playing, paused;
+        float playStart;
+
+        public MainModule main { get { return new MainModule(this); } }
+
+        internal override Component CloneFor(GameObject go)
+        {
+            var p = (ParticleSystem)base.CloneFor(go);
+            p.particles = new List<Particle>(particles);
+            return p;
+        }
+
+        /// <summary>True from Play until Stop, or until the duration has passed for a system that does not loop.</summary>
+        public bool isPlaying { get { return playing && !paused && (loop || (Time.time - playStart) * simulationSpeed < duration); } }
+        public bool isPaused { get { return paused; } }
+        public bool isStopped { get { return !isPlaying && !paused; } }
+        public bool isEmitting { get { return isPlaying; } }
+        public int particleCount { get { return particles.Count; } }
+        public float time { get { return playing ? (Time.time - playStart) * simulationSpeed : 0f; } }
+
+        IEnumerable<ParticleSystem> Tree(bool withChildren) { return withChildren ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this }; }
+
+        public void Play() { Play(true); }
+        public void Play(bool withChildren)
+        {
+            foreach (var p in Tree(withChildren))
+            {
+                if (!p.paused || !p.playing) p.playStart = Time.time;
+                p.playing = true; p.paused = false;
+            }
+        }
+        public void Stop() { Stop(true); }
+        public void Stop(bool withChildren) { foreach (var p in Tree(withChildren)) { p.playing = false; p.paused = false; } }
+        public void Pause() { Pause(true); }
+        public void Pause(bool withChildren) { foreach (var p in Tree(withChildren)) if (p.playing) p.paused = true; }
+        public void Clear() { Clear(true); }
+        public void Clear(bool withChildren) { foreach (var p in Tree(withChildren)) p.particles.Clear(); }
+        public bool IsAlive() { return IsAlive(true); }
+        public bool IsAlive(bool withChildren) { foreach (var p in Tree(withChildren)) if (p.isPlaying || p.particles.Count > 0) return true; return false; }
+
+        /// <summary>Adds count particles at the system's position, up to maxParticles.</summary>
+        public void Emit(int count)
+        {
+            for (int i = 0; i < count && particles.Count < maxParticles; i++)
+                particles.Add(new Particle { position = transform.position, startColor = startColor.color, startLifetime = duration, remainingLifetime = duration, startSize = 1f });
+        }
+        public int GetParticles(Particle[] result)
+        {
+            int n = System.Math.Min(result.Length, particles.Count);
+            particles.CopyTo(0, result, 0, n);
+            return n;
+        }
+        public void SetParticles(Particle[] newParticles, int size)
+        {
+            particles = new List<Particle>();
+            for (int i = 0; i < size && i < newParticles.Length && i < maxParticles; i++) particles.Add(newParticles[i]);
+        }
+    }
+}

@@ -1,0 +1,116 @@
+// Stand-in for UnityEngine.Renderer and its kinds: materials (per-renderer copies as Unity makes them), sorting and flags; nothing is drawn.
+using System.Linq;
+using UnityEngine.Rendering;
+
+namespace UnityEngine
+{
+    public class Renderer : Component
+    {
+        Material[] sharedMaterialsValue = new Material[0];
+        bool[] instanced = new bool[0];
+
+        public bool enabled { get; set; } = true;
+        public bool isVisible { get { return enabled && gameObject != null && gameObject.activeInHierarchy; } }
+        public int sortingOrder { get; set; }
+        public string sortingLayerName { get; set; } = "Default";
+        public int sortingLayerID { get; set; }
+        public ShadowCastingMode shadowCastingMode { get; set; } = ShadowCastingMode.On;
+        public bool receiveShadows { get; set; } = true;
+        public LightProbeUsage lightProbeUsage { get; set; } = LightProbeUsage.BlendProbes;
+        public ReflectionProbeUsage reflectionProbeUsage { get; set; } = ReflectionProbeUsage.BlendProbes;
+        /// <summary>The world box: the transform's position with a size of zero (there is no geometry to measure).</summary>
+        public virtual Bounds bounds { get { return new Bounds(transform == null ? Vector3.zero : transform.position, Vector3.zero); } }
+
+        public Material sharedMaterial
+        {
+            get { return sharedMaterialsValue.Length > 0 ? sharedMaterialsValue[0] : null; }
+            set
+            {
+                if (sharedMaterialsValue.Length == 0) { sharedMaterials = new[] { value }; return; }
+                var m = (Material[])sharedMaterialsValue.Clone(); m[0] = value;
+                var f = (bool[])instanced.Clone(); f[0] = false;
+                sharedMaterialsValue = m; instanced = f;
+            }
+        }
+        public Material[] sharedMaterials
+        {
+            get { return (Material[])sharedMaterialsValue.Clone(); }
+            set { sharedMaterialsValue = value == null ? new Material[0] : (Material[])value.Clone(); instanced = new bool[sharedMaterialsValue.Length]; }
+        }
+
+        /// <summary>This renderer's own copy of the first material, made on first use (as Unity does).</summary>
+        public Material material
+        {
+            get { return Instance(0); }
+            set { sharedMaterial = value; }
+        }
+        public Material[] materials
+        {
+            get { for (int i = 0; i < sharedMaterialsValue.Length; i++) Instance(i); return sharedMaterials; }
+            set { sharedMaterials = value; }
+        }
+
+        internal override Component CloneFor(GameObject go)
+        {
+            var r = (Renderer)base.CloneFor(go);
+            r.instanced = new bool[sharedMaterialsValue.Length];
+            return r;
+        }
+
+        Material Instance(int i)
+        {
+            if (i >= sharedMaterialsValue.Length || sharedMaterialsValue[i] == null) return null;
+            if (!instanced[i])
+            {
+                var src = sharedMaterialsValue[i];
+                var copy = new Material(src);
+                copy.name = src.name + " (Instance)";
+                var m = (Material[])sharedMaterialsValue.Clone(); m[i] = copy;
+                var f = (bool[])instanced.Clone(); f[i] = true;
+                sharedMaterialsValue = m; instanced = f;
+            }
+            return sharedMaterialsValue[i];
+        }
+    }
+
+    public class MeshRenderer : Renderer { }
+
+    public class SkinnedMeshRenderer : Renderer
+    {
+        public Mesh sharedMesh { get; set; }
+        public Transform[] bones { get; set; } = new Transform[0];
+        public Transform rootBone { get; set; }
+        public bool updateWhenOffscreen { get; set; }
+    }
+
+    public class SpriteRenderer : Renderer
+    {
+        public Sprite sprite { get; set; }
+        public Color color { get; set; } = Color.white;
+        public bool flipX { get; set; }
+        public bool flipY { get; set; }
+    }
+
+    public class LineRenderer : Renderer
+    {
+        Vector3[] positions = new Vector3[0];
+
+        public bool useWorldSpace { get; set; } = true;
+        public int positionCount { get { return positions.Length; } set { System.Array.Resize(ref positions, value); } }
+        public int numPositions { get { return positionCount; } set { positionCount = value; } }
+        public float startWidth { get; set; } = 1f;
+        public float endWidth { get; set; } = 1f;
+        public Color startColor { get; set; } = Color.white;
+        public Color endColor { get; set; } = Color.white;
+
+        public void SetPosition(int index, Vector3 position) { positions[index] = position; }
+        public Vector3 GetPosition(int index) { return positions[index]; }
+        public void SetPositions(Vector3[] newPositions) { var p = (Vector3[])positions.Clone(); System.Array.Copy(newPositions, p, System.Math.Min(p.Length, newPositions.Length)); positions = p; }
+        public int GetPositions(Vector3[] result) { int n = System.Math.Min(result.Length, positions.Length); System.Array.Copy(positions, result, n); return n; }
+        public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
+        public void SetColors(Color start, Color end) { startColor = start; endColor = end; }
+        public void SetVertexCount(int count) { positionCount = count; }
+    }
+
+    public class ParticleSystemRenderer : Renderer { }
+}

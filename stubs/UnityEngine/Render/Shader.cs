@@ -1,0 +1,51 @@
+// Stand-in for UnityEngine.Shader: shaders by name, property ids, global keywords and values (nothing is drawn).
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public sealed class Shader : Object
+    {
+        static readonly Dictionary<string, Shader> byName = new Dictionary<string, Shader>();
+        static readonly Dictionary<string, int> ids = new Dictionary<string, int>();
+        static readonly Dictionary<int, string> names = new Dictionary<int, string>();
+        static readonly HashSet<string> globalKeywords = new HashSet<string>();
+        static readonly Dictionary<int, object> globals = new Dictionary<int, object>();
+
+        Shader(string name) { this.name = name; }
+
+        public int renderQueue { get { return 2000; } }
+        public bool isSupported { get { return true; } }
+
+        /// <summary>The shader with that name (one object per name).</summary>
+        public static Shader Find(string name)
+        {
+            if (name == null) return null;
+            Shader s;
+            if (!byName.TryGetValue(name, out s) || s.destroyed) byName[name] = s = new Shader(name);
+            return s;
+        }
+
+        public static int PropertyToID(string name)
+        {
+            int id;
+            if (!ids.TryGetValue(name, out id)) { id = ids.Count + 1; ids[name] = id; names[id] = name; }
+            return id;
+        }
+        internal static string IDToName(int id) { string n; return names.TryGetValue(id, out n) ? n : null; }
+
+        public static void EnableKeyword(string keyword) { globalKeywords.Add(keyword); }
+        public static void DisableKeyword(string keyword) { globalKeywords.Remove(keyword); }
+        public static bool IsKeywordEnabled(string keyword) { return globalKeywords.Contains(keyword); }
+
+        public static void SetGlobalTexture(string name, Texture value) { globals[PropertyToID(name)] = value; }
+        public static void SetGlobalTexture(int nameID, Texture value) { globals[nameID] = value; }
+        public static Texture GetGlobalTexture(string name) { object v; return globals.TryGetValue(PropertyToID(name), out v) ? v as Texture : null; }
+        public static void SetGlobalFloat(string name, float value) { globals[PropertyToID(name)] = value; }
+        public static float GetGlobalFloat(string name) { object v; return globals.TryGetValue(PropertyToID(name), out v) && v is float ? (float)v : 0f; }
+        public static void SetGlobalColor(string name, Color value) { globals[PropertyToID(name)] = value; }
+        public static Color GetGlobalColor(string name) { object v; return globals.TryGetValue(PropertyToID(name), out v) && v is Color ? (Color)v : default(Color); }
+        public static void SetGlobalVector(string name, Vector4 value) { globals[PropertyToID(name)] = value; }
+
+        public static void WarmupAllShaders() { }
+    }
+}
