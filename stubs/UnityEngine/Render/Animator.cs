@@ -9,19 +9,12 @@ namespace UnityEngine
     {
         internal int fullPath, shortName;
         internal float time, len;
-        internal bool looping;
 
         public bool IsName(string name) { int h = Animator.StringToHash(name); return h == fullPath || h == shortName; }
-        public bool IsTag(string tag) { return false; }
         public int fullPathHash { get { return fullPath; } }
-        public int nameHash { get { return fullPath; } }
         public int shortNameHash { get { return shortName; } }
-        public int tagHash { get { return 0; } }
         public float normalizedTime { get { return time; } }
         public float length { get { return len; } }
-        public float speed { get { return 1f; } }
-        public float speedMultiplier { get { return 1f; } }
-        public bool loop { get { return looping; } }
     }
 
     public class Animator : Behaviour
@@ -39,10 +32,7 @@ namespace UnityEngine
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
         public AnimatorCullingMode cullingMode { get; set; }
         public bool fireEvents { get; set; } = true;
-        public bool applyRootMotion { get; set; }
         public bool isInitialized { get { return isActiveAndEnabled; } }
-        public bool hasBoundPlayables { get { return runtimeAnimatorController != null; } }
-        public int layerCount { get { return 1; } }
         public float speed
         {
             get { return speedValue; }
@@ -78,8 +68,6 @@ namespace UnityEngine
             stateFullHash = stateShortHash = stateNameHash;
             Start(normalizedTime);
         }
-        public void CrossFade(string stateName, float transitionDuration) { Play(stateName); }
-        public void CrossFade(string stateName, float transitionDuration, int layer, float normalizedTime = float.NegativeInfinity) { Play(stateName, layer, normalizedTime); }
         void Start(float normalizedTime)
         {
             stopped = false;
@@ -91,8 +79,6 @@ namespace UnityEngine
         {
             return new AnimatorStateInfo { fullPath = stateFullHash, shortName = stateShortHash, time = Normalized, len = StateLength };
         }
-        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) { return default(AnimatorStateInfo); }
-        public bool IsInTransition(int layerIndex) { return false; }
 
         /// <summary>Advances the current state by deltaTime, as a manual update does.</summary>
         public void Update(float deltaTime) { Mark(); normalizedAtMark += deltaTime * speedValue / StateLength; }
@@ -103,7 +89,6 @@ namespace UnityEngine
             Start(0f);
         }
         public void Stop() { Mark(); stopped = true; }
-        public void StopPlayback() { }
 
         T Get<T>(int id) { object v; return parameters.TryGetValue(id, out v) && v is T ? (T)v : default(T); }
 

@@ -21,17 +21,14 @@ namespace UnityEngine
         public Color backgroundColor { get; set; } = new Color(0.192f, 0.302f, 0.475f, 0f);
         public RenderTexture targetTexture { get; set; }
         public bool useOcclusionCulling { get; set; } = true;
-        public bool allowHDR { get; set; }
-        public bool allowMSAA { get; set; } = true;
         /// <summary>The viewport rectangle, in 0..1 of the target.</summary>
         public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
 
         /// <summary>Width over height of the view, unless set.</summary>
         public float aspect { get { return aspectValue ?? (pixelHeight == 0 ? 1f : (float)pixelWidth / pixelHeight); } set { aspectValue = value; } }
-        public void ResetAspect() { aspectValue = null; }
         public int pixelWidth { get { return (int)(TargetSize().x * rect.width); } }
         public int pixelHeight { get { return (int)(TargetSize().y * rect.height); } }
-        public Rect pixelRect { get { var s = TargetSize(); return new Rect(rect.x * s.x, rect.y * s.y, pixelWidth, pixelHeight); } }
+        Rect pixelRect { get { var s = TargetSize(); return new Rect(rect.x * s.x, rect.y * s.y, pixelWidth, pixelHeight); } }
 
         /// <summary>The screen size: the Screen stand-in's width and height when it has them (read by name, as it is
         /// written in its own file), else 1280x720. The host may replace this.</summary>
@@ -56,9 +53,7 @@ namespace UnityEngine
         {
             get { var all = Enabled(); return all.FirstOrDefault(c => c.CompareTag("MainCamera")) ?? all.FirstOrDefault(); }
         }
-        public static Camera current { get { return null; } }
         public static Camera[] allCameras { get { return Enabled(); } }
-        public static int allCamerasCount { get { return Enabled().Length; } }
 
         public void Render() { }
 

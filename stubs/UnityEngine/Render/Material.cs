@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.Material: a table of shader properties, keywords and tags (nothing is drawn).
 using System.Collections.Generic;
-using System.Linq;
 
 namespace UnityEngine
 {
@@ -30,13 +29,9 @@ namespace UnityEngine
             get { return renderQueueValue >= 0 ? renderQueueValue : shader != null ? shader.renderQueue : 2000; }
             set { renderQueueValue = value; }
         }
-        public string[] shaderKeywords { get { return keywords.ToArray(); } set { keywords = new HashSet<string>(value ?? new string[0]); } }
-        public int passCount { get { return 1; } }
 
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-        public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
-        public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
 
         static int Id(string name) { return Shader.PropertyToID(name); }
         T Get<T>(int id, T fallback) { object v; return props.TryGetValue(id, out v) && v is T ? (T)v : fallback; }
@@ -47,15 +42,13 @@ namespace UnityEngine
         {
             if (props.ContainsKey(nameID)) return true;
             var n = Shader.IDToName(nameID);
-            return n != null && (props.ContainsKey(Id(n + "_ST")) || props.ContainsKey(Id(n + "_Offset")));
+            return n != null && props.ContainsKey(Id(n + "_Offset"));
         }
 
         public void SetFloat(string name, float value) { props[Id(name)] = value; }
         public void SetFloat(int nameID, float value) { props[nameID] = value; }
         public float GetFloat(string name) { return Get(Id(name), 0f); }
         public float GetFloat(int nameID) { return Get(nameID, 0f); }
-        public void SetInt(string name, int value) { SetFloat(name, value); }
-        public int GetInt(string name) { return (int)GetFloat(name); }
         public void SetColor(string name, Color value) { props[Id(name)] = value; }
         public void SetColor(int nameID, Color value) { props[nameID] = value; }
         public Color GetColor(string name) { return Get(Id(name), default(Color)); }
@@ -70,21 +63,12 @@ namespace UnityEngine
         public Texture GetTexture(int nameID) { return Get<Texture>(nameID, null); }
         public void SetTextureOffset(string name, Vector2 value) { props[Id(name + "_Offset")] = value; }
         public Vector2 GetTextureOffset(string name) { return Get(Id(name + "_Offset"), Vector2.zero); }
-        public void SetTextureScale(string name, Vector2 value) { props[Id(name + "_ST")] = value; }
-        public Vector2 GetTextureScale(string name) { return Get(Id(name + "_ST"), Vector2.one); }
 
         public void EnableKeyword(string keyword) { keywords.Add(keyword); }
         public void DisableKeyword(string keyword) { keywords.Remove(keyword); }
         public bool IsKeywordEnabled(string keyword) { return keywords.Contains(keyword); }
 
         public void SetOverrideTag(string tag, string val) { if (string.IsNullOrEmpty(val)) tags.Remove(tag); else tags[tag] = val; }
-        public string GetTag(string tag, bool searchFallbacks) { return GetTag(tag, searchFallbacks, ""); }
         public string GetTag(string tag, bool searchFallbacks, string defaultValue) { string v; return tags.TryGetValue(tag, out v) ? v : defaultValue; }
-
-        public void CopyPropertiesFromMaterial(Material mat)
-        {
-            props = new Dictionary<int, object>(mat.props);
-            keywords = new HashSet<string>(mat.keywords);
-        }
     }
 }

@@ -1,15 +1,12 @@
 // Stand-in for UnityEngine.Mesh and MeshFilter: the mesh's arrays stored and returned as copies (as Unity does).
-using System.Collections.Generic;
-
 namespace UnityEngine
 {
     public sealed class Mesh : Object
     {
         Vector3[] verticesValue = new Vector3[0], normalsValue = new Vector3[0];
-        Vector4[] tangentsValue = new Vector4[0];
         Vector2[] uvValue = new Vector2[0], uv2Value = new Vector2[0], uv3Value = new Vector2[0], uv4Value = new Vector2[0];
         Color[] colorsValue = new Color[0];
-        int[][] submeshes = { new int[0] };
+        int[] trianglesValue = new int[0];
 
         public Mesh() { }
 
@@ -17,59 +14,29 @@ namespace UnityEngine
         void CopyFrom(Mesh o)
         {
             name = o.name;
-            verticesValue = o.vertices; normalsValue = o.normals; tangentsValue = o.tangents;
+            verticesValue = o.vertices; normalsValue = o.normals;
             uvValue = o.uv; uv2Value = o.uv2; uv3Value = o.uv3; uv4Value = o.uv4; colorsValue = o.colors;
-            submeshes = new int[o.submeshes.Length][];
-            for (int i = 0; i < submeshes.Length; i++) submeshes[i] = (int[])o.submeshes[i].Clone();
-            bounds = o.bounds;
+            trianglesValue = o.triangles; bounds = o.bounds;
         }
 
         static T[] Copy<T>(T[] a) { return a == null ? new T[0] : (T[])a.Clone(); }
 
         public Vector3[] vertices { get { return Copy(verticesValue); } set { verticesValue = Copy(value); } }
         public Vector3[] normals { get { return Copy(normalsValue); } set { normalsValue = Copy(value); } }
-        public Vector4[] tangents { get { return Copy(tangentsValue); } set { tangentsValue = Copy(value); } }
         public Vector2[] uv { get { return Copy(uvValue); } set { uvValue = Copy(value); } }
         public Vector2[] uv2 { get { return Copy(uv2Value); } set { uv2Value = Copy(value); } }
         public Vector2[] uv3 { get { return Copy(uv3Value); } set { uv3Value = Copy(value); } }
         public Vector2[] uv4 { get { return Copy(uv4Value); } set { uv4Value = Copy(value); } }
         public Color[] colors { get { return Copy(colorsValue); } set { colorsValue = Copy(value); } }
-        public Color32[] colors32
-        {
-            get { var r = new Color32[colorsValue.Length]; for (int i = 0; i < r.Length; i++) r[i] = colorsValue[i]; return r; }
-            set { colorsValue = new Color[value == null ? 0 : value.Length]; for (int i = 0; i < colorsValue.Length; i++) colorsValue[i] = value[i]; }
-        }
-        public int[] triangles
-        {
-            get { var all = new List<int>(); foreach (var s in submeshes) all.AddRange(s); return all.ToArray(); }
-            set { submeshes = new[] { Copy(value) }; }
-        }
-        public int vertexCount { get { return verticesValue.Length; } }
-        public int subMeshCount
-        {
-            get { return submeshes.Length; }
-            set { var s = new int[value][]; for (int i = 0; i < value; i++) s[i] = i < submeshes.Length ? submeshes[i] : new int[0]; submeshes = s; }
-        }
+        public int[] triangles { get { return Copy(trianglesValue); } set { trianglesValue = Copy(value); } }
         public Bounds bounds { get; set; }
 
-        public int[] GetTriangles(int submesh) { return Copy(submeshes[submesh]); }
-        public void SetTriangles(int[] triangles, int submesh) { if (submesh >= submeshes.Length) subMeshCount = submesh + 1; submeshes[submesh] = Copy(triangles); }
-        public void SetVertices(List<Vector3> inVertices) { verticesValue = inVertices.ToArray(); }
-        public void SetColors(List<Color> inColors) { colorsValue = inColors.ToArray(); }
-        public void SetUVs(int channel, List<Vector2> uvs)
+        public void Clear()
         {
-            var a = uvs.ToArray();
-            if (channel == 0) uvValue = a; else if (channel == 1) uv2Value = a; else if (channel == 2) uv3Value = a; else uv4Value = a;
-        }
-        public void Clear() { Clear(true); }
-        public void Clear(bool keepVertexLayout)
-        {
-            verticesValue = new Vector3[0]; normalsValue = new Vector3[0]; tangentsValue = new Vector4[0];
+            verticesValue = new Vector3[0]; normalsValue = new Vector3[0];
             uvValue = new Vector2[0]; uv2Value = new Vector2[0]; uv3Value = new Vector2[0]; uv4Value = new Vector2[0];
-            colorsValue = new Color[0]; submeshes = new[] { new int[0] }; bounds = default(Bounds);
+            colorsValue = new Color[0]; trianglesValue = new int[0]; bounds = default(Bounds);
         }
-        public void MarkDynamic() { }
-        public void UploadMeshData(bool markNoLongerReadable) { }
 
         public void RecalculateBounds()
         {
@@ -83,13 +50,13 @@ namespace UnityEngine
         public void RecalculateNormals()
         {
             var n = new Vector3[verticesValue.Length];
-            foreach (var s in submeshes)
-                for (int i = 0; i + 2 < s.Length; i += 3)
-                {
-                    var a = verticesValue[s[i]]; var b = verticesValue[s[i + 1]]; var c = verticesValue[s[i + 2]];
-                    var f = Vector3.Cross(b - a, c - a);
-                    n[s[i]] += f; n[s[i + 1]] += f; n[s[i + 2]] += f;
-                }
+            var s = trianglesValue;
+            for (int i = 0; i + 2 < s.Length; i += 3)
+            {
+                var a = verticesValue[s[i]]; var b = verticesValue[s[i + 1]]; var c = verticesValue[s[i + 2]];
+                var f = Vector3.Cross(b - a, c - a);
+                n[s[i]] += f; n[s[i + 1]] += f; n[s[i + 2]] += f;
+            }
             for (int i = 0; i < n.Length; i++) n[i] = n[i].normalized;
             normalsValue = n;
         }

@@ -8,10 +8,6 @@ namespace UnityEngine
         public struct Particle
         {
             public Vector3 position { get; set; }
-            public Vector3 velocity { get; set; }
-            public float startSize { get; set; }
-            public float startLifetime { get; set; }
-            public float remainingLifetime { get; set; }
             public Color32 startColor { get; set; }
         }
 
@@ -31,11 +27,10 @@ namespace UnityEngine
             public float duration { get { return ps.duration; } set { ps.duration = value; } }
             public float simulationSpeed { get { return ps.simulationSpeed; } set { ps.simulationSpeed = value; } }
             public int maxParticles { get { return ps.maxParticles; } set { ps.maxParticles = value; } }
-            public bool playOnAwake { get { return ps.playOnAwake; } set { ps.playOnAwake = value; } }
             public MinMaxGradient startColor { get { return ps.startColor; } set { ps.startColor = value; } }
         }
 
-        bool loop = true, playOnAwake = true;
+        bool loop = true;
         float duration = 5f, simulationSpeed = 1f;
         int maxParticles = 1000;
         MinMaxGradient startColor = Color.white;
@@ -54,11 +49,6 @@ namespace UnityEngine
 
         /// <summary>True from Play until Stop, or until the duration has passed for a system that does not loop.</summary>
         public bool isPlaying { get { return playing && !paused && (loop || (Time.time - playStart) * simulationSpeed < duration); } }
-        public bool isPaused { get { return paused; } }
-        public bool isStopped { get { return !isPlaying && !paused; } }
-        public bool isEmitting { get { return isPlaying; } }
-        public int particleCount { get { return particles.Count; } }
-        public float time { get { return playing ? (Time.time - playStart) * simulationSpeed : 0f; } }
 
         IEnumerable<ParticleSystem> Tree(bool withChildren) { return withChildren ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this }; }
 
@@ -77,14 +67,12 @@ namespace UnityEngine
         public void Pause(bool withChildren) { foreach (var p in Tree(withChildren)) if (p.playing) p.paused = true; }
         public void Clear() { Clear(true); }
         public void Clear(bool withChildren) { foreach (var p in Tree(withChildren)) p.particles.Clear(); }
-        public bool IsAlive() { return IsAlive(true); }
-        public bool IsAlive(bool withChildren) { foreach (var p in Tree(withChildren)) if (p.isPlaying || p.particles.Count > 0) return true; return false; }
 
         /// <summary>Adds count particles at the system's position, up to maxParticles.</summary>
         public void Emit(int count)
         {
             for (int i = 0; i < count && particles.Count < maxParticles; i++)
-                particles.Add(new Particle { position = transform.position, startColor = startColor.color, startLifetime = duration, remainingLifetime = duration, startSize = 1f });
+                particles.Add(new Particle { position = transform.position, startColor = startColor.color });
         }
         public int GetParticles(Particle[] result)
         {

@@ -1,6 +1,4 @@
 // Stand-in for UnityEngine.Physics, RaycastHit and LayerMask: layers by name; no physics is simulated, so rays hit nothing.
-using System.Collections.Generic;
-
 namespace UnityEngine
 {
     public struct LayerMask
@@ -25,8 +23,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Vector3 point { get; set; }
-        public Vector3 normal { get; set; }
-        public float distance { get; set; }
         public Collider collider { get; set; }
         public Transform transform { get { return collider == null ? null : collider.transform; } }
     }
@@ -34,7 +30,6 @@ namespace UnityEngine
     public static class Physics
     {
         public const int DefaultRaycastLayers = -5;
-        public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
 
         public static bool Raycast(Vector3 origin, Vector3 direction) { return false; }
         public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask = DefaultRaycastLayers) { return false; }

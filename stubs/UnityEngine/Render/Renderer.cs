@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine.Renderer and its kinds: materials (per-renderer copies as Unity makes them), sorting and flags; nothing is drawn.
-using System.Linq;
 using UnityEngine.Rendering;
 
 namespace UnityEngine
@@ -13,7 +12,6 @@ namespace UnityEngine
         public bool isVisible { get { return enabled && gameObject != null && gameObject.activeInHierarchy; } }
         public int sortingOrder { get; set; }
         public string sortingLayerName { get; set; } = "Default";
-        public int sortingLayerID { get; set; }
         public ShadowCastingMode shadowCastingMode { get; set; } = ShadowCastingMode.On;
         public bool receiveShadows { get; set; } = true;
         public LightProbeUsage lightProbeUsage { get; set; } = LightProbeUsage.BlendProbes;
@@ -78,17 +76,12 @@ namespace UnityEngine
     public class SkinnedMeshRenderer : Renderer
     {
         public Mesh sharedMesh { get; set; }
-        public Transform[] bones { get; set; } = new Transform[0];
-        public Transform rootBone { get; set; }
-        public bool updateWhenOffscreen { get; set; }
     }
 
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
-        public bool flipX { get; set; }
-        public bool flipY { get; set; }
     }
 
     public class LineRenderer : Renderer
@@ -96,20 +89,10 @@ namespace UnityEngine
         Vector3[] positions = new Vector3[0];
 
         public bool useWorldSpace { get; set; } = true;
-        public int positionCount { get { return positions.Length; } set { System.Array.Resize(ref positions, value); } }
-        public int numPositions { get { return positionCount; } set { positionCount = value; } }
-        public float startWidth { get; set; } = 1f;
-        public float endWidth { get; set; } = 1f;
-        public Color startColor { get; set; } = Color.white;
-        public Color endColor { get; set; } = Color.white;
+        public int numPositions { get { return positions.Length; } set { System.Array.Resize(ref positions, value); } }
 
         public void SetPosition(int index, Vector3 position) { positions[index] = position; }
-        public Vector3 GetPosition(int index) { return positions[index]; }
         public void SetPositions(Vector3[] newPositions) { var p = (Vector3[])positions.Clone(); System.Array.Copy(newPositions, p, System.Math.Min(p.Length, newPositions.Length)); positions = p; }
-        public int GetPositions(Vector3[] result) { int n = System.Math.Min(result.Length, positions.Length); System.Array.Copy(positions, result, n); return n; }
-        public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
-        public void SetColors(Color start, Color end) { startColor = start; endColor = end; }
-        public void SetVertexCount(int count) { positionCount = count; }
     }
 
     public class ParticleSystemRenderer : Renderer { }

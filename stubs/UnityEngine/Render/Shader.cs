@@ -14,7 +14,6 @@ namespace UnityEngine
         Shader(string name) { this.name = name; }
 
         public int renderQueue { get { return 2000; } }
-        public bool isSupported { get { return true; } }
 
         /// <summary>The shader with that name (one object per name).</summary>
         public static Shader Find(string name)
@@ -35,16 +34,9 @@ namespace UnityEngine
 
         public static void EnableKeyword(string keyword) { globalKeywords.Add(keyword); }
         public static void DisableKeyword(string keyword) { globalKeywords.Remove(keyword); }
-        public static bool IsKeywordEnabled(string keyword) { return globalKeywords.Contains(keyword); }
 
         public static void SetGlobalTexture(string name, Texture value) { globals[PropertyToID(name)] = value; }
         public static void SetGlobalTexture(int nameID, Texture value) { globals[nameID] = value; }
-        public static Texture GetGlobalTexture(string name) { object v; return globals.TryGetValue(PropertyToID(name), out v) ? v as Texture : null; }
-        public static void SetGlobalFloat(string name, float value) { globals[PropertyToID(name)] = value; }
-        public static float GetGlobalFloat(string name) { object v; return globals.TryGetValue(PropertyToID(name), out v) && v is float ? (float)v : 0f; }
-        public static void SetGlobalColor(string name, Color value) { globals[PropertyToID(name)] = value; }
-        public static Color GetGlobalColor(string name) { object v; return globals.TryGetValue(PropertyToID(name), out v) && v is Color ? (Color)v : default(Color); }
-        public static void SetGlobalVector(string name, Vector4 value) { globals[PropertyToID(name)] = value; }
 
         public static void WarmupAllShaders() { }
     }

@@ -10,8 +10,6 @@ namespace UnityEngine
         public Font() { }
         public Font(string name) { this.name = name; }
         public Material material { get; set; }
-        public int fontSize { get { return 0; } }
-        public bool dynamic { get { return true; } }
     }
 
     public class TextMesh : Component
@@ -22,9 +20,6 @@ namespace UnityEngine
         public FontStyle fontStyle { get; set; }
         public float characterSize { get; set; } = 1f;
         public float lineSpacing { get; set; } = 1f;
-        public float offsetZ { get; set; }
-        public float tabSize { get; set; } = 4f;
-        public bool richText { get; set; } = true;
         public TextAnchor anchor { get; set; }
         public TextAlignment alignment { get; set; }
         public Color color { get; set; } = Color.white;

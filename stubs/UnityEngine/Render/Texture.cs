@@ -8,7 +8,6 @@ namespace UnityEngine
     public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, ARGBHalf = 2, Default = 7, RGB565 = 4, ARGB4444 = 5 }
     public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7 }
     public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum TextureWrapMode { Repeat, Clamp }
 
     public class Texture : Object
     {
@@ -16,27 +15,22 @@ namespace UnityEngine
         public int width { get { return widthValue; } }
         public int height { get { return heightValue; } }
         public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-        public TextureWrapMode wrapMode { get; set; }
-        public int anisoLevel { get; set; } = 1;
     }
 
     public class Texture2D : Texture
     {
         Color[] pixels;
-        static Texture2D white, black;
+        static Texture2D white;
 
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
         public Texture2D(int width, int height, TextureFormat format, bool mipmap)
         {
-            widthValue = width; heightValue = height; this.format = format; mipmapCount = mipmap ? 1 + (int)Math.Log(Math.Max(1, Math.Max(width, height)), 2) : 1;
+            widthValue = width; heightValue = height; this.format = format;
         }
-        public Texture2D(int width, int height, TextureFormat format, bool mipmap, bool linear) : this(width, height, format, mipmap) { }
 
         public TextureFormat format { get; private set; }
-        public int mipmapCount { get; private set; }
 
         public static Texture2D whiteTexture { get { return white ?? (white = Filled(Color.white)); } }
-        public static Texture2D blackTexture { get { return black ?? (black = Filled(new Color(0, 0, 0, 0))); } }
         static Texture2D Filled(Color c) { var t = new Texture2D(4, 4, TextureFormat.RGBA32, false); var p = new Color[16]; for (int i = 0; i < 16; i++) p[i] = c; t.SetPixels(p); return t; }
 
         internal override Object CloneObject()
@@ -55,28 +49,16 @@ namespace UnityEngine
             x = Mathf.Clamp(x, 0, widthValue - 1); y = Mathf.Clamp(y, 0, heightValue - 1);
             return Pixels[y * widthValue + x];
         }
-        public Color GetPixelBilinear(float u, float v) { return GetPixel((int)(u * widthValue), (int)(v * heightValue)); }
         public Color[] GetPixels() { return (Color[])Pixels.Clone(); }
-        public Color32[] GetPixels32() { var p = Pixels; var r = new Color32[p.Length]; for (int i = 0; i < p.Length; i++) r[i] = p[i]; return r; }
         public void SetPixels(Color[] colors)
         {
             if (colors == null || colors.Length != widthValue * heightValue) throw new ArgumentException("SetPixels: array size does not match the texture");
             pixels = (Color[])colors.Clone();
         }
-        public void SetPixels32(Color32[] colors)
-        {
-            if (colors == null || colors.Length != widthValue * heightValue) throw new ArgumentException("SetPixels32: array size does not match the texture");
-            pixels = new Color[colors.Length];
-            for (int i = 0; i < colors.Length; i++) pixels[i] = colors[i];
-        }
         public void Apply() { }
-        public void Apply(bool updateMipmaps) { }
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
-        public bool Resize(int width, int height) { widthValue = width; heightValue = height; pixels = null; return true; }
 
         /// <summary>Copies the given area of RenderTexture.active (never drawn, so cleared) into the texture at (destX, destY).</summary>
-        public void ReadPixels(Rect source, int destX, int destY) { ReadPixels(source, destX, destY, true); }
-        public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps)
+        public void ReadPixels(Rect source, int destX, int destY)
         {
             for (int y = 0; y < (int)source.height; y++)
                 for (int x = 0; x < (int)source.width; x++)
@@ -135,15 +117,8 @@ namespace UnityEngine
         public int depth { get; set; }
         public RenderTextureFormat format { get; set; }
         public int antiAliasing { get; set; } = 1;
-        public bool useMipMap { get; set; }
-        bool created;
-        public bool Create() { created = true; return true; }
-        public bool IsCreated() { return created; }
-        public void Release() { created = false; }
+        public void Release() { }
         public void DiscardContents() { }
-
-        public static RenderTexture GetTemporary(int width, int height, int depthBuffer = 0, RenderTextureFormat format = RenderTextureFormat.Default) { return new RenderTexture(width, height, depthBuffer, format); }
-        public static void ReleaseTemporary(RenderTexture temp) { if (temp != null) temp.Release(); }
     }
 
     /// <summary>CRC-32 (the PNG and zip one), also behind Animator.StringToHash.</summary>
