@@ -1,0 +1,116 @@
+// Stand-in for UnityEngine.UI.Graphic, MaskableGraphic, Image, RawImage and Text: their values stored and returned, nothing drawn.
+using System.Text.RegularExpressions;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    [RequireComponent(typeof(RectTransform))]
+    [RequireComponent(typeof(CanvasRenderer))]
+    public abstract class Graphic : UIBehaviour
+    {
+        [SerializeField] protected Material m_Material;
+        [SerializeField] Color m_Color = Color.white;
+        [SerializeField] bool m_RaycastTarget = true;
+
+        public virtual Color color { get { return m_Color; } set { m_Color = value; } }
+        public virtual bool raycastTarget { get { return m_RaycastTarget; } set { m_RaycastTarget = value; } }
+        public virtual Material material { get { return m_Material; } set { m_Material = value; } }
+        public virtual Material materialForRendering { get { return material; } }
+        public virtual Material defaultMaterial { get { return null; } }
+        public virtual Texture mainTexture { get { return null; } }
+        public int depth { get { return transform.GetSiblingIndex(); } }
+        public RectTransform rectTransform
+        {
+            get { var rt = transform as RectTransform; return rt != null ? rt : gameObject.AddComponent<RectTransform>(); }
+        }
+        public Canvas canvas { get { return GetComponentInParent<Canvas>(); } }
+        public CanvasRenderer canvasRenderer
+        {
+            get { var cr = GetComponent<CanvasRenderer>(); return cr != null ? cr : gameObject.AddComponent<CanvasRenderer>(); }
+        }
+
+        public virtual void SetAllDirty() { SetLayoutDirty(); SetVerticesDirty(); SetMaterialDirty(); }
+        public virtual void SetLayoutDirty() { }
+        public virtual void SetVerticesDirty() { }
+        public virtual void SetMaterialDirty() { }
+        public virtual void SetNativeSize() { }
+        public virtual void Rebuild() { }
+        protected virtual void OnPopulateMesh(VertexHelper vh) { vh.Clear(); }
+        public virtual bool Raycast(Vector2 sp, Camera eventCamera) { return isActiveAndEnabled; }
+
+        // No tween runs: the renderer takes the target value at once.
+        public virtual void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { canvasRenderer.SetAlpha(alpha); }
+        public virtual void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha)
+        {
+            var c = canvasRenderer.GetColor();
+            canvasRenderer.SetColor(new Color(targetColor.r, targetColor.g, targetColor.b, useAlpha ? targetColor.a : c.a));
+        }
+    }
+
+    public abstract class MaskableGraphic : Graphic
+    {
+        public bool maskable { get; set; } = true;
+    }
+
+    public class Image : MaskableGraphic
+    {
+        public enum Type { Simple, Sliced, Tiled, Filled }
+        public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
+
+        [SerializeField] Sprite m_Sprite;
+        [SerializeField] float m_FillAmount = 1f;
+        Sprite m_OverrideSprite;
+
+        public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
+        public Sprite overrideSprite { get { return m_OverrideSprite != null ? m_OverrideSprite : sprite; } set { m_OverrideSprite = value; } }
+        public Type type { get; set; }
+        public bool preserveAspect { get; set; }
+        public bool fillCenter { get; set; } = true;
+        public FillMethod fillMethod { get; set; } = FillMethod.Radial360;
+        public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
+        public bool fillClockwise { get; set; } = true;
+        public int fillOrigin { get; set; }
+        public float alphaHitTestMinimumThreshold { get; set; }
+    }
+
+    public class RawImage : MaskableGraphic
+    {
+        [SerializeField] Texture m_Texture;
+        [SerializeField] Rect m_UVRect = new Rect(0f, 0f, 1f, 1f);
+        public Texture texture { get { return m_Texture; } set { m_Texture = value; } }
+        public Rect uvRect { get { return m_UVRect; } set { m_UVRect = value; } }
+        public override Texture mainTexture { get { return m_Texture; } }
+    }
+
+    public class Text : MaskableGraphic
+    {
+        [SerializeField] protected string m_Text = "";
+
+        public virtual string text { get { return m_Text; } set { m_Text = value ?? ""; } }
+        public Font font { get; set; }
+        public int fontSize { get; set; } = 14;
+        public FontStyle fontStyle { get; set; }
+        public TextAnchor alignment { get; set; }
+        public float lineSpacing { get; set; } = 1f;
+        public bool supportRichText { get; set; } = true;
+        public bool resizeTextForBestFit { get; set; }
+
+        // Nothing lays the glyphs out: an estimate of half the font size for an ASCII character, the full size otherwise.
+        string[] Lines() { return (supportRichText ? Regex.Replace(m_Text, "<[^>]*>", "") : m_Text).Split('\n'); }
+        public virtual float preferredWidth
+        {
+            get
+            {
+                float best = 0f;
+                foreach (var line in Lines())
+                {
+                    float w = 0f;
+                    foreach (var ch in line) w += ch < 128 ? fontSize * 0.5f : fontSize;
+                    best = Mathf.Max(best, w);
+                }
+                return best;
+            }
+        }
+        public virtual float preferredHeight { get { return m_Text.Length == 0 ? 0f : Lines().Length * fontSize * lineSpacing; } }
+    }
+}
