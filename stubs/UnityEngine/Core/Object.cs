@@ -119,7 +119,7 @@ namespace UnityEngine
             if (target is GameObject || target is Transform) return;
             for (var t = target.GetType(); t != null && t != typeof(Object); t = t.BaseType)
             {
-                if (t.Assembly == typeof(Object).Assembly && t != target.GetType()) continue;
+                if (t == typeof(Component) || t == typeof(Behaviour) || t == typeof(MonoBehaviour)) continue;
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     var v = f.GetValue(target);

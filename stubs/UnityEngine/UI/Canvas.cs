@@ -8,22 +8,8 @@ namespace UnityEngine
         public int sortingOrder { get; set; }
         public bool overrideSorting { get; set; }
         public string sortingLayerName { get; set; } = "Default";
-        public int sortingLayerID { get; set; }
         public float planeDistance { get; set; } = 100f;
         public float scaleFactor { get; set; } = 1f;
-        public bool pixelPerfect { get; set; }
-        public float referencePixelsPerUnit { get; set; } = 100f;
-        public bool isRootCanvas { get { return transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null; } }
-        public Canvas rootCanvas
-        {
-            get
-            {
-                var root = this;
-                for (var t = transform.parent; t != null; t = t.parent) { var c = t.GetComponent<Canvas>(); if (c != null) root = c; }
-                return root;
-            }
-        }
-        public static void ForceUpdateCanvases() { }
     }
 
     public sealed class CanvasGroup : Behaviour, ICanvasRaycastFilter
@@ -31,19 +17,14 @@ namespace UnityEngine
         public float alpha { get; set; } = 1f;
         public bool interactable { get; set; } = true;
         public bool blocksRaycasts { get; set; } = true;
-        public bool ignoreParentGroups { get; set; }
         public bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera) { return blocksRaycasts; }
     }
 
     public sealed class CanvasRenderer : Component
     {
-        Color colorValue = Color.white;
-        public bool cull { get; set; }
-        public void SetColor(Color color) { colorValue = color; }
-        public Color GetColor() { return colorValue; }
-        public void SetAlpha(float alpha) { colorValue.a = alpha; }
-        public float GetAlpha() { return colorValue.a; }
-        public void Clear() { }
+        float alphaValue = 1f;
+        public void SetAlpha(float alpha) { alphaValue = alpha; }
+        public float GetAlpha() { return alphaValue; }
     }
 
     public interface ICanvasRaycastFilter

@@ -15,10 +15,6 @@ namespace UnityEngine.UI
         public virtual Color color { get { return m_Color; } set { m_Color = value; } }
         public virtual bool raycastTarget { get { return m_RaycastTarget; } set { m_RaycastTarget = value; } }
         public virtual Material material { get { return m_Material; } set { m_Material = value; } }
-        public virtual Material materialForRendering { get { return material; } }
-        public virtual Material defaultMaterial { get { return null; } }
-        public virtual Texture mainTexture { get { return null; } }
-        public int depth { get { return transform.GetSiblingIndex(); } }
         public RectTransform rectTransform
         {
             get { var rt = transform as RectTransform; return rt != null ? rt : gameObject.AddComponent<RectTransform>(); }
@@ -34,43 +30,25 @@ namespace UnityEngine.UI
         public virtual void SetVerticesDirty() { }
         public virtual void SetMaterialDirty() { }
         public virtual void SetNativeSize() { }
-        public virtual void Rebuild() { }
         protected virtual void OnPopulateMesh(VertexHelper vh) { vh.Clear(); }
-        public virtual bool Raycast(Vector2 sp, Camera eventCamera) { return isActiveAndEnabled; }
 
         // No tween runs: the renderer takes the target value at once.
         public virtual void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { canvasRenderer.SetAlpha(alpha); }
-        public virtual void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha)
-        {
-            var c = canvasRenderer.GetColor();
-            canvasRenderer.SetColor(new Color(targetColor.r, targetColor.g, targetColor.b, useAlpha ? targetColor.a : c.a));
-        }
     }
 
-    public abstract class MaskableGraphic : Graphic
-    {
-        public bool maskable { get; set; } = true;
-    }
+    public abstract class MaskableGraphic : Graphic { }
 
     public class Image : MaskableGraphic
     {
         public enum Type { Simple, Sliced, Tiled, Filled }
-        public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
 
         [SerializeField] Sprite m_Sprite;
         [SerializeField] float m_FillAmount = 1f;
-        Sprite m_OverrideSprite;
 
         public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
-        public Sprite overrideSprite { get { return m_OverrideSprite != null ? m_OverrideSprite : sprite; } set { m_OverrideSprite = value; } }
         public Type type { get; set; }
         public bool preserveAspect { get; set; }
-        public bool fillCenter { get; set; } = true;
-        public FillMethod fillMethod { get; set; } = FillMethod.Radial360;
         public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
-        public bool fillClockwise { get; set; } = true;
-        public int fillOrigin { get; set; }
-        public float alphaHitTestMinimumThreshold { get; set; }
     }
 
     public class RawImage : MaskableGraphic
@@ -79,7 +57,6 @@ namespace UnityEngine.UI
         [SerializeField] Rect m_UVRect = new Rect(0f, 0f, 1f, 1f);
         public Texture texture { get { return m_Texture; } set { m_Texture = value; } }
         public Rect uvRect { get { return m_UVRect; } set { m_UVRect = value; } }
-        public override Texture mainTexture { get { return m_Texture; } }
     }
 
     public class Text : MaskableGraphic
@@ -92,11 +69,9 @@ namespace UnityEngine.UI
         public FontStyle fontStyle { get; set; }
         public TextAnchor alignment { get; set; }
         public float lineSpacing { get; set; } = 1f;
-        public bool supportRichText { get; set; } = true;
-        public bool resizeTextForBestFit { get; set; }
 
-        // Nothing lays the glyphs out: an estimate of half the font size for an ASCII character, the full size otherwise.
-        string[] Lines() { return (supportRichText ? Regex.Replace(m_Text, "<[^>]*>", "") : m_Text).Split('\n'); }
+        // Nothing lays the glyphs out: rich-text tags dropped, an estimate of half the font size for an ASCII character, the full size otherwise.
+        string[] Lines() { return Regex.Replace(m_Text, "<[^>]*>", "").Split('\n'); }
         public virtual float preferredWidth
         {
             get

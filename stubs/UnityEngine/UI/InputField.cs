@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI.InputField: text kept within the character limit and content type, label updated, events fired.
+// Stand-in for UnityEngine.UI.InputField: text kept within the character limit and content type, onValueChanged fired (nobody types, so onEndEdit only holds listeners).
 using System;
 using System.Linq;
 using UnityEngine.Events;
@@ -16,13 +16,10 @@ namespace UnityEngine.UI
         [SerializeField] SubmitEvent m_OnEndEdit = new SubmitEvent();
         [SerializeField] int m_CharacterLimit;
 
-        public Text textComponent { get; set; }
-        public Graphic placeholder { get; set; }
         public ContentType contentType { get; set; }
         public int characterLimit { get { return m_CharacterLimit; } set { m_CharacterLimit = Math.Max(0, value); } }
         public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
         public SubmitEvent onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
-        public bool isFocused { get; private set; }
 
         public string text
         {
@@ -33,7 +30,6 @@ namespace UnityEngine.UI
                 if (m_CharacterLimit > 0 && v.Length > m_CharacterLimit) v = v.Substring(0, m_CharacterLimit);
                 if (v == m_Text) return;
                 m_Text = v;
-                if (textComponent != null) textComponent.text = contentType == ContentType.Password || contentType == ContentType.Pin ? new string('*', v.Length) : v;
                 m_OnValueChanged.Invoke(m_Text);
             }
         }
@@ -54,14 +50,6 @@ namespace UnityEngine.UI
                 default:
                     return s;
             }
-        }
-
-        public void ActivateInputField() { isFocused = true; }
-        public void DeactivateInputField()
-        {
-            if (!isFocused) return;
-            isFocused = false;
-            m_OnEndEdit.Invoke(m_Text);
         }
     }
 }

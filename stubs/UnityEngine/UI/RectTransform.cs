@@ -98,18 +98,13 @@ namespace UnityEngine
             var a = anchoredPosition; a[i] = end ? -inset - size * (1f - pivot[i]) : inset + size * pivot[i]; anchoredPosition = a;
         }
 
-        public void GetLocalCorners(Vector3[] corners)
-        {
-            var r = rect;
-            corners[0] = new Vector3(r.x, r.y, 0f);
-            corners[1] = new Vector3(r.x, r.y + r.height, 0f);
-            corners[2] = new Vector3(r.x + r.width, r.y + r.height, 0f);
-            corners[3] = new Vector3(r.x + r.width, r.y, 0f);
-        }
         public void GetWorldCorners(Vector3[] corners)
         {
-            GetLocalCorners(corners);
-            for (int i = 0; i < 4; i++) corners[i] = TransformPoint(corners[i]);
+            var r = rect;
+            corners[0] = TransformPoint(new Vector3(r.x, r.y, 0f));
+            corners[1] = TransformPoint(new Vector3(r.x, r.y + r.height, 0f));
+            corners[2] = TransformPoint(new Vector3(r.x + r.width, r.y + r.height, 0f));
+            corners[3] = TransformPoint(new Vector3(r.x + r.width, r.y, 0f));
         }
     }
 
@@ -120,8 +115,6 @@ namespace UnityEngine
         public int right { get; set; }
         public int top { get; set; }
         public int bottom { get; set; }
-        public int horizontal { get { return left + right; } }
-        public int vertical { get { return top + bottom; } }
         public RectOffset() { }
         public RectOffset(int left, int right, int top, int bottom) { this.left = left; this.right = right; this.top = top; this.bottom = bottom; }
     }
@@ -134,18 +127,6 @@ namespace UnityEngine
         {
             localPoint = rect.InverseTransformPoint(new Vector3(screenPoint.x, screenPoint.y, rect.position.z));
             return true;
-        }
-        public static bool ScreenPointToWorldPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector3 worldPoint)
-        {
-            worldPoint = new Vector3(screenPoint.x, screenPoint.y, rect.position.z);
-            return true;
-        }
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint) { return RectangleContainsScreenPoint(rect, screenPoint, null); }
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
-        {
-            Vector2 p;
-            ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out p);
-            return rect.rect.Contains(p);
         }
     }
 }

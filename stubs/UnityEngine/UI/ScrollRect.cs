@@ -5,10 +5,8 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public class ScrollRect : UIBehaviour, IInitializePotentialDragHandler, IBeginDragHandler, IDragHandler, IEndDragHandler, IScrollHandler
+    public class ScrollRect : UIBehaviour, IInitializePotentialDragHandler, IBeginDragHandler, IDragHandler, IEndDragHandler
     {
-        public enum MovementType { Unrestricted, Elastic, Clamped }
-        public enum ScrollbarVisibility { Permanent, AutoHide, AutoHideAndExpandViewport }
         [Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
 
         [SerializeField] RectTransform m_Content;
@@ -22,11 +20,6 @@ namespace UnityEngine.UI
         public RectTransform viewport { get { return m_Viewport; } set { m_Viewport = value; } }
         public bool horizontal { get { return m_Horizontal; } set { m_Horizontal = value; } }
         public bool vertical { get { return m_Vertical; } set { m_Vertical = value; } }
-        public MovementType movementType { get; set; } = MovementType.Elastic;
-        public float elasticity { get; set; } = 0.1f;
-        public bool inertia { get; set; } = true;
-        public float decelerationRate { get; set; } = 0.135f;
-        public float scrollSensitivity { get; set; } = 1f;
         public Vector2 velocity { get; set; }
         public Scrollbar horizontalScrollbar { get; set; }
         public Scrollbar verticalScrollbar { get; set; }
@@ -80,8 +73,6 @@ namespace UnityEngine.UI
         public float horizontalNormalizedPosition { get { return GetNormalized(0); } set { SetNormalized(value, 0); } }
         public float verticalNormalizedPosition { get { return GetNormalized(1); } set { SetNormalized(value, 1); } }
 
-        public void StopMovement() { velocity = Vector2.zero; }
-
         public virtual void OnInitializePotentialDrag(PointerEventData eventData) { velocity = Vector2.zero; }
         public virtual void OnBeginDrag(PointerEventData eventData)
         {
@@ -100,16 +91,6 @@ namespace UnityEngine.UI
             if (p != m_Content.anchoredPosition) { m_Content.anchoredPosition = p; Changed(); }
         }
         public virtual void OnEndDrag(PointerEventData eventData) { dragging = false; }
-        public virtual void OnScroll(PointerEventData data)
-        {
-            if (!IsActive() || m_Content == null) return;
-            var d = data.scrollDelta;
-            d.y *= -1;
-            var p = m_Content.anchoredPosition + d * scrollSensitivity;
-            if (!m_Horizontal) p.x = m_Content.anchoredPosition.x;
-            if (!m_Vertical) p.y = m_Content.anchoredPosition.y;
-            if (p != m_Content.anchoredPosition) { m_Content.anchoredPosition = p; Changed(); }
-        }
         protected override void OnDisable() { dragging = false; velocity = Vector2.zero; base.OnDisable(); }
     }
 }
