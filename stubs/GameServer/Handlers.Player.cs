@@ -23,10 +23,16 @@ namespace GameServer
 			On("maintenance/get", r => Ok());
 			On("get/server/time", r => new JsonObject { ["serverTime"] = Now });
 			On("home/get", r => HomeGet());
-			On("login/bonus", r => new JsonObject
+			On("login/bonus", r =>
 			{
-				["loginBonus"] = Obj(Document, "loginBonus").DeepClone(),
-				["ticketBonuses"] = Clone(Arr(Document, "ticketBonuses")),
+				// The client indexes all six kinds, so absent ones go out as null.
+				var bonus = (JsonObject)Obj(Document, "loginBonus").DeepClone();
+				foreach (var kind in new[] { "beginner", "week", "total", "special1", "special2", "special3" })
+				{
+					if (!bonus.ContainsKey(kind))
+						bonus[kind] = null;
+				}
+				return new JsonObject { ["loginBonus"] = bonus, ["ticketBonuses"] = Clone(Arr(Document, "ticketBonuses")) };
 			});
 
 			// Logs and developer calls.
@@ -159,7 +165,10 @@ namespace GameServer
 				return answer;
 			});
 
-			// Story progress: the document's story.parts as the client's part/chapter/episode tree.
+			// Story progress: the document's story.parts as the client reads them: parts
+			// {masterStoryPartId, completed, cleared, chapters}, chapters {masterStoryChapterId,
+			// completed, cleared, episodes}, episodes {masterStoryEpisodeId, cleared,
+			// questMissionStatus, bosses}.
 			On("story/gets", r => new JsonObject { ["parts"] = Clone(Arr(Obj(Document, "story"), "parts")) });
 			On("story/get", r =>
 			{
@@ -200,7 +209,7 @@ namespace GameServer
 				["item"] = Clone(Arr(Document, "item")),
 				["guild"] = MyGuild() is JsonObject g ? GuildJson(g) : new JsonObject(),
 				["boost"] = Obj(Document, "boost").DeepClone(),
-				["announcement"] = Obj(Document, "announcement").DeepClone(),
+				["announcement"] = new JsonObject { ["isShow"] = I(Obj(Document, "announcement"), "isShow") != 0 },
 				["missionBadge"] = MissionBadge(),
 				["missions"] = Missions(m => I(m, "status") != 3),
 			};

@@ -104,6 +104,7 @@ namespace GameServer
 				g["comment"] = S(r, "comment");
 				g["playStyle"] = I(r, "playStyle");
 				g["joinApproval"] = I(r, "joinApproval");
+				AddGuildEvent(g, 206, null, 0);
 				return MyGuildRef();
 			});
 			On("guild/role/appoint", r =>
@@ -447,12 +448,13 @@ namespace GameServer
 			Arr(Document, "guilds").Add(guild);
 			Player["guildId"] = I(guild, "id");
 			Player["guildRole"] = RoleOwner;
+			AddGuildEvent(guild, 201, null, 0);
 			var json = GuildJson(guild, role: true);
 			json["rank"] = 0;
 			return new JsonObject { ["guild"] = json };
 		}
 
-		/// <summary>A system line in the guild chat (eventType 202 join, 203 leave, 204 role, 205 expel).</summary>
+		/// <summary>A system line in the guild chat (eventType 201 create, 202 join, 203 leave, 204 role, 205 expel, 206 edit).</summary>
 		void AddGuildEvent(JsonObject g, int eventType, JsonObject other, int role)
 		{
 			var subject = other ?? Player;
