@@ -31,7 +31,7 @@ namespace UnityEngine
             return m;
         }
 
-        internal static object CallMethod(Component c, string name, object arg = null)
+        internal static object CallMethod(Object c, string name, object arg = null)
         {
             var m = FindMethod(c.GetType(), name);
             if (m == null) return null;

@@ -1,0 +1,25 @@
+// Stand-in for UnityEngine.TextAsset: the bytes of a text or binary asset, and their UTF-8 text.
+using System.Text;
+
+namespace UnityEngine
+{
+    public class TextAsset : Object
+    {
+        readonly byte[] data;
+
+        public TextAsset() : this(new byte[0]) { }
+        internal TextAsset(byte[] data) { this.data = data ?? new byte[0]; }
+
+        public byte[] bytes { get { return (byte[])data.Clone(); } }
+        public string text
+        {
+            get
+            {
+                // Unity drops a UTF-8 byte order mark.
+                int skip = data.Length >= 3 && data[0] == 0xEF && data[1] == 0xBB && data[2] == 0xBF ? 3 : 0;
+                return Encoding.UTF8.GetString(data, skip, data.Length - skip);
+            }
+        }
+        public override string ToString() { return text; }
+    }
+}
