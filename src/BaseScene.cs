@@ -5,7 +5,6 @@ using Jalsato.Service.Noraneco;
 using UnityEngine;
 using Jalsato.Service.Common;
 using Jalsato.Service.Noraneco.Master;
-using GekitaiWar.Constants;
 
 namespace Jalsato.Service.Noraneco
 {

@@ -1,4 +1,4 @@
-using Jalsato.NoranecoPlugin;
+using static Jalsato.Service.Noraneco.NoranecoPlugin;
 using Jalsato.Service.Noraneco.Map;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,6 +1,5 @@
 using Jalsato.Service.Common;
 using Jalsato.Service.Noraneco.Map;
-using Jalsato.Ville.Persistence;
 using UnityEngine;
 
 namespace Jalsato.Service.Noraneco

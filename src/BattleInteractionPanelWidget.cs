@@ -4,9 +4,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using Jalsato.Service.Common;
 using Jalsato.Service.Noraneco;
-using Jalsato.Service.Noraneco.Effect;
-using Jalsato.Service.Noraneco.FieldObject;
-using Jalsato.Service.Noraneco.Game;
 using Jalsato.Service.Noraneco.Map;
 
 namespace Jalsato.Service.Noraneco

@@ -1,8 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Jalsato.Service.Noraneco.GameData.Player;
-using Jalsato.Service.Noraneco.GameData.RecoverableData;
+using static Jalsato.Service.Noraneco.GameData.Player;
 using Jalsato.Service.Noraneco.Map;
 using Jalsato.Service.Noraneco.Master;
 using Jalsato.Service.Noraneco.ServerAPI;

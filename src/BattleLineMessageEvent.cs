@@ -4,8 +4,8 @@ using System.Collections.Generic;
 using Jalsato.Service.Common;
 using Jalsato.Service.Noraneco.Master;
 using Jalsato.Service.Noraneco.GameData;
-using NoranecoPlugin;
-using GameEvent = NoranecoPlugin.GameEvent;
+using static Jalsato.Service.Noraneco.NoranecoPlugin;
+using GameEvent = Jalsato.Service.Noraneco.NoranecoPlugin.GameEvent;
 
 namespace Jalsato.Service.Noraneco {
 /// <summary>

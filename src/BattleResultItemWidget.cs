@@ -4,12 +4,9 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
 using Jalsato.Service.Common;
-using Jalsato.Service.Noraneco.GameData.Player;
+using static Jalsato.Service.Noraneco.GameData.Player;
 using Jalsato.Service.Noraneco.Master;
-using Jalsato.Service.Noraneco.Network.EndPoint.Battle;
-using Jalsato.Service.Noraneco.WebService.Support.DataStructure;
 using Jalsato.Master;
-using Jalsato.NUI;
 
 namespace Jalsato.Service.Noraneco
 {

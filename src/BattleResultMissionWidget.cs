@@ -3,11 +3,9 @@ using UnityEngine.UI;
 using Jalsato.Service.Common;
 using System;
 using System.Collections.Generic;
-using Jalsato.Service.Noraneco.GameData.Player;
+using static Jalsato.Service.Noraneco.GameData.Player;
 using Jalsato.Service.Noraneco.Master;
-using Jalsato.Service.Noraneco.WebService.Support.DataStructure;
 using Jalsato.Master;
-using Jalsato.NUI;
 
 namespace Jalsato.Service.Noraneco
 {

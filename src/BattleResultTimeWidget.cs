@@ -2,7 +2,6 @@ namespace Jalsato.Service.Noraneco {
 	using System.Collections.Generic;
 	using UnityEngine;
 	using UnityEngine.UI;
-	using Jalsato.Service.Noraneco.Battle;
 	using Jalsato.Service.Common;
 	using Jalsato.Service.Noraneco.Master;
 	

@@ -10,7 +10,7 @@ using Ionic.Zlib;
 using Jalsato.Service.Noraneco.Map;
 using Jalsato.Service.Noraneco.Sound;
 using Jalsato.Service.Noraneco.Master;
-using Jalsato.Service.Noraneco.GameData.Player;
+using static Jalsato.Service.Noraneco.GameData.Player;
 
 namespace Jalsato.Service.Noraneco
 {

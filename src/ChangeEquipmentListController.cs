@@ -1,7 +1,6 @@
 using System;
 using Jalsato.Service.Noraneco;
 using Jalsato.Service.Noraneco.GameData;
-using Jalsato.Service.Noraneco.Network;
 using Jalsato.Service.Common;
 using UnityEngine;
 using UnityEngine.UI;

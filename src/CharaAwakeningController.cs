@@ -6,7 +6,6 @@ using UnityEngine.UI;
 using Jalsato.Master;
 using Jalsato.Service.Common;
 using Jalsato.Service.Noraneco;
-using Jalsato.Service.Noraneco.Network;
 using Jalsato.Service.Noraneco.GameData;
 using Jalsato.Service.Noraneco.Master;
 

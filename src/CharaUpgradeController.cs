@@ -3,7 +3,7 @@ namespace Jalsato.Service.Noraneco
     using Jalsato.Master;
     using Jalsato.Service.Common;
     using Jalsato.Service.Noraneco.GameData;
-    using Jalsato.Service.Noraneco.GameData.Player;
+    using static Jalsato.Service.Noraneco.GameData.Player;
     using Jalsato.Service.Noraneco.Master;
     using System;
     using System.Collections.Generic;

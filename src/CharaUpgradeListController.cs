@@ -1,5 +1,4 @@
 using Jalsato.Service.Common;
-using Jalsato.Service.Noraneco.Event;
 using Jalsato.Service.Noraneco.GameData;
 using Jalsato.Service.Noraneco.Master;
 using System;

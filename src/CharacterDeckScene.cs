@@ -4,7 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using Jalsato.Service.Common;
 using Jalsato.Service.Noraneco.GameData;
-using Jalsato.Service.Noraneco.GameData.Player;
+using static Jalsato.Service.Noraneco.GameData.Player;
 using Jalsato.Service.Noraneco.Sound;
 using Jalsato.Service.Noraneco.Master;
 

@@ -1,7 +1,5 @@
 using Jalsato.Service.Common;
-using Jalsato.Service.Noraneco.Util;
 
-using Neco.Internal.Util;
 using Jalsato.Service.Noraneco.Map;
 
 using UnityEngine;

@@ -6,7 +6,7 @@ using Jalsato.Service.Noraneco.GameData;
 using Jalsato.Service.Noraneco.Master;
 using UnityEngine;
 using Tips = Jalsato.Service.Noraneco.Master.Tips;
-using CommonButtonType = CommonButtonWidget.CommonButtonType;
+using CommonButtonType = Jalsato.Service.Noraneco.CommonButtonWidget.CommonButtonType;
 
 namespace Jalsato.Service.Noraneco {
 	

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Jalsato.Master;
 using Jalsato.Service.Common;
 using Jalsato.Service.Noraneco.GameData;
-using Jalsato.Service.Noraneco.GameData.Stage;
 using Jalsato.Service.Noraneco.Master;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using SimpleJSON;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -7,8 +6,7 @@ using UnityEngine.UI;
 using Jalsato.Service.Common;
 using Jalsato.Service.Noraneco;
 using Jalsato.Service.Noraneco.GameData;
-using Jalsato.Service.Noraneco.GameData.Player;
-using Jalsato.Service.Noraneco.GameTypes;
+using static Jalsato.Service.Noraneco.GameData.Player;
 using Jalsato.Service.Noraneco.Master;
 
 namespace Jalsato.Service.Noraneco

@@ -1,9 +1,8 @@
 using Jalsato.Master;
 using Jalsato.Service.Common;
 using Jalsato.Service.Noraneco.GameData.Battle;
-using Jalsato.Service.Noraneco.GameData.Player;
+using static Jalsato.Service.Noraneco.GameData.Player;
 using Jalsato.Service.Noraneco.Master;
-using Jalsato.Service.Noraneco.Ui;
 using System;
 using System.Collections;
 using System.Collections.Generic;

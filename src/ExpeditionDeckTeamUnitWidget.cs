@@ -4,7 +4,6 @@ using Jalsato.Service;
 using System;
 using Jalsato.Service.Noraneco.Master;
 using Jalsato.Service.Noraneco.GameData;
-using unitychan.Jalsato.Service.Noraneco;
 
 namespace Jalsato.Service.Noraneco
 {

@@ -1,9 +1,8 @@
 using System.Collections.Generic;
-using Jalsato.Service.Noraneco.GameData.Player;
-using Jalsato.Service.Noraneco.Master.StoryEpisode;
+using static Jalsato.Service.Noraneco.GameData.Player;
+using static Jalsato.Service.Noraneco.Master.StoryEpisode;
 using UnityEngine;
-using Jalsato.Service.Noraneco.GameData.Tutorial;
-using Jalsato.Service.Noraneco.Master.StoryPart;
+using static Jalsato.Service.Noraneco.Master.StoryPart;
 using Jalsato.Service.Noraneco.GameData;
 
 namespace Jalsato.Service.Noraneco {

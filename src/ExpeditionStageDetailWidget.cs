@@ -7,7 +7,7 @@ using System.Linq;
 using Jalsato.Service.Common;
 using Jalsato.Service.Noraneco.Master;
 using Jalsato.Service.Noraneco.GameData;
-using Jalsato.Service.Noraneco.GameData.Player;
+using static Jalsato.Service.Noraneco.GameData.Player;
 using UnityEngine;
 
 /// <summary>

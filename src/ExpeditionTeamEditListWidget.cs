@@ -5,7 +5,7 @@ using System;
 using System.Collections.Generic;
 using Jalsato.Service.Common;
 using Jalsato.Service.Noraneco.GameData;
-using Jalsato.Service.Noraneco.GameData.Player;
+using static Jalsato.Service.Noraneco.GameData.Player;
 using UnityEngine;
 
 /// <summary>

@@ -4,7 +4,7 @@ namespace Jalsato.Service.Noraneco
 using Jalsato.Service.Common;
 using Jalsato.Service.Noraneco.Master;
 using Jalsato.Service.Noraneco.GameData;
-using Jalsato.Service.Noraneco.GameData.Player;
+using static Jalsato.Service.Noraneco.GameData.Player;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Jalsato.Service.Common;
-using unitychan.Jalsato.Service.Noraneco;
 
 namespace Jalsato.Service.Noraneco
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Jalsato.Service.Common;
 using Jalsato.Service;
-using unitychan.Jalsato.Service.Noraneco;
 
 namespace Jalsato.Service.Noraneco
 {

@@ -1,6 +1,5 @@
 using Jalsato.Service.Common;
 using Jalsato.Service.Noraneco.GameData;
-using Jalsato.Unity;
 
 namespace Jalsato.Service.Noraneco
 {

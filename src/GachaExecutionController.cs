@@ -1,4 +1,4 @@
-using Jalsato.Service.Noraneco.GameData.Gacha;
+using static Jalsato.Service.Noraneco.GameData.Gacha;
 using System;
 using System.Collections;
 using System.Collections.Generic;

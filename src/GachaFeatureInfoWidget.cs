@@ -3,10 +3,8 @@ using Jalsato.Service.Common;
 using Jalsato.Service.Noraneco;
 using Jalsato.Service.Noraneco.GameData;
 using Jalsato.Service.Noraneco.Master;
-using Jalsato.Util;
 using UnityEngine;
 using UnityEngine.UI;
-using Stopwatch = Jalsato.Util.Stopwatch;
 
 namespace Jalsato.Service.Noraneco
 {

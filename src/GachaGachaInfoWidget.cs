@@ -4,8 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Jalsato.Service.Common;
 using Jalsato.Service.Noraneco.Master;
-using Jalsato.Util;
-using Stopwatch = Jalsato.Util.Stopwatch;
 
 namespace Jalsato.Service.Noraneco
 {

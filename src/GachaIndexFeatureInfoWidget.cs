@@ -1,13 +1,10 @@
 using System;
 using Jalsato.Service.Common;
-using JalsatoAsset.Asset;
 using Jalsato.Master;
 using UnityEngine;
 using UnityEngine.UI;
 using Jalsato.Service.Noraneco.GameData;
 using Jalsato.Service.Noraneco.Master;
-using Jalsato.Util;
-using Stopwatch = Jalsato.Util.Stopwatch;
 
 
 namespace Jalsato.Service.Noraneco

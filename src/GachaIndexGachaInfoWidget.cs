@@ -3,8 +3,6 @@ using Jalsato.Service.Noraneco.GameData;
 using UnityEngine;
 using UnityEngine.UI;
 using Jalsato.Service.Noraneco.Master;
-using Jalsato.Util;
-using Stopwatch = Jalsato.Util.Stopwatch;
 
 namespace Jalsato.Service.Noraneco
 {

@@ -3,8 +3,6 @@ using Jalsato.Service.Noraneco.Master;
 using UnityEngine;
 using System.Collections.Generic;
 using System;
-using Jalsato.Util;
-using Stopwatch = Jalsato.Util.Stopwatch;
 
 namespace Jalsato.Service.Noraneco
 {

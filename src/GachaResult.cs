@@ -1,4 +1,4 @@
-using Jalsato.Service.Noraneco.GameData.Gacha;
+using static Jalsato.Service.Noraneco.GameData.Gacha;
 using System.Collections.Generic;
 namespace Jalsato.Service.Noraneco
 {

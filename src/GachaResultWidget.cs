@@ -4,8 +4,6 @@ using Jalsato.Service.Noraneco.Master;
 using UnityEngine;
 using System;
 using UnityEngine.UI;
-using Jalsato.Util;
-using Stopwatch = Jalsato.Util.Stopwatch;
 
 namespace Jalsato.Service.Noraneco
 {

@@ -1,5 +1,4 @@
 using Jalsato.Ville;
-using Jalsato.Service.Common.TrafficBandwidth;
 using System.Collections;
 using System;
 using Jalsato.Service.Noraneco.GameData;

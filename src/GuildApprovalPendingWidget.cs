@@ -1,12 +1,10 @@
 using Jalsato.Service.Common;
 using Jalsato.Service.Noraneco.GameData;
 using Jalsato.Service.Noraneco.Master;
-using Jalsato.Util;
 using System;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
-using Stopwatch = Jalsato.Util.Stopwatch;
 
 namespace Jalsato.Service.Noraneco
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Jalsato.Service.Noraneco.UnitLib;
 using System;
 using Jalsato.Service.Noraneco.GameData;
 

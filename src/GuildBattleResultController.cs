@@ -1,7 +1,7 @@
 using Jalsato.Service.Common;
 using Jalsato.Service.Noraneco.GameData;
 using Jalsato.Service.Noraneco.Master;
-using Jalsato.Service.Noraneco.Map.MapEngine;
+using static Jalsato.Service.Noraneco.Map.MapEngine;
 using System.Collections;
 using System.Collections.Generic;
 

@@ -1,4 +1,3 @@
-using Jalsato.Application;
 using Jalsato.Master;
 using Jalsato.Service.Common;
 using System;

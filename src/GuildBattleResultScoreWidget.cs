@@ -1,12 +1,8 @@
-using BattleScene;
+using static Jalsato.Service.Noraneco.BattleScene;
 using Jalsato.Service.Common;
 using Jalsato.Service.Noraneco.GameData;
 using Jalsato.Service.Noraneco.GameData.Battle;
-using Jalsato.Service.Noraneco.GameData.Quickplay;
-using Jalsato.Service.Noraneco.InfoPopup;
-using Jalsato.Service.Noraneco.InfoPopup.Character;
 using Jalsato.Service.Noraneco.Map;
-using Jalsato.Service.Noraneco.Message;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -254,7 +250,7 @@ namespace Jalsato.Service.Noraneco
 			});
 		}
 
-		public void Initialize(BattleInfo battleInfo, global::BattleScene.ServerResult resultData, List<Jalsato.Service.Noraneco.Map.MapEngine.FieldObjectStatus> charaStatus, Action onUpAction)
+		public void Initialize(BattleInfo battleInfo, BattleScene.ServerResult resultData, List<Jalsato.Service.Noraneco.Map.MapEngine.FieldObjectStatus> charaStatus, Action onUpAction)
 		{
 			this.battleInfo = battleInfo;
 			if (battleInfo.masterStoryEpisode != null)

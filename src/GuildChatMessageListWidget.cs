@@ -6,7 +6,6 @@ using Jalsato.Service;
 using Jalsato.Service.Noraneco;
 using Jalsato.Service.Noraneco.Master;
 using Jalsato.Service.Noraneco.GameData;
-using Jalsato.Util;
 
 namespace Jalsato.Service.Noraneco
 {

@@ -1,4 +1,3 @@
-using Jalsato.Application;
 using Jalsato.Service.Common;
 using UnityEngine;
 

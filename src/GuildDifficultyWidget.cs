@@ -1,6 +1,5 @@
 using UnityEngine;
 using Jalsato.Service.Common;
-using Jalsato.Unity.Modal.Client;
 
 namespace Jalsato.Service.Noraneco
 {

@@ -2,7 +2,6 @@ using UnityEngine;
 using Jalsato.Service.Common;
 using Jalsato.Service;
 using Jalsato.Service.Noraneco;
-using unitychan.Jalsato.Service.Noraneco;
 
 namespace Jalsato.Service.Noraneco
 {

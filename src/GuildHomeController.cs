@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Jalsato.Service.Noraneco.GameData;
-using Jalsato.Service.Noraneco.GameData.Ext;
 using Jalsato.Service.Noraneco.Master;
 
 namespace Jalsato.Service.Noraneco

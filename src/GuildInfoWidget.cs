@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using UnityEngine;
 using Jalsato.Service.Common;
-using AssetBundles;
 using Jalsato.Service.Noraneco.GameData;
 
 namespace Jalsato.Service.Noraneco

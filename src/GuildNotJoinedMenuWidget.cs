@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using Jalsato.Service.Common;
 using Jalsato.Service.Noraneco.GameData;
-using Jalsato.Unity.Modal.Client;
 
 namespace Jalsato.Service.Noraneco
 {

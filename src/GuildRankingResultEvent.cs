@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using Jalsato.Unity;
 using Jalsato.Service.Noraneco.GameData;
 
 namespace Jalsato.Service.Noraneco

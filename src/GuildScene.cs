@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Jalsato.Ville;
 using Jalsato.Service.Noraneco.GameData;
 using Jalsato.Service.Common;
-using Donmai;
 
 namespace Jalsato.Service.Noraneco {
 

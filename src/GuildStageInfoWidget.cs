@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using Jalsato.Service.Noraneco.GameData.Battle;
 using Jalsato.Service.Common;
 using Jalsato.Service.Noraneco.Master;
-using Jalsato.Service.Noraneco.GameData.Player;
+using static Jalsato.Service.Noraneco.GameData.Player;
 
 namespace Jalsato.Service.Noraneco
 {

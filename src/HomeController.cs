@@ -7,7 +7,7 @@ namespace Jalsato.Service.Noraneco
 	using System.Collections;
 	using System.Collections.Generic;
 	using GameData;
-	using GameData.Player;
+	using static GameData.Player;
 
 	/// <summary>
 	/// Home screen view: wires header, footer and submenu buttons, keeps tutorial lock and "new"

@@ -1,5 +1,4 @@
 using System.Collections;
-using Jalsato.Unity;
 
 namespace Jalsato.Service.Noraneco
 {

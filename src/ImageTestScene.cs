@@ -3,28 +3,11 @@ using System.Collections;
 using UnityEngine;
 using Jalsato.Service.Noraneco;
 using Jalsato.Service.Noraneco.Map;
-using Jalsato.Service.Noraneco.Scene.MapDev;
-using Jalsato.Service.Noraneco.GameData.Character;
+using static Jalsato.Service.Noraneco.GameData.Character;
 using Jalsato.Service.Noraneco.GameData;
-using Jalsato.Service.Noraneco.GameData.TypeDefinition;
-using Jalsato.Service.Noraneco.GameData.Database;
-using Jalsato.Service.Noraneco.GameData.Owner;
-using Jalsato.Service.Noraneco.GameData.Player;
-using Jalsato.Service.Noraneco.GameData.Form;
-using Jalsato.Service.Noraneco.GameData.Enhance;
-using Jalsato.Service.Noraneco.GameData.Map;
-using Jalsato.Service.Noraneco.GameData.Map.Area;
-using Jalsato.Service.Noraneco.GameData.Map.Spot;
-using Jalsato.Service.Noraneco.GameData.Dungeon;
-using Jalsato.Service.Noraneco.GameData.Deck;
-using Jalsato.Service.Noraneco.GameData.Item;
-using Jalsato.Service.Noraneco.GameData.Building;
-using Jalsato.Service.Noraneco.GameData.Present;
-using Jalsato.Service.Noraneco.GameData.Drops;
-using Jalsato.Service.Noraneco.GameData.Combining;
-using Jalsato.Service.Noraneco.GameData.LoginBonus;
+using static Jalsato.Service.Noraneco.GameData.Player;
+using static Jalsato.Service.Noraneco.GameData.LoginBonus;
 using Jalsato.Service.Common;
-using Jalsato.Service.Noraneco.Scene.MapDev.ImageTest;
 
 namespace Jalsato.Service.Noraneco {
     /// <summary>

@@ -1,4 +1,3 @@
-using Jalsato.Unity;
 
 namespace Jalsato.Service.Noraneco
 {

@@ -4,8 +4,6 @@ using UnityEngine;
 using Jalsato.Service.Noraneco.Master;
 using System.Collections.Generic;
 using Jalsato.Service.Noraneco.ServerAPI;
-using JalsatoGameLib.FujiBiyori;
-using JalsatoGameLib.Push;
 
 namespace Jalsato.Service.Noraneco {
 	/// <summary>

@@ -9,7 +9,7 @@ using UnityEngine.UI;
 using Jalsato.Master;
 using Jalsato.Service.Common;
 using Jalsato.Service.Noraneco.GameData;
-using Jalsato.Service.Noraneco.GameData.Gacha;
+using static Jalsato.Service.Noraneco.GameData.Gacha;
 using Jalsato.Service.Noraneco.Master;
 using Jalsato.Service.Noraneco.Sound;
 

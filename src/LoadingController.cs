@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using Jalsato.Master;
 using Jalsato.Service.Common;
 using Jalsato.Service.Noraneco.GameData;
-using Jalsato.Service.Noraneco.GameData.Player;
+using static Jalsato.Service.Noraneco.GameData.Player;
 using Jalsato.Service.Noraneco.Master;
 using Object = Jalsato.Service.Noraneco.Master.Object;
 

@@ -2,7 +2,7 @@ using UnityEngine;
 using Jalsato.Service.Common;
 using Jalsato.Service.Noraneco.Master;
 using System.Collections.Generic;
-using Jalsato.Service.Noraneco.GameData.LoginBonus;
+using static Jalsato.Service.Noraneco.GameData.LoginBonus;
 using System;
 using System.Collections;
 

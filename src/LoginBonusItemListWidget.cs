@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Jalsato.Service.Common;
-using Cute;
 using Jalsato.Service.Noraneco.Master;
 
 namespace Jalsato.Service.Noraneco

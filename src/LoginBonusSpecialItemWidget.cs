@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Jalsato.Service.Common;
 using Jalsato.Service.Noraneco.Master;
-using Cute;
 
 namespace Jalsato.Service.Noraneco
 {

@@ -6,8 +6,6 @@ using Jalsato.Service.Common;
 using Jalsato.Service.Noraneco;
 using Jalsato.Service.Noraneco.GameData;
 using Jalsato.Service.Noraneco.Master;
-using Jalsato.Service.Noraneco.Definition;
-using Jalsato.Service.Noraneco.TempData;
 
 namespace Jalsato.Service.Noraneco
 {

@@ -2,7 +2,6 @@ using Jalsato.Service.Noraneco;
 using Jalsato.Service.Noraneco.GameData;
 using Jalsato.Service.Noraneco.Master;
 using UnityEngine;
-using Cute;
 using Jalsato.Service.Common;
 
 namespace Jalsato.Service.Noraneco

@@ -2,7 +2,6 @@ using UnityEngine;
 
 using Jalsato.Service.Noraneco.GameData;
 using Jalsato.Service.Noraneco.Master;
-using Cute;
 using Jalsato.Service.Common;
 
 namespace Jalsato.Service.Noraneco

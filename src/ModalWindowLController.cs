@@ -9,8 +9,7 @@ using UnityEngine.UI;
 using Jalsato.Service.Common;
 using Jalsato.Service.Noraneco.GameData;
 using Jalsato.Service.Noraneco.Master;
-using Jalsato.Service.Noraneco.Master.Tips;
-using Jalsato.Service.Noraneco.Log;
+using static Jalsato.Service.Noraneco.Master.Tips;
 
     public class ModalWindowLController : ModalWindowBase<ModalWindowLType>
     {

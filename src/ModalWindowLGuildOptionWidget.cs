@@ -8,7 +8,6 @@ namespace Jalsato.Service.Noraneco
     using Common;
     using GameData;
     using Master;
-    using UIService;
 
     /// <summary>
     /// Create/edit form for guild settings. The name and message are checked by moderation before

@@ -2,7 +2,7 @@ namespace Jalsato.Service.Noraneco
 {
     using UnityEngine;
     using Jalsato.Service.Common;
-    using Jalsato.Service.Noraneco.GameData.Player;
+    using static Jalsato.Service.Noraneco.GameData.Player;
 
     /// <summary>
     /// 運営からのおしらせ画面

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using Jalsato.Unity.Common;
 using Jalsato.Service.Common;
 using Noraneco = Jalsato.Service.Noraneco;
 

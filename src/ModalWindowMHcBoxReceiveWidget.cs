@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Jalsato.Unity.Common;
 using Jalsato.Service.Common;
 using Noraneco = Jalsato.Service.Noraneco;
 using System;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using UnityEngine.UI;
-using Jalsato.Unity.Common;
 using Jalsato.Service.Common;
 using Noraneco = Jalsato.Service.Noraneco;
 

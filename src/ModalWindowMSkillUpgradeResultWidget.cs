@@ -1,9 +1,8 @@
 using Jalsato.Service.Common;
 using Jalsato.Service.Noraneco.GameData;
 using Jalsato.Service.Noraneco.Master;
-using Jalsato.Service.Noraneco.Master.ActiveSkill;
-using Jalsato.Service.Noraneco.Master.PassiveSkill;
-using Jalsato.Service.Noraneco.Master.Object;
+using static Jalsato.Service.Noraneco.Master.PassiveSkill;
+using static Jalsato.Service.Noraneco.Master.Object;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;

@@ -3,7 +3,6 @@ using Jalsato.Service.Noraneco.GameData;
 using System.Collections.Generic;
 using UnityEngine;
 using Jalsato.Service.Noraneco.Master;
-using Jalsato.Service.Noranco.Session;
 
 namespace Jalsato.Service.Noraneco
 {

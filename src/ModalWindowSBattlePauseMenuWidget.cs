@@ -3,7 +3,6 @@ using UnityEngine;
 using Jalsato.Service.Noraneco;
 using   Jalsato.Service.Noraneco.GameData;
 using   Jalsato.Service.Noraneco.Master;
-using Jalsato.Service.Noranco.Session;
 
 namespace Jalsato.Service.Noraneco
 {

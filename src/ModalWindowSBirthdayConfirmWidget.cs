@@ -1,6 +1,5 @@
 using System;
 using Jalsato.Service.Common;
-using Jalsato.Service.Noranco.Debug;
 using UnityEngine;
 
 namespace Jalsato.Service.Noraneco

@@ -2,11 +2,9 @@ using System;
 using System.Collections.Generic;
 using Jalsato.Service.Common;
 using Jalsato.Service.Noranco;
-using Jalsato.Service.Noranco.Debug;
 using UnityEngine;
 using UnityEngine.UI;
 using Jalsato.Service.Noraneco.Master;
-using Jalsato.Service.Noranco.Session;
 
 namespace Jalsato.Service.Noraneco
 {

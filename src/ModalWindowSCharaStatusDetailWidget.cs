@@ -1,7 +1,6 @@
 using Jalsato.Service.Common;
 using Jalsato.Service.Noraneco.GameData;
 using Jalsato.Service.Noraneco.Master;
-using Jalsato.Service.Noranco.Debug;
 using UnityEngine;
 
 namespace Jalsato.Service.Noraneco

@@ -4,15 +4,8 @@ using System.Collections;
 using System;
 using System.Collections.Generic;
 using Jalsato.Service.Noraneco.GameData;
-using Jalsato.Service.Noraneco.GameData.Gacha;
+using static Jalsato.Service.Noraneco.GameData.Gacha;
 using LitJson;
-using Jalsato.Service.Noraneco.Network;
-using Jalsato.Service.Noraneco.SceneController;
-using Jalsato.Service.Common.Network;
-using Jalsato.Service.Noraneco.Noraneco;
-using Jalsato.Service.Noraneco.GameData.RaidBoss;
-using Jalsato.Service.Noraneco.Quest;
-using Jalsato.Service.Noraneco.Battle;
 using Jalsato.Service.Noraneco;
 using Jalsato.Service.Noraneco.Master;
 using Jalsato.Service.Common;
@@ -21,11 +14,9 @@ using Jalsato.Service.Common;
 namespace Jalsato.Service.Noraneco
 {
     using System.Linq;
-    using Jalsato.Service.Common.Network;
     using Jalsato.Service.Noraneco.GameData;
 
     using Jalsato.Service.Noraneco.Master;
-    using Jalsato.Service.Noraneco.Noraneco;
 
 
     /// <summary>

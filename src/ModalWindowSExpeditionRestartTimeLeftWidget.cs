@@ -1,7 +1,6 @@
 using Jalsato.Service.Common;
 using UnityEngine;
 using Jalsato.Service.Noraneco.Master;
-using Jalsato.Service.Noranco.Session;
 
 namespace Jalsato.Service.Noraneco
 {

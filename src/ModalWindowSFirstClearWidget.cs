@@ -1,8 +1,6 @@
 using UnityEngine;
 using Jalsato.Service.Noraneco.Master;
 using Jalsato.Service.Common;
-using ServerAPI;
-using ServerAPI.SendParameter;
 using Jalsato.Service.Noraneco.GameData;
 
 namespace Jalsato.Service.Noraneco

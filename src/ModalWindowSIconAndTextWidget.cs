@@ -1,8 +1,6 @@
 using UnityEngine;
 using Jalsato.Service.Noraneco.Master;
 using Jalsato.Service.Common;
-using ServerAPI;
-using ServerAPI.SendParameter;
 using System.Collections.Generic;
 using Jalsato.Service.Noraneco.GameData;
 using System;

@@ -3,7 +3,6 @@ using System;
 using Jalsato.Service.Noraneco;
 using Jalsato.Service.Noraneco.GameData;
 using Jalsato.Service.Noraneco.Master;
-using Jalsato.Service.Noraneco.Scene;
 using Jalsato.Service.Noraneco.Map;
 using Jalsato.Service.Common;
 

@@ -5,9 +5,7 @@ using Jalsato.Service.Common;
 using UnityEngine;
 using UnityEngine.UI;
 using Jalsato.Service.Noraneco.GameData;
-using Scroller.UI;
-using Scroller;
-using Jalsato.Service.Noraneco.GameData.Player;
+using static Jalsato.Service.Noraneco.GameData.Player;
 using Jalsato.Service.Noraneco.Master;
 
 

@@ -1,6 +1,6 @@
 using Jalsato.Master;
 using Jalsato.Service.Common;
-using Jalsato.Service.Noraneco.GameData.Player;
+using static Jalsato.Service.Noraneco.GameData.Player;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

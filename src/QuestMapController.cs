@@ -1,9 +1,9 @@
 namespace Jalsato.Service.Noraneco
 {
     using Jalsato.Service.Common;
-    using Jalsato.Service.Noraneco.GameData.Player;
+    using static Jalsato.Service.Noraneco.GameData.Player;
     using Jalsato.Service.Noraneco.Master;
-    using Jalsato.Service.Noraneco.Master.StoryPart;
+    using static Jalsato.Service.Noraneco.Master.StoryPart;
     using System;
     using UnityEngine;
     using UnityEngine.UI;

@@ -2,7 +2,6 @@ using System.Collections;
 using Jalsato.Service.Common;
 using Jalsato.Service.Noraneco.GameData;
 using UnityEngine;
-using Jalsato.Service.Noraneco.Audio;
 
 namespace Jalsato.Service.Noraneco
 {

@@ -1,7 +1,4 @@
 using UnityEngine;
-using Jalsato.Network.Midtier;
-using Jalsato.Network.Midtier.HttpRequest;
-using Jalsato.Network.Midtier.HttpResponse;
 
 namespace Jalsato.Service.Noraneco
 {

@@ -2,7 +2,6 @@ using System.Collections;
 using Jalsato.Service.Common;
 using UnityEngine;
 using Jalsato.Service.Noraneco.Master;
-using Jalsato.Service.Noraneco.PreDefined;
 
 namespace Jalsato.Service.Noraneco
 {

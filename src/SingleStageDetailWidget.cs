@@ -6,7 +6,7 @@ using Jalsato.Service.Noraneco.Map;
 using Jalsato.Service.Noraneco.Master;
 using Jalsato.Service.Noraneco.GameData;
 using Jalsato.Service.Noraneco.GameData.Battle;
-using Jalsato.Service.Noraneco.GameData.Player;
+using static Jalsato.Service.Noraneco.GameData.Player;
 using Jalsato.Master;
 
 namespace Jalsato.Service.Noraneco

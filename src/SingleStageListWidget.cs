@@ -1,6 +1,6 @@
 using Jalsato.Service.Common;
 using Jalsato.Service.Noraneco.Master;
-using Jalsato.Service.Noraneco.GameData.Player;
+using static Jalsato.Service.Noraneco.GameData.Player;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

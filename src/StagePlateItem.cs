@@ -1,5 +1,5 @@
 using Jalsato.Service.Common;
-using Jalsato.Service.Noraneco.GameData.Player;
+using static Jalsato.Service.Noraneco.GameData.Player;
 using Jalsato.Service.Noraneco.Master;
 using UnityEngine;
 

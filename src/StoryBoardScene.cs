@@ -1,5 +1,4 @@
 using System.Collections;
-using Jalsato.Service.Noraneco.Audio;
 using Jalsato.Service.Noraneco.GameData;
 using Jalsato.Service.Noraneco.Master;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using System.Collections;
-using Jalsato.Unity;
 using Jalsato.Service.Common;
 using UnityEngine;
 

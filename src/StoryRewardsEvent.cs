@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using Jalsato.Unity;
 using Jalsato.Service.Noraneco.Master;
 using Jalsato.Master;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Jalsato.Service.Noraneco.GameData.Skit;
 using Jalsato.Service.Noraneco.Master;
 using Jalsato.Service.Noraneco.ServerAPI;
 using UnityEngine;

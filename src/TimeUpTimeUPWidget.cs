@@ -1,6 +1,6 @@
 using Jalsato.Service.Common;
 using UnityEngine;
-using Jalsato.Service.Noraneco.GameData.Player;
+using static Jalsato.Service.Noraneco.GameData.Player;
 
 namespace Jalsato.Service.Noraneco {
 /// <summary>

@@ -1,4 +1,4 @@
-using CommonButtonType = CommonButtonWidget.CommonButtonType;
+using CommonButtonType = Jalsato.Service.Noraneco.CommonButtonWidget.CommonButtonType;
 using System.Collections;
 using Jalsato.Service.Common;
 using UnityEngine;

@@ -1,4 +1,4 @@
-using CommonButtonType = CommonButtonWidget.CommonButtonType;
+using CommonButtonType = Jalsato.Service.Noraneco.CommonButtonWidget.CommonButtonType;
 using Jalsato.Service.Common;
 using Jalsato.Service.Noraneco.Master;
 

@@ -4,9 +4,6 @@ namespace Jalsato.Service.Noraneco
 
 	using UnityEngine;
 
-	using UIInputManager = Common.UIInputManager;
-	using UIAssetLoadManager = Common.UIAssetLoadManager;
-
 	public class UICharaUpgradeListData
 	{
 		public ICharacter chara;

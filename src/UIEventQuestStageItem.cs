@@ -1,7 +1,7 @@
 namespace Jalsato.Service.Noraneco
 {
     using Jalsato.Service.Common;
-    using Jalsato.Service.Noraneco.GameData.Player;
+    using static Jalsato.Service.Noraneco.GameData.Player;
     using Jalsato.Service.Noraneco.Master;
     using System;
     using UnityEngine;

@@ -2,8 +2,7 @@ using UnityEngine;
 using System;
 using Jalsato.Service.Noraneco.GameData;	// 注意：機能名によって Data → GameData にする
 using Jalsato.Service.Noraneco.Master;		// キャラ用
-using Jalsato.Service.Noraneco.LevelObject;
-using Jalsato.Service.Noraneco.Master.Object;
+using static Jalsato.Service.Noraneco.Master.Object;
 
 namespace Jalsato.Service.Noraneco {
 	/// <summary>

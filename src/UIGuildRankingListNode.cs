@@ -1,7 +1,6 @@
 using System;
 using Jalsato.Service.Noraneco.Master;
 using Jalsato.Service.Noraneco.GameData;
-using Jalsato.Service.Noraneco.Api;
 
 namespace Jalsato.Service.Noraneco
 {

@@ -1,5 +1,4 @@
 using System;
-using Jalsato.Service.Noraneco.Api;
 using Jalsato.Service.Noraneco.GameData;
 using Jalsato.Service.Noraneco.Master;
 using Jalsato.Service.Common;

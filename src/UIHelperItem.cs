@@ -1,8 +1,6 @@
 using System;
-using Jalsato.Service.Noraneco.Api;
 using Jalsato.Service.Noraneco.Master;
 using Jalsato.Service.Noraneco.GameData;
-using Jalsato.Service.Noraneco.GameProp;
 using Jalsato.Service.Common;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,7 +1,3 @@
-using Enviroment = Jalsato.Service.Common.Environment;
-using Session = Jalsato.Service.Session.Session;
-using SessionCtrl = Jalsato.Service.Session.SessionController;
-using SessionState = Jalsato.Service.Session.SessionController.State;
 using UnityEngine;
 using UnityEngine.UI;
 using Izanagi;

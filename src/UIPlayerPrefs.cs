@@ -3,7 +3,6 @@ namespace Jalsato.Service.Noraneco
 	using System;
 	using System.Collections.Generic;
 	using UnityEngine;
-	using Jalsato.Cp.Noraneco.Screen;
 	using Jalsato.Service.Noraneco.Master;
 	using Jalsato.Service.Noraneco.GameData;
 

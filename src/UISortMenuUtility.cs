@@ -1,7 +1,6 @@
 namespace Jalsato.Service.Noraneco
 {
 	using UnityEngine;
-	using Jalsato.Cp.Noraneco.Screen;
 	using Jalsato.Service.Noraneco.Master;
 	using Jalsato.Service.Noraneco.GameData;
 

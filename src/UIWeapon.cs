@@ -1,9 +1,7 @@
 using Jalsato.Service.Common;
 using Jalsato.Service.Noraneco.Map;
-using SGNFramework.Utils;
 using UnityEngine;
 using UnityEngine.UI;
-using LibNoraneco.Utils;
 using Jalsato.Service.Noraneco.Master;
 
 namespace Jalsato.Service.Noraneco

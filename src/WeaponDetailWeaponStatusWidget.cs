@@ -2,8 +2,6 @@ using Jalsato.Service.Common;
 using UnityEngine;
 using Jalsato.Service.Noraneco.Master;
 using Jalsato.Service.Noraneco.GameData;
-using Jalsato.Service.Noraneco.Model;
-using Jalsato.Service.Noraneco.Module.Module.System;
 
 
 namespace Jalsato.Service.Noraneco {

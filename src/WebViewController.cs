@@ -2,8 +2,6 @@ using UnityEngine;
 using System.Collections;
 using Jalsato.Ville;
 using Jalsato.Service.Common;
-using Jalsato.Service.Network;
-using Jalsato.Service.Common.NoraEvent;
 
 namespace Jalsato.Service.Noraneco
 {

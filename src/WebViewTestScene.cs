@@ -2,9 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using Jalsato.Service.Common;
-using Jalsato.Network.Midtier;
-using Jalsato.Network.Midtier.HttpRequest;
-using Jalsato.Network.Midtier.HttpResponse;
 
 namespace Jalsato.Service.Noraneco
 {

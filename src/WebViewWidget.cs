@@ -4,7 +4,6 @@ using Jalsato.Service.Common;
 using Jalsato.Service.Noraneco;
 using Jalsato.Service.Noraneco.GameData;
 using Jalsato.Service.Noraneco.Master;
-using Jalsato.Service.Noraneco.Definition;
 
 namespace Jalsato.Service.Noraneco
 {	

@@ -1,6 +1,5 @@
 using Jalsato.Service.Noraneco.GameData;
 using Jalsato.Service.Noraneco.Master;
-using LibNoraneco;
 using UnityEngine;
 using System.Collections;
 using System;

@@ -1,5 +1,4 @@
 using System;
-using Jalsato.Service.Noraneco.GameUtility;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

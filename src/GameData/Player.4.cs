@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using System;
-using Jalsato.Service.Noraneco.EffectCalculator;
 using Jalsato.Service.Noraneco.GameData;
 using Jalsato.Service.Noraneco.ServerAPI;
 using Jalsato.Service.Noraneco.Master;
-using Jalsato.Service.Noraneco.Util;
 
 namespace Jalsato.Service.Noraneco.GameData
 {

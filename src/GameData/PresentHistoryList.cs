@@ -1,5 +1,4 @@
 using Jalsato.Service.Noraneco.Master;
-using Jalsato.Service.Noraneco.Network;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using Jalsato.Service.Noraneco.Network;
 using Jalsato.Service.Noraneco;
 using Jalsato.Service.Noraneco.GameData;
 

@@ -1,4 +1,4 @@
-using NoranecoPlugin;
+using static Jalsato.Service.Noraneco.NoranecoPlugin;
 using UnityEngine;
 using Jalsato.Service.Noraneco.Master;
 using Jalsato.Service.Noraneco.Sound;

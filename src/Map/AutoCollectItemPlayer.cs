@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Jalsato.Unity.Animation;
 using UnityEngine;
 
 namespace Jalsato.Service.Noraneco.Map

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Cutscene;
 using Jalsato.Service.Noraneco.Master;
 using Jalsato.Ville;
 using UnityEngine.Experimental.Director;

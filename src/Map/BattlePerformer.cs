@@ -2,14 +2,12 @@ using UnityEngine;
 using Jalsato.Service.Common;
 using Jalsato.Service.Noraneco.Sound;
 using Jalsato.Service.Noraneco.Master;
-using Jalsato.Service.Noraneco.Singleton;
-using GameEvent = NoranecoPlugin.GameEvent;
-using GameEventObject = NoranecoPlugin.GameEventObject;
-using SearchType = NoranecoPlugin.SearchType;
+using GameEvent = Jalsato.Service.Noraneco.NoranecoPlugin.GameEvent;
+using GameEventObject = Jalsato.Service.Noraneco.NoranecoPlugin.GameEventObject;
+using SearchType = Jalsato.Service.Noraneco.NoranecoPlugin.SearchType;
 using Jalsato.Service.Noraneco.Map;
 using System.Collections.Generic;
 using System;
-using Jalsato.Service.Common.Android.GUI;
 
 namespace Jalsato.Service.Noraneco.Map
 {

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Jalsato.Service.Noraneco.Master;
-using NoranecoPlugin;
+using static Jalsato.Service.Noraneco.NoranecoPlugin;
 
 namespace Jalsato.Service.Noraneco.Map
 {

@@ -1,7 +1,7 @@
 using Jalsato.Service.Noraneco;
 using Jalsato.Service.Noraneco.Map;
 using Jalsato.Service.Noraneco.Master;
-using Jalsato.Service.Noraneco.Master.Asset;
+using static Jalsato.Service.Noraneco.Master.Asset;
 using Jalsato.Service.Noraneco.Sound;
 using System;
 using UnityEngine;

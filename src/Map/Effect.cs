@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Jalsato.Service.Noraneco.Battle;
 using UnityEngine;
 
 namespace Jalsato.Service.Noraneco.Map

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using NoranecoPlugin;
+using static Jalsato.Service.Noraneco.NoranecoPlugin;
 using Jalsato.Service.Noraneco.Master;
 
 namespace Jalsato.Service.Noraneco.Map

@@ -1,9 +1,7 @@
-using Jalsato.ServiceClient;
 using System.Collections.Generic;
-using Jalsato.Service.Noraneco.Master.Asset;
+using static Jalsato.Service.Noraneco.Master.Asset;
 using Jalsato.Service.Noraneco.Sound;
-using Jalsato.Util.Logger;
-using Jalsato.Service.Noraneco.Utility;
+using static Jalsato.Service.Noraneco.Utility;
 
 namespace Jalsato.Service.Noraneco.Map
 {

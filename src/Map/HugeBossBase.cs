@@ -1,9 +1,7 @@
 using System;
 using Jalsato.Service.Noraneco.Master;
 using Jalsato.Service.Noraneco.Sound;
-using Jalsato.Service.Noraneco.Resource;
-using Jalsato.Service.Noraneco.Map.Filter;
-using NoranecoPlugin;
+using static Jalsato.Service.Noraneco.NoranecoPlugin;
 using UnityEngine;
 
 namespace Jalsato.Service.Noraneco.Map

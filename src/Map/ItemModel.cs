@@ -1,4 +1,3 @@
-using Jalsato.Service.Noraneco.Battle.CameraControl;
 using UnityEngine;
 
 namespace Jalsato.Service.Noraneco.Map

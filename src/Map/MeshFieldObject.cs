@@ -1,11 +1,11 @@
 using UnityEngine;
 
 using Jalsato.Ville;
-using Jalsato.Ville.FTMesh;
+using static Jalsato.Ville.FTMesh;
 
 using System.Collections.Generic;
 
-using NoranecoPlugin;
+using static Jalsato.Service.Noraneco.NoranecoPlugin;
 using System;
 
 namespace Jalsato.Service.Noraneco.Map {

@@ -1,5 +1,3 @@
-using Jalsato.Service.Noraneco.Battle.CameraControl;
-using Jalsato.Service.Noraneco.Battle.Motion;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

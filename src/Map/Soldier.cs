@@ -1,7 +1,5 @@
 using UnityEngine;
 using System;
-using Jalsato.Service.Noraneco.Tutorial.Scenario;
-using Jalsato.Service.Noraneco.Wipe;
 using Jalsato.Service.Noraneco.Master;
 using Jalsato.Service.Noraneco.Sound;
 

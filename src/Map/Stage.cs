@@ -1,4 +1,3 @@
-using Jalsato.NoraExecute;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

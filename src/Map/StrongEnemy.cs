@@ -1,7 +1,7 @@
 using UnityEngine;
 using Jalsato.Service.Noraneco.Master;
-using Jalsato.Service.Noraneco.Master.Asset;
-using NoranecoPlugin;
+using static Jalsato.Service.Noraneco.Master.Asset;
+using static Jalsato.Service.Noraneco.NoranecoPlugin;
 
 namespace Jalsato.Service.Noraneco.Map {
     /// <summary>

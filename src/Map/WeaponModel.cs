@@ -1,7 +1,4 @@
 using UnityEngine;
-using Jalsato.Unity.Animation;
-using Jalsato.Console.Entities;
-using Jalsato.Service.Wbe.Common.v1;
 using Jalsato.Service.Noraneco.Master;
 
 namespace Jalsato.Service.Noraneco.Map

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Jalsato.NoraExecute;
 using Jalsato.Master;
 
 namespace Jalsato.Service.Noraneco.Master {

@@ -1,8 +1,6 @@
 namespace Jalsato.Service.Noraneco.ServerAPI {
 
     using System.Collections.Generic;
-    using Communication;
-    using Saigen.Common;
 
 
     /// <summary>

@@ -1,6 +1,4 @@
 namespace Jalsato.Service.Noraneco.ServerAPI {
-    using Communication;
-    using Saigen.Common;
 
 
     /// <summary>

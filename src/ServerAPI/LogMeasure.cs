@@ -1,8 +1,6 @@
 namespace Jalsato.Service.Noraneco.ServerAPI {
 
     using System.Collections.Generic;
-    using Communication;
-    using Saigen.Common;
 
     /// <summary>
     /// Gathers metric entries into one request; call Add before sending.

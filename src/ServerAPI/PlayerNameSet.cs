@@ -1,4 +1,3 @@
-using Jalsato.Threading;
 using LitJson;
 
 namespace Jalsato.Service.Noraneco.ServerAPI

@@ -1,4 +1,3 @@
-using Jalsato.Threading;
 using LitJson;
 using System.Collections.Generic;
 

@@ -1,6 +1,5 @@
 using System.Security.Cryptography;
 using Jalsato.Service.Noraneco.Master;
-using Jalsato.Threading;
 using LitJson;
 using UnityEngine;
 

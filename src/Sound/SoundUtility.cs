@@ -2,8 +2,7 @@ using System;
 using System.Linq;
 using UnityEngine;
 using System.Collections.Generic;
-using Jalsato.Service.Noraneco.Service;
-using Jalsato.Service.Noraneco.Master.Asset;
+using static Jalsato.Service.Noraneco.Master.Asset;
 using Jalsato.Service.Noraneco.Map;
 
 namespace Jalsato.Service.Noraneco.Sound

@@ -7,9 +7,8 @@ using Jalsato.Service;
 using Jalsato.Service.Noraneco;
 using Jalsato.Service.Noraneco.Master;
 using Jalsato.Service.Noraneco.Map;
-using Jalsato.Service.Noraneco.NoranecoPlugin;
-using Jalsato.Service.Noraneco.Sound.SoundUtility;
-using Debug = Jalsato.Service.Noraneco.Debug;
+using static Jalsato.Service.Noraneco.NoranecoPlugin;
+using static Jalsato.Service.Noraneco.Sound.SoundUtility;
 using System.IO;
 
 namespace Jalsato.Viewer

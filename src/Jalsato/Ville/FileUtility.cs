@@ -4,7 +4,6 @@ using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
 using System.Text;
 using UnityEngine;
-using Ionic.Zlib.CF;
 
 namespace Jalsato.Ville
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Jalsato.Service.Resource.ImageSpriteBank;
 using Jalsato.Service.Common;
 
 namespace Jalsato.Service.Common
