@@ -16,6 +16,14 @@ namespace Jalsato.Service.Noraneco
 {
 	public partial class BattleScene : BaseScene<BattleScene.State>
 	{
+		/// <summary>
+		/// The scene state for BaseScene; the battle runs through its own flow and stays in Initializing.
+		/// </summary>
+		public enum State
+		{
+			Initializing,
+		}
+
 		public const int BATTLE_WIN = 2;
 
 		public Vector3 SCCounterCoordinate;

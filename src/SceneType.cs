@@ -26,6 +26,11 @@ namespace Jalsato.Service.Noraneco
         Shop                = 1 << 14,
         AssetDownload       = 1 << 15,
         /// <summary>
+        /// The quest map hub that battles return to: the same bit as QuestScene, so events queued
+        /// for it run in QuestMapScene.
+        /// </summary>
+        TownSquare          = QuestScene,
+        /// <summary>
         /// 1 &lt;&lt; 31 sets the int sign bit, so Agreement equals int.MinValue (-2147483648) and
         /// is the only negative member. Bits 16 to 23, 29 and 30 are unused.
         /// </summary>

@@ -605,7 +605,7 @@ namespace Jalsato.Service.Noraneco.GameData
             }
         }
 
-        private partial class MyCharacter : Character, IMyCharacter
+        private partial class MyCharacter : Character, GameDataCollectionElementBase, IMyCharacter
         {
             public MyCharacter () {}
 

@@ -18,7 +18,7 @@ namespace Jalsato.Service.Noraneco.GameData
         /// <summary>
         /// 自キャラ。
         /// </summary>
-        partial class MyCharacter : Character
+        partial class MyCharacter : Character, GameDataCollectionElementBase
         {
             /// <summary>
             /// Gets the given required materials to level up character.

@@ -1,0 +1,10 @@
+namespace Jalsato.Service.Noraneco
+{
+    /// <summary>
+    /// The UIManager view name of TutorialFrameController.
+    /// </summary>
+    public static class TutorialUIVC
+    {
+        public const string CLASS_NAME = "tutorialFrame";
+    }
+}
