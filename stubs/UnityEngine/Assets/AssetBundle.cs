@@ -206,22 +206,4 @@ namespace UnityEngine
         internal AssetBundleCreateRequest(AssetBundle bundle) { this.bundle = bundle; }
         public AssetBundle assetBundle { get { return bundle; } }
     }
-
-    /// <summary>CRC-32 (IEEE 802.3, reflected, polynomial 0xEDB88320), the checksum Unity compares for bundles.</summary>
-    internal static class Crc32
-    {
-        static readonly uint[] table = Enumerable.Range(0, 256).Select(n =>
-        {
-            uint c = (uint)n;
-            for (int k = 0; k < 8; k++) c = (c & 1) != 0 ? 0xEDB88320u ^ (c >> 1) : c >> 1;
-            return c;
-        }).ToArray();
-
-        internal static uint Compute(byte[] data)
-        {
-            uint c = 0xFFFFFFFFu;
-            foreach (var b in data) c = table[(c ^ b) & 0xFF] ^ (c >> 8);
-            return c ^ 0xFFFFFFFFu;
-        }
-    }
 }

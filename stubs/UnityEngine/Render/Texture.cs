@@ -141,6 +141,7 @@ namespace UnityEngine
             for (int i = offset; i < offset + count; i++) crc = table[(crc ^ data[i]) & 0xFF] ^ (crc >> 8);
             return crc;
         }
+        internal static uint Compute(byte[] data) { return Update(0xFFFFFFFFu, data, 0, data.Length) ^ 0xFFFFFFFFu; }
         internal static uint Of(string s) { var b = System.Text.Encoding.UTF8.GetBytes(s); return Update(0xFFFFFFFFu, b, 0, b.Length) ^ 0xFFFFFFFFu; }
     }
 }
