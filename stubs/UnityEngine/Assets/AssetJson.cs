@@ -11,7 +11,8 @@ namespace UnityEngine
 {
     internal static class AssetJson
     {
-        static readonly Dictionary<string, Type> typeCache = new Dictionary<string, Type>();
+        // A name that finds no type is looked up again once more assemblies are loaded.
+        static readonly Dictionary<string, KeyValuePair<Type, int>> typeCache = new Dictionary<string, KeyValuePair<Type, int>>();
 
         /// <summary>The name Unity gives an asset: the last path segment without its extension.</summary>
         internal static string Stem(string path)
@@ -79,10 +80,11 @@ namespace UnityEngine
         internal static Type FindType(string typeName)
         {
             if (string.IsNullOrEmpty(typeName)) return null;
-            Type t;
-            lock (typeCache)
-                if (typeCache.TryGetValue(typeName, out t)) return t;
+            Type t = null;
             var assemblies = AppDomain.CurrentDomain.GetAssemblies();
+            KeyValuePair<Type, int> cached;
+            lock (typeCache)
+                if (typeCache.TryGetValue(typeName, out cached) && (cached.Key != null || cached.Value == assemblies.Length)) return cached.Key;
             foreach (var a in assemblies)
             {
                 t = a.GetType(typeName, false);
@@ -98,7 +100,7 @@ namespace UnityEngine
                     if (byName.Count == 1) t = byName[0];
                 }
             }
-            lock (typeCache) typeCache[typeName] = t;
+            lock (typeCache) typeCache[typeName] = new KeyValuePair<Type, int>(t, assemblies.Length);
             return t;
         }
 
@@ -123,9 +125,10 @@ namespace UnityEngine
                 JsonElement v;
                 if (!obj.TryGetProperty(f.Name, out v))
                 {
-                    var p = obj.EnumerateObject().FirstOrDefault(x => string.Equals(x.Name, f.Name, StringComparison.OrdinalIgnoreCase));
-                    if (p.Name == null) continue;
-                    v = p.Value;
+                    bool found = false;
+                    foreach (var p in obj.EnumerateObject())
+                        if (string.Equals(p.Name, f.Name, StringComparison.OrdinalIgnoreCase)) { v = p.Value; found = true; break; }
+                    if (!found) continue;
                 }
                 f.SetValue(target, Convert(v, f.FieldType, f.Name));
             }
