@@ -9,7 +9,6 @@ namespace Jalsato.Service.Noraneco
     using UnityEngine;
     using UnityEngine.UI;
     using Jalsato.Service.Common;
-    using UIUtility = Noraneco.UIUtility;
 
     /// <summary>
     /// Speech bubble that fades in, types its text one character at a time, waits, then fades out.

@@ -77,11 +77,11 @@ namespace Jalsato.Service.Noraneco
 		private Action<ICharacter> onCharaDetail;
 		private Action<IWeapon> onWeaponDetail;
 		private Action<GameData.Helper> onHelperDetail;
-		private Action<Weapon> onHelperWeaponDetail;
+		private Action<GameData.Weapon> onHelperWeaponDetail;
 
 		private bool isInitialized = false;
 
-		public void Init(BattleInfo battleInfo, Action<ICharacter> onCharaDetail, Action<IWeapon> onWeaponDetail, Action<GameData.Helper> onHelperDetail, Action<Weapon> onHelperWeaponDetail)
+		public void Init(BattleInfo battleInfo, Action<ICharacter> onCharaDetail, Action<IWeapon> onWeaponDetail, Action<GameData.Helper> onHelperDetail, Action<GameData.Weapon> onHelperWeaponDetail)
 		{
 			GameSceneManager.Instance.GuardInput(false);
 

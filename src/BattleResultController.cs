@@ -542,7 +542,7 @@ namespace Jalsato.Service.Noraneco
                             helper.name,
                             onSuccess: (ErrorCode error) =>
                             {
-                                if (error == ErrorCode.None)
+                                if (error == ErrorCode.Ok)
                                 {
                                     var submodal = Jalsato.Service.Common.UIManager.instance.AddView("modalWindowS") as ModalWindowSController;
                                     submodal.SetMessageOKMode(

@@ -11,6 +11,7 @@ using Jalsato.Service.Noraneco.Map;
 using Jalsato.Service.Noraneco.Sound;
 using Jalsato.Service.Noraneco.Master;
 using static Jalsato.Service.Noraneco.GameData.Player;
+using Jalsato.Service.Obsafen.Map;
 
 namespace Jalsato.Service.Noraneco
 {
@@ -732,18 +733,18 @@ namespace Jalsato.Service.Noraneco
             
 				//アイテムの場合
 				if (data.masterItemId != 0) {
-					Item.Element item = Item.Get (data.masterItemId);
+					Master.Item.Element item = Master.Item.Get (data.masterItemId);
 					// Only material and event items are added to the inventory. Any other item
 					// type is logged and skipped with continue, so it never reaches treasureList.
 					switch (item.type) {
-					case Item.Type.Material:
+					case Master.Item.Type.Material:
 						if (data.masterItemId > 0) {
 							result.appendQuantity = data.quantity;
 							result.appendedQuantity = GameDataManager.Instance.player.AppendMaterial (data.masterItemId, data.quantity);
 						}
 						break;
                     
-					case Item.Type.Event:
+					case Master.Item.Type.Event:
 						if (data.masterItemId > 0) {
 							result.appendQuantity = data.quantity;
 							result.appendedQuantity = GameDataManager.Instance.player.AppendItem (data.masterItemId, data.quantity);
@@ -817,9 +818,9 @@ namespace Jalsato.Service.Noraneco
 						break;
                     
 					case StoryRewardSet.RewardType.Item:
-						Item.Element item = Item.Get (storyReward.rewardId);
+						Master.Item.Element item = Master.Item.Get (storyReward.rewardId);
 						switch (item.type) {
-						case Item.Type.Material:
+						case Master.Item.Type.Material:
 							if (storyReward.rewardId > 0 && storyReward.quantity > 0) {
 								GameDataManager.Instance.player.AppendMaterial (storyReward.rewardId, storyReward.quantity);
 							}

@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System;
+using Jalsato.Service.Noraneco;
 
  [RequireComponent(typeof(Canvas))]
  [RequireComponent(typeof(CanvasScaler))]

@@ -52,7 +52,7 @@ namespace Jalsato.Service.Noraneco
 				// Success and Equipping both pass, so the weapon the character already holds stays
 				// in the list and counts toward holdingNum.
 				Jalsato.Service.Noraneco.GameData.ErrorCode errorCode = chara.my.CanEquip(weapon);
-				if (errorCode == Jalsato.Service.Noraneco.GameData.ErrorCode.Success || errorCode == Jalsato.Service.Noraneco.GameData.ErrorCode.Equipping)
+				if (errorCode == Jalsato.Service.Noraneco.GameData.ErrorCode.Ok || errorCode == Jalsato.Service.Noraneco.GameData.ErrorCode.Equipping)
 				{
 					uniqueWeapons.Add(weapon);
 					++holdingNum;

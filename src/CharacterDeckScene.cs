@@ -428,7 +428,7 @@ namespace Jalsato.Service.Noraneco {
 						// Clearing a slot (chara == null) is allowed even when the check reports
 						// CostOverrun, since removing a character cannot add cost. Every other
 						// error is thrown instead of being shown to the player.
-						if (error == ErrorCode.Success || chara == null && error == ErrorCode.CostOverrun) {
+						if (error == ErrorCode.Ok || chara == null && error == ErrorCode.CostOverrun) {
 							deck.SetCharacter(position, chara);
 						} else {
 							throw new NoranecoException("can not set character :" + error.ToString());
@@ -1166,7 +1166,7 @@ namespace Jalsato.Service.Noraneco {
 			
 			var error = character.my.CanAwake(paramter, masterItemId);
 			// 限界突破出来ない場合は例外
-			if (error == ErrorCode.Success) {
+			if (error == ErrorCode.Ok) {
 				character.my.Awake(paramter, masterItemId);
 			}
 			else {
@@ -1181,7 +1181,7 @@ namespace Jalsato.Service.Noraneco {
 
 			var error = character.my.CanEvolve();
 			// 進化出来ない場合は例外
-			if (error == ErrorCode.Success) {
+			if (error == ErrorCode.Ok) {
 				character.my.Evolve();
 			}
 			else {
@@ -1201,7 +1201,7 @@ namespace Jalsato.Service.Noraneco {
 
 			var error = weapon.my.CanCompose(materials);
 
-			if (error == ErrorCode.Success) {
+			if (error == ErrorCode.Ok) {
 				// Compose finishes asynchronously. onFinish and degreeOfSuccess are set only
 				// inside the callback, and the error code it passes in is not checked.
 				weapon.my.Compose(materials, (ErrorCode e, DegreeOfSuccess response) => {
@@ -1223,7 +1223,7 @@ namespace Jalsato.Service.Noraneco {
 
 			var error = weapon.my.CanEvolve();
 			// A failed check throws without stopping the communication indicator started above.
-			if (error != ErrorCode.Success) {
+			if (error != ErrorCode.Ok) {
 				throw new NoranecoException("Can not evolve weapon");
 			}
 			weapon.my.Evolve();
@@ -1257,7 +1257,7 @@ namespace Jalsato.Service.Noraneco {
 			// 装備品が変更されている場合は交換を行う
 			if (equipWeapon != null && chara.weapon != equipWeapon) {
 				var errorCode = chara.my.CanEquip(equipWeapon);
-				if (errorCode == ErrorCode.Success) {
+				if (errorCode == ErrorCode.Ok) {
 					chara.my.Equip(equipWeapon);
 
 				} else {

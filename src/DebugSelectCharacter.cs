@@ -43,15 +43,15 @@ namespace Jalsato.Service.Noraneco
             public GameObject charaInfo;
             public GameObject putZone;
             [HideInInspector]
-            public Text characterName;
+            public UnityEngine.UI.Text characterName;
             [HideInInspector]
-            public Text weaponName;
-            private Text skillIdName;
+            public UnityEngine.UI.Text weaponName;
+            private UnityEngine.UI.Text skillIdName;
             [HideInInspector]
-            public Text skillDescription;
-            private Text spIdName;
+            public UnityEngine.UI.Text skillDescription;
+            private UnityEngine.UI.Text spIdName;
             [HideInInspector]
-            public Text spDescription;
+            public UnityEngine.UI.Text spDescription;
             [HideInInspector]
             public GameObject collision;
             [HideInInspector]
@@ -174,22 +174,22 @@ namespace Jalsato.Service.Noraneco
                             switch (target2.name)
                             {
                                 case "CharaName":
-                                    this.characterName    = target2.GetComponent<Text>();
+                                    this.characterName    = target2.GetComponent<UnityEngine.UI.Text>();
                                     break;
                                 case "WeaponName":
-                                    this.weaponName       = target2.GetComponent<Text>();
+                                    this.weaponName       = target2.GetComponent<UnityEngine.UI.Text>();
                                     break;
                                 case "SkillId":
-                                    this.skillIdName      = target2.GetComponent<Text>();
+                                    this.skillIdName      = target2.GetComponent<UnityEngine.UI.Text>();
                                     break;
                                 case "SkillDescription":
-                                    this.skillDescription = target2.GetComponent<Text>();
+                                    this.skillDescription = target2.GetComponent<UnityEngine.UI.Text>();
                                     break;
                                 case "SpId":
-                                    this.spIdName         = target2.GetComponent<Text>();
+                                    this.spIdName         = target2.GetComponent<UnityEngine.UI.Text>();
                                     break;
                                 case "SpDescription":
-                                    this.spDescription    = target2.GetComponent<Text>();
+                                    this.spDescription    = target2.GetComponent<UnityEngine.UI.Text>();
                                     break;
                                 case "Activate":
                                     this.activateImage    = target2.gameObject;

@@ -86,12 +86,12 @@ namespace Jalsato.Service.Noraneco
 		bool isInitialized	= false;
 
 		System.Action<Character> onCharaDetail;
-		System.Action<Weapon> onWeaponDetail;
+		System.Action<GameData.Weapon> onWeaponDetail;
 
 		/// <summary>
 		/// 初期化&デッキの反映処理
 		/// </summary>
-		public void Init (Action<Character> onCharaDetail, Action<Weapon> onWeaponDetail)
+		public void Init (Action<Character> onCharaDetail, Action<GameData.Weapon> onWeaponDetail)
 		{
 			this.onCharaDetail = onCharaDetail;
 			this.onWeaponDetail = onWeaponDetail;

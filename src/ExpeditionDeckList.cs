@@ -2,6 +2,7 @@ using UnityEngine;
 
 using Jalsato.Service.Noraneco.GameData;
 using Jalsato.Service.Noraneco.Master;
+using Jalsato.Service.Common;
 
 namespace Jalsato.Service.Noraneco
 {

@@ -24,7 +24,7 @@ namespace Jalsato.Service.Noraneco {
             return 48;
         }
 
-        public void InitForExpedition(QuestMapController questMap, ExpeditionMapController expeditionMap, Part originPart, Element selection) {
+        public void InitForExpedition(QuestMapController questMap, ExpeditionMapController expeditionMap, Part originPart, Master.StoryEpisode.Element selection) {
             this.expeditionMap = expeditionMap;
             this.InitCommon(questMap, originPart, selection, QuestModeDifficulty.Normal);
         }
@@ -200,7 +200,7 @@ namespace Jalsato.Service.Noraneco {
         /// <summary>
         /// A null selection or an episode not in the connected chapters falls back to page 0.
         /// </summary>
-        private int GetPageIndexByEpisode(Element masterStoryEpisode) {
+        private int GetPageIndexByEpisode(Master.StoryEpisode.Element masterStoryEpisode) {
             if (masterStoryEpisode == null) {
                 return 0;
             }

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using Jalsato.Service.Common;
 using Jalsato.Service.Noraneco.GameData;
 using Jalsato.Service.Noraneco.Master;
+using Jalsato.Master;
+using UnityEngine;
 
 namespace Jalsato.Service.Noraneco
 {

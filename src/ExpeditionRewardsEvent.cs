@@ -34,7 +34,7 @@ namespace Jalsato.Service.Noraneco
         {
             GameSceneManager.Instance.SetEnableEscapeKey(false);
 
-            Jalsato.Service.Noraneco.Master.StoryReward.Element masterStoryReward = Jalsato.Master.MasterStoryReward.Get(masterStoryRewardId);
+            Jalsato.Service.Noraneco.Master.StoryReward.Element masterStoryReward = Jalsato.Service.Noraneco.Master.MasterStoryReward.Get(masterStoryRewardId);
 
             // FullScreenTreasureBoxのプリロード
             OpenTreasureBoxController treasureBox = Jalsato.Service.Common.UIManager.instance.AddView("openTreasureBox") as OpenTreasureBoxController;
@@ -63,7 +63,7 @@ namespace Jalsato.Service.Noraneco
             // absent.
             if (expeditionMap3DController != null)
             {
-                Jalsato.Service.Noraneco.Master.StoryEpisode.Element masterStoryEpisode = Jalsato.Master.MasterStoryEpisode.Get(masterStoryEpisodeId);
+                Jalsato.Service.Noraneco.Master.StoryEpisode.Element masterStoryEpisode = Jalsato.Service.Noraneco.Master.MasterStoryEpisode.Get(masterStoryEpisodeId);
                 expeditionMap3DController.PrepareStageClearAnimation(masterStoryEpisode.masterStoryChapterId);
             }
         }
@@ -89,7 +89,7 @@ namespace Jalsato.Service.Noraneco
 
             bool isFinish = false;
 
-            Jalsato.Service.Noraneco.Master.StoryEpisode.Element masterStoryEpisode = Jalsato.Master.MasterStoryEpisode.Get(masterStoryEpisodeId);
+            Jalsato.Service.Noraneco.Master.StoryEpisode.Element masterStoryEpisode = Jalsato.Service.Noraneco.Master.MasterStoryEpisode.Get(masterStoryEpisodeId);
 
             // Unlike Preload, this does not check for null, so the expedition map view must be
             // open when the event runs.

@@ -9,7 +9,7 @@ namespace Jalsato.Service.Noraneco
 /// Entry in the weapon picker list.
 /// </summary>
 public class UIExpeditionWeaponListData{
-	public Weapon weapon;
+	public GameData.Weapon weapon;
 }
 
 public class UIExpeditionWeaponList : UIInfinityList<UIExpeditionWeaponListData, UIExpeditionWeaponListNode, WeaponSortType> {

@@ -133,7 +133,7 @@ namespace Jalsato.Service.Noraneco
 			readyFriendList = true;
 			// The cached list is replaced with whatever the server returned, including on error.
 			this.friendList = friendList;
-			if (errorCode != ErrorCode.Success)
+			if (errorCode != ErrorCode.Ok)
 			{
 				ModalWindowSController modalWindow = UIManager.instance.AddView("modalWindowS") as ModalWindowSController;
 				modalWindow.SetMessageOKMode(string.Empty, MasterText.Localize("friend_desc_0049"), MasterText.Localize("button_label_0001"), CommonButtonWidget.CommonButtonType.Normal, null, null, null);
@@ -173,7 +173,7 @@ namespace Jalsato.Service.Noraneco
 		private void ResponseGetSearchList(ErrorCode errorCode, List<Friend> searchList)
 		{
 			searchResultList = searchList;
-			if (errorCode != ErrorCode.Success)
+			if (errorCode != ErrorCode.Ok)
 			{
 				ModalWindowSController modalWindow = UIManager.instance.AddView("modalWindowS") as ModalWindowSController;
 				// Search errors show the raw enum name rather than localized text.
@@ -199,7 +199,7 @@ namespace Jalsato.Service.Noraneco
 			// The cached applying list is overwritten before the error check, so a failed fetch
 			// can leave it in whatever state the server returned.
 			applyingList = list;
-			if (errorCode != ErrorCode.Success)
+			if (errorCode != ErrorCode.Ok)
 			{
 				ModalWindowSController modalWindow = UIManager.instance.AddView("modalWindowS") as ModalWindowSController;
 				modalWindow.SetMessageOKMode(string.Empty, errorCode.ToString(), MasterText.Localize("button_label_0001"), CommonButtonWidget.CommonButtonType.Normal, null, null, null);
@@ -228,7 +228,7 @@ namespace Jalsato.Service.Noraneco
 			{
 				approvalBadgeNum = approvalList.Count;
 			}
-			if (errorCode != ErrorCode.Success)
+			if (errorCode != ErrorCode.Ok)
 			{
 				ModalWindowSController modalWindow = UIManager.instance.AddView("modalWindowS") as ModalWindowSController;
 				modalWindow.SetMessageOKMode(MasterText.Localize("friend_desc_0037"), MasterText.Localize("friend_desc_0038"), MasterText.Localize("button_label_0001"), CommonButtonWidget.CommonButtonType.Normal, null, null, null);
@@ -250,7 +250,7 @@ namespace Jalsato.Service.Noraneco
 			// it in the callback on both success and failure paths.
 			GameDataManager.Instance.player.BreakFriend(playerId, delegate(ErrorCode errorCode)
 			{
-				if (errorCode == ErrorCode.Success)
+				if (errorCode == ErrorCode.Ok)
 				{
 					// The local list is trimmed at once so the UI reflects the change without a
 					// refetch; UpdateBadge then resyncs the counts from the server.
@@ -285,7 +285,7 @@ namespace Jalsato.Service.Noraneco
 
 			GameDataManager.Instance.player.RequestFriend(playerId, delegate(ErrorCode errorCode)
 			{
-				if (errorCode == ErrorCode.Success)
+				if (errorCode == ErrorCode.Ok)
 				{
 					// A successful request removes the target from the search results so the same
 					// player cannot be requested twice from that screen.
@@ -338,7 +338,7 @@ namespace Jalsato.Service.Noraneco
 			GameSceneManager.Instance.PlayUnderCommunication(true);
 			GameDataManager.Instance.player.CancelFriendRequest(friend.playerId, delegate(ErrorCode errorCode)
 			{
-				if (errorCode == ErrorCode.Success)
+				if (errorCode == ErrorCode.Ok)
 				{
 					RemoveFromList(friend.playerId, applyingList);
 					UpdateBadge();
@@ -360,7 +360,7 @@ namespace Jalsato.Service.Noraneco
 			GameSceneManager.Instance.PlayUnderCommunication(true);
 			GameDataManager.Instance.player.ApproveFriendRequest(friend.playerId, delegate(ErrorCode errorCode)
 			{
-				if (errorCode == ErrorCode.Success)
+				if (errorCode == ErrorCode.Ok)
 				{
 					// On success the friend is moved into friendList before being removed from
 					// approvalList.
@@ -397,7 +397,7 @@ namespace Jalsato.Service.Noraneco
 			GameSceneManager.Instance.PlayUnderCommunication(true);
 			GameDataManager.Instance.player.RejectFriendRequest(friend.playerId, delegate(ErrorCode errorCode)
 			{
-				if (errorCode == ErrorCode.Success)
+				if (errorCode == ErrorCode.Ok)
 				{
 					// The approval badge is decremented locally, and the GetFriendCount that
 					// UpdateBadge starts later overwrites it with the server value.
@@ -459,7 +459,7 @@ namespace Jalsato.Service.Noraneco
 		{
 			GameDataManager.Instance.player.GetFriendCount(delegate(ErrorCode error, Player.FriendCount friendCount)
 			{
-				if (error == ErrorCode.Success)
+				if (error == ErrorCode.Ok)
 				{
 					// Only the approval badge and the helper bonus come from the server count;
 					// applying and friend badges keep their local values.

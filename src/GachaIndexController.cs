@@ -349,7 +349,7 @@ namespace Jalsato.Service.Noraneco
             {
                 this.characterWidget.switch2d3d.gameObject.SetActive(true);
                 this.featureInfoWidget.SetCharacter(currentFeature.masterObjectId);
-                Jalsato.Service.Noraneco.Master.Object.Element elementById = MasterWrapperBase<Jalsato.Service.Noraneco.Master.Object.Object, Jalsato.Service.Noraneco.Master.Object.Element, int>.Get(currentFeature.masterObjectId);
+                Jalsato.Service.Noraneco.Master.Object.Element elementById = MasterWrapperBase<Jalsato.Service.Noraneco.Master.Object, Jalsato.Service.Noraneco.Master.Object.Element, int>.Get(currentFeature.masterObjectId);
                 if (this.is3DMode)
                 {
                     this.characterWidget.chara2d.gameObject.SetActive(false);
@@ -506,7 +506,7 @@ namespace Jalsato.Service.Noraneco
                 else
                 {
                     GachaIndexController.GachaDataSet gachaDataSet = this.gachaList[num2];
-                    Jalsato.Service.Noraneco.Master.Gacha.Element elementById = MasterWrapperBase<Jalsato.Service.Noraneco.Master.Gacha.Gacha, Jalsato.Service.Noraneco.Master.Gacha.Element, int>.Get(gachaDataSet.masterGachaId);
+                    Jalsato.Service.Noraneco.Master.Gacha.Element elementById = MasterWrapperBase<Jalsato.Service.Noraneco.Master.Gacha, Jalsato.Service.Noraneco.Master.Gacha.Element, int>.Get(gachaDataSet.masterGachaId);
                     // Only slot 2 is drawn as the center banner, and only slots 1 and 3 are
                     // clickable. This assumes InitGachaMenu has built exactly five items.
                     bool isCenter = i == 2;
@@ -565,7 +565,7 @@ namespace Jalsato.Service.Noraneco
         private void UpdateGachaTitle()
         {
             GachaIndexController.GachaDataSet gachaDataSet = this.gachaList[this.currentGachaIndex];
-            Jalsato.Service.Noraneco.Master.Gacha.Element elementById = MasterWrapperBase<Jalsato.Service.Noraneco.Master.Gacha.Gacha, Jalsato.Service.Noraneco.Master.Gacha.Element, int>.Get(gachaDataSet.masterGachaId);
+            Jalsato.Service.Noraneco.Master.Gacha.Element elementById = MasterWrapperBase<Jalsato.Service.Noraneco.Master.Gacha, Jalsato.Service.Noraneco.Master.Gacha.Element, int>.Get(gachaDataSet.masterGachaId);
             if (elementById.type == GachaType.Character)
             {
                 this.titleWidget.titleVaule.text = MasterText.Localize("gacha_index_title_label_lord_gacha");
@@ -603,7 +603,7 @@ namespace Jalsato.Service.Noraneco
 
         private void UpdateGachaInfoWidget(GachaGachaInfoWidget widget, GachaIndexController.GachaDataSet gachaData)
         {
-            Jalsato.Service.Noraneco.Master.Gacha.Element elementById = MasterWrapperBase<Jalsato.Service.Noraneco.Master.Gacha.Gacha, Jalsato.Service.Noraneco.Master.Gacha.Element, int>.Get(gachaData.masterGachaId);
+            Jalsato.Service.Noraneco.Master.Gacha.Element elementById = MasterWrapperBase<Jalsato.Service.Noraneco.Master.Gacha, Jalsato.Service.Noraneco.Master.Gacha.Element, int>.Get(gachaData.masterGachaId);
             GachaData oneTimeGacha = null;
             GachaData tenTimesGacha = null;
             List<GachaData>.Enumerator enumerator = gachaData.gachaInfo.gachaList.GetEnumerator();
@@ -751,7 +751,7 @@ namespace Jalsato.Service.Noraneco
             for (int i = 0; i < this.gachaList.Count; i++)
             {
                 GachaIndexController.GachaDataSet gachaDataSet = this.gachaList[i];
-                Jalsato.Service.Noraneco.Master.Gacha.Element elementById = MasterWrapperBase<Jalsato.Service.Noraneco.Master.Gacha.Gacha, Jalsato.Service.Noraneco.Master.Gacha.Element, int>.Get(gachaDataSet.masterGachaId);
+                Jalsato.Service.Noraneco.Master.Gacha.Element elementById = MasterWrapperBase<Jalsato.Service.Noraneco.Master.Gacha, Jalsato.Service.Noraneco.Master.Gacha.Element, int>.Get(gachaDataSet.masterGachaId);
                 if (elementById.id == GachaIndexController.TUTORIAL_GACHA_ID)
                 {
                     GachaInfo gacha = gachaDataSet.gachaInfo;
@@ -931,7 +931,7 @@ namespace Jalsato.Service.Noraneco
 
             public void LoadGachaBanner()
             {
-                Jalsato.Service.Noraneco.Master.Gacha.Element elementById = MasterWrapperBase<Jalsato.Service.Noraneco.Master.Gacha.Gacha, Jalsato.Service.Noraneco.Master.Gacha.Element, int>.Get(this.masterGachaId);
+                Jalsato.Service.Noraneco.Master.Gacha.Element elementById = MasterWrapperBase<Jalsato.Service.Noraneco.Master.Gacha, Jalsato.Service.Noraneco.Master.Gacha.Element, int>.Get(this.masterGachaId);
                 string gachaAssetBundlePath = UIUtility.GetGachaAssetBundlePath(elementById.assetName);
                 string name = string.Format("news_banner_{0}", elementById.assetName);
                 string name2 = string.Format("menu_banner_{0}", elementById.assetName);
@@ -982,12 +982,12 @@ namespace Jalsato.Service.Noraneco
             public void CreateFeatureInfo()
             {
                 this.features = new List<GachaIndexController.FeatureInfo>();
-                Jalsato.Service.Noraneco.Master.Gacha.Element elementById = MasterWrapperBase<Jalsato.Service.Noraneco.Master.Gacha.Gacha, Jalsato.Service.Noraneco.Master.Gacha.Element, int>.Get(this.masterGachaId);
+                Jalsato.Service.Noraneco.Master.Gacha.Element elementById = MasterWrapperBase<Jalsato.Service.Noraneco.Master.Gacha, Jalsato.Service.Noraneco.Master.Gacha.Element, int>.Get(this.masterGachaId);
                 if (elementById == null)
                 {
                     return;
                 }
-                foreach (Jalsato.Service.Noraneco.Master.GachaItem.Element current in MasterWrapperBase<Jalsato.Service.Noraneco.Master.GachaItem.GachaItem, Jalsato.Service.Noraneco.Master.GachaItem.Element, int>.instance)
+                foreach (Jalsato.Service.Noraneco.Master.GachaItem.Element current in MasterWrapperBase<Jalsato.Service.Noraneco.Master.GachaItem, Jalsato.Service.Noraneco.Master.GachaItem.Element, int>.instance)
                 {
                     if (current.feature > 0 && current.masterGachaId == elementById.id)
                     {
@@ -1018,7 +1018,7 @@ namespace Jalsato.Service.Noraneco
                 GachaIndexController.FeatureInfo featureItem = this.features[0];
                 if (featureItem.masterObjectId > 0)
                 {
-                    Jalsato.Service.Noraneco.Master.Object.Element master_obj = MasterWrapperBase<Jalsato.Service.Noraneco.Master.Object.Object, Jalsato.Service.Noraneco.Master.Object.Element, int>.Get(featureItem.masterObjectId);
+                    Jalsato.Service.Noraneco.Master.Object.Element master_obj = MasterWrapperBase<Jalsato.Service.Noraneco.Master.Object, Jalsato.Service.Noraneco.Master.Object.Element, int>.Get(featureItem.masterObjectId);
                     Jalsato.Service.Noraneco.Master.Asset.Element assetData = MasterWrapperBase<Asset, Jalsato.Service.Noraneco.Master.Asset.Element, int>.Get(master_obj.masterAssetId);
                     string charaPath = CharacterModel.GetAssetBundlePath(assetData.assetName);
                     preloadAssets.Add(charaPath);
@@ -1051,7 +1051,7 @@ namespace Jalsato.Service.Noraneco
                     GachaIndexController.FeatureInfo featureInfo = this.features[i];
                     if (featureInfo.masterObjectId > 0)
                     {
-                        Jalsato.Service.Noraneco.Master.Object.Element element = MasterWrapperBase<Jalsato.Service.Noraneco.Master.Object.Object, Jalsato.Service.Noraneco.Master.Object.Element, int>.Get(featureInfo.masterObjectId);
+                        Jalsato.Service.Noraneco.Master.Object.Element element = MasterWrapperBase<Jalsato.Service.Noraneco.Master.Object, Jalsato.Service.Noraneco.Master.Object.Element, int>.Get(featureInfo.masterObjectId);
                         Jalsato.Service.Noraneco.Master.Asset.Element element2 = MasterWrapperBase<Asset, Jalsato.Service.Noraneco.Master.Asset.Element, int>.Get(element.masterAssetId);
                         string assetBundlePath = CharacterModel.GetAssetBundlePath(element2.assetName);
                         list.Add(assetBundlePath);

@@ -82,7 +82,7 @@ namespace Jalsato.Service.Noraneco
                 {
                     SingletonMonoBehaviour<GameSceneManager>.Instance.StopUnderCommunication();
 
-                    if(error == ErrorCode.None)
+                    if(error == ErrorCode.Ok)
                     {
                         guildData = g;
                         isFinish = true;

@@ -83,7 +83,7 @@ namespace Jalsato.Service.Noraneco
         private Action<ICharacter> onCharaDetail;
         private Action<IWeapon> onWeaponDetail;
         private Action<Helper> onHelperDetail;
-        private Action<Weapon> onHelperWeaponDetail;
+        private Action<GameData.Weapon> onHelperWeaponDetail;
 
         /// <summary>
         /// Unblocks input first so the screen is usable once set up; the detail callbacks must be
@@ -93,7 +93,7 @@ namespace Jalsato.Service.Noraneco
             Action<ICharacter> onCharaDetail,
             Action<IWeapon> onWeaponDetail,
             Action<Helper> onHelperDetail,
-            Action<Weapon> onHelperWeaponDetail)
+            Action<GameData.Weapon> onHelperWeaponDetail)
         {
             SingletonMonoBehaviour<GameSceneManager>.Instance.GuardInput(false);
 

@@ -272,7 +272,7 @@ namespace Jalsato.Service.Noraneco
                             cameraUI.gameObject.SetActive(false);
                         });
                     },
-                    (Weapon weapon) =>
+                    (GameData.Weapon weapon) =>
                     {
                         UIUtility.ShowWeaponDetail(weapon.masterWeaponId, weapon.level, weapon.skillLevel, () =>
                         {

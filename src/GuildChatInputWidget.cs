@@ -22,7 +22,7 @@ namespace Jalsato.Service.Noraneco
 				Singleton<GuildChatManager>.Instance.Post(inputField.text, (error) =>
 				{
 					// On failure the text stays so the player can resend it.
-					if (error != ErrorCode.NoError)
+					if (error != ErrorCode.Ok)
 						return;
 
 					inputField.text = string.Empty;

@@ -221,7 +221,7 @@ namespace Jalsato.Service.Noraneco
                 // Set before the other handlers run, so a throwing callback cannot block later
                 // polls.
                 ready = true;
-                if (error == ErrorCode.Success)
+                if (error == ErrorCode.Ok)
                 {
                     if (onBuild != null && !stopRefreshList)
                     {
@@ -344,7 +344,7 @@ namespace Jalsato.Service.Noraneco
             {
                 SingletonMonoBehaviour<GameSceneManager>.Instance.GuardInput (false);
                 stopRefreshList = false;
-                if (error == ErrorCode.Success)
+                if (error == ErrorCode.Ok)
                 {
                 }
                 else

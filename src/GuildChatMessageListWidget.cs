@@ -40,7 +40,7 @@ namespace Jalsato.Service.Noraneco
             isFinish = false;
 			Singleton<GuildChatManager>.Instance.Get((error) =>
 			{
-				if (error == ErrorCode.NoError)
+				if (error == ErrorCode.Ok)
 				{
 					// The view jumps to the newest message only when the first fetch succeeds.
 					SetFocusLatest();

@@ -95,7 +95,7 @@ namespace Jalsato.Service.Noraneco
 		{
 			GameDataManager.Instance.player.ApproveJoinGuild(request, (error) =>
 			{
-				if (error == ErrorCode.Success)
+				if (error == ErrorCode.Ok)
 				{
 					RemoveFromList(requestToList, request);
 				}
@@ -119,7 +119,7 @@ namespace Jalsato.Service.Noraneco
 		{
 			GameDataManager.Instance.player.RejectJoinGuild(request, (error) =>
 			{
-				if (error == ErrorCode.Success)
+				if (error == ErrorCode.Ok)
 				{
 					RemoveFromList(requestToList, request);
 				}

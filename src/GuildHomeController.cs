@@ -103,7 +103,7 @@ namespace Jalsato.Service.Noraneco
         {
             this.guildNotJoin.recommentListWidget.StopLoading();
             // On error the loading stops but ready stays false.
-            if (errorCode != ErrorCode.NOERROR)
+            if (errorCode != ErrorCode.Ok)
                 return;
 
             if (this.guildNotJoin != null) {

@@ -63,7 +63,7 @@ namespace Jalsato.Service.Noraneco
 		{
 			// On error, the guild passed to Init is kept and onFinishGet is not called.
 			GameDataManager.Instance.player.GetGuildInfo(gId, delegate(ErrorCode e, Guild g){
-				if ( e == ErrorCode.NONE ) {
+				if ( e == ErrorCode.Ok ) {
 					guild = g;
 					if( onFinishGet != null ) {
 						onFinishGet(g);
@@ -222,7 +222,7 @@ namespace Jalsato.Service.Noraneco
 			SingletonMonoBehaviour<GameSceneManager>.Instance.PlayUnderCommunication(true);
 			GameDataManager.Instance.player.LeaveGuild(delegate(ErrorCode error) {
 				SingletonMonoBehaviour<GameSceneManager>.Instance.StopUnderCommunication();
-				if (error == ErrorCode.NONE) {
+				if (error == ErrorCode.Ok) {
 					// Chat is stopped and cleared before success is shown. onChange runs when OK
 					// is pressed.
 					Singleton<GuildChatManager>.Instance.Stop();

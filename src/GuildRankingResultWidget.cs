@@ -208,7 +208,7 @@ namespace Jalsato.Service.Noraneco
                 case GuildBattleReward.Category.Weapon:
                     icon.InitializeWeaponMode(rewardId);
                     icon.HideNumberLabel();
-                    Weapon.Element weaponData = Weapon.Get(rewardId);
+                    Master.Weapon.Element weaponData = Master.Weapon.Get(rewardId);
                     desc.text = string.Format(MasterText.Localize("guild_reward_desc_0001"), MasterText.Localize(weaponData.name), quantity);
                     break;
             }

@@ -176,7 +176,7 @@ namespace Jalsato.Service.Noraneco
             GameDataManager.Instance.player.RequestJoinGuild(req, (error, guildId) =>
             {
                 GameSceneManager.Instance.StopUnderCommunication();
-                if (error == ErrorCode.None)
+                if (error == ErrorCode.Ok)
                 {
                     var window = (ModalWindowSController)UIManager.instance.AddView("modalWindowS");
                     // A guildId of 0 on success picks the title and message for a request that is

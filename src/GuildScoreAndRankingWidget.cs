@@ -129,7 +129,7 @@ namespace Jalsato.Service.Noraneco
                         return;
                     }
 
-                    if (error == ErrorCode.None)
+                    if (error == ErrorCode.Ok)
                     {
                         this.UpdateGuild(guild, members);
                     }

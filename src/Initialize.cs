@@ -365,7 +365,7 @@ namespace Jalsato.Service.Noraneco {
 
 			if ( metaAll.response.error == ServerAPI.Error.UNDER_MAINTENANCE ) { // ! 404状態はサーバーメンテ中
 				SwitchTo( StateWaitRestart );
-			} else if ( metaAll.response.error != ServerAPI.Error.OK ) {
+			} else if ( metaAll.response.error != ServerAPI.Error.NONE ) {
 				bool foundNewVersion = metaAll.response.error == ServerAPI.Error.APP_VERSION_INVALID;
 
 				// Falls back to the generic server_0 texts when no text exists for this error

@@ -311,7 +311,7 @@ namespace Jalsato.Service.Noraneco {
 				return;
 			}
 		
-			if ( maintenanceGet.response.error == ServerAPI.Error.OK ) {
+			if ( maintenanceGet.response.error == ServerAPI.Error.NONE ) {
 				mStateMachine.SwitchTo( StateInitialize );
 			} else {
 				AnErrorOccured = true;

@@ -2532,9 +2532,9 @@ namespace Jalsato.Service.Noraneco
 			modal.SetMessageOKMode(Master.MasterText.Localize("hc_box_description_0003"), Master.MasterText.Localize("hc_box_description_0004"), Master.MasterText.Localize("button_label_0001"), CommonButtonWidget.CommonButtonType.Normal, null);
 			GameDataManager.Instance.player.GetTicketList((error) => 
 			                                               {
-				if (error == ErrorCode.NONE) {
+				if (error == ErrorCode.Ok) {
 					HomeController controller = UIManager.instance.GetView("home") as HomeController;
-					Ticket ticket = GameDataManager.Instance.player.GetTicket(amenityLabel);
+					GameData.Ticket ticket = GameDataManager.Instance.player.GetTicket(amenityLabel);
 					if (controller != null)
 					{
 						controller.header.ShowHcBoxSale(false, ticket);

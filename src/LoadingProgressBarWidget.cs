@@ -1,5 +1,6 @@
 using Jalsato.Service.Common;
 using UnityEngine;
+using Jalsato.Service.Noraneco.Master;
 
 namespace Jalsato.Service.Noraneco
 {

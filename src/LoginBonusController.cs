@@ -343,18 +343,18 @@ namespace Jalsato.Service.Noraneco
         /// Filters the login bonus master by type. Only weekly entries are also limited to the
         /// window where openAt ≤ now ≤ closeAt; both ends are inclusive.
         /// </summary>
-        private List<LoginBonus.Element> GetElementList(LoginBonus.Type type)
+        private List<Master.LoginBonus.Element> GetElementList(Master.LoginBonus.Type type)
         {
             var now = ServerTime.now;
-            var resultList = new List<LoginBonus.Element>();
-            var masterList = MasterWrapperBase<LoginBonus, LoginBonus.Element, int>.instance;
+            var resultList = new List<Master.LoginBonus.Element>();
+            var masterList = MasterWrapperBase<Master.LoginBonus, Master.LoginBonus.Element, int>.instance;
             foreach(var element in masterList)
             {
                 if(element.type != type)
                 {
                     continue;
                 }
-                if(type == LoginBonus.Type.Week)
+                if(type == Master.LoginBonus.Type.Week)
                 {
                     // 配置画面Openチェック
                     int openAt = ServerTime.UtcToUnixTime(element.openAt);
@@ -374,11 +374,11 @@ namespace Jalsato.Service.Noraneco
             return resultList;
         }
 
-        private List<LoginBonus.Element> GetMainItemList(List<LoginBonus.Element> list)
+        private List<Master.LoginBonus.Element> GetMainItemList(List<Master.LoginBonus.Element> list)
         {
-            List<LoginBonus.Element> result = new List<LoginBonus.Element>();
+            List<Master.LoginBonus.Element> result = new List<Master.LoginBonus.Element>();
             
-            foreach (LoginBonus.Element e in list)
+            foreach (Master.LoginBonus.Element e in list)
             {
                 // Keeps milestone entries whose requirement is a multiple of UIConstants.WEEK and
                 // greater than 1. For example, with WEEK = 7, requirements 7 and 14 are kept and 3
@@ -397,7 +397,7 @@ namespace Jalsato.Service.Noraneco
             int currentLoginCount = loginBonusData.master.requirement;
 
             itemListWidget.gameObject.SetActive(true);
-            var elementList = GetElementList(LoginBonus.Type.Beginner);
+            var elementList = GetElementList(Master.LoginBonus.Type.Beginner);
             itemListWidget.InitForBeginner(currentLoginCount, elementList, OpenDetail, CloseDetail);
 
             // The last element is passed as the final reward. An empty list would throw here, so
@@ -413,7 +413,7 @@ namespace Jalsato.Service.Noraneco
             int currentLoginCount = loginBonusData.master.requirement;
             
             itemListWidget.gameObject.SetActive(true);
-            var elementList = GetElementList(LoginBonus.Type.Week);
+            var elementList = GetElementList(Master.LoginBonus.Type.Week);
             // Also indexes the last element: if no weekly entry is open at the current server
             // time, this throws.
             baseWidget.InitForWeek(loginBonusData, elementList.Count, elementList[elementList.Count - 1]);

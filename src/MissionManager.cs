@@ -165,7 +165,7 @@ namespace Jalsato.Service.Noraneco
             {
                 // On failure the cached list and badge are left as they were, but onFinish is
                 // still called.
-                if (errorCode == GameData.ErrorCode.SUCCESS)
+                if (errorCode == GameData.ErrorCode.Ok)
                 {
 
                     currentMissionBadge.Init(badge.normalSum, badge.dailySum, badge.weeklySum, badge.eventSum);
@@ -187,7 +187,7 @@ namespace Jalsato.Service.Noraneco
         {
             if (missionListDict != null && missionListDict.ContainsKey(type))
             {
-                List<Mission> list = missionListDict[type];
+                List<GameData.Mission> list = missionListDict[type];
                 foreach (GameData.Mission mission in list)
                 {
                     if (mission.isNew)
@@ -258,7 +258,7 @@ namespace Jalsato.Service.Noraneco
         /// </summary>
         private void OnFinishGetCompletdMissionList(GameData.ErrorCode errorCode, IList<GameData.Mission> list)
         {
-            if (errorCode == GameData.ErrorCode.SUCCESS)
+            if (errorCode == GameData.ErrorCode.Ok)
             {
                 this.completedMissionList = list;
                 this.alreadyGetCompletedMissionList = true;
@@ -356,7 +356,7 @@ namespace Jalsato.Service.Noraneco
                 int errorCount = 0;
                 foreach (GameData.ErrorCode errorCode in errors)
                 {
-                    if (errorCode == ErrorCode.SUCCESS)
+                    if (errorCode == ErrorCode.Ok)
                     {
                         successCount++;
                     }
@@ -421,7 +421,7 @@ namespace Jalsato.Service.Noraneco
             // error. onFinish must not be null.
             GameDataManager.Instance.player.CompleteMission(masterMissionId, (error) =>
             {
-                if (error == ErrorCode.SUCCESS)
+                if (error == ErrorCode.Ok)
                 {
                     GameDataManager.Instance.player.GetMissionBadge((error2, badge) =>
                     {

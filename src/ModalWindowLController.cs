@@ -494,7 +494,7 @@ using static Jalsato.Service.Noraneco.Master.Tips;
                 });
         }
 
-        public void SetTipsMode(List<Element> tipsList, Dictionary<int, Sprite> spriteDict, Action onClose)
+        public void SetTipsMode(List<Tips.Element> tipsList, Dictionary<int, Sprite> spriteDict, Action onClose)
         {
             // The close button is hidden for tips, so the widget's own finish callback is the only
             // visible way out. The onUpAction set below still serves the Back key through OnBack.

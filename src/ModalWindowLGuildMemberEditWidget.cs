@@ -163,7 +163,7 @@ namespace Jalsato.Service.Noraneco
         {
             SingletonMonoBehaviour<GameSceneManager>.Instance.StopUnderCommunication();
 
-            if (errorCode == ErrorCode.Success)
+            if (errorCode == ErrorCode.Ok)
             {
                 var modalS = UIManager.instance.AddView("modalWindowS", "msg") as ModalWindowSController;
                 modalS.SetMessageOKMode(
@@ -213,7 +213,7 @@ namespace Jalsato.Service.Noraneco
         {
             SingletonMonoBehaviour<GameSceneManager>.Instance.StopUnderCommunication();
 
-            if (errorCode == ErrorCode.Success)
+            if (errorCode == ErrorCode.Ok)
             {
                 // Only this row is hidden; the member count label keeps the old value until the
                 // list is rebuilt.

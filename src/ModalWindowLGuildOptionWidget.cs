@@ -241,7 +241,7 @@ namespace Jalsato.Service.Noraneco
             {
                 SingletonMonoBehaviour<GameSceneManager>.Instance.StopUnderCommunication();
                 f = true;
-                if (error == ErrorCode.Success)
+                if (error == ErrorCode.Ok)
                 {
                     message = MasterText.Localize("guild_desc_0033");
                 }
@@ -378,7 +378,7 @@ namespace Jalsato.Service.Noraneco
                 SingletonMonoBehaviour<GameSceneManager>.Instance.StopUnderCommunication();
                 done = true;
 
-                if (error == ErrorCode.Success)
+                if (error == ErrorCode.Ok)
                 {
                     message = string.Format(MasterText.Localize("guild_desc_0035"), guildName);
                 }

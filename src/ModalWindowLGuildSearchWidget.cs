@@ -189,7 +189,7 @@ namespace Jalsato.Service.Noraneco
 		{
 			SingletonMonoBehaviour<GameSceneManager>.Instance.StopUnderCommunication();
 
-			if (errorCode != ErrorCode.NONE)
+			if (errorCode != ErrorCode.Ok)
 			{
 				var modalWindowSController = (ModalWindowSController)UIManager.instance.AddView("modalWindowS");
 				modalWindowSController.SetMessageOKMode(
@@ -269,7 +269,7 @@ namespace Jalsato.Service.Noraneco
 
 				SingletonMonoBehaviour<GameSceneManager>.Instance.StopUnderCommunication();
 
-				if (error == Jalsato.Service.Noraneco.GameData.ErrorCode.NONE)
+				if (error == Jalsato.Service.Noraneco.GameData.ErrorCode.Ok)
 				{
 					var modalWindowSController = (ModalWindowSController)UIManager.instance.AddView("modalWindowS");
 					// A returned guildId of 0 selects one title and message pair, and any other id

@@ -222,7 +222,7 @@ namespace Jalsato.Service.Noraneco
             // for.
             ErrorCode result = character.my.CanEnhanceActiveSkill(character.activeSkillLevel + 1);
 
-            if (result == ErrorCode.OK)
+            if (result == ErrorCode.Ok)
             {
                 // The OK button is enabled only when the server-side rules allow the enhancement.
                 this.ok.Enable(false);
@@ -370,7 +370,7 @@ namespace Jalsato.Service.Noraneco
 
             ErrorCode result = character.my.CanEnhancePassiveSkill(character.passiveSkillLevel + 1);
 
-            if (result == ErrorCode.OK)
+            if (result == ErrorCode.Ok)
             {
                 this.ok.Enable(false);
 

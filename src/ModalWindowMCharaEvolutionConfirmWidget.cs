@@ -105,7 +105,7 @@ public partial class ModalWindowMCharaEvolutionConfirmWidget : Widget
         SetRarity(rareStarAfter, evolve.rarity);
 
         var errorCode = character.my.CanEvolve();
-        if(errorCode == Noraneco.GameData.ErrorCode.None)
+        if(errorCode == Noraneco.GameData.ErrorCode.Ok)
         {
             //進化できる
             this.evolve.Enable(false);

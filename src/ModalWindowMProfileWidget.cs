@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Jalsato.Service.Common;
 using Noraneco = Jalsato.Service.Noraneco;
+using Jalsato.Service.Noraneco.GameData;
 
 namespace Jalsato.Service.Noraneco
 {
@@ -180,7 +181,7 @@ public partial class ModalWindowMProfileWidget : Widget
                 (error) =>
                 {
                     // Any error leaves the button as it is and shows nothing here.
-                    if(error == Noraneco.GameData.ErrorCode.None)
+                    if(error == Noraneco.GameData.ErrorCode.Ok)
                     {
                         friendApply.gameObject.SetActive(false);
                         friendMark.gameObject.SetActive(true);

@@ -57,15 +57,15 @@ namespace Jalsato.Service.Noraneco
                 this.skillListItems[i].gameObject.SetActive(false);
             }
 
-            IEnumerable<PassiveSkill.Element> characterMasterPassiveSkillsList = character.my.GetMasterPassiveSkills();
-            Dictionary<int, PassiveSkill.Element> characterMasterPassiveSkills = new Dictionary<int, PassiveSkill.Element>();
+            IEnumerable<Master.PassiveSkill.Element> characterMasterPassiveSkillsList = character.my.GetMasterPassiveSkills();
+            Dictionary<int, Master.PassiveSkill.Element> characterMasterPassiveSkills = new Dictionary<int, Master.PassiveSkill.Element>();
             foreach (var masterPassiveSkill in characterMasterPassiveSkillsList)
             {
                 // Dictionary.Add throws if two master passive skills share an id.
                 characterMasterPassiveSkills.Add(masterPassiveSkill.id, masterPassiveSkill);
             }
             
-            List<Object.PassiveSkill> passiveSkills =  character.masterObject.GetPassiveSkills();
+            List<Master.Object.PassiveSkill> passiveSkills =  character.masterObject.GetPassiveSkills();
             var count = 0;
             foreach (var masterPassiveSkillObject in passiveSkills)
             {
@@ -81,7 +81,7 @@ namespace Jalsato.Service.Noraneco
                 }
 
                 
-                PassiveSkill.Element passiveSkill = PassiveSkill.Get(passiveSkillMasterId);
+                Master.PassiveSkill.Element passiveSkill = Master.PassiveSkill.Get(passiveSkillMasterId);
                 // Skills missing from the master data are skipped without advancing count.
                 if (passiveSkill == null)
                 {

@@ -226,7 +226,7 @@ namespace Jalsato.Service.Noraneco
             NoranecoSoundEngine.GetInstance().Play("se_common_get_present");
             Open(ModalWindowSType.IconAndText, () =>
             {
-                iconAndTextWidget.commonIcon.InitializeHCMode(CommonIconWidet.HcType.Normal);
+                iconAndTextWidget.commonIcon.InitializeHCMode(hcNum);
                 iconAndTextWidget.itemNameAndNum.text = UIUtility.NewLine(MasterText.Localize("hc_name"), string.Format("x{0}",hcNum));
                 iconAndTextWidget.InitializeOKMode(message, MasterText.Localize("button_label_0001"), CommonButtonWidget.CommonButtonType.Normal,
                     () => 

@@ -120,7 +120,7 @@ namespace Jalsato.Service.Noraneco
 				icon.InitializeWeaponMode(rewardSet.rewardId);
 				icon.DisableTap();
 				icon.Enable();
-				Weapon.Element weapon = Weapon.Get(rewardSet.rewardId);
+				Master.Weapon.Element weapon = Master.Weapon.Get(rewardSet.rewardId);
 				if(weapon != null) {
 					itemName.text = MasterText.Localize(weapon.name) + "\n×" + rewardSet.quantity;
 				}

@@ -9,6 +9,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using Jalsato.Service.Obsafen.Map;
 
 namespace Jalsato.Service.Noraneco
 {

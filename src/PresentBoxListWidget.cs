@@ -147,7 +147,7 @@ namespace Jalsato.Service.Noraneco
             // The suppression is one-shot and is reset on every reply, including failed ones.
             ignorePlayCommunication = false;
 
-            if (error != GameData.ErrorCode.None)
+            if (error != GameData.ErrorCode.Ok)
             {
                 return;
             }
@@ -265,7 +265,7 @@ namespace Jalsato.Service.Noraneco
                 int receiveCountExceed = 0;
                 foreach( var item in receivedList)
                 {
-                    if( item.receiveErrorCode == GameData.ErrorCode.None )
+                    if( item.receiveErrorCode == GameData.ErrorCode.Ok )
                     {
                         ++receiveCountSuccess;
                     }

@@ -896,7 +896,7 @@ namespace Jalsato.Service.Noraneco
                 ModalWindowSController windowSController = UIManager.instance.AddView("modalWindowS") as ModalWindowSController;
                 windowSController.SetCharaDeckListSortMode((int sortKey, int sortOrder) =>
                 {
-                    charaDeckListController.Sort((Jalsato.Service.Noraneco.GameData.CharaSortType)sortKey, (Jalsato.Service.Noraneco.GameData.SortOrder)sortOrder);
+                    charaDeckListController.Sort((Jalsato.Service.Noraneco.CharaSortType)sortKey, (Jalsato.Service.Noraneco.SortOrder)sortOrder);
                 });
             });
             UIUtility.PushBackButtonCallback(() =>
@@ -923,7 +923,7 @@ namespace Jalsato.Service.Noraneco
                 ModalWindowSController windowSController = UIManager.instance.AddView("modalWindowS") as ModalWindowSController;
                 windowSController.SetChangeEquipmentSortMode((int sortKey, int sortOrder) =>
                 {
-                    weaponListController.Sort((Jalsato.Service.Noraneco.GameData.WeaponSortType)sortKey, (Jalsato.Service.Noraneco.GameData.SortOrder)sortOrder);
+                    weaponListController.Sort((Jalsato.Service.Noraneco.WeaponSortType)sortKey, (Jalsato.Service.Noraneco.SortOrder)sortOrder);
                 });
             }, (Jalsato.Service.Noraneco.GameData.ICharacter character) =>
             {
@@ -1206,13 +1206,13 @@ namespace Jalsato.Service.Noraneco
         }
 
         /// <summary>
-        /// Equips only when CanEquip returns ErrorCode.None. Any other code is logged and the
+        /// Equips only when CanEquip returns ErrorCode.Ok. Any other code is logged and the
         /// current equipment is left unchanged.
         /// </summary>
         private void EquipWeapon(ICharacter chara, IWeapon weappn)
         {
             ErrorCode error = chara.my.CanEquip(weappn);
-            if (error != ErrorCode.None)
+            if (error != ErrorCode.Ok)
             {
                 Debug.LogWarning("can not qeuip weapon:" + error);
                 return;

@@ -2,6 +2,7 @@ using System.Collections;
 using Jalsato.Service.Noraneco.GameData;
 using Jalsato.Service.Noraneco.Master;
 using UnityEngine;
+using Jalsato.Service.Common;
 
 namespace Jalsato.Service.Noraneco
 {

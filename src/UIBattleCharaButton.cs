@@ -2,6 +2,7 @@ using Jalsato.Service.Common;
 using Jalsato.Service.Noraneco.Map;
 using System.Collections.Generic;
 using UnityEngine;
+using Jalsato.Service.Obsafen.Map;
 
 namespace Jalsato.Service.Noraneco
 {

@@ -39,7 +39,7 @@ public class UIExpeditionCharaStatusUnit : MonoBehaviour {
 	/// A null character leaves every field as it was; subclasses handle the empty look. When chara
 	/// is set, weapon must not be null.
 	/// </summary>
-	public virtual void Init(int index, Character chara, Weapon weapon){
+	public virtual void Init(int index, Character chara, GameData.Weapon weapon){
 		character = chara;
 
 		if(chara != null)

@@ -59,7 +59,7 @@ public class UIExpeditionDeckCharaStatusUnit : UIExpeditionCharaStatusUnit {
 		};
 	}
 	
-	public override void Init(int index, Character chara, Weapon weapon){
+	public override void Init(int index, Character chara, GameData.Weapon weapon){
 		// Base Init runs first so character is set before ShowEmpty or ShowCharacterStatus reads
 		// it.
 		base.Init(index, chara, weapon);
@@ -219,7 +219,7 @@ public class UIExpeditionDeckCharaStatusUnit : UIExpeditionCharaStatusUnit {
 		}
 	}
 	
-	public void SetOnWeaponDetail(System.Action<Weapon> action)
+	public void SetOnWeaponDetail(System.Action<GameData.Weapon> action)
 	{
 		weaponIcon.button.onUpAction = () =>
 		{

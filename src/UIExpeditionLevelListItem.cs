@@ -1,6 +1,7 @@
 using UnityEngine;
 
 using Jalsato.Service.Noraneco.Master;
+using Jalsato.Service.Common;
 
 namespace Jalsato.Service.Noraneco
 {

@@ -92,7 +92,7 @@ namespace Jalsato.Service.Noraneco
 		/// <param name="errorCode">Error code.</param>
 		private void OnFinishCancelApplyingFriend(ErrorCode errorCode)
 		{
-			if (errorCode == ErrorCode.Success)
+			if (errorCode == ErrorCode.Ok)
 			{
 				// リスト再描画
 				BuildApplyingFriendList();

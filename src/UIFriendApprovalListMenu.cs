@@ -96,7 +96,7 @@ namespace Jalsato.Service.Noraneco {
 			
 			// Only Success rebuilds the list and updates the badge; every failure code leaves the
 			// rows as they were.
-			if (errorCode == GameData.ErrorCode.Success) {
+			if (errorCode == GameData.ErrorCode.Ok) {
 				// 成功
 				BuildFriendList();
 				// The home badge is updated after a request is handled, since the pending count
@@ -189,7 +189,7 @@ namespace Jalsato.Service.Noraneco {
 		}
 		// フレンド拒否完了コールバック.
 		private void OnFinishRejectApprovalFriend(GameData.ErrorCode errorCode) {
-			if (errorCode == GameData.ErrorCode.Success) {
+			if (errorCode == GameData.ErrorCode.Ok) {
 				// 成功
 				BuildFriendList();
 				// Same badge update as on approval, since a rejection also removes a pending

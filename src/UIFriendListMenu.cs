@@ -115,7 +115,7 @@ namespace Jalsato.Service.Noraneco {
 		// フレンド解除完了コールバック.
 		private void OnFinishBreakFriend(ErrorCode errorCode) {
 			// A failed break shows nothing and leaves the list unchanged.
-			if (errorCode == ErrorCode.Success) {
+			if (errorCode == ErrorCode.Ok) {
 				// フレンド解除成功
 				BuildFriendList();
 			}

@@ -108,7 +108,7 @@ namespace Jalsato.Service.Noraneco
         private void OnFinishRequestBecomeFriend(ErrorCode errorCode)
         {
             // On any error code nothing is shown and the list is left as it is.
-            if (errorCode == ErrorCode.OK) {
+            if (errorCode == ErrorCode.Ok) {
                 BuildSearchFriendList();
 
                 ModalWindowSController modal = UIManager.instance.AddView("modalWindowS", null) as ModalWindowSController;

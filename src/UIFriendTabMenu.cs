@@ -95,7 +95,7 @@ namespace Jalsato.Service.Noraneco
         {
             // Only the approval tab gets a count, and only on OK; on an error the badge it already
             // shows stays.
-            if (errorCode == ErrorCode.OK) {
+            if (errorCode == ErrorCode.Ok) {
                 approvalTab.UpdateBadge(friendCount.approvals);
             }
         }

@@ -181,7 +181,7 @@ public abstract class UIIconList<DATA, SORT> : MonoBehaviour
 		List<ListNode> iconList = new List<ListNode>(this.nodeList);
 
 		// Sorting a copy keeps nodeList in source order, matching each node's index.
-		if (sortOrder == Jalsato.Service.Common.SortOrder.Ascending)
+		if (sortOrder == Jalsato.Service.Noraneco.SortOrder.Ascending)
 		{
 			iconList.Sort(this.CompareAscending);
 		}

@@ -101,7 +101,7 @@ namespace Jalsato.Service.Noraneco
 						// The remaining time is computed before the error check; it is only shown
 						// on success.
 						var remainingTimeText = UIUtility.GetTimeString(expireAt - ServerTime.now);
-						if (error == ErrorCode.None)
+						if (error == ErrorCode.Ok)
 						{
 							// The server reply can come back after the entry was destroyed; the
 							// count and label change only while it still exists.

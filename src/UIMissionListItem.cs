@@ -236,7 +236,7 @@ namespace Jalsato.Service.Noraneco
                 }
                 GameSceneManager.Instance.StopUnderCommunication();
                 // Success or failure is decided by the completion's own error code.
-                if (errorCode != ErrorCode.OK)
+                if (errorCode != ErrorCode.Ok)
                 {
                     ModalWindowSController modal = UIManager.instance.AddView("modalWindowS", "msg") as ModalWindowSController;
                     modal.SetMessageOKMode(

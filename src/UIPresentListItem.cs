@@ -165,7 +165,7 @@ namespace Jalsato.Service.Noraneco
 					}
 				case Present.Category.Weapon:
 					{
-						var master = Weapon.Get(present.masterId);
+						var master = Master.Weapon.Get(present.masterId);
 						return MasterText.Localize(master.name);
 					}
 			}

@@ -14,7 +14,7 @@ namespace Jalsato.Service.Noraneco
 		protected int characterLevel;
 		protected Master.Object.Element masterObject;
 		protected int weaponLevel;
-		protected Weapon.Element masterWeapon;
+		protected Master.Weapon.Element masterWeapon;
 
 		public UIImage illustration;
 		public UIText charaName;
@@ -22,7 +22,7 @@ namespace Jalsato.Service.Noraneco
 		public UIText level;
 		public UIImage star;
 
-		public void Init(int level, Master.Object.Element masterObject, int weaponLevel, Weapon.Element masterWeapon, bool statusWithWeapon = false)
+		public void Init(int level, Master.Object.Element masterObject, int weaponLevel, Master.Weapon.Element masterWeapon, bool statusWithWeapon = false)
 		{
 			this.characterLevel = level;
 			this.weaponLevel = weaponLevel;

@@ -104,7 +104,7 @@ namespace Jalsato.Service.Noraneco
 			}
 			case GuildShopItem.Category.Weapon:
 			{
-				Weapon.Element element2 = MasterWrapperBase<Weapon, Weapon.Element, int>.Get(guildItem.itemId);
+				Master.Weapon.Element element2 = MasterWrapperBase<Master.Weapon, Master.Weapon.Element, int>.Get(guildItem.itemId);
 				string text2 = element2.assetName;
 				this.itemIcon.LoadAssetBundleImage(string.Format("weaponIcon_{0}", text2), UIUtility.GetUIWeaponAssetBundlePath(text2.ToLower()), new Action(this.OnFinishLoadIcon));
 				this.itemName.text = MasterText.Localize(element2.name);
@@ -204,7 +204,7 @@ namespace Jalsato.Service.Noraneco
 				GameDataManager.Instance.player.BuyGuildShopItemByIndex(this.masterGuildShopItemIndex, delegate(ErrorCode code)
 				{
 					this.OnFinishBuyGuildItem(code);
-					if (code == ErrorCode.None && onRefresh != null)
+					if (code == ErrorCode.Ok && onRefresh != null)
 					{
 						onRefresh();
 					}
@@ -222,7 +222,7 @@ namespace Jalsato.Service.Noraneco
 			UIManager.instance.RemoveView("modalWindowS", null);
 			ModalWindowSController modalWindowSController = (ModalWindowSController)UIManager.instance.AddView("modalWindowS", "modalWindowS_1");
 			string text = string.Format(MasterText.Localize("item_shop_desc_0004"), this.itemName.text);
-			if (errorCode == ErrorCode.None)
+			if (errorCode == ErrorCode.Ok)
 			{
 				// Marks the row as bought right away, before any refresh of the list.
 				this.price.gameObject.SetActive(false);
@@ -248,7 +248,7 @@ namespace Jalsato.Service.Noraneco
 			UIManager.instance.RemoveView("modalWindowS", null);
 			ModalWindowSController modalWindowSController = (ModalWindowSController)UIManager.instance.AddView("modalWindowS", "modalWindowS_1");
 			string text = string.Format(MasterText.Localize("item_shop_desc_0004"), MasterText.Localize(element.name));
-			if (errorCode == ErrorCode.None)
+			if (errorCode == ErrorCode.Ok)
 			{
 				// A nonzero presentId picks a different success message.
 				if (presentId == 0)
@@ -295,7 +295,7 @@ namespace Jalsato.Service.Noraneco
 			UIManager.instance.RemoveView("modalWindowS", null);
 			ModalWindowSController modalWindowSController = (ModalWindowSController)UIManager.instance.AddView("modalWindowS", "modalWindowS_1");
 			string text = string.Format(MasterText.Localize("item_shop_desc_0004"), MasterText.Localize("hc_name"));
-			if (errorCode == ErrorCode.None)
+			if (errorCode == ErrorCode.Ok)
 			{
 				text = string.Format(MasterText.Localize("item_shop_desc_0005"), MasterText.Localize("hc_name"));
 			}

@@ -55,7 +55,7 @@ public class UIWeaponIconDeckList : UIIconList<UIWeaponIconDeckUnit, DeckSortTyp
         {
             // An icon is greyed out and untappable only when both compose and evolve report an
             // error; if either one is possible it stays usable.
-            if (weaponCenter.my.CanCompose() != Weapon.ComposeError.None && weaponCenter.my.CanEvolve() != Weapon.EvolveError.None)
+            if (weaponCenter.my.CanCompose() != ErrorCode.Ok && weaponCenter.my.CanEvolve() != ErrorCode.Ok)
             {
                 unit.weaponIconCenter.Disable();
                 unit.weaponIconCenter.DisableTap();
@@ -75,7 +75,7 @@ public class UIWeaponIconDeckList : UIIconList<UIWeaponIconDeckUnit, DeckSortTyp
         }
         if (weaponRight != null)
         {
-            if (weaponRight.my.CanCompose() != Weapon.ComposeError.None && weaponRight.my.CanEvolve() != Weapon.EvolveError.None)
+            if (weaponRight.my.CanCompose() != ErrorCode.Ok && weaponRight.my.CanEvolve() != ErrorCode.Ok)
             {
                 unit.weaponIconRight.Disable();
                 unit.weaponIconRight.DisableTap();
@@ -93,7 +93,7 @@ public class UIWeaponIconDeckList : UIIconList<UIWeaponIconDeckUnit, DeckSortTyp
         }
         if (weaponLeft != null)
         {
-            if (weaponLeft.my.CanCompose() != Weapon.ComposeError.None && weaponLeft.my.CanEvolve() != Weapon.EvolveError.None)
+            if (weaponLeft.my.CanCompose() != ErrorCode.Ok && weaponLeft.my.CanEvolve() != ErrorCode.Ok)
             {
                 unit.weaponIconLeft.Disable();
                 unit.weaponIconLeft.DisableTap();

@@ -76,7 +76,7 @@ public class UIWeaponStatusUnit : MonoBehaviour
 	/// Overload for a plain Weapon: the icon is built from the master id rather than the weapon
 	/// instance.
 	/// </summary>
-	public void Init(Weapon weapon)
+	public void Init(GameData.Weapon weapon)
 	{
 		weaponIcon.InitializeWeaponMode(weapon.masterWeaponId);
 		weaponIcon.DisableTap();

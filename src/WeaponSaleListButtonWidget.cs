@@ -1,4 +1,5 @@
 using Jalsato.Service.Common;
+using UnityEngine;
 
 namespace Jalsato.Service.Noraneco {
 /// <summary>

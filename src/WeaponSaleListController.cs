@@ -263,7 +263,7 @@ namespace Jalsato.Service.Noraneco
 			IWeapon[] sellWeapons = this.listWidget.GetSellWeapons();
 			IWeaponCollection weaponCollection = GameDataManager.Instance.player.weaponCollection;
 			ErrorCode errorCode = weaponCollection.CanSell(sellWeapons);
-			if (errorCode == ErrorCode.SUCCESS)
+			if (errorCode == ErrorCode.Ok)
 			{
 				weaponCollection.Sell(sellWeapons);
 			}

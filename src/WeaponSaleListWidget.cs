@@ -94,23 +94,23 @@ namespace Jalsato.Service.Noraneco
             {
                 // A category bit missing from the filter hides that category; a weapon in no
                 // filtered category always passes.
-                if ((filter & WeaponFilter.LargeSword) == 0 && weapon.masterWeapon.category == Weapon.Category.LargeSword)
+                if ((filter & WeaponFilter.LargeSword) == 0 && (Master.Weapon.Category)weapon.masterWeapon.category == Master.Weapon.Category.LargeSword)
                 {
                     continue;
                 }
-                if ((filter & WeaponFilter.DoubleSword) == 0 && weapon.masterWeapon.category == Weapon.Category.DoubleSword)
+                if ((filter & WeaponFilter.DoubleSword) == 0 && (Master.Weapon.Category)weapon.masterWeapon.category == Master.Weapon.Category.DoubleSword)
                 {
                     continue ;
                 }
-                if ((filter & WeaponFilter.Hummer) == 0 && weapon.masterWeapon.category == Weapon.Category.Hummer)
+                if ((filter & WeaponFilter.Hummer) == 0 && (Master.Weapon.Category)weapon.masterWeapon.category == Master.Weapon.Category.Hammer)
                 {
                     continue;
                 }
-                if ((filter & WeaponFilter.Knuckle) == 0 && weapon.masterWeapon.category == Weapon.Category.Knuckle)
+                if ((filter & WeaponFilter.Knuckle) == 0 && (Master.Weapon.Category)weapon.masterWeapon.category == Master.Weapon.Category.Knuckle)
                 {
                     continue;
                 }
-                if ((filter & WeaponFilter.Part) == 0 && weapon.masterWeapon.part == Weapon.Part.Part)
+                if ((filter & WeaponFilter.Part) == 0 && weapon.masterWeapon.part == Master.Weapon.Part.Part)
                 {
                     continue;
                 }

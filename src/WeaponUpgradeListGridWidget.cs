@@ -165,7 +165,7 @@ namespace Jalsato.Service.Noraneco
             foreach (var weapon in weaponCollection)
             {
                 // hide parts
-                if (weapon.masterWeapon.part == Weapon.Part.Part)
+                if (weapon.masterWeapon.part == Master.Weapon.Part.Part)
                 {
                     continue;
                 }

@@ -207,18 +207,18 @@ namespace Jalsato.Service.Noraneco
 		{
 			// Categories not listed leave the previous image name unchanged, but the image is
 			// still initialised.
-			switch((Weapon.Category)category)
+			switch((Master.Weapon.Category)category)
 			{
-			case Weapon.Category.DoubleSword:
+			case Master.Weapon.Category.DoubleSword:
 				weaponType.imageName = "doubleSwordIcon";
 				break;
-			case Weapon.Category.LargeSword:
+			case Master.Weapon.Category.LargeSword:
 				weaponType.imageName = "largeSwordIcon";
 				break;
-			case Weapon.Category.Knuckle:
+			case Master.Weapon.Category.Knuckle:
 				weaponType.imageName = "knuckleIcon";
 				break;
-			case Weapon.Category.Hammer:
+			case Master.Weapon.Category.Hammer:
 				weaponType.imageName = "hammerIcon";
 				break;
 			}

@@ -23,7 +23,7 @@ namespace Jalsato.Service.Noraneco.GameData
                 {
                     // A null id skips the master lookup, leaving master null and keeping the
                     // quantity passed in, and the next property then throws.
-                    this.master = Ticket.Get(id);
+                    this.master = Master.Ticket.Get(id);
                     if (this.master == null)
                     {
                         throw new NoranecoException("TIcket Data is Not Found, id = " + id, false);
@@ -35,7 +35,7 @@ namespace Jalsato.Service.Noraneco.GameData
                 }
             }
 
-            public Ticket.Element master { get; private set;}
+            public Master.Ticket.Element master { get; private set;}
 
             public int quantity { get; private set; }
 
@@ -112,7 +112,7 @@ namespace Jalsato.Service.Noraneco.GameData
 
                 if (this.master.category == Master.LoginBonus.Category.Weapon)
                 {
-                    this.weapon = Weapon.Get(this.master.rewardId);
+                    this.weapon = Master.Weapon.Get(this.master.rewardId);
                     name = MasterText.Localize(this.weapon.name);
                 }
             }
@@ -151,7 +151,7 @@ namespace Jalsato.Service.Noraneco.GameData
             /// <summary>
             /// 報酬が装備品の場合のマスタデータ
             /// </summary>
-            public Weapon.Element weapon { get; private set; }
+            public Master.Weapon.Element weapon { get; private set; }
 
             /// <summary>
             /// 報酬が初心者ボーナスの場合に返すBoolean値

@@ -22,7 +22,7 @@ namespace Jalsato.Service.Noraneco.GameData
                 PlayerInfo  info    = new PlayerInfo();
                 
                 switch (response.error) {
-                case ServerAPI.Error.Ok:
+                case ServerAPI.Error.NONE:
                     // A success response with no player still reports Unknown, together with an
                     // empty PlayerInfo.
                     if (response.player != null) {
@@ -71,7 +71,7 @@ namespace Jalsato.Service.Noraneco.GameData
                 ErrorCode   code    = ErrorCode.Unknown;
                 
                 switch (response.error) {
-                case ServerAPI.Error.Ok:
+                case ServerAPI.Error.NONE:
                     count = response.count;
                     code = ErrorCode.Ok;
                     break;
@@ -103,7 +103,7 @@ namespace Jalsato.Service.Noraneco.GameData
                 List<Present>  presents    = new List<Present>(); 
                 ErrorCode           code    = ErrorCode.Unknown;
                 switch (response.error) {
-                case ServerAPI.Error.Ok:
+                case ServerAPI.Error.NONE:
                     // A null present list still reports Ok, with an empty list and a count of 0.
                     if (response.presents != null) {
                         // The count is the server's total, not the size of this page, so it can be
@@ -150,7 +150,7 @@ namespace Jalsato.Service.Noraneco.GameData
                 List<Present> received = new List<Present>();
 
                 switch (response.error) {
-                case ServerAPI.Error.Ok:
+                case ServerAPI.Error.NONE:
 
                     if (response.message != null) {
                         Debug.LogWarning("Some of presents were not received: {0}", response.message);
@@ -258,7 +258,7 @@ namespace Jalsato.Service.Noraneco.GameData
                 List<Present>       list    = new List<Present>();
                 ErrorCode           code    = ErrorCode.Unknown;
                 switch (response.error) {
-                case ServerAPI.Error.Ok:
+                case ServerAPI.Error.NONE:
                     if (response.history != null) {
                         count = response.count;
                         for (int i=0; i < response.history.Count; i++) {
@@ -293,7 +293,7 @@ namespace Jalsato.Service.Noraneco.GameData
                 ErrorCode                   code    = ErrorCode.Unknown;
                 ProviderMessageCount        count   = new ProviderMessageCount();
                 switch (response.error) {
-                case ServerAPI.Error.Ok:
+                case ServerAPI.Error.NONE:
                     code = ErrorCode.Ok;
                     count.SetCount(response.count);
                     count.SetUnread(response.unread);
@@ -316,7 +316,7 @@ namespace Jalsato.Service.Noraneco.GameData
                 ErrorCode           code      = ErrorCode.Unknown;
                 List<ProviderMessage> messages = new List<ProviderMessage>();
                 switch (response.error) {
-                case ServerAPI.Error.Ok:
+                case ServerAPI.Error.NONE:
                     code = ErrorCode.Ok;
                     if (response.messages != null) {
                         for (int i=0; i < response.messages.Count; i++) {

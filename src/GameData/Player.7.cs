@@ -2,7 +2,6 @@ using System;
 
 namespace Jalsato.Service.Noraneco.GameData
 {
-	[Serializable]
 	public partial class Player
 	{
 		/// <summary>

@@ -382,7 +382,7 @@ namespace Jalsato.Service.Noraneco.GameData
                                 {
                                     mergedMissions.Add(mission);
                                 }
-                                foreach (var mission in GameDataManager.Instance.missionList.GetMissions())
+                                foreach (Mission mission in GameDataManager.Instance.missionList.GetMissions())
                                 {
                                     var found = false;
                                     foreach(var serverFeedMission in missions)
@@ -504,7 +504,7 @@ namespace Jalsato.Service.Noraneco.GameData
                             for (int i = 0; i < response.missions.Count; ++i)
                             {
                                 var error = ErrorCode.Unknown;
-                                switch (response.missions[i].error)
+                                switch ((Jalsato.Service.Noraneco.ServerAPI.Error)response.missions[i].error)
                                 {
                                     case Jalsato.Service.Noraneco.ServerAPI.Error.NONE:
                                         completedIds.Add(response.missions[i].masterMissionId);
@@ -598,7 +598,7 @@ namespace Jalsato.Service.Noraneco.GameData
                                 {
                                     mergedMissions.Add(mission);
                                 }
-                                foreach (var mission in GameDataManager.Instance.missionList.GetMissions())
+                                foreach (Mission mission in GameDataManager.Instance.missionList.GetMissions())
                                 {
                                     var found = false;
                                     foreach (var serverFeedMission in missions)

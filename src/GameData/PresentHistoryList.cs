@@ -40,7 +40,7 @@ namespace Jalsato.Service.Noraneco.GameData
 			GameDataManager.Instance.player.GetPresentHistoryList(Player.SortOrder.NewestFirst, 0, 0, delegate(ErrorCode error, IList<Player.Present> list, int count)
 			{
 				this.canRetry = true;
-				if (error == ErrorCode.NoError)
+				if (error == ErrorCode.Ok)
 				{
 					this.ready = true;
 					this.presentHistoryList = list;
@@ -58,7 +58,7 @@ namespace Jalsato.Service.Noraneco.GameData
 
 			foreach (Player.Present receivedPresent in receivedList)
 			{
-				if (receivedPresent.receiveErrorCode == ErrorCode.NoError)
+				if (receivedPresent.receiveErrorCode == ErrorCode.Ok)
 				{
 					receivedPresent.StampReceviedTime (now);
 					this.presentHistoryList.Insert(0, receivedPresent);

@@ -214,12 +214,12 @@ namespace Jalsato.Service.Noraneco.GameData
 		{
 			if (exp < 0)
 			{
-				Jalsato.Debug.LogWarning("Weapon exp should be 0+: id={0}, exp={1}", this.id, exp);
+				Debug.LogWarning("Weapon exp should be 0+: id={0}, exp={1}", this.id, exp);
 				exp = 0;
 			}
 			else if (exp > this.maxExp && this.maxExp > 0)
 			{
-				Jalsato.Debug.LogWarning("Weapon exp exceeding max: id={0}, exp={1}, maxExp={2}, masterWeaponId={3}", this.id, exp, this.maxExp, this.masterWeaponId);
+				Debug.LogWarning("Weapon exp exceeding max: id={0}, exp={1}, maxExp={2}, masterWeaponId={3}", this.id, exp, this.maxExp, this.masterWeaponId);
 				exp = this.maxExp;
 			}
 			

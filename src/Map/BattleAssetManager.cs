@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using Jalsato.Ville;
 using Jalsato.Service.Noraneco.Master;
 using Jalsato.Service.Noraneco.Sound;
+using Jalsato.Service.Obsafen.Map;
 
 namespace Jalsato.Service.Noraneco.Map
 {

@@ -8,6 +8,7 @@ using SearchType = Jalsato.Service.Noraneco.NoranecoPlugin.SearchType;
 using Jalsato.Service.Noraneco.Map;
 using System.Collections.Generic;
 using System;
+using Jalsato.Service.Obsafen.Map;
 
 namespace Jalsato.Service.Noraneco.Map
 {

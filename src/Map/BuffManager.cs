@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using Jalsato.Service.Noraneco.Master;
 using static Jalsato.Service.Noraneco.NoranecoPlugin;
+using Color = UnityEngine.Color;
 
 namespace Jalsato.Service.Noraneco.Map
 {

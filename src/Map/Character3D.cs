@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using Jalsato.Service.Noraneco.Master;
 using Jalsato.Service.Noraneco.Sound;
+using Jalsato.Service.Obsafen.Map;
 
 namespace Jalsato.Service.Noraneco.Map
 {

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using Jalsato.Service.Obsafen.Map;
 
 namespace Jalsato.Service.Noraneco.Map
 {

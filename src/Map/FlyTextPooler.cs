@@ -1,4 +1,5 @@
 using UnityEngine;
+using Jalsato.Service.Obsafen.Map;
 
 namespace Jalsato.Service.Noraneco.Map
 {

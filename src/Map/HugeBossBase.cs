@@ -2,6 +2,7 @@ using System;
 using Jalsato.Service.Noraneco.Master;
 using Jalsato.Service.Noraneco.Sound;
 using static Jalsato.Service.Noraneco.NoranecoPlugin;
+using Color = UnityEngine.Color;
 using UnityEngine;
 
 namespace Jalsato.Service.Noraneco.Map

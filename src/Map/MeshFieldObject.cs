@@ -6,6 +6,7 @@ using static Jalsato.Ville.FTMesh;
 using System.Collections.Generic;
 
 using static Jalsato.Service.Noraneco.NoranecoPlugin;
+using Color = UnityEngine.Color;
 using System;
 
 namespace Jalsato.Service.Noraneco.Map {

@@ -3,6 +3,7 @@ using System;
 using Jalsato.Unity;
 using Jalsato.Unity.Noraneco.Presentation;
 using Jalsato.Unity.Noraneco.Core;
+using Jalsato.Service.Obsafen.Map;
 
 namespace Jalsato.Service.Noraneco.Map
 {

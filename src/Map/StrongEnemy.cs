@@ -2,6 +2,7 @@ using UnityEngine;
 using Jalsato.Service.Noraneco.Master;
 using static Jalsato.Service.Noraneco.Master.Asset;
 using static Jalsato.Service.Noraneco.NoranecoPlugin;
+using Color = UnityEngine.Color;
 
 namespace Jalsato.Service.Noraneco.Map {
     /// <summary>
@@ -818,7 +819,7 @@ namespace Jalsato.Service.Noraneco.Map {
         /// </summary>
         public override void Destroy() {
             // StrongEnemyModelPool に入っているものも削除される！
-            Object.Destroy(strongEnemy);
+            UnityEngine.Object.Destroy(strongEnemy);
 
             if (ui != null) {
                 ui.Destroy();

@@ -143,7 +143,7 @@ namespace Jalsato.Service.Noraneco.Map
 		
 		#region WBEのIDからアセットを取得
 		
-		public static void LoadAsyncWeaponAssets(string modelName, System.Action<Object> loadedRightFunc, System.Action<Object> loadedLeftFunc)
+		public static void LoadAsyncWeaponAssets(string modelName, System.Action<UnityEngine.Object> loadedRightFunc, System.Action<UnityEngine.Object> loadedLeftFunc)
 		{
 			
 			if(IsExistAssetOfBothHands(modelName))
@@ -161,7 +161,7 @@ namespace Jalsato.Service.Noraneco.Map
 			}
 		}
 		
-		private static void LoadAsyncWeaponAsset( string modelName, string baseName, System.Action<Object> loadedFunc)
+		private static void LoadAsyncWeaponAsset( string modelName, string baseName, System.Action<UnityEngine.Object> loadedFunc)
 		{
 			AssetLoader.GetAsset(GetAssetBundlePath(baseName), modelName, (asset)=>
 				{
@@ -431,10 +431,10 @@ namespace Jalsato.Service.Noraneco.Map
 			if (modelRenderer != null)
 			{
 				// リフレクションのマテリアルも生成されているため明示的に削除しないと削除されないことがある
-				Object.Destroy(modelRenderer.material);
+				UnityEngine.Object.Destroy(modelRenderer.material);
 			}
 
-			Object.Destroy(gameObject);
+			UnityEngine.Object.Destroy(gameObject);
 		}
 
 		public static RuntimeAnimatorController GetMotionController(string weaponName, bool isFemale)

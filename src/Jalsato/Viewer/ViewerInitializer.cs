@@ -176,7 +176,7 @@ namespace Jalsato.Viewer
                 Initialized = false;
 
                 /// MetaAll
-                ServerAPI.MetaAll metaAll = new ServerAPI.MetaAll();
+                MetaAll metaAll = new MetaAll();
                 // The CDN address in the MetaAll response is needed by AssetLoader.Init, so
                 // loading cannot begin until the response arrives.
                 CommunicationEngine.GetInstance().AddCommand(metaAll);

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Jalsato.Service.Noraneco.Map;
 
 namespace Jalsato.Service.Obsafen.Map
 {

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using Jalsato.Service.Noraneco.Map;
 
 namespace Jalsato.Service.Obsafen.Map
 {
