@@ -972,7 +972,9 @@ namespace Jalsato.Service.Noraneco
 			{
 				NotYet = 0,
 				NewGet,
-				AlreadyGot
+				AlreadyGot,
+				// Not got: the result screen shows no star or clear icon for it.
+				AlreadyNotGot = NotYet,
 			}
 
 		}

@@ -62,6 +62,15 @@ namespace Jalsato.Service.Noraneco
         Critical,
         SkillNum,
         Tutorial,
+        // The sort menus' names: the same sort as the member each equals.
+        GetOrder = TimeStamp,
+        Lv = Level,
+        HP = Hp,
+        Attribute = Element,
+        // Sorts that have no key of their own here.
+        Aw = 14,
+        Race = 15,
+        SkillGroup = 16,
     }
 
     /// <summary>
@@ -81,6 +90,8 @@ namespace Jalsato.Service.Noraneco
     public enum ItemSortType
     {
         Id,
+        NewUnsorted,
+        CreateTime,
     }
 
     public enum FriendSortType

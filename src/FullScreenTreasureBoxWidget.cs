@@ -13,7 +13,12 @@ namespace Jalsato.Service.Noraneco
     {
         public enum BoxRank {
             Normal,
-            Rare
+            Rare,
+            // Separate values, as the animator states are named after the rank's name.
+            R,
+            NORMAL,
+            Gold,
+            BIG,
         }
 
         public TreasureBox3D treasureBox3D;

@@ -18,6 +18,8 @@ namespace Jalsato.Service.Noraneco
         {
             BlackFade,
             AlphaFade,
+            Cut,
+            Normal,
         }
 
         public class SceneInfo

@@ -24,6 +24,9 @@ namespace Jalsato.Service.Noraneco
 		{
 			Near = 0,
 			Top50,
+			// Opening views: a member's own guild (its neighbourhood), or the whole list (the top).
+			Mine = Near,
+			All = Top50,
 		}
 
 		/// <summary>

@@ -367,6 +367,8 @@ namespace Jalsato.Service.Noraneco
 		        InBattle,
 		        FinishedPlayerWin,
 		        FinishedPlayerLose,
+		        // Before the battle starts.
+		        Initial = NotInitialized,
             }
 
             public readonly int frame;
@@ -664,6 +666,9 @@ namespace Jalsato.Service.Noraneco
 		    DamageTwist = 113,
 		    LargeDamage = 114,
 		    LargeDamageBack = 115,
+
+		    // A motion switch with no animation of its own; a value apart from the plug-in's motions.
+		    MotionChange = 1000,
 	    }
 
         public enum BattleType

@@ -9,6 +9,10 @@ namespace Jalsato.Service.Noraneco {
         New,
         Clear,
         Complete,
+        /// <summary>
+        /// Not known yet; outside the StageState range.
+        /// </summary>
+        Unknown = -1,
     }
     public enum StageState {
         Disabled = 0,

@@ -28,6 +28,14 @@ namespace Jalsato.Service.Noraneco {
 
 	public class StoryUtility {
 
+		/// <summary>
+		/// Story part types (Master.StoryPart.Element.type).
+		/// </summary>
+		public enum Type {
+			Expedition = (int)Master.StoryPart.StoryPartType.Expedition,
+			GuildBattle = (int)Master.StoryPart.StoryPartType.GuildBattle,
+		}
+
 		private static StoryUtility instance;
 
 		Player.Story storyData;

@@ -24,6 +24,15 @@ namespace Jalsato.Service.Noraneco
 			WeaponGacha,
 			Expedition,
 		}
+
+		/// <summary>
+		/// Tips.Element.layout values: the modal window size a tip is shown in.
+		/// </summary>
+		public enum LayoutType
+		{
+			M = 0,
+			L = 1,
+		}
 		
 		#endregion
 		

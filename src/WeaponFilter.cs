@@ -6,6 +6,7 @@ namespace Jalsato.Service.Noraneco
 	/// </summary>
 	public enum WeaponFilter
 	{
+		None = 0,
 		LargeSword = 1,
 		DoubleSword = 2,
 		Hummer = 4,

@@ -16,6 +16,11 @@ namespace Jalsato.Service.Noraneco
 		SkillNum = 7,
 		TimeStamp = 8,
 		Deck = 9,
-		Tutorial = 10
+		Tutorial = 10,
+		// The sort menus' names: the same sort as the member each equals.
+		GetOrder = TimeStamp,
+		Type = Category,
+		// A sort that has no key of its own here.
+		Color = 11,
 	}
 }

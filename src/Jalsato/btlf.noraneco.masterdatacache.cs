@@ -236,7 +236,20 @@ namespace Jalsato
 						FirstSaleWeaponScene			= 15001,
 						FirstShopScene					= 16001,
 						FirstWeaponGachaScene			= 17001,
-						FirstAppearCharacterQuest		= 18001
+						FirstAppearCharacterQuest		= 18001,
+						/// <summary>
+						/// The default type: a tips event made from a tips id selects by that id.
+						/// </summary>
+						Id								= None,
+					}
+
+					/// <summary>
+					/// Element.layout values.
+					/// </summary>
+					public static class Layout
+					{
+						public const int modalM = 0;
+						public const int modalL = 1;
 					}
 				
 					[System.Serializable]

@@ -30,6 +30,7 @@ namespace Jalsato.Service.Noraneco.Map
 			Center,
 			Trigger,
 			Ground,
+			Horizontal,
 		}
 		
 		public string description;

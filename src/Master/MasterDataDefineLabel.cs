@@ -10,15 +10,15 @@ namespace Jalsato.Service.Noraneco.Master
         /// </summary>
         public enum StoryPartType
         {
-            LIMITED = StoryPart.StoryPartType.Event,
-            EASY_EVENT = StoryPart.StoryPartType.MondayEvent,
-            NORMAL_EVENT = StoryPart.StoryPartType.TuesdayEvent,
-            TALENT_EVENT = StoryPart.StoryPartType.WednesdayEvent,
-            HARD_EVENT = StoryPart.StoryPartType.ThursdayEvent,
-            ORCALE_EVENT = StoryPart.StoryPartType.FridayEvent,
-            GOLD_EVENT = StoryPart.StoryPartType.SaturdayEvent,
-            TREASURE_EVENT = StoryPart.StoryPartType.SundayEvent,
-            ENERGY_BENEFIT = StoryPart.StoryPartType.EnergyEvent,
+            LIMITED = (int)StoryPart.StoryPartType.Event,
+            EASY_EVENT = (int)StoryPart.StoryPartType.MondayEvent,
+            NORMAL_EVENT = (int)StoryPart.StoryPartType.TuesdayEvent,
+            TALENT_EVENT = (int)StoryPart.StoryPartType.WednesdayEvent,
+            HARD_EVENT = (int)StoryPart.StoryPartType.ThursdayEvent,
+            ORCALE_EVENT = (int)StoryPart.StoryPartType.FridayEvent,
+            GOLD_EVENT = (int)StoryPart.StoryPartType.SaturdayEvent,
+            TREASURE_EVENT = (int)StoryPart.StoryPartType.SundayEvent,
+            ENERGY_BENEFIT = (int)StoryPart.StoryPartType.EnergyEvent,
         }
     }
 }

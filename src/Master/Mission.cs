@@ -53,6 +53,8 @@ namespace Jalsato.Service.Noraneco.Master
             WeaponUpgrade = 4,
             CharaSelect = 5,
             Guild = 6,
+            // No redirect set.
+            Not_Setting = None,
         }
 
         public enum RewardType {

@@ -27,6 +27,11 @@ namespace Jalsato.Service.Noraneco.Master
             GuildBattle = 12, //ギルドバトル
             Tutorial = 13,
             EnergyEvent = 14,
+            /// <summary>
+            /// Other names that callers use for the same master types.
+            /// </summary>
+            DedicationStory = CharacterQuest,
+            Energy = EnergyEvent,
             Debug = 9999,
         }
 
