@@ -17,6 +17,8 @@ namespace Jalsato.Service.Noraneco
         {
             BlackFade,
             AlphaFade,
+            Cut,
+            Normal,
         }
 
         public class SceneInfo
