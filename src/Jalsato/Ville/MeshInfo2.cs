@@ -1,5 +1,4 @@
 using UnityEngine;
-using LWF.Internal;
 using LWF.UnityRenderer;
 
 namespace Jalsato.Ville

@@ -1,0 +1,14 @@
+// Stand-in for the DynamicBone plug-in's collider component: keeps its shape settings.
+using UnityEngine;
+
+public class DynamicBoneCollider : MonoBehaviour
+{
+    public enum Direction { X, Y, Z }
+    public enum Bound { Outside, Inside }
+
+    public Vector3 m_Center = Vector3.zero;
+    public float m_Radius = 0.5f;
+    public float m_Height;
+    public Direction m_Direction = Direction.Y;
+    public Bound m_Bound = Bound.Outside;
+}
