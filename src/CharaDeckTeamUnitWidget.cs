@@ -147,7 +147,7 @@ namespace Jalsato.Service.Noraneco
 			UICharaDeckCharaDeckUnit[] deckUnits = charaDeckUnits;
 			foreach (UICharaDeckCharaDeckUnit deckUnit in deckUnits)
 			{
-				CommonLordStatusWidget[] characterUnits = deckUnit.GetCharacterUnits();
+				var characterUnits = deckUnit.GetCharacterUnits();
 				foreach (CommonLordStatusWidget widget in characterUnits)
 				{
 					widget.UpdateLockState(lockIcon);
@@ -178,7 +178,7 @@ namespace Jalsato.Service.Noraneco
 			UICharaDeckCharaDeckUnit[] deckUnits = charaDeckUnits;
 			foreach (UICharaDeckCharaDeckUnit deckUnit in deckUnits)
 			{
-				CommonLordStatusWidget[] characterUnits = deckUnit.GetCharacterUnits();
+				var characterUnits = deckUnit.GetCharacterUnits();
 				foreach (CommonLordStatusWidget commonLordStatusWidget in characterUnits)
 				{
 					commonLordStatusWidget.ShowCharacterStatus();
@@ -195,7 +195,7 @@ namespace Jalsato.Service.Noraneco
 			UICharaDeckCharaDeckUnit[] deckUnits = charaDeckUnits;
 			foreach (UICharaDeckCharaDeckUnit deckUnit in deckUnits)
 			{
-				CommonLordStatusWidget[] characterUnits = deckUnit.GetCharacterUnits();
+				var characterUnits = deckUnit.GetCharacterUnits();
 				foreach (CommonLordStatusWidget commonLordStatusWidget in characterUnits)
 				{
 					commonLordStatusWidget.ShowCharacterSkill();

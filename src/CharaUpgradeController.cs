@@ -7,6 +7,7 @@ namespace Jalsato.Service.Noraneco
     using Jalsato.Service.Noraneco.Master;
     using System;
     using System.Collections.Generic;
+    using System.Linq;
     using UnityEngine;
     using UnityEngine.UI;
 

@@ -51,7 +51,7 @@ namespace Jalsato.Service.Noraneco {
 
             // Cleared stages move the chest balloon 60 units left, so a balloon at x = 100 ends up
             // at x = 40.
-            if (symbol.currentState == UIExpeditionMapSymbol.State.Clear) {
+            if (symbol.currentState == UIExpeditionMapSymbol.StageState.Cleared) {
                 var position = symbol.plateItem.chestBalloon.transform.localPosition;
                 position.x -= 60f;
                 symbol.plateItem.chestBalloon.transform.localPosition = position;

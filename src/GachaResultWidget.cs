@@ -39,7 +39,7 @@ namespace Jalsato.Service.Noraneco
             // The template stays hidden; only its copies are shown.
             unit.gameObject.SetActive(false);
             // The mode decides both the count and the list read, so only one list is used.
-            var count = result.gachaMode == Master.Gacha.GachaMode.Character ? result.characterList.Count : result.weaponList.Count;
+            var count = result.gachaMode == GachaMode.Character ? result.characterList.Count : result.weaponList.Count;
 
             for(int i = 0; i < count; i++)
             {
@@ -50,7 +50,7 @@ namespace Jalsato.Service.Noraneco
                 rectTransform.anchoredPosition = itemPositions[i].anchoredPosition;
                 var gachaResultUnit = o.GetComponent<UIGachaResultUnit>();
 
-                if(result.gachaMode == Master.Gacha.GachaMode.Character)
+                if(result.gachaMode == GachaMode.Character)
                 {
                     gachaResultUnit.InitCharacter(result.characterList[i], onCharaDetail);
                 }

@@ -524,7 +524,7 @@ namespace Jalsato.Service.Noraneco
 		/// </summary>
 		/// <param name="ticketData">Ticket data.</param>
 		/// <param name="onClose">On close.</param>
-		public void SetHcBoxReceivedConfirmMode(GameData.LoginBonus.TicketBonusData ticketData, System.Action onClose)
+		public void SetHcBoxReceivedConfirmMode(GameData.LoginBonus.TicketBonusData ticketData, System.Action onClose = null)
 		{
 			headerWidget.close.button.interactable = true;
 			Open (ModalWindowMType.HcBoxReceive, () => {

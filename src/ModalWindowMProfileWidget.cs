@@ -185,7 +185,7 @@ public partial class ModalWindowMProfileWidget : Widget
                     {
                         friendApply.gameObject.SetActive(false);
                         friendMark.gameObject.SetActive(true);
-                        friendLabel.text = UIGuildUtility.GetFriendStatusString((int)FriendStatus.Applying);
+                        friendLabel.text = UIGuildUtility.GetFriendStatusString((int)FriendStatus.Requesting);
                         var window = (ModalWindowSController)UIManager.instance.AddView("modalWindowS", "friendRequest");
                         window.SetMessageOKMode(
                             Noraneco.Master.MasterText.Localize("friend_desc_0003"),

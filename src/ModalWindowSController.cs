@@ -261,7 +261,7 @@ namespace Jalsato.Service.Noraneco
         {
             Open(ModalWindowSType.IconAndText, () =>
                 {
-                    var masterItem = Jalsato.Service.Noraneco.Master.Item.Get(masterItemId);
+                    var masterItem = Jalsato.Service.Noraneco.Master.MasterItem.Get(masterItemId);
                     headerWidget.title.text = MasterText.Localize("modal_title_gacha_overlap");
                     iconAndTextWidget.commonIcon.InitializeItemMode(masterItemId);
                     iconAndTextWidget.itemNameAndNum.text = UIUtility.NewLine(MasterText.Localize(masterItem.name), string.Format("x{0}", quantity));
@@ -378,7 +378,7 @@ namespace Jalsato.Service.Noraneco
         {
             Open(ModalWindowSType.IconAndText, () =>
                 {
-                    var masterStoryRewardSet = Jalsato.Service.Noraneco.Master.StoryRewardSet.Get(masterStoryRewardSetIds[0]);
+                    var masterStoryRewardSet = Jalsato.Service.Noraneco.Master.MasterStoryRewardSet.Get(masterStoryRewardSetIds[0]);
                     headerWidget.title.text = MasterText.Localize("ui_expedition_reward_confirm_title");
                     UIUtility.SetupRewardCommonIcon(
                         iconAndTextWidget.commonIcon,
@@ -404,7 +404,7 @@ namespace Jalsato.Service.Noraneco
         /// mode may have turned it off on the shared header. onOpen runs last, after all wiring is
         /// done.
         /// </summary>
-        public void SetMessageOKMode(string title, string text, string btnText, CommonButtonWidget.CommonButtonType type, Action onDecide, Action onClose = null, Action onOpen = null)
+        public void SetMessageOKMode(string title, string text, string btnText, CommonButtonWidget.CommonButtonType type = CommonButtonWidget.CommonButtonType.Normal, Action onDecide = null, Action onClose = null, Action onOpen = null)
         {
             Open(ModalWindowSType.TextOnly, () =>
                 {
@@ -460,7 +460,7 @@ namespace Jalsato.Service.Noraneco
         /// Convenience overload using the standard OK/No labels and button types. Both "no" and the
         /// header close button lead to onNo.
         /// </summary>
-        public void SetMessageYesNoMode(string title, string text, string subText, Action onYes, Action onNo)
+        public void SetMessageYesNoMode(string title, string text, string subText, Action onYes, Action onNo = null)
         {
             SetMessageYesNoMode(title, text, subText,
                 Jalsato.Service.Noraneco.Master.MasterText.Localize("button_label_0001"),
@@ -595,7 +595,7 @@ namespace Jalsato.Service.Noraneco
         /// </summary>
         public void SetBuyItemConfirmMode(Jalsato.Service.Noraneco.Master.Item.Element masterItem, Action onDecide, Action onCancel)
         {
-            var masterBoostItem = Jalsato.Service.Noraneco.Master.BoostItem.Get(masterItem.id);
+            var masterBoostItem = Jalsato.Service.Noraneco.Master.MasterBoostItem.Get(masterItem.id);
             var description = string.Format(MasterText.Localize("item_shop_desc_0003"), MasterText.Localize("hc_name"), masterBoostItem.buyHc, MasterText.Localize(masterItem.name));
             headerWidget.title.text = MasterText.Localize("modal_title_item_buy");
             Open(ModalWindowSType.HcUsecConfirm, () =>
@@ -1024,7 +1024,7 @@ namespace Jalsato.Service.Noraneco
         /// </summary>
         public void SetMissionRewardMode(string title, Jalsato.Service.Noraneco.GameData.Mission mission, Action onDecide)
         {
-            var master = Jalsato.Service.Noraneco.Master.Mission.Get(mission.masterMissionId);
+            var master = Jalsato.Service.Noraneco.Master.MasterMission.Get(mission.masterMissionId);
             Open(ModalWindowSType.IconAndText, () =>
                 {
                     headerWidget.title.text = MasterText.Localize("modal_title_mission_completed");

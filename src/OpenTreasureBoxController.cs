@@ -54,7 +54,7 @@ namespace Jalsato.Service.Noraneco {
 		/// The 3D box and its effect are set up and handed to the widget before the widget's own
 		/// Init, which receives the entry and exit callbacks.
 		/// </summary>
-		public void Init (FullScreenTreasureBoxWidget.BoxRank rare, System.Action onEntry, System.Action onExit)
+		public void Init (FullScreenTreasureBoxWidget.BoxRank rare, System.Action onEntry, System.Action onExit = null)
 		{
 			canvas.sortingOrder = 9002;
 

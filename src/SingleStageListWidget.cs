@@ -121,7 +121,7 @@ public class SingleStageListWidget : Widget {
 		var list = new List<Episode>();
 		foreach (var episode in chapter.episodes)
 		{
-			if (episode.currentState != Episode.State.Locked)
+			if (episode.currentState != StoryNodeState.Disable)
 			{
 				list.Add(episode);
 			}

@@ -50,7 +50,7 @@ namespace Jalsato.Service.Noraneco
 				node2.removeButton.image.enabled = true;
 				node2.removeButton.enabled = true;
 				node2.removeButtonLabel.enabled = true;
-				node2.icon.SetVisible(visible: false);
+				node2.icon.SetVisible(false);
 				return;
 			}
 			ICharacter character = data.character;
@@ -58,7 +58,7 @@ namespace Jalsato.Service.Noraneco
 			node2.removeButton.image.enabled = false;
 			node2.removeButton.enabled = false;
 			node2.removeButtonLabel.enabled = false;
-			icon.SetVisible(visible: true);
+			icon.SetVisible(true);
 			icon.Enable();
 			icon.EnableTap();
 			icon.InitializeCharacterMode(character);

@@ -60,7 +60,7 @@ namespace Jalsato.Service.Noraneco
 	        Noraneco.Master.StoryEpisode.Element masterEpisode =	chapter.episodes[0].masterStoryEpisode;
 	        if (masterEpisode.masterStoryRewardId > 0)
 	        {
-	            Noraneco.Master.StoryReward.Element masterStoryReward = Noraneco.Master.StoryReward.Pool.Get (masterEpisode.masterStoryRewardId);
+	            Noraneco.Master.StoryReward.Element masterStoryReward = Noraneco.Master.MasterStoryReward.Get (masterEpisode.masterStoryRewardId);
 
 	            if(masterStoryReward != null)
 	            {

@@ -20,7 +20,7 @@ namespace Jalsato.Service.Noraneco
 		/// bundle. The loading image is shown while it loads.
 		/// </summary>
 		public void Init(int now, int closeAt, GachaIndexController.GachaInfo info){
-			var masterGacha = Master.Gacha.Pool.Get (info.masterGachaId);
+			var masterGacha = Master.MasterGacha.Get (info.masterGachaId);
 			string assetBundleId = UIUtility.GetGachaAssetBundlePath(masterGacha.assetName) ;
 			string imageName = string.Format("news_banner_{0}", masterGacha.assetName);
 

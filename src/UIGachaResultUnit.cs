@@ -51,7 +51,7 @@ namespace Jalsato.Service.Noraneco
                 // The item depends only on the character's rarity, not on which character was
                 // drawn.
                 int masterItemId = Noraneco.Master.MasterExchange.GetLimitBreakMasterItemIdByCharacterRarity(result.masterObject.rarity);
-                Noraneco.Master.Item.Element masterItem = Noraneco.Master.Item.Pool.Get(masterItemId);
+                Noraneco.Master.Item.Element masterItem = Noraneco.Master.MasterItem.Get(masterItemId);
                 iconSub.InitializeItemMode(masterItemId);
                 itemName.text = Noraneco.Master.MasterText.Localize(masterItem.name);
             }

@@ -252,7 +252,7 @@ namespace Jalsato.Service.Noraneco
                 }
 
                 // 武器ステータス
-                var wMaster = Noraneco.Master.Weapon.Pool.Get(helper.character.weapon.masterWeaponId);
+                var wMaster = Noraneco.Master.MasterWeapon.Get(helper.character.weapon.masterWeaponId);
                 int wAttack = (int) Utils.CalculateLevelParameter(helper.character.weapon.level, wMaster.maxLevel, wMaster.attackMin, wMaster.attackMax, wMaster.attackExponent);
                 int wDefense = (int) Utils.CalculateLevelParameter(helper.character.weapon.level, wMaster.maxLevel, wMaster.defenseMin, wMaster.defenseMax, wMaster.defenseExponent);
                 int wCritical = (int) Utils.CalculateLevelParameter(helper.character.weapon.level, wMaster.maxLevel, wMaster.criticalMin, wMaster.criticalMax, wMaster.criticalExponent);

@@ -168,7 +168,7 @@ namespace Jalsato.Service.Noraneco
 			InitializeList(src, nodes, sortType, sortOrder, isResetNormalizedPosition);
 		}
 
-		public void InitializeWithInstantiate(TData[] src, TNode node, TSort sortType, SortOrder sortOrder, Action<TData> onSelect, Action<TData, TNode> onUpdate = null, Action<TData> onPress = null, bool isResetNormalizedPosition = true)
+		public void InitializeWithInstantiate(TData[] src, TNode node, TSort sortType, SortOrder sortOrder, Action<TData> onSelect = null, Action<TData, TNode> onUpdate = null, Action<TData> onPress = null, bool isResetNormalizedPosition = true)
 		{
 			this.onSelect = onSelect;
 			this.onUpdate = onUpdate;

@@ -188,7 +188,7 @@ namespace Jalsato.Service.Noraneco
 			//前提：Home画面表示前のぞけば、ガチャから戻ってきたときと同じでよい
 			if (CameraFade.IsFadeOut() == false)
 			{
-				CameraFade.FadeToBlack();
+				CameraFade.FadeToBlack(0f, 0f);
 			}
 
 			var commonFrame = UIManager.instance.GetView("commonFrame") as CommonFrameController;
@@ -211,7 +211,7 @@ namespace Jalsato.Service.Noraneco
 			// The short wait lets the home layout settle before fading back in.
 			yield return new WaitForSeconds(0.4f);
 
-			CameraFade.FadeFromBlack(0.2f);
+			CameraFade.FadeFromBlack(0.2f, 0f);
 		}
 	}
 }

@@ -559,10 +559,10 @@ namespace Jalsato.Service.Noraneco
 			{
 				GameObject weaponRotate = this.weaponRotate;
 				GameObject weaponModel = modelList[i];
-				weaponModel.transform.localPosition = UIWeapon.GetDefaultWeaponPosition( masterWeapon.category, ( i == 0 ) );
-				weaponModel.transform.localRotation = UIWeapon.GetDefaultWeaponRotation( masterWeapon.category );
-				weaponRotate.transform.localScale = UIWeapon.GetDefaultRootScale( masterWeapon.category );
-				weaponRotate.transform.localPosition = UIWeapon.GetDefaultRootPosition( masterWeapon.category );
+				weaponModel.transform.localPosition = UIWeapon.GetDefaultWeaponPosition( (Master.Weapon.Category)masterWeapon.category, ( i == 0 ) );
+				weaponModel.transform.localRotation = UIWeapon.GetDefaultWeaponRotation( (Master.Weapon.Category)masterWeapon.category );
+				weaponRotate.transform.localScale = UIWeapon.GetDefaultRootScale( (Master.Weapon.Category)masterWeapon.category );
+				weaponRotate.transform.localPosition = UIWeapon.GetDefaultRootPosition( (Master.Weapon.Category)masterWeapon.category );
 				MeshRenderer meshRenderer = weaponModel.GetComponentInChildren<MeshRenderer>();
 				weaponMeshList.Add( meshRenderer );
 			}
@@ -872,7 +872,7 @@ namespace Jalsato.Service.Noraneco
 				frame.icon.button.onPressAction = () =>
 				{
 					ModalWindowSController openView = UIManager.instance.AddView( "modalWindowS" ) as ModalWindowSController;
-					Jalsato.Service.Noraneco.Master.Item.Element item = Jalsato.Service.Noraneco.Master.Item.Get( material.Key );
+					Jalsato.Service.Noraneco.Master.Item.Element item = Jalsato.Service.Noraneco.Master.MasterItem.Get( material.Key );
 					openView.SetItemDetailMode( item, material.Value, false, () => { } );
 				};
 

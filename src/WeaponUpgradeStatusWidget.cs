@@ -336,7 +336,7 @@ namespace Jalsato.Service.Noraneco
 		/// Resets the shown values to the base, starts both tweens after the delay, and starts the
 		/// sounds after the same delay. onFinish fires only from the normal-exp chain.
 		/// </summary>
-		public void StartExpGuageAnimation(Action onLevelUp, Action onFinish, float delay)
+		public void StartExpGuageAnimation(Action onLevelUp, Action onFinish, float delay = 0)
 		{
 			this.currentExp = baseExp;
 			this.currentSkillExp = baseSkillExp;

@@ -78,6 +78,13 @@ public class LTDescr
         if (loopCount == 0) loopCount = -1;
         return this;
     }
+    /// <summary>Ping-pong for this many legs (-1: for ever).</summary>
+    public LTDescr setLoopPingPong(int loops)
+    {
+        loopType = LeanTweenType.pingPong;
+        loopCount = loops == 0 ? 1 : loops;
+        return this;
+    }
 
     internal void FireFloat(float value)
     {

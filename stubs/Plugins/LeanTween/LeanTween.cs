@@ -50,6 +50,12 @@ public class LeanTween : MonoBehaviour
     {
         return value(gameObject, from, to, time).setOnUpdate(callOnUpdate);
     }
+    /// <summary>A float tween with no owner object (also serves as a timer).</summary>
+    public static LTDescr value(float from, float to, float time) { return value(null, from, to, time); }
+    public static LTDescr value(GameObject gameObject, Action<Vector2> callOnUpdate, Vector2 from, Vector2 to, float time)
+    {
+        return value(gameObject, (Vector3)from, (Vector3)to, time).setOnUpdateVector2(callOnUpdate);
+    }
     public static LTDescr value(GameObject gameObject, Color from, Color to, float time)
     {
         var d = Add(gameObject, time);
