@@ -84,7 +84,7 @@ namespace Jalsato.Service.Noraneco
             int stageId = 0;
 
             // Takes the first episode that enumeration returns; if there are none the id stays 0.
-            foreach (var item in Master.MasterStoryEpisode.GetAll())
+            foreach (var item in Master.StoryEpisode.GetAll())
             {
                 stageId = item.Value.id;
                 break;

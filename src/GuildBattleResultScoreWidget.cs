@@ -344,13 +344,13 @@ namespace Jalsato.Service.Noraneco
 			// the "other" count.
 			foreach (KillObject killObject in killObjects)
 			{
-				Jalsato.Service.Noraneco.Master.Object.Element element = Jalsato.Service.Noraneco.Master.MasterObject.Get(killObject.masterObjectId);
+				Jalsato.Service.Noraneco.Master.Object.Element element = Jalsato.Service.Noraneco.Master.Object.Get(killObject.masterObjectId);
 				if (element == null)
 				{
 					continue;
 				}
-				Jalsato.Service.Noraneco.Master.Weapon.Element element2 = Jalsato.Service.Noraneco.Master.MasterWeapon.Get(element.masterWeaponId);
-				Jalsato.Service.Noraneco.Master.Asset.Element element3 = Jalsato.Service.Noraneco.Master.MasterAsset.Get(element.masterAssetId);
+				Jalsato.Service.Noraneco.Master.Weapon.Element element2 = Jalsato.Service.Noraneco.Master.Weapon.Get(element.masterWeaponId);
+				Jalsato.Service.Noraneco.Master.Asset.Element element3 = Jalsato.Service.Noraneco.Master.Asset.Get(element.masterAssetId);
 				if (element3 != null && element2 != null)
 				{
 					if (num < list.Count && !element3.IsGimmick())
