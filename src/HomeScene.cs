@@ -239,7 +239,7 @@ namespace Jalsato.Service.Noraneco {
             // list to be complete.
             while(!hcBoxReady) { yield return null; }
             while(!ticketReady) { yield return null; }
-            Ticket ticket170 = GameDataManager.Instance.player.GetTicket("ticket170");
+            GameData.Ticket ticket170 = GameDataManager.Instance.player.GetTicket("ticket170");
             homeController.header.ShowHcBoxSale(showHcBox, ticket170);
 
             while(!gachaInfoReady) { yield return null; }

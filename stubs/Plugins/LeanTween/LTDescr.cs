@@ -78,6 +78,13 @@ public class LTDescr
         if (loopCount == 0) loopCount = -1;
         return this;
     }
+    /// <summary>Goes there and back loops times (-1: for ever).</summary>
+    public LTDescr setLoopPingPong(int loops)
+    {
+        loopType = LeanTweenType.pingPong;
+        loopCount = loops == -1 ? -1 : loops * 2;
+        return this;
+    }
 
     internal void FireFloat(float value)
     {

@@ -40,6 +40,7 @@ public class LeanTween : MonoBehaviour
     }
 
     // ---- values ----
+    public static LTDescr value(float from, float to, float time) { return value(null, from, to, time); }
     public static LTDescr value(GameObject gameObject, float from, float to, float time)
     {
         var d = Add(gameObject, time);
@@ -71,6 +72,11 @@ public class LeanTween : MonoBehaviour
             d.FireFloat(r);
         };
         return d;
+    }
+
+    public static LTDescr value(GameObject gameObject, Action<Vector2> callOnUpdate, Vector2 from, Vector2 to, float time)
+    {
+        return value(gameObject, (Vector3)from, (Vector3)to, time).setOnUpdateVector2(callOnUpdate);
     }
 
     static LTDescr Tween(GameObject owner, float time, Func<Vector3> get, Action<Vector3> set, Func<Vector3, Vector3> target)
