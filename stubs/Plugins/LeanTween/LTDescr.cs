@@ -78,11 +78,11 @@ public class LTDescr
         if (loopCount == 0) loopCount = -1;
         return this;
     }
-    /// <summary>Ping-pong for this many legs (-1: for ever).</summary>
+    /// <summary>Goes there and back loops times (-1: for ever).</summary>
     public LTDescr setLoopPingPong(int loops)
     {
         loopType = LeanTweenType.pingPong;
-        loopCount = loops == 0 ? 1 : loops;
+        loopCount = loops == -1 ? -1 : loops * 2;
         return this;
     }
 
