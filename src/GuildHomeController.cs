@@ -147,7 +147,8 @@ namespace Jalsato.Service.Noraneco
                 modalController.SetMessageOKMode(
                     MasterText.Localize("guild_desc_0044"),	//"対戦できるプレイヤーはいません。"
                     MasterText.Localize("guild_desc_0045"),	//"新しいメンバーの申請があるまでお待ちください。"
-                    MasterText.Localize("button_label_0001")//"OK"
+                    MasterText.Localize("button_label_0001"),//"OK"
+                    CommonButtonWidget.CommonButtonType.Normal
                 );
                 return;
             }
