@@ -1,0 +1,96 @@
+using System.Collections.Generic;
+using System.Linq;
+using Jalsato.Service.Common;
+using Jalsato.Service.Noraneco;
+using Jalsato.Service.Noraneco.GameData;
+using UnityEngine;
+using Xunit;
+using MasterWeaponTable = Jalsato.Service.Noraneco.Master.Weapon;
+
+namespace Tests
+{
+    /// <summary>The sort rules behind the list screens, through the weapon icon list that the weapon screens show.</summary>
+    public class UiListSortTests : EngineTest
+    {
+        // Three weapons: (id, rarity, category, level, createdAt).
+        static readonly int[][] Rows = { new[] { 1, 3, 2, 5, 300 }, new[] { 2, 5, 1, 1, 100 }, new[] { 3, 3, 1, 9, 200 } };
+
+        static IWeapon[] Weapons()
+        {
+            var table = ScriptableObject.CreateInstance<MasterWeaponTable>();
+            foreach (var r in Rows)
+                table.list.Add(new MasterWeaponTable.Element { id = 100 + r[0], rarity = r[1], category = r[2], maxLevel = 10 });
+            new Jalsato.Service.Noraneco.Master.MasterWeapon().SetData(table);
+            return Rows.Select(r =>
+            {
+                var w = new Weapon();
+                w.SetId(r[0]);
+                w.SetMasterWeaponId(100 + r[0]);
+                w.SetLevel(r[3]);
+                w.SetCreatedAt(r[4]);
+                return (IWeapon)w;
+            }).ToArray();
+        }
+
+        /// <summary>Builds the list on a 1x3 pool and returns the weapon ids in the order the list shows them.</summary>
+        static int[] Shown(WeaponSortType sort, SortOrder order)
+        {
+            var go = new GameObject("list", typeof(RectTransform));
+            var list = go.AddComponent<UIWeaponIconList>();
+            list.scrollView = new GameObject("scroll", typeof(RectTransform)).AddComponent<UIScrollView>();
+            // The content sits at the top of the view, as the list prefabs have it.
+            list.listContainer = new GameObject("content", typeof(RectTransform)).GetComponent<RectTransform>();
+            list.listContainer.SetParent(list.scrollView.transform, false);
+            list.listContainer.anchorMin = list.listContainer.anchorMax = list.listContainer.pivot = new Vector2(0.5f, 1f);
+            list.scrollView.content = list.listContainer;
+            list.padding = new RectOffset();
+            list.cellSize = new Vector2(100, 100);
+            var nodes = new UIWeaponIconListNode[3, 1];
+            for (int i = 0; i < 3; i++) nodes[i, 0] = new GameObject("node" + i, typeof(RectTransform)).AddComponent<UIWeaponIconListNode>();
+            var shown = new List<int>();
+            list.Initialize(Weapons(), nodes, sort, order, null, (w, node) => shown.Add(w.id));
+            return shown.ToArray();
+        }
+
+        [Fact]
+        public void WeaponListSortsByTheChosenKeyInEitherOrder()
+        {
+            Assert.Equal(new[] { 2, 1, 3 }, Shown(WeaponSortType.Level, SortOrder.Ascending));
+            Assert.Equal(new[] { 3, 1, 2 }, Shown(WeaponSortType.Level, SortOrder.Descending));
+            // The menu's "get order" is the time each weapon was obtained.
+            Assert.Equal(new[] { 2, 3, 1 }, Shown(WeaponSortType.GetOrder, SortOrder.Ascending));
+        }
+
+        [Fact]
+        public void WeaponListBreaksTiesOnTheOtherKeysHighFirst()
+        {
+            // Weapons 1 and 3 share rarity 3; the next key in enum order (level) puts 3 (level 9) before 1 (level 5).
+            Assert.Equal(new[] { 3, 1, 2 }, Shown(WeaponSortType.Rarity, SortOrder.Ascending));
+        }
+    }
+
+    /// <summary>The UIUtility rules that screens show.</summary>
+    public class UiUtilityTests : EngineTest
+    {
+        [Fact]
+        public void CustomUrlKeepsEachNineDigitFriendIdOnce()
+        {
+            UIUtility.ParseCustomURL("app://open?fr=123456789&fr=12345&x=1");
+            UIUtility.ParseCustomURL("app://open?fr=987654321&fr=123456789");
+            Assert.Equal(new List<int> { 123456789, 987654321 }, UIPlayerPrefs.GetIntListFromCSV(UIPlayerPrefs.PREFS_REQUEST_FRIEND_EXTERNAL_LIST));
+        }
+
+        [Fact]
+        public void TimeAndNumberFormatsShownOnScreens()
+        {
+            Assert.Equal("01:02:05", UIUtility.GetTimeSimpleFullString(3725));
+            Assert.Equal("01:05", UIUtility.GetTimeSimpleString(65));
+            Assert.Equal("1:02:05", UIUtility.GetTimeSimpleString(3725));
+            Assert.Equal("25:01:01", UIUtility.GetLongTimeSimpleString(90061));
+            Assert.Equal("+5", UIUtility.GetStringWithOperator(5));
+            Assert.Equal("-3", UIUtility.GetStringWithOperator(-3));
+            Assert.Equal("5/3", UIUtility.GetQuantityFormatString(5, 3));
+            Assert.Equal(UIUtility.AddColorTag("3", UIUtility.NegativeColor) + "/5", UIUtility.GetQuantityFormatString(3, 5));
+        }
+    }
+}
