@@ -1162,12 +1162,12 @@ namespace Jalsato.Service.Noraneco
             Instance.LoadAssetsInternal<T>(assetBundleNames, type, isScene, cachingSpan);
         }
 
-        public static void LoadAsset(string assetBundleName, string assetName, AssetType type = AssetType.None, int cachingSpan = 0)
+        public static void LoadAsset(string assetBundleName, string assetName = null, AssetType type = AssetType.None, int cachingSpan = 0)
         {
             LoadAsset<Object>(assetBundleName, assetName, type, cachingSpan);
         }
 
-        public static void LoadAsset<T>(string assetBundleName, string assetName, AssetType type = AssetType.None, int cachingSpan = 0) where T : Object
+        public static void LoadAsset<T>(string assetBundleName, string assetName = null, AssetType type = AssetType.None, int cachingSpan = 0) where T : Object
         {
             Instance.LoadAssetInternal<T>(assetBundleName, assetName, null, type, cachingSpan);
         }
@@ -1481,7 +1481,7 @@ namespace Jalsato.Service.Noraneco
         /// unless they also carry Always. &amp;&amp; binds tighter than ||. A request with
         /// cachingSpan above zero loses one span and stays.
         /// </summary>
-        public static void Clear(AssetType type)
+        public static void Clear(AssetType type = AssetType.None)
         {
             var removeKeys = new List<string>();
             foreach (var loadRequest in Instance.assetRequests)
