@@ -4,18 +4,28 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Audio;
-using Jalsato.Service.Obsafen.Sound;
+using Jalsato.Service.Noraneco.Sound;
 
 /// <summary>
 /// Audio engine to control in-game sounds.
 /// To play a sound, specify its unique name:
-///    ObsafenSoundEngine.GetInstance().Play("sound-name");
+///    NoranecoSoundEngine.GetInstance().Play("sound-name");
 /// </summary>
-public class ObsafenSoundEngine : MonoBehaviour
+public class NoranecoSoundEngine : MonoBehaviour
 {
     private const string GAME_OBJECT_NAME = "SoundEngine";		// Name of the GameObject which is anchor of SoundEngine
 
     public const string PATH_AUDIO_MIXER = "Sounds/ObsafenAudioMixer";
+
+    /// <summary>Sound names grouped by cue sheet</summary>
+    public static class CueSheet
+    {
+        public static class SE
+        {
+            public const string se_common_test_get_item_n = SoundUtility.SE_GET_ITEM;
+            public const string se_common_test_get_item_r = SoundUtility.SE_GET_RARE_ITEM;
+        }
+    }
 
     /// <summary>
     /// Initialized or not
@@ -64,8 +74,8 @@ public class ObsafenSoundEngine : MonoBehaviour
     /// </summary>
     private const float DEFAULT_FADEOUT_DURATION_OTHER = 0.5f;
 
-    /// <summary>ObsafenSoundEngine Singleton instance</summary>
-    private static ObsafenSoundEngine sSoundEngine = null;
+    /// <summary>NoranecoSoundEngine Singleton instance</summary>
+    private static NoranecoSoundEngine sSoundEngine = null;
 
     /// <summary>Name of the volume modifier</summary>
     public const string VOLUME_MASTER = "VolumeMaster";
@@ -153,14 +163,14 @@ public class ObsafenSoundEngine : MonoBehaviour
     /// Get sound Engine instance
     /// </summary>
     /// <returns></returns>
-    public static ObsafenSoundEngine GetInstance()
+    public static NoranecoSoundEngine GetInstance()
     {
         // The first call creates the host object. Its Awake runs inside AddComponent, so the
         // channel pool exists before this returns.
         if (sSoundEngine == null)
         {
             GameObject gameObj = new GameObject(GAME_OBJECT_NAME);
-            sSoundEngine = gameObj.AddComponent<ObsafenSoundEngine>();
+            sSoundEngine = gameObj.AddComponent<NoranecoSoundEngine>();
         }
         return sSoundEngine;
     }
@@ -171,7 +181,7 @@ public class ObsafenSoundEngine : MonoBehaviour
     public void OnApplicationPause(bool pauseStatus)
     {
         this.applicationIsPaused = pauseStatus;
-        if (Jalsato.Service.Obsafen.Settings.SharedInstance().IsSoundOff())
+        if (Jalsato.Service.Noraneco.Settings.SharedInstance().IsSoundOff())
         {
             // Sounds are off so just exit
             return;
@@ -179,7 +189,7 @@ public class ObsafenSoundEngine : MonoBehaviour
     }
 
     /// <summary>
-    /// Init ObsafenSoundEngine.
+    /// Init NoranecoSoundEngine.
     /// </summary>
     public void Init(bool usingMixer)
     {
@@ -428,7 +438,7 @@ public class ObsafenSoundEngine : MonoBehaviour
             return;
         }
 
-        if (Jalsato.Service.Obsafen.Settings.SharedInstance().IsSoundOff())
+        if (Jalsato.Service.Noraneco.Settings.SharedInstance().IsSoundOff())
         {
             // Sounds are off so just exit
             return;
@@ -819,23 +829,23 @@ public class ObsafenSoundEngine : MonoBehaviour
 
         // The name is converted before the checks, so the filters and the parameter lookup see the
         // converted name.
-        if (Jalsato.Service.Obsafen.Settings.SharedInstance().IsSoundOff() || name == null || name == string.Empty)
+        if (Jalsato.Service.Noraneco.Settings.SharedInstance().IsSoundOff() || name == null || name == string.Empty)
         {
             return -1;
         }
 
         // Filtering by asset name runs before the parameter file is loaded. The category switch
         // below repeats the same check for names that fail this pattern.
-        if (!Jalsato.Service.Obsafen.Settings.SharedInstance().AllowedSE() && SoundUtility.IsSEAssetName(name))
+        if (!Jalsato.Service.Noraneco.Settings.SharedInstance().AllowedSE() && SoundUtility.IsSEAssetName(name))
         {
             return -1;
         }
 
-        if (!Jalsato.Service.Obsafen.Settings.SharedInstance().AllowedVoice() && SoundUtility.IsVoiceAssetName(name))
+        if (!Jalsato.Service.Noraneco.Settings.SharedInstance().AllowedVoice() && SoundUtility.IsVoiceAssetName(name))
         {
             return -1;
         }
-        if (!Jalsato.Service.Obsafen.Settings.SharedInstance().AllowedBGM() && (SoundUtility.IsMEAssetName(name) || SoundUtility.IsBGMAssetName(name)))
+        if (!Jalsato.Service.Noraneco.Settings.SharedInstance().AllowedBGM() && (SoundUtility.IsMEAssetName(name) || SoundUtility.IsBGMAssetName(name)))
         {
             return -1;
         }
@@ -852,7 +862,7 @@ public class ObsafenSoundEngine : MonoBehaviour
         switch (param.category)
         {
             case SoundParameter.Category.SE:
-                if (!Jalsato.Service.Obsafen.Settings.SharedInstance().AllowedSE())
+                if (!Jalsato.Service.Noraneco.Settings.SharedInstance().AllowedSE())
                 {
                     return -1;
                 }
@@ -860,19 +870,19 @@ public class ObsafenSoundEngine : MonoBehaviour
             case SoundParameter.Category.Voice:
             case SoundParameter.Category.CharacterHomeVoice:
             case SoundParameter.Category.CharacterBattleVoice:
-                if (!Jalsato.Service.Obsafen.Settings.SharedInstance().AllowedVoice())
+                if (!Jalsato.Service.Noraneco.Settings.SharedInstance().AllowedVoice())
                 {
                     return -1;
                 }
                 break;
             case SoundParameter.Category.ME:
-                if (!Jalsato.Service.Obsafen.Settings.SharedInstance().AllowedBGM())
+                if (!Jalsato.Service.Noraneco.Settings.SharedInstance().AllowedBGM())
                 {
                     return -1;
                 }
                 break;
             case SoundParameter.Category.BGM:
-                if (!Jalsato.Service.Obsafen.Settings.SharedInstance().AllowedBGM())
+                if (!Jalsato.Service.Noraneco.Settings.SharedInstance().AllowedBGM())
                 {
                     return -1;
                 }
