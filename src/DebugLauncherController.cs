@@ -380,7 +380,7 @@ namespace Jalsato.Service.Noraneco
                     "present/list",
                     () =>
                     {
-                        SingletonMonoBehaviour<GameDataManager>.Instance.player.GetHelperList((errorCode, list) =>
+                        GameDataManager.Instance.player.GetHelperList((errorCode, list) =>
                         {
                             foreach (var item in list)
                             {

@@ -383,7 +383,7 @@ namespace Jalsato.Service.Noraneco.GameData
 					bossMaxHp = new List<int>();
 					if (data["bosses"] != null)
 					{
-						JsonData bosses = Utils.GetJsonData(data, "bosses");
+						JsonData bosses = (JsonData)Utils.GetJsonData(data, "bosses");
 						if (bosses != null && bosses.IsArray)
 						{
 							IList bossesList = bosses as IList;

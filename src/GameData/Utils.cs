@@ -37,7 +37,7 @@ namespace Jalsato.Service.Noraneco.GameData
 			return result;
 		}		
 
-		public static string TryGetString(JsonData data, string field)
+		public static string TryGetString(this JsonData data, string field)
 		{
 			var result = GetJsonData (data, field);
 			if (result == null) 
@@ -52,7 +52,7 @@ namespace Jalsato.Service.Noraneco.GameData
 			return result.GetString();
 		}
 
-		public static int TryGetInt(JsonData data, string field)
+		public static int TryGetInt(this JsonData data, string field)
 		{
 			var result = GetJsonData (data, field);
 			if (result == null) 
@@ -67,7 +67,7 @@ namespace Jalsato.Service.Noraneco.GameData
 			return result.GetInt();
 		}
 
-		public static long TryGetLong(JsonData data, string field)
+		public static long TryGetLong(this JsonData data, string field)
 		{
 			var result = GetJsonData (data, field);
 			if (result == null) 
@@ -118,7 +118,7 @@ namespace Jalsato.Service.Noraneco.GameData
 			{
 				return (float)result.GetDouble();
 			}
-			if (result.IsFloat)
+			if (result.IsFloat())
 			{
 				return result.GetFloat();
 			}
@@ -244,6 +244,21 @@ namespace Jalsato.Service.Noraneco.GameData
 			// Rounds half up using the first decimal only; 2.5 gives 3, 2.45 gives 2, and -1.5
 			// gives -1.
 			return fraction + (offsetAfterPoint * 10 < 5 ? 0 : 1);
+		}
+	}
+
+	/// The float members of the LitJson build the code was written for; the LitJson in use keeps
+	/// every decimal number as a double, so no value is a float.
+	internal static class JsonWrapperFloat
+	{
+		public static bool IsFloat(this IJsonWrapper data)
+		{
+			return false;
+		}
+
+		public static float GetFloat(this IJsonWrapper data)
+		{
+			return (float)data.GetDouble();
 		}
 	}
 }

@@ -9,7 +9,7 @@ namespace Jalsato
 		{
 			namespace Master
 			{
-				public class Weapon : Jalsato.Master.MasterBase<Weapon.Element>
+				public class Weapon : Jalsato.Master.MasterBase<Weapon, Weapon.Element, int>
 				{
 					public enum Category
 					{
@@ -218,7 +218,7 @@ namespace Jalsato
 					}
 				}
 
-				public class Tips : Jalsato.Master.MasterBase<Tips.Element>
+				public class Tips : Jalsato.Master.MasterBase<Tips, Tips.Element, int>
 				{
 					public enum Type
 					{

@@ -7,7 +7,7 @@ namespace Jalsato.Service.Noraneco.Master
     /// Master table of assets keyed by id. The Is* helpers all classify a row only by its type
     /// field, so a new Type value is covered by none of them until it is added to a helper.
     /// </summary>
-    public class Asset : MasterBase<Asset.Element>
+    public class Asset : MasterBase<Asset, Asset.Element, int>
     {
         /**
          * Asset.castTypeで使用するタイプ

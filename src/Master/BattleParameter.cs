@@ -6,7 +6,7 @@ namespace Jalsato.Service.Noraneco.Master
     /// <summary>
     /// Battle parameter.
     /// </summary>
-    public class BattleParameter : MasterBase<BattleParameter.Element>
+    public class BattleParameter : MasterBase<BattleParameter, BattleParameter.Element, int>
     {
         /// <summary>
         /// Only a numeric value is stored per id; lookups depend on the id itself.

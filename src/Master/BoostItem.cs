@@ -6,7 +6,7 @@ namespace Jalsato.Service.Noraneco.Master
     /// <summary>
     /// Boost item.
     /// </summary>
-    public class BoostItem : MasterBase<BoostItem.Element>
+    public class BoostItem : MasterBase<BoostItem, BoostItem.Element, int>
     {
         /// <summary>
         /// The id matches the item master id, so a boost row must share its item's id.

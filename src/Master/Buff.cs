@@ -6,7 +6,7 @@ namespace Jalsato.Service.Noraneco.Master
     /// <summary>
     /// バフ/デバフ効果を定義
     /// </summary>
-    public class Buff : MasterBase<Buff.Element>
+    public class Buff : MasterBase<Buff, Buff.Element, int>
     {
         /// <summary>
         /// 上昇効果を担保するifのカラム

@@ -6,7 +6,7 @@ namespace Jalsato.Service.Noraneco.Master
     /// <summary>
     /// Id to display-name table.
     /// </summary>
-    public class CastName : MasterBase<CastName.Element>
+    public class CastName : MasterBase<CastName, CastName.Element, int>
     {
         [Serializable]
         public class Element : IMasterElement<Int32>

@@ -8,7 +8,7 @@ namespace Jalsato.Service.Noraneco.Master
     /// Per-character limits, materials and level caps for awakening, evolving and stat enhancement,
     /// keyed by id.
     /// </summary>
-    public class CharacterEnhancement : MasterBase<CharacterEnhancement.Element>
+    public class CharacterEnhancement : MasterBase<CharacterEnhancement, CharacterEnhancement.Element, int>
     {
         [Serializable]
         public class Element : IMasterElement<Int32>

@@ -6,7 +6,7 @@ namespace Jalsato.Service.Noraneco.Master
     /// <summary>
     /// The buffTarget field is stored as an int whose values match the BuffTarget enum.
     /// </summary>
-    public class CharacterSpecialAttack : MasterBase<CharacterSpecialAttack.Element>
+    public class CharacterSpecialAttack : MasterBase<CharacterSpecialAttack, CharacterSpecialAttack.Element, int>
     {
         /// <summary>
         /// バフをかける相手

@@ -6,7 +6,7 @@ namespace Jalsato.Service.Noraneco.Master
     /// <summary>
     /// The enum values are stored in master data and must stay stable.
     /// </summary>
-    public class Gacha : MasterBase<Gacha.Element>
+    public class Gacha : MasterBase<Gacha, Gacha.Element, int>
     {
         /// <summary>
         /// ガシャタイプ。

@@ -6,7 +6,7 @@ namespace Jalsato.Service.Noraneco.Master
     /// <summary>
     /// The enum values are stored codes. MultipleGacha is 11, not 10.
     /// </summary>
-    public class GachaSpec : MasterBase<GachaSpec.Element>
+    public class GachaSpec : MasterBase<GachaSpec, GachaSpec.Element, int>
     {
         // ガシャ１回もしくは10回
         // ガシャの申し出の単発１回もしくは引き直し1回

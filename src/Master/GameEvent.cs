@@ -6,7 +6,7 @@ namespace Jalsato.Service.Noraneco.Master
     /// <summary>
     /// Text and the maximum number of additions for each event id.
     /// </summary>
-    public class GameEvent : MasterBase<GameEvent.Element>
+    public class GameEvent : MasterBase<GameEvent, GameEvent.Element, int>
     {
         [Serializable]
         public class Element : IMasterElement<Int32>

@@ -7,7 +7,7 @@ namespace Jalsato.Service.Noraneco.Master
     /// Category values are stored codes. 5 is unused here, while GuildShopItem uses it for
     /// Character.
     /// </summary>
-    public class GuildBattleReward : MasterBase<GuildBattleReward.Element>
+    public class GuildBattleReward : MasterBase<GuildBattleReward, GuildBattleReward.Element, int>
     {
         public enum Category
         {

@@ -6,7 +6,7 @@ namespace Jalsato.Service.Noraneco.Master
     /// <summary>
     /// Only term boundaries are held, as unparsed strings.
     /// </summary>
-    public class GuildBattleTerm : MasterBase<GuildBattleTerm.Element>
+    public class GuildBattleTerm : MasterBase<GuildBattleTerm, GuildBattleTerm.Element, int>
     {
         [Serializable]
         public class Element : IMasterElement<Int32>

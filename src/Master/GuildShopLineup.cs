@@ -7,7 +7,7 @@ namespace Jalsato.Service.Noraneco.Master
     /// <summary>
     /// ギルドショップの遷移元対応テーブル.
     /// </summary>
-    public class GuildShopLineup : MasterBase<GuildShopLineup.Element>
+    public class GuildShopLineup : MasterBase<GuildShopLineup, GuildShopLineup.Element, int>
     {
         /// <summary>
         /// One weighted lineup of up to eight shop items within a shop term.

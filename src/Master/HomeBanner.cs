@@ -6,7 +6,7 @@ namespace Jalsato.Service.Noraneco.Master
     /// <summary>
     /// Master table of home screen banners; openAt and closeAt are kept as strings.
     /// </summary>
-    public class HomeBanner : Jalsato.Master.MasterBase<HomeBanner.Element>
+    public class HomeBanner : Jalsato.Master.MasterBase<HomeBanner, HomeBanner.Element, int>
     {
         [System.Serializable]
         public class Element : Jalsato.Master.IMasterElement<int>

@@ -6,7 +6,7 @@ namespace Jalsato.Service.Noraneco.Master
     /// <summary>
     /// Master table of items, keyed by id.
     /// </summary>
-    public class Item : Jalsato.Master.MasterBase<Item.Element>
+    public class Item : Jalsato.Master.MasterBase<Item, Item.Element, int>
     {
         [System.Serializable]
         public class Element : Jalsato.Master.IMasterElement<int>

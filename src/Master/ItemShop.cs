@@ -7,7 +7,7 @@ namespace Jalsato.Service.Noraneco.Master
     /// Master table of shop entries; each refers to an item through masterItemId and is keyed by
     /// id.
     /// </summary>
-    public class ItemShop : Jalsato.Master.MasterBase<ItemShop.Element>
+    public class ItemShop : Jalsato.Master.MasterBase<ItemShop, ItemShop.Element, int>
     {
         [System.Serializable]
         public class Element : Jalsato.Master.IMasterElement<int>

@@ -6,7 +6,7 @@ namespace Jalsato.Service.Noraneco.Master
     /// <summary>
     /// Master table of login bonus rewards, keyed by id.
     /// </summary>
-    public class LoginBonus : Jalsato.Master.MasterBase<LoginBonus.Element>
+    public class LoginBonus : Jalsato.Master.MasterBase<LoginBonus, LoginBonus.Element, int>
     {
         [System.Serializable]
         public class Element : Jalsato.Master.IMasterElement<int>

@@ -8,7 +8,7 @@ namespace Jalsato.Service.Noraneco.Master
     /// Master definitions for missions. The enum values are stored in the data, so existing numbers
     /// must not change.
     /// </summary>
-    public class Mission : MasterBase<Mission.Element> {
+    public class Mission : MasterBase<Mission, Mission.Element, int> {
         public enum CompleteConditionType {
             Accumulate = 1,
             Action = 2,

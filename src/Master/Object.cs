@@ -6,7 +6,7 @@ namespace Jalsato.Service.Noraneco.Master
     /// <summary>
     /// Master data for characters, enemies and gimmicks, all in one table.
     /// </summary>
-    public class Object : MasterBase<Object.Element> {
+    public class Object : MasterBase<Object, Object.Element, int> {
 
         public enum ElementType {
             None = 0,

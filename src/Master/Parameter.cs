@@ -5,7 +5,7 @@ using Jalsato.Service.Noraneco.Master;
 
 namespace Jalsato.Service.Noraneco.Master
 {
-    public class Parameter : MasterBase<Parameter.Element> {
+    public class Parameter : MasterBase<Parameter, Parameter.Element, string> {
 
         [System.Serializable]
         public class Element : IMasterElement<string>

@@ -8,7 +8,7 @@ namespace Jalsato.Service.Noraneco.Master
     /// Passive skill master data. Descriptions contain value tags that are filled in for a given
     /// level.
     /// </summary>
-    public class PassiveSkill : MasterBase<PassiveSkill.Element> {
+    public class PassiveSkill : MasterBase<PassiveSkill, PassiveSkill.Element, int> {
 	
         public enum Target
         {

@@ -4,7 +4,7 @@ using System.Reflection;
 
 namespace Jalsato.Service.Noraneco.Master
 {
-    public class Quest : MasterBase<Quest.Element> {
+    public class Quest : MasterBase<Quest, Quest.Element, int> {
 
         /// <summary>
         /// The numbers are stored data values; 1 is unused.

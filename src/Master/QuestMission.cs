@@ -6,7 +6,7 @@ namespace Jalsato.Service.Noraneco.Master
     /// <summary>
     /// Holds the description text for a quest mission, keyed by id.
     /// </summary>
-    public class QuestMission : MasterBase<QuestMission.Element> {
+    public class QuestMission : MasterBase<QuestMission, QuestMission.Element, int> {
 
         [System.Serializable]
         public class Element : IMasterElement<int>

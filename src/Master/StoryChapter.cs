@@ -6,7 +6,7 @@ namespace Jalsato.Service.Noraneco.Master
     /// <summary>
     /// A story chapter row, placed on a map through its symbol position on the X and Z axes.
     /// </summary>
-    public class StoryChapter : MasterBase<StoryChapter.Element> {
+    public class StoryChapter : MasterBase<StoryChapter, StoryChapter.Element, int> {
 
         [System.Serializable]
         public class Element : IMasterElement<int>

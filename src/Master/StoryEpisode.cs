@@ -6,7 +6,7 @@ namespace Jalsato.Service.Noraneco.Master
     /// <summary>
     /// Story episodes; type holds an EpisodeType value.
     /// </summary>
-    public class StoryEpisode : MasterBase<StoryEpisode.Element> {
+    public class StoryEpisode : MasterBase<StoryEpisode, StoryEpisode.Element, int> {
 
         public enum EpisodeType {
             Story = 1,

@@ -6,7 +6,7 @@ namespace Jalsato.Service.Noraneco.Master
     /// <summary>
     /// Story parts. type holds a StoryPartType value, and the numbering skips 1.
     /// </summary>
-    public class StoryPart : MasterBase<StoryPart.Element> {
+    public class StoryPart : MasterBase<StoryPart, StoryPart.Element, int> {
 
         public enum StoryPartType {
             MainStory = 0,

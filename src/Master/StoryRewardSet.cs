@@ -7,7 +7,7 @@ namespace Jalsato.Service.Noraneco.Master
     /// The RewardType numbering here differs from Mission.RewardType (Hc is 1 here but 2 there), so
     /// the two enums must not be cast into each other.
     /// </summary>
-    public class StoryRewardSet : MasterBase<StoryRewardSet.Element> {
+    public class StoryRewardSet : MasterBase<StoryRewardSet, StoryRewardSet.Element, int> {
 
         public enum RewardType
         {

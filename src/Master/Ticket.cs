@@ -6,7 +6,7 @@ namespace Jalsato.Service.Noraneco.Master
     /// <summary>
     /// Ticket rows, keyed by the ticket item's string id.
     /// </summary>
-    public class Ticket : MasterBase<Ticket.Element> {
+    public class Ticket : MasterBase<Ticket, Ticket.Element, string> {
 
         [System.Serializable]
         public class Element : IMasterElement<string>

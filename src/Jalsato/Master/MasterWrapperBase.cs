@@ -15,6 +15,21 @@ public class MasterBase<T> : ScriptableObject, IEnumerable<T> {
 	}
 }
 
+/// <summary>
+/// A table whose callers look rows up on the table type itself (Master.Object.Get(id)): the static
+/// members reach the wrapper that SetData registered for this table.
+/// </summary>
+public class MasterBase<S, T, K> : MasterBase<T> where S : MasterBase<T> where T : class, IMasterElement<K> {
+	public static MasterWrapperBase<S, T, K> instance { get { return MasterWrapperBase<S, T, K>.instance; } }
+
+	public static Dictionary<K, T> GetAll() {
+		return MasterWrapperBase<S, T, K>.GetAll();
+	}
+
+	public static T Get(K key) {
+		return MasterWrapperBase<S, T, K>.Get(key);
+	}
+}
 
 public abstract class MasterWrapperBase<T, E, K> : IEnumerable<E>, IMasterWrapper where T : MasterBase<E>, IEnumerable<E> where E : class, IMasterElement<K>{
 	public T master;
