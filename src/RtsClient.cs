@@ -3,7 +3,7 @@ using Jalsato.Service.Noraneco;
 using Jalsato.Service.Noraneco.Master;
 using Jalsato.Service.Common;
 
-namespace Jalsato.Service.Noraneco
+namespace RtsClient
 {
     /// <summary>
     /// Holds no state; the constructor does nothing.
@@ -13,5 +13,12 @@ namespace Jalsato.Service.Noraneco
         public RtsClient()
         {
         }
+    }
+
+    /// <summary>
+    /// The reply an IRtsCommand hands to onReceiveRts; the receiver only needs to know it arrived.
+    /// </summary>
+    public class RtsResponse
+    {
     }
 }

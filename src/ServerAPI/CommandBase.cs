@@ -46,6 +46,13 @@ namespace Jalsato.Service.Noraneco.ServerAPI
     }
 
     /// <summary>
+    /// Called only when shouldModifyCommandsInQueue is true; the base leaves the queue as it is.
+    /// </summary>
+    public virtual void ModifyQueue(Queue<ICommand> queue)
+    {
+    }
+
+    /// <summary>
     /// Stored on the request, so the count is serialized and sent with each attempt.
     /// </summary>
     public int retryCount

@@ -126,6 +126,11 @@ namespace Jalsato.Service.Noraneco.ServerAPI {
 		MISSION_ALREADY_COMPLETED = 103001, // クリア済
 		MISSION_IS_OUT_OF_PERIOD = 103002, // 期間外
 
+		// player/mission/complete reports these per mission; the server answers with the mission codes above.
+		PLAYER_MISSION_NOT_ACCOMPLISHED = MISSION_NOT_ACCOMPLISHED,
+		PLAYER_MISSION_ALREADY_COMPLETED = MISSION_ALREADY_COMPLETED,
+		PLAYER_MISSION_IS_OUT_OF_PERIOD = MISSION_IS_OUT_OF_PERIOD,
+
 		/// <summary>
 		/// Login bonus could not be granted because the clock is not synchronized.
 		/// </summary>

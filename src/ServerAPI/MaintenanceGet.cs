@@ -10,7 +10,16 @@ namespace Jalsato.Service.Noraneco.ServerAPI
 	{
 		public override string server
 		{
-			get { return "https://game-api.example/game_client/"; }
+			get
+			{
+				// The running main's ServerURL, when set, replaces the built-in address.
+				var main = NoranecoMain.Instance;
+				if (main != null && !string.IsNullOrEmpty(main.ServerURL))
+				{
+					return main.ServerURL;
+				}
+				return "https://game-api.example/game_client/";
+			}
 		}
 
 		public class Request : RequestBase<Request>
