@@ -10,7 +10,7 @@
 //   --cdn DIR       folder served under /cdn/ (default: the "cdn" folder beside the data file)
 //   --maintenance   every request answers error 1 (UNDER_MAINTENANCE)
 // Environment: GAMELIB_DEVICE_ID, the device id the platform SDK stand-in reports
-//   (default 0123456789abcdef0123456789abcdef).
+//   (default 5f2b8c1e9a4d7f3b0e6c2a9d8b1f4e7c, the SDK stand-in's default).
 using System;
 using System.Threading;
 

@@ -13,7 +13,11 @@ using System.Threading;
 namespace GameServer
 {
 	/// <summary>One request as the server decoded it.</summary>
-	public sealed record ReceivedRequest(string Path, JsonNode Body);
+	public sealed record ReceivedRequest(string Path, JsonNode Body)
+	{
+		/// <summary>The X-NORANECO-PAYLOADTYPE it came with: 1 plain JSON, 0x31 gzip + AES.</summary>
+		public int PayloadType { get; init; }
+	}
 
 	/// <summary>
 	/// POST /game_client/&lt;path&gt; answers from one player document; GET /cdn/&lt;rest&gt; serves files.
@@ -21,7 +25,9 @@ namespace GameServer
 	/// </summary>
 	public sealed partial class Server : IDisposable
 	{
-		public const string DefaultDeviceId = "0123456789abcdef0123456789abcdef";
+		// The platform SDK stand-in's setting (stubs/GameLib/GameLibSettings.cs): same variable, same default.
+		public const string DeviceIdVariable = "GAMELIB_DEVICE_ID";
+		public const string DefaultDeviceId = "5f2b8c1e9a4d7f3b0e6c2a9d8b1f4e7c";
 
 		// Payload type flags of the X-NORANECO-PAYLOADTYPE header.
 		const int PayloadCompress = 0x10, PayloadCrypt = 0x20;
@@ -37,7 +43,8 @@ namespace GameServer
 		/// <summary>The player document (the shape of player.json), changed by the requests.</summary>
 		public JsonObject Document { get; }
 		/// <summary>Source of the AES key (its last 16 characters), as the platform SDK's getUUID gives it.</summary>
-		public string DeviceId { get; set; } = Environment.GetEnvironmentVariable("GAMELIB_DEVICE_ID") ?? DefaultDeviceId;
+		public string DeviceId { get; set; } = string.IsNullOrEmpty(Environment.GetEnvironmentVariable(DeviceIdVariable))
+			? DefaultDeviceId : Environment.GetEnvironmentVariable(DeviceIdVariable);
 		/// <summary>When set, every path answers error 1 (UNDER_MAINTENANCE) with the maintenance fields.</summary>
 		public bool Maintenance { get; set; }
 		public string MaintenanceMessage { get; set; } = "Under maintenance.";
@@ -186,9 +193,10 @@ namespace GameServer
 				body = memory.ToArray();
 			}
 			JsonObject json;
+			var payloadType = int.TryParse(request.Headers["X-NORANECO-PAYLOADTYPE"], out var t) ? t : 1;
 			try
 			{
-				json = Decode(body, request.Headers["X-NORANECO-PAYLOADTYPE"], request.Headers["X-NORANECO-CRYPT-IV"]);
+				json = Decode(body, payloadType, request.Headers["X-NORANECO-CRYPT-IV"]);
 			}
 			catch (Exception e)
 			{
@@ -201,7 +209,7 @@ namespace GameServer
 			JsonObject answer;
 			lock (Sync)
 			{
-				requests.Add(new ReceivedRequest(path, json.DeepClone()));
+				requests.Add(new ReceivedRequest(path, json.DeepClone()) { PayloadType = payloadType });
 				if (int.TryParse(request.Headers["X-NORANECO-XUID"], out var xuid))
 					Player["id"] = xuid;
 				if (faults.TryGetValue(path, out var fault) && fault.count > 0)
@@ -227,9 +235,8 @@ namespace GameServer
 			Reply(context.Response, 200, reply.ToJsonString());
 		}
 
-		JsonObject Decode(byte[] body, string payloadTypeHeader, string ivHeader)
+		JsonObject Decode(byte[] body, int payloadType, string ivHeader)
 		{
-			var payloadType = int.TryParse(payloadTypeHeader, out var t) ? t : 1;
 			if ((payloadType & PayloadCrypt) != 0)
 			{
 				var key = Encoding.UTF8.GetBytes(DeviceId.Substring(DeviceId.Length - 16));

@@ -1,0 +1,157 @@
+// Server communication: ServerAPI commands through CommunicationEngine to the game server stand-in and back.
+using System.Linq;
+using Jalsato.Service.Noraneco;
+using Jalsato.Service.Noraneco.ServerAPI;
+using LitJson;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>Points the game at the stand-in as the start does: APIRoot from meta/all, ServerURL on the main.</summary>
+    public abstract class CommTest : ServerTest
+    {
+        protected CommTest()
+        {
+            CommunicationEngine.APIRoot = Server.BaseUrl + "/game_client/";
+            // The main of scene 0, held before its Start: only its ServerURL is used here.
+            var main = new GameObject("NoranecoMain").AddComponent<NoranecoMain>();
+            main.enabled = false;
+            main.ServerURL = Server.BaseUrl + "/game_client/";
+        }
+
+        protected static void Send(params ICommand[] commands)
+        {
+            foreach (var command in commands)
+                CommunicationEngine.GetInstance().AddCommand(command);
+        }
+
+        protected int[] RetryCounts(string path)
+        {
+            return Server.Requests.Where(r => r.Path == path).Select(r => (int)r.Body["retryCount"]).ToArray();
+        }
+    }
+
+    public class CommRoundTripTests : CommTest
+    {
+        [Fact]
+        public void PlayerNameSet_ThenHomeGet_ShowsTheNewName()
+        {
+            var set = new PlayerNameSet();
+            set.request.name = "Renamed";
+            var home = new HomeGet();
+            Send(set, home);
+
+            Assert.True(RunUntil(() => home.response != null));
+            Assert.Equal(Error.NONE, set.error);
+            Assert.Equal("Renamed", (string)JsonMapper.ToObject(home.response.json)["player"]["name"]);
+        }
+
+        [Fact]
+        public void MetaAllAndMaintenanceGet_GoPlainToServerURL_OthersGzipAndAesWithTheDeviceKey()
+        {
+            var maintenance = new MaintenanceGet();
+            var meta = new MetaAll();
+            var set = new PlayerNameSet();
+            set.request.name = "Renamed";
+            Send(maintenance, meta, set);
+
+            Assert.True(RunUntil(() => set.response != null));
+            Assert.Equal(Server.BaseUrl + "/game_client", meta.response.www);
+            var arrived = Server.Requests.ToDictionary(r => r.Path);
+            Assert.Equal(1, arrived["maintenance/get"].PayloadType);
+            Assert.Equal(1, arrived["meta/all"].PayloadType);
+            Assert.Equal(0x31, arrived["player/name/set"].PayloadType);
+            // The server could read it only with the key it shares with the platform SDK's device id.
+            Assert.Equal("Renamed", (string)arrived["player/name/set"].Body["name"]);
+        }
+    }
+
+    public class CommErrorTests : CommTest
+    {
+        [Fact]
+        public void UnexpectedError_IsRetried_AndTheRetrysAnswerIsDelivered()
+        {
+            Server.FailNext("player/name/set", (int)Error.INVALID_DATA, 2);
+            var set = new PlayerNameSet();
+            set.request.name = "Renamed";
+            PlayerNameSet.Response delivered = null;
+            set.onReceiveResponse = r => delivered = r;
+            Send(set);
+
+            Assert.True(RunUntil(() => delivered != null));
+            Assert.Equal(Error.NONE, delivered.error);
+            Assert.Equal(new[] { 0, 1, 2 }, RetryCounts("player/name/set"));
+            Assert.Equal("Renamed", (string)Server.Document["player"]["name"]);
+        }
+
+        [Fact]
+        public void UnexpectedError_OnEveryTry_StopsAfterThreeTries_WithoutDelivering()
+        {
+            Server.FailNext("player/name/set", (int)Error.INVALID_DATA, 10);
+            var set = new PlayerNameSet();
+            set.request.name = "Renamed";
+            var delivered = false;
+            set.onReceiveResponse = r => delivered = true;
+            var home = new HomeGet();
+            Send(set, home);
+
+            Assert.True(RunUntil(() => RetryCounts("player/name/set").Length == 3));
+            RunUntil(() => false, 600); // ten seconds of frames: no further try
+            Assert.Equal(new[] { 0, 1, 2 }, RetryCounts("player/name/set"));
+            Assert.Equal(Error.INVALID_DATA, set.error);
+            Assert.False(delivered);
+            // The failed command holds the queue until the player answers the error popup.
+            Assert.DoesNotContain(Server.Requests, r => r.Path == "home/get");
+        }
+
+        [Fact]
+        public void ExpectedError_GoesToTheCaller_WithoutRetry()
+        {
+            Server.FailNext("meta/all", (int)Error.APP_VERSION_INVALID);
+            var meta = new MetaAll();
+            MetaAll.Response delivered = null;
+            meta.onReceiveResponse = r => delivered = r;
+            Send(meta);
+
+            Assert.True(RunUntil(() => delivered != null));
+            Assert.Equal(Error.APP_VERSION_INVALID, delivered.error);
+            Assert.Single(Server.Requests);
+        }
+
+        [Fact]
+        public void UnderMaintenance_ShowsTheServersMessage_ClearsTheResponse_AndDoesNotRetry()
+        {
+            Server.Maintenance = true;
+            Server.MaintenanceMessage = "Back at noon.";
+            var maintenance = new MaintenanceGet();
+            var delivered = false;
+            maintenance.onReceiveResponse = r => delivered = true;
+            var home = new HomeGet();
+            Send(maintenance, home);
+
+            Assert.True(RunUntil(() => maintenance.shown != null));
+            Assert.Equal("Back at noon.", maintenance.shown.messageJa);
+            // Cleared, so a caller waiting for the response (InitializeGamelib) waits for the restart.
+            Assert.Null(maintenance.response);
+            Assert.Equal(Error.NO_RESPONSE, maintenance.error);
+            Assert.False(delivered);
+            // The queue goes on: the next command is sent.
+            Assert.True(RunUntil(() => home.shown != null));
+            Assert.Single(Server.Requests, r => r.Path == "maintenance/get");
+        }
+
+        // The maintenance popup is an editor-made prefab the tree doesn't hold: these record what it would show.
+        class MaintenanceGet : Jalsato.Service.Noraneco.ServerAPI.MaintenanceGet
+        {
+            public MaintenanceResponse shown;
+            protected override void OnReceiveMaintenance(MaintenanceResponse maintenance) { shown = maintenance; }
+        }
+
+        class HomeGet : Jalsato.Service.Noraneco.ServerAPI.HomeGet
+        {
+            public MaintenanceResponse shown;
+            protected override void OnReceiveMaintenance(MaintenanceResponse maintenance) { shown = maintenance; }
+        }
+    }
+}
