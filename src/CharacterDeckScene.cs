@@ -464,8 +464,8 @@ namespace Jalsato.Service.Noraneco {
 
 				// ソートモーダル変更
 				var modalController = UIManager.instance.AddView("modalWindowS") as ModalWindowSController;
-				modalController.SetCharaDeckListSortMode((sortKey, sortOrder) => {
-					charaDeckListController.Sort((CharaSortType)sortKey, (SortOrder)sortOrder);
+				modalController.SetCharaDeckListSortMode((sortKey, order) => {
+					charaDeckListController.Sort((CharaSortType)sortKey, (SortOrder)order);
 
 				});
 			});
@@ -503,8 +503,8 @@ namespace Jalsato.Service.Noraneco {
 
 				// ソートモーダル変更
 				var modalController = UIManager.instance.AddView("modalWindowS") as ModalWindowSController;
-				modalController.SetChangeEquipmentSortMode((sortKey, sortOrder) => {
-					changeEquipmentListController.Sort((WeaponSortType)sortKey, (SortOrder)sortOrder);
+				modalController.SetChangeEquipmentSortMode((sortKey, order) => {
+					changeEquipmentListController.Sort((WeaponSortType)sortKey, (SortOrder)order);
 
 				});
 			}, (ICharacter chara) => {
@@ -574,8 +574,8 @@ namespace Jalsato.Service.Noraneco {
 
 				//ソートモーダル開く
 				var modalController = UIManager.instance.AddView("modalWindowS") as ModalWindowSController;
-				modalController.SetChangeUpgradeListSortMode((sortKey, sortOrder) => {
-					charaUpgradeListController.Sort((CharaSortType)sortKey, (SortOrder)sortOrder);
+				modalController.SetChangeUpgradeListSortMode((sortKey, order) => {
+					charaUpgradeListController.Sort((CharaSortType)sortKey, (SortOrder)order);
 
 				});
 			}, (ICharacter chara) => {
@@ -643,8 +643,8 @@ namespace Jalsato.Service.Noraneco {
 
 				// ソートモーダル開く
 				var modalController = UIManager.instance.AddView("modalWindowS") as ModalWindowSController;
-				modalController.SetWeaponUpgradeListSortMode((sortKey, sortOrder) => {
-					weaponUpgradeListController.Sort((WeaponSortType)sortKey, (SortOrder)sortOrder);
+				modalController.SetWeaponUpgradeListSortMode((sortKey, order) => {
+					weaponUpgradeListController.Sort((WeaponSortType)sortKey, (SortOrder)order);
 
 				});
 
@@ -749,8 +749,8 @@ namespace Jalsato.Service.Noraneco {
 				}, () => {
 					// ソートモーダル開く
 					var modalController = UIManager.instance.AddView("modalWindowS") as ModalWindowSController;
-					modalController.SetWeaponUpgradeMaterialListSortMode((sortKey, sortOrder) => {
-						weaponUpgradeMaterialListController.Sort((WeaponSortType)sortKey, (SortOrder)sortOrder);
+					modalController.SetWeaponUpgradeMaterialListSortMode((sortKey, order) => {
+						weaponUpgradeMaterialListController.Sort((WeaponSortType)sortKey, (SortOrder)order);
 
 					});
 				}, (IWeapon weapon) => {
@@ -793,8 +793,8 @@ namespace Jalsato.Service.Noraneco {
 
 				// ソートモーダル
 				var modalController = UIManager.instance.AddView("modalWindowS") as ModalWindowSController;
-				modalController.SetWeaponSaleListSortMode((sortKey, sortOrder) => {
-					weaponSaleListController.Sort((WeaponSortType)sortKey, (SortOrder)sortOrder);
+				modalController.SetWeaponSaleListSortMode((sortKey, order) => {
+					weaponSaleListController.Sort((WeaponSortType)sortKey, (SortOrder)order);
 
 				});
 			}, (IWeapon weapon) => {
@@ -852,8 +852,8 @@ namespace Jalsato.Service.Noraneco {
 
 				//ソートモーダル開く
 				var modalController = UIManager.instance.AddView("modalWindowS") as ModalWindowSController;
-				modalController.SetWeaponEvolveListSortMode((sortKey, sortOrder) => {
-					weaponEvolveListController.Sort((WeaponSortType)sortKey, (SortOrder)sortOrder);
+				modalController.SetWeaponEvolveListSortMode((sortKey, order) => {
+					weaponEvolveListController.Sort((WeaponSortType)sortKey, (SortOrder)order);
 
 				});
 

@@ -395,7 +395,7 @@ namespace Jalsato.Service.Noraneco
                 // null collection or one without that dialogue goes straight to battle.
                 if (collection != null && collection.ContainsDialogue(StoryCommands.DialogueType.BeforeBattle))
                 {
-                    SceneChangeUtility.ChangeStoryBoardScene(battleInfo);
+                    SceneChangeUtility.ChangeStoryBoardScene(battleInfo, true);
                 }
                 else
                 {

@@ -183,7 +183,7 @@ namespace Jalsato.Service.Noraneco
         /// A null scene is ignored, and so is any request made while a transition is already
         /// running.
         /// </summary>
-        public void Fade(IBaseScene nextScene, float duration, bool shouldFade)
+        public void Fade(IBaseScene nextScene, float duration, bool shouldFade = false)
         {
             if (nextScene == null)
             {

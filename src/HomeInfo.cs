@@ -74,6 +74,12 @@ namespace Jalsato.Service.Noraneco
             public bool HalfResolution;
         }
 
+        /// <summary>cameraList slots by use; Home3DManager reads the gacha camera from slot 3.</summary>
+        public enum Index
+        {
+            Gacha = 3,
+        }
+
         public enum StandLocation
         {
             Center,

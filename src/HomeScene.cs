@@ -375,7 +375,7 @@ namespace Jalsato.Service.Noraneco {
             }
 
             // Always added; the event itself decides whether there is anything to show.
-            popupEventList.Add(new GuildRankingResultEvent((int)ModalWindowController.Priority.System));
+            popupEventList.Add(new GuildRankingResultEvent((int)ModalWindowController.Priority.System, null));
 
             readyPopup = true;
 

@@ -545,10 +545,10 @@ using static Jalsato.Service.Noraneco.Master.Tips;
                     // remove it. Buttons that open another modal close this one first and build
                     // the next one from the Close callback, so two L windows are never animating
                     // at once.
-                    this.homeMenuWidget.openStory.button.onUpAction = () => { SceneChangeUtility.ChangeQuestMapScene(isAnimation: true); };
-                    this.homeMenuWidget.openGuild.button.onUpAction = () => { SceneChangeUtility.ChangeGuildScene(isAnimation: true); };
-                    this.homeMenuWidget.openEvent.button.onUpAction = () => { SceneChangeUtility.ChangeEventQuestScene(isAnimation: true); };
-                    this.homeMenuWidget.openExpedition.button.onUpAction = () => { SceneChangeUtility.ChangeExpeditionScene(isAnimation: true); };
+                    this.homeMenuWidget.openStory.button.onUpAction = () => { SceneChangeUtility.ChangeQuestMapScene(forceFade: true); };
+                    this.homeMenuWidget.openGuild.button.onUpAction = () => { SceneChangeUtility.ChangeGuildScene(forceFade: true); };
+                    this.homeMenuWidget.openEvent.button.onUpAction = () => { SceneChangeUtility.ChangeEventQuestScene(forceFade: true); };
+                    this.homeMenuWidget.openExpedition.button.onUpAction = () => { SceneChangeUtility.ChangeExpeditionScene(forceFade: true); };
                     this.homeMenuWidget.openMission.button.onUpAction = () =>
                     {
                         this.Close(() =>
@@ -608,13 +608,13 @@ using static Jalsato.Service.Noraneco.Master.Tips;
                                 });
                             });
                     };
-                    this.homeMenuWidget.openCharaDeck.button.onUpAction = () => { SceneChangeUtility.ChangeCharacterDeckScene(CharacterDeckScene.State.CharacterDeck, isAnimation: true); };
-                    this.homeMenuWidget.openCharaUpgrade.button.onUpAction = () => { SceneChangeUtility.ChangeCharacterDeckScene(CharacterDeckScene.State.CharacterUpgradeList, isAnimation: true); };
-                    this.homeMenuWidget.openWeaponUpgrade.button.onUpAction = () => { SceneChangeUtility.ChangeCharacterDeckScene(CharacterDeckScene.State.WeaponUpgradeList, isAnimation: true); };
-                    this.homeMenuWidget.openWeaponEvolve.button.onUpAction = () => { SceneChangeUtility.ChangeCharacterDeckScene(CharacterDeckScene.State.WeaponEvolveList, isAnimation: true); };
-                    this.homeMenuWidget.openWeaponSale.button.onUpAction = () => { SceneChangeUtility.ChangeCharacterDeckScene(CharacterDeckScene.State.WeaponSellList, isAnimation: true); };
-                    this.homeMenuWidget.openGacha.button.onUpAction = () => { SceneChangeUtility.ChangeGachaScene(GachaScene.State.Gacha, -1, isAnimation: true); };
-                    this.homeMenuWidget.openShop.button.onUpAction = () => { SceneChangeUtility.ChangeShopScene(Shop.Mode.Gem, isAnimation: true); };
+                    this.homeMenuWidget.openCharaDeck.button.onUpAction = () => { SceneChangeUtility.ChangeCharacterDeckScene(CharacterDeckScene.State.CharacterDeck, forceFade: true); };
+                    this.homeMenuWidget.openCharaUpgrade.button.onUpAction = () => { SceneChangeUtility.ChangeCharacterDeckScene(CharacterDeckScene.State.CharacterUpgradeList, forceFade: true); };
+                    this.homeMenuWidget.openWeaponUpgrade.button.onUpAction = () => { SceneChangeUtility.ChangeCharacterDeckScene(CharacterDeckScene.State.WeaponUpgradeList, forceFade: true); };
+                    this.homeMenuWidget.openWeaponEvolve.button.onUpAction = () => { SceneChangeUtility.ChangeCharacterDeckScene(CharacterDeckScene.State.WeaponEvolveList, forceFade: true); };
+                    this.homeMenuWidget.openWeaponSale.button.onUpAction = () => { SceneChangeUtility.ChangeCharacterDeckScene(CharacterDeckScene.State.WeaponSellList, forceFade: true); };
+                    this.homeMenuWidget.openGacha.button.onUpAction = () => { SceneChangeUtility.ChangeGachaScene(GachaScene.State.Gacha, -1, forceFade: true); };
+                    this.homeMenuWidget.openShop.button.onUpAction = () => { SceneChangeUtility.ChangeShopScene(Shop.Mode.Gem, forceFade: true); };
                     this.homeMenuWidget.openNews.button.onUpAction = () => 
                     {
                         this.Close(() =>

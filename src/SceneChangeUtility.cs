@@ -139,7 +139,7 @@ namespace Jalsato.Service.Noraneco
 		/// <param name="state">初期状態（restartにも使う）</param>
 		/// <param name="initialMasterGachaId">初期表示するガチャのID</param>
 		/// <param name="forceFade"></param>
-		public static void ChangeGachaScene(GachaScene.State state, int initialMasterGachaId, bool forceFade = false)
+		public static void ChangeGachaScene(GachaScene.State state, int initialMasterGachaId = -1, bool forceFade = false)
 		{
 			// Saved so ChangeScene(SceneType.Gacha) can reopen the same gacha; note it overwrites
 			// any saved deck state.

@@ -19,7 +19,7 @@ namespace Jalsato.Service.Noraneco
 			WaitForPlayerData,
 		}
 
-		protected WebViewTestScene() : base(SceneType.ImageTestScene)
+		protected WebViewTestScene() : base(SceneType.WebViewTestScene)
 		{
 		}
 

@@ -40,6 +40,10 @@ public class LeanTween : MonoBehaviour
     }
 
     // ---- values ----
+    public static LTDescr value(float from, float to, float time)
+    {
+        return value((GameObject)null, from, to, time);
+    }
     public static LTDescr value(GameObject gameObject, float from, float to, float time)
     {
         var d = Add(gameObject, time);
