@@ -117,7 +117,7 @@ namespace Jalsato.Service.Noraneco
                     MasterText.Localize("guild_modal_title_0001"),
                     MasterText.Localize("guild_desc_0003"),
                     MasterText.Localize("button_label_0001"),
-                    CommonButtonWidget.CommonButtonType.Normal);
+                    CommonButtonWidget.CommonButtonType.Normal, null);
                 return;
             }
 
@@ -129,7 +129,7 @@ namespace Jalsato.Service.Noraneco
                     MasterText.Localize("guild_modal_title_0002"),
                     MasterText.Localize("guild_desc_0004"),
                     MasterText.Localize("button_label_0001"),
-                    CommonButtonWidget.CommonButtonType.Normal);
+                    CommonButtonWidget.CommonButtonType.Normal, null);
                 return;
             }
 

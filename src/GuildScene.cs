@@ -118,7 +118,7 @@ public class GuildScene : BaseScene<GuildScene.State> {
 		UIUtility.LoadSceneBGM(SceneType.Guild);
 
 		// アセットロード（共通系）
-		string[] requiredAssets = AssetLoader.noBattleAssetBundles;
+		AssetLoader.AssetBundleName[] requiredAssets = AssetLoader.noBattleAssetBundles;
 		AssetLoader.LoadAssets(requiredAssets, AssetLoader.AssetType.NoBattle, false);
 
 		if(!guildHome3dManager.IsExistCache()) {

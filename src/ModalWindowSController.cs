@@ -404,7 +404,7 @@ namespace Jalsato.Service.Noraneco
         /// mode may have turned it off on the shared header. onOpen runs last, after all wiring is
         /// done.
         /// </summary>
-        public void SetMessageOKMode(string title, string text, string btnText, CommonButtonWidget.CommonButtonType type, Action onDecide = null, Action onClose = null, Action onOpen = null)
+        public void SetMessageOKMode(string title, string text, string btnText, CommonButtonWidget.CommonButtonType type, Action onDecide, Action onClose = null, Action onOpen = null)
         {
             Open(ModalWindowSType.TextOnly, () =>
                 {

@@ -53,7 +53,7 @@ namespace Jalsato.Service.Noraneco
       // The base entry runs before the loader is cleared and unused assets are unloaded, so
       // nothing still referenced by the previous scene is kept alive.
       yield return base.OnBeforeEnter();
-      AssetLoader.Clear(AssetLoader.AssetType.None);
+      AssetLoader.Clear();
       yield return null; // ファイル参照が消えるように１フレーム待つ
       yield return Resources.UnloadUnusedAssets();
 
@@ -113,7 +113,7 @@ namespace Jalsato.Service.Noraneco
       // This home stage bundle is loaded here but not unloaded in OnAfterExit, so it stays loaded
       // for the next scene.
       AssetLoader.LoadAsset(
-        Map.Stage.GetAssetBundlePath("home_001_0", true), null
+        Map.Stage.GetAssetBundlePath("home_001_0", true)
       );
 
       while(!AssetLoader.allAssetsReady)
