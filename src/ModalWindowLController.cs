@@ -285,7 +285,7 @@ using static Jalsato.Service.Noraneco.Master.Tips;
                 });
         }
 
-        public void SetItemListMode(ModalWindowLItemListWidget.ItemType type, ModalWindowLItemListWidget.VisitType visitType, Action onClose, Action onOpen = null)
+        public void SetItemListMode(ModalWindowLItemListWidget.ItemType type, ModalWindowLItemListWidget.VisitType visitType, Action onClose = null, Action onOpen = null)
         {
             this.Open(
                 ModalWindowLType.ItemList,
