@@ -257,10 +257,10 @@ namespace Jalsato.Service.Noraneco
         public void ShowWinBattleResultState(Sprite screenshot, System.Action onFinish)
         {
             var mission = Jalsato.Service.Common.UIManager.instance.AddView("battleMissionBackground") as BattleMissionBackgroundController;
-            var bg = mission.AddModalBackground(Color.white);
+            var bg = mission.AddModalBackground(Color.white, null);
             bg.sprite = screenshot;
 
-            mission.Init();
+            mission.Init(null, null);
             mission.OnEntryAnimation();
 
             // Guild battles skip the completed banner and call onFinish right away. Their results
@@ -381,8 +381,8 @@ namespace Jalsato.Service.Noraneco
                         => UIUtility.ShowWeaponDetail(
                             masterWeaponId,
                             level: 1,
-                            plusCount: 1,
-                            onBackCallbeck: () =>
+                            passiveSkillLevel: 1,
+                            onEnter: () =>
                             {
                                 var battleMissionBackgroundController = Jalsato.Service.Common.UIManager.instance.GetView("battleMissionBackground") as BattleMissionBackgroundController;
                                 var canvasGroup = battleMissionBackgroundController.GetComponent<CanvasGroup>();
@@ -395,7 +395,7 @@ namespace Jalsato.Service.Noraneco
                                 UIUtility.SetupCharaDetailCamera(ref weaponDetailCamera);
                                 gameObject.SetActive(false);
                             },
-                            onCompleteCallback: () =>
+                            onExit: () =>
                             {
                                 if (cameraUI != null)
                                 {

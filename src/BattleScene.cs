@@ -169,7 +169,7 @@ namespace Jalsato.Service.Noraneco
 				battleController.battleHudsLeft.UpdateCharacter ();
 				battleController.battleHudsCenter.UpdateWidget ();
 				battleController.battleHudsRight.SetKillCount (status.killCount);
-				battleController.SetBattleHitCounter ((float)status.comboDurationPercent, (int)status.comboCount);
+				battleController.SetBattleHitCounter ((int)status.comboDurationPercent, (int)status.comboCount);
 
 			}
         
@@ -460,7 +460,7 @@ namespace Jalsato.Service.Noraneco
 				skipController.Hide ();
 			}
 
-			battlePerformer = new BattlePerformer (battleController, battleInfo, skipController, RequestBattleResult);
+			battlePerformer = new BattlePerformer (battleController, battleInfo, skipController, RequestBattleResult, RequestBattleResult);
 			NoranecoPlugin.instance.SetGameEvent (OnGameEvent);
 			int result = battleEngine.InitializeNoraneco (battleLauncher.battleInfo, battleController);
 			if (result != 0) {

@@ -73,8 +73,8 @@ namespace Jalsato.Service.Noraneco
         [DllImport(libname)] private static extern void SU_GetDeck(ref Deck deck);
         [DllImport(libname)] private static extern bool SU_IsFence(int col, int row);
         /// <summary>
-        /// The managed Init passes questId into the storyEpisodeId slot and stageLevel into the
-        /// stageLevel slot. Arguments are matched by position only.
+        /// The managed Init passes stageLevel into the stageLevel slot and questId into the
+        /// storyEpisodeId slot. Arguments are matched by position only.
         /// </summary>
         [DllImport(libname)] private static extern int SU_Init(int playerId, int stageLevel, int storyEpisodeId, string serverJson, string stageJson, string groundsJson, int seed1, int seed2, int seed3, int seed4, int bufferSize, IntPtr buffer);
         /// <summary>
@@ -118,6 +118,15 @@ namespace Jalsato.Service.Noraneco
         public struct MapObject    // MapObjectData
         {
             public const int ALCHEMIST_IN_HOUSE = 0;
+
+            // typeSpecific of an enemy: 0 = gone, bit 0 = acts normally, bit 1 = hidden (as HugeBossBase reads it).
+            [System.Flags]
+            public enum SpecificType
+            {
+                Disappeared = 0,
+                Normal = 1 << 0,
+                Hide = 1 << 1,
+            }
 
             public readonly int id;
             public readonly int team;
@@ -1039,7 +1048,7 @@ namespace Jalsato.Service.Noraneco
             // Callbacks are registered before SU_Init, so errors and events raised during
             // initialization are delivered.
             SU_SetCallbacks(ErrorCallback, WarningCallback, PlaySoundCallback, StopSoundCallback, KeyValueCallback, EventCallBack);
-            int ret = SU_Init(playerId, questId, stageLevel, serverJson, stageJson, groundsJson, seed1, seed2, seed3, seed4, bufferSize, buffer);
+            int ret = SU_Init(playerId, stageLevel, questId, serverJson, stageJson, groundsJson, seed1, seed2, seed3, seed4, bufferSize, buffer);
             // Only -1 counts as a failed init. Any other return value leaves the plugin live.
             isAlive = ret != -1;
             // Every battle starts at the normal radius. A huge boss battle has to raise it after

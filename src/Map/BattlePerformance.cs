@@ -579,7 +579,7 @@ namespace Jalsato.Service.Noraneco.Map
             loadedModel.transform.localScale = Vector3.one;
             characterModel.Init();
             characterModel.AddVoicePlayer(assetRefName);
-            characterModel.CreateDynamicBones(prm);
+            characterModel.CreateDynamicBones(prm, false);
             if (!String.IsNullOrEmpty(weaponName)) 
 			{
 				characterModel.EquipWeapon(weaponName);
@@ -874,7 +874,7 @@ namespace Jalsato.Service.Noraneco.Map
             loadedModel.transform.localScale = Vector3.one;
             characterModel.Init();
             characterModel.AddVoicePlayer(assetRefName);
-            characterModel.CreateDynamicBones(prm);
+            characterModel.CreateDynamicBones(prm, false);
             if (!String.IsNullOrEmpty(weaponName))
             {
                 characterModel.EquipWeapon(weaponName);
@@ -2031,7 +2031,7 @@ namespace Jalsato.Service.Noraneco.Map
             GameObject storyboard = GameObject.Find("UIContainer/storyboard");
             storyboardCanvasGroup = storyboard.GetComponent<CanvasGroup>();
             storyboardController = storyboard.GetComponent<StoryboardController>();
-            storyboardController.LoadFrame(removeText: true);
+            storyboardController.LoadFrame(false);
             storyboardController.Show();
         }
 
@@ -2048,12 +2048,12 @@ namespace Jalsato.Service.Noraneco.Map
             // turned off and on again so the performance continues.
             storyboardController.resumePerformerCallback = () => {
                 storyboardCanvasGroup.blocksRaycasts = false;
-                storyboardController.FadeSelf(targetAlpha: 0f, duration: 0.1f, finish: () => {
+                storyboardController.FadeSelf(0f, 0.1f, () => {
                     controller.enabled = false;
                     controller.enabled = true;
                 });
             };
-            storyboardController.LoadFrame(removeText: true);
+            storyboardController.LoadFrame(false);
             storyboardController.Show();
         }
 
@@ -2065,7 +2065,7 @@ namespace Jalsato.Service.Noraneco.Map
             storyboardCanvasGroup = storyboardController.GetComponent<CanvasGroup>();
             storyboardController.gameObject.SetActive(true);
             storyboardController.Reset();
-            storyboardController.Setup(storyboardController.storyCollection, StoryCommands.DialogueType.InBattleEnd, resume: false, onFinished: () =>
+            storyboardController.Setup(storyboardController.storyCollection, StoryCommands.DialogueType.InBattleEnd, false, () =>
             {
                 // This checks performing so the performance is not torn down twice if
                 // EndPerformance has already finished it.
@@ -2075,13 +2075,13 @@ namespace Jalsato.Service.Noraneco.Map
             storyboardController.resumePerformerCallback = () =>
             {
                 storyboardCanvasGroup.blocksRaycasts = false;
-                storyboardController.FadeSelf(targetAlpha: 0f, duration: 0.1f, finish: () =>
+                storyboardController.FadeSelf(0f, 0.1f, () =>
                 {
                     controller.enabled = false;
                     controller.enabled = true;
                 });
             };
-            storyboardController.LoadFrame(removeText: true);
+            storyboardController.LoadFrame(false);
             storyboardController.Show();
         }
 
@@ -2100,7 +2100,7 @@ namespace Jalsato.Service.Noraneco.Map
         {
             this.controller.Stop();
             storyboardController.textField.Initialize();
-            storyboardController.LoadFrame(removeText: true);
+            storyboardController.LoadFrame(false);
             StartCoroutine(ShowContinueStoryboard());
         }
     }

@@ -38,7 +38,7 @@ namespace Jalsato.Service.Noraneco.Map
         public void Init(string assetName, IHasEffectModel owner, Vector3 pos)
         {
             // 配置データのBullet名からプレハブ名を生成して取得 再生して位置と方向を合わせる
-            EffectInfo info = new EffectInfo(owner, null, Vector3.zero, 1.0f, 0f, 0, isLoop: false, isHoming: true);
+            EffectInfo info = new EffectInfo(owner, null, Vector3.zero, 1.0f, 0f, 0, false, true);
             int bulletId = GlobalEffectPlayer.SharedInstance().PlayBullet(assetName, info);
             // The model is only kept when the player can hand it back; otherwise initialized stays
             // false and Update ignores this bullet.

@@ -140,7 +140,7 @@ namespace Jalsato.Service.Noraneco.Map
 			this.character.SetPlayerModelFlag(obj.IsPlayersCharacter());
 
 			this.element								= (int)obj.weaponElement;
-			this.character.SetElementType((int)CharacterModel.ElementType.None);
+			this.character.SetElementType((int)Master.Object.ElementType.None);
 
 			// 武器を付ける
 			if (!string.IsNullOrEmpty(weaponName) == true) {

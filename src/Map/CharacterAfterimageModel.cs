@@ -132,7 +132,7 @@ namespace Jalsato.Service.Noraneco.Map
 			
 			// Dynamic bones are created before the weapons are equipped and before the motion
 			// events are turned off.
-			base.CreateDynamicBones (param, transformIgnore: false);
+			base.CreateDynamicBones (param, false);
 
 			if (!string.IsNullOrEmpty (weaponName)) {
 				// プールからそれぞれ取得して装備させる

@@ -52,7 +52,7 @@ namespace Jalsato.Service.Noraneco.Map
 			{
 				value = new Dictionary<string, Dictionary<float, Mesh>>();
 			}
-			EffectParameter.MeshParam[] alphaMeshes = param.AlphaMeshes;
+			List<EffectParameter.MeshParam> alphaMeshes = param.AlphaMeshes;
 			foreach (EffectParameter.MeshParam meshParam in alphaMeshes)
 			{
 				Dictionary<float, Mesh> value2;
@@ -60,7 +60,7 @@ namespace Jalsato.Service.Noraneco.Map
 				{
 					value2 = new Dictionary<float, Mesh>();
 				}
-				EffectParameter.MeshInfo[] info = meshParam.info;
+				List<EffectParameter.MeshInfo> info = meshParam.info;
 				foreach (EffectParameter.MeshInfo meshInfo in info)
 				{
 					value2[meshInfo.alpha] = meshInfo.mesh;

@@ -20,7 +20,8 @@ namespace Jalsato.Service.Noraneco.Map
             Building = 6,
             SmallBuilding = 7,
             Soldier = 8,
-            HugeBoss = 9
+            HugeBoss = 9,
+            Other = 10
         }
 
         /// <summary>

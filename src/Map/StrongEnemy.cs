@@ -513,17 +513,17 @@ namespace Jalsato.Service.Noraneco.Map {
         }
 
         private void Run() {
-            model.Run();
+            model.Run(0);
         }
 
         private void Idle() {
-            model.Idle();
+            model.Idle(0);
         }
 
         private void Attack(int num, ref MapObject obj) {
             isAttackMotion = true;
 
-            model.Attack(num);
+            model.Attack(num, 0);
         }
 
         private void SpAttack(ref MapObject obj, int num) {
@@ -585,49 +585,49 @@ namespace Jalsato.Service.Noraneco.Map {
         private void BlowStart() {
             // 被吹き飛ばし
             model.GetVoicePlayer().PlayDamage();
-            model.BlowStart();
+            model.BlowStart(0);
         }
 
         /// <summary>
         /// A bound start reuses the blow-start motion but plays no damage voice.
         /// </summary>
         private void BoundStart() {
-            model.BlowStart();
+            model.BlowStart(0);
         }
 
         private void BlowingUp() {
             // 被吹き飛ばし(打ち上げ落下)
-            model.BlowingUp();
+            model.BlowingUp(0);
         }
 
         private void BlowingDown() {
             // 被吹き飛ばし(上から打ち落とされた挙動)
-            model.BlowingDown();
+            model.BlowingDown(0);
         }
 
         private void BlowingRotation() {
             // 被吹き飛ばし(横回転)
-            model.BlowingRotation();
+            model.BlowingRotation(0);
         }
 
         private void BlowingTwist1() {
             // 被吹き飛ばし(回転して後ろに飛ぶ)
-            model.BlowingTwist1();
+            model.BlowingTwist1(0);
         }
 
         private void BlowingTwist2() {
             // 被吹き飛ばし(回転してしゃがむ)
-            model.BlowingTwist2();
+            model.BlowingTwist2(0);
         }
 
         private void BlowingPin() {
             // 被吹き飛ばし(仰け反る)
-            model.BlowingPin();
+            model.BlowingPin(0);
         }
 
         private void BlowEnd() {
             // 起き上がるモーション
-            model.BlowEnd();
+            model.BlowEnd(0);
         }
 
         private void Dead() {
@@ -643,30 +643,30 @@ namespace Jalsato.Service.Noraneco.Map {
                 }
             }
 
-            model.Dodge();
+            model.Dodge(0);
         }
 
         private void Damage() {
             model.GetVoicePlayer().PlayDamage();
-            model.Damage();
+            model.Damage(0);
         }
 
         private void DamageBack() {
             model.GetVoicePlayer().PlayDamage();
-            model.DamageBack();
+            model.DamageBack(0);
         }
 
         private void DamageTwist() {
             model.GetVoicePlayer().PlayDamage();
-            model.DamageTwist();
+            model.DamageTwist(0);
         }
 
         private void Stan() {
-            model.Stan();
+            model.Stan(0);
         }
 
         private void Stand() {
-            model.Stand();
+            model.Stand(0);
         }
 
         protected override void SetModelBuffColor(Color color, float duration, bool isAdditional) {
