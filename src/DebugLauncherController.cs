@@ -256,7 +256,7 @@ namespace Jalsato.Service.Noraneco
                         // null and the next line fails.
                         ModalWindowMController modalWindow = UIManager.instance.AddView("modalWindowM", null) as ModalWindowMController;
                         var rewards = new GameData.LoginBonus.TicketBonusData("ticket170", 1, 4);
-                        modalWindow.SetHcBoxReceivedConfirmMode(rewards);
+                        modalWindow.SetHcBoxReceivedConfirmMode(rewards, null);
                         Close();
                     }
                 },
@@ -380,7 +380,7 @@ namespace Jalsato.Service.Noraneco
                     "present/list",
                     () =>
                     {
-                        SingletonMonoBehaviour<GameDataManager>.Instance.player.GetHelperList((errorCode, list) =>
+                        GameDataManager.Instance.player.GetHelperList((errorCode, list) =>
                         {
                             foreach (var item in list)
                             {

@@ -1190,7 +1190,7 @@ namespace Jalsato.Service.Noraneco
             {
                 return;
             }
-            CameraFade.FadeFromBlack(0.1f);
+            CameraFade.FadeFromBlack(0.1f, 0f);
             this.battleInfo = info;
             this.select3dCharaCamera.enabled = true;
             GameObject boardObject = GameObject.Find("userpanel");

@@ -63,7 +63,7 @@ namespace Jalsato.Viewer
         private void LoadAssetBundles()
         {
             //マテリアルに必要なやつ
-            AssetLoader.LoadAsset<UnityEngine.Object>("dependencies/shader.unity3d");
+            AssetLoader.LoadAsset<UnityEngine.Object>("dependencies/shader.unity3d", null);
 
             //ビューワー用アセット読み込み
             AssetLoader.LoadAssets(AssetLoader.alwaysAssetBundles);

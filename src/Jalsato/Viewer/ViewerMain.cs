@@ -289,7 +289,7 @@ namespace Jalsato.Viewer
                                                  ControlObject.playGameObject.transform.position.x+0.4f,
                                                  ControlObject.playGameObject.transform.position.y,
                                                   ControlObject.playGameObject.transform.position.z + 0.4f);
-                                             MapCamera.Instance.Move(message);  //カメラの位置を取得して追従
+                                             MapCamera.Instance.Move(message, null);  //カメラの位置を取得して追従
                     }
                     else
                     { //ランカメラではキャラクターとは関係ないところでカメラ移動

@@ -1,0 +1,155 @@
+using System.Linq;
+using com.adjust.sdk;
+using Jalsato.Service.Noraneco;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>Conversion tracking: Ads on the main root starts Fox and Adjust and turns conversion ids into their events.</summary>
+    public class ToolAdsTests : EngineTest
+    {
+        /// <summary>Ads as scene 0 holds it: the main root with the Fox and Adjust objects it switches on (once a process, as Ads keeps that static).</summary>
+        static void StartAds()
+        {
+            FoxPlugin.sent.Clear();
+            Adjust.trackedEvents.Clear();
+            var root = new GameObject("Main Root");
+            root.SetActive(false);
+            var ads = root.AddComponent<Ads>();
+            ads.adFox = new GameObject("AdFox");
+            ads.adFox.SetActive(false);
+            ads.adAdjust = new GameObject("AdAdjust");
+            ads.adAdjust.SetActive(false);
+            ads.adAdjust.AddComponent<Adjust>();
+            root.SetActive(true);
+        }
+
+        [Fact]
+        public void SendTurnsAConversionIdIntoFoxAndAdjustEvents()
+        {
+            StartAds();
+            Assert.Equal(AdjustEnvironment.Production, Adjust.config.environment);
+
+            Ads.Send(Ads.CVID.TUTORIAL_CLEAR);
+
+            Assert.Equal(new object[] { 9274 }, FoxPlugin.sent[0].args);
+            Assert.Equal("sendEvent", FoxPlugin.sent[1].method);
+            Assert.Equal("TUTORIAL_CLEAR", FoxPlugin.sent[1].args[0]);
+            var e = Assert.Single(Adjust.trackedEvents);
+            Assert.Equal("ADJUST_EVENT_TOKEN_4", e.eventToken);
+            Assert.Null(e.revenue);
+        }
+
+        [Fact]
+        public void SendSaleCarriesTheRevenueToBothTrackers()
+        {
+            StartAds();
+
+            Ads.SendSale("gem_100", "100 gems", 120.0, "JPY");
+
+            var ltv = FoxPlugin.sent.Single(c => c.method == "sendLtv");
+            Assert.Equal(9275, ltv.args[0]);
+            Assert.Equal("gem_100", ltv.parameters["_sku"]);
+            Assert.Equal("120", ltv.parameters["_price"]);
+            Assert.Equal("JPY", ltv.parameters["_currency"]);
+            var purchase = FoxPlugin.sent.Single(c => c.method == "sendEventPurchase");
+            Assert.Equal(new object[] { "SALE", "", "", "", "gem_100", "100 gems", 120.0, 1, "JPY" }, purchase.args);
+            var e = Assert.Single(Adjust.trackedEvents);
+            Assert.Equal("ADJUST_EVENT_TOKEN_5", e.eventToken);
+            Assert.Equal(120.0, e.revenue);
+            Assert.Equal("JPY", e.currency);
+        }
+    }
+
+    // The tests below wait until GameMain/NoranecoMain, CommunicationEngine/CommandBase, GameDataManager,
+    // UIManager/Widget and the debug launcher leave Pending: define TOOL_CHAIN_BUILDS then.
+#if TOOL_CHAIN_BUILDS
+    /// <summary>Crash reports carry the signed-in player's id.</summary>
+    public class ToolHockeyAppTests : EngineTest
+    {
+        [Fact]
+        public void CrashReportCarriesThePlayerIdGameMainHolds()
+        {
+            new GameObject("Utilities").AddComponent<NoranecoMain>().UserId = 4242;
+            HockeyApp.Create();
+
+            UnityEngine.Debug.LogError("tool test crash");
+
+            var log = System.IO.Directory.GetFiles(HockeyAppAndroid.LogFolder).Select(System.IO.File.ReadAllText).Single();
+            Assert.Contains("UserID: 4242", log);
+            Assert.Contains("tool test crash", log);
+        }
+    }
+
+    /// <summary>The error reporter collects the game's error logs and uploads them with debug/log.</summary>
+    public class ToolErrorReporterTests : ServerTest
+    {
+        [Fact]
+        public void ErrorReporterSendsTheDebugLogThroughDebugLog()
+        {
+            CommunicationEngine.APIRoot = Server.BaseUrl + "/game_client/";
+            var root = new GameObject("Main Root");
+            root.AddComponent<global::Debug>();
+            var reporter = root.AddComponent<ErrorReporter>();
+            PlayerLoop.RunFrame();
+
+            global::Debug.LogError("tool test failure");
+            PlayerLoop.RunFrame();
+            reporter.Send();
+
+            Assert.True(RunUntil(() => Server.UploadedLogs.Count > 0));
+            Assert.Contains("tool test failure", Server.UploadedLogs[0].ToJsonString());
+            Assert.False(System.IO.File.Exists(reporter.logFile));
+        }
+    }
+
+    /// <summary>The debug launcher's menu items run through their own code.</summary>
+    public class ToolDebugLauncherTests : ServerTest
+    {
+        /// <summary>The launcher as its prefab holds it: a canvas, the widget with its button template.</summary>
+        static DebugLauncherController OpenLauncher()
+        {
+            var go = new GameObject("debugLauncher");
+            go.AddComponent<Canvas>();
+            var launcher = go.AddComponent<DebugLauncherController>();
+            var widget = new GameObject("widget").AddComponent<DebugLauncherWidget>();
+            widget.gameObject.AddComponent<RectTransform>();
+            widget.bgPanel = new GameObject("bg").AddComponent<RectTransform>();
+            widget.container = new GameObject("container").AddComponent<RectTransform>();
+            widget.lineParent = new GameObject("lines").AddComponent<RectTransform>();
+            widget.lineObject = new GameObject("line");
+            widget.item = new GameObject("item").AddComponent<RectTransform>();
+            widget.item.gameObject.AddComponent<UIButton>();
+            new GameObject("label").AddComponent<UIText>().transform.SetParent(widget.item.transform);
+            widget.closeButton = new GameObject("close").AddComponent<UIButton>();
+            launcher.debugLauncherWidget = widget;
+            launcher.Init();
+            return launcher;
+        }
+
+        static void Press(DebugLauncherController launcher, string name)
+        {
+            launcher.debugLauncherWidget.container.GetComponentsInChildren<UIButton>()
+                .Single(b => b.GetComponentInChildren<UIText>().text == name).onUpAction();
+        }
+
+        [Fact]
+        public void ExpeditionResetAsksTheServerToResetTheExpedition()
+        {
+            CommunicationEngine.APIRoot = Server.BaseUrl + "/game_client/";
+            var home = new Jalsato.Service.Noraneco.ServerAPI.HomeGet();
+            home.onReceiveResponse += r => GameDataManager.Load(r.json);
+            CommunicationEngine.GetInstance().AddCommand(home);
+            Assert.True(RunUntil(() => GameDataManager.Instance != null));
+            var launcher = OpenLauncher();
+
+            Press(launcher, "遠征リセット");
+
+            Assert.Contains("EXPEDITION RESET", Toast.SharedInstance().messages);
+            Assert.True(RunUntil(() => Server.Requests.Any(r => r.Path.EndsWith("dev/expedition/reset"))));
+            Assert.Empty(Server.Document["expedition"].AsObject());
+        }
+    }
+#endif
+}
