@@ -491,7 +491,7 @@ namespace Jalsato.Service.Noraneco {
 			cm.Init();
 			if (parameter != null)
 			{
-				cm.CreateDynamicBones(parameter, has_yArea: true);
+				cm.CreateDynamicBones(parameter, true);
 			}
 
 			modelMeshRenderer = model.GetComponentInChildren<SkinnedMeshRenderer>();

@@ -26,7 +26,7 @@ namespace Jalsato.Service.Noraneco
                 UIUtility.GetReviewReminderAssetBundlePath("review_reminder_image"),
             };
 
-            AssetLoader.LoadAssets(assets, AssetLoader.AssetType.NoBattle, false, AssetLoader.FileType.AssetBundle);
+            AssetLoader.LoadAssets(assets, AssetLoader.AssetType.NoBattle, false);
             while (!AssetLoader.allAssetsReady)
             {
                 yield return null;

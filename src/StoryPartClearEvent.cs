@@ -29,7 +29,7 @@ namespace Jalsato.Service.Noraneco
                 UIUtility.GetStoryPartClearAssetBundlePath(string.Format("story_part_{0:D}", masterStoryPart.id)),
             };
 
-            AssetLoader.LoadAssets(assets, AssetLoader.AssetType.NoBattle, false, AssetLoader.FileType.AssetBundle);
+            AssetLoader.LoadAssets(assets, AssetLoader.AssetType.NoBattle, false);
             while (!AssetLoader.allAssetsReady)
             {
                 yield return null;

@@ -44,7 +44,7 @@ namespace Jalsato.Service.Noraneco
                 "ui/uiimage/effects.unity3d",
                 "sounds/se/home.unity3d",
             };
-            AssetLoader.LoadAssets(assets, AssetLoader.AssetType.NoBattle, false, AssetLoader.FileType.AssetBundle);
+            AssetLoader.LoadAssets(assets, AssetLoader.AssetType.NoBattle, false);
             while (!AssetLoader.allAssetsReady)
             {
                 yield return null;
