@@ -8,30 +8,6 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Points the game at the stand-in as the start does: APIRoot from meta/all, ServerURL on the main.</summary>
-    public abstract class CommTest : ServerTest
-    {
-        protected CommTest()
-        {
-            CommunicationEngine.APIRoot = Server.BaseUrl + "/game_client/";
-            // The main of scene 0, held before its Start: only its ServerURL is used here.
-            var main = new GameObject("NoranecoMain").AddComponent<NoranecoMain>();
-            main.enabled = false;
-            main.ServerURL = Server.BaseUrl + "/game_client/";
-        }
-
-        protected static void Send(params ICommand[] commands)
-        {
-            foreach (var command in commands)
-                CommunicationEngine.GetInstance().AddCommand(command);
-        }
-
-        protected int[] RetryCounts(string path)
-        {
-            return Server.Requests.Where(r => r.Path == path).Select(r => (int)r.Body["retryCount"]).ToArray();
-        }
-    }
-
     public class CommRoundTripTests : CommTest
     {
         [Fact]

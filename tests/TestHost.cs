@@ -1,5 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
+using Jalsato.Service.Noraneco;
+using Jalsato.Service.Noraneco.ServerAPI;
 using System.Threading;
 using UnityEngine;
 using Xunit;
@@ -51,6 +54,41 @@ namespace Tests
         {
             base.Dispose();
             Server.Stop();
+        }
+    }
+
+    /// <summary>Points the game at the stand-in as the start does: APIRoot from meta/all, ServerURL on the main.</summary>
+    public abstract class CommTest : ServerTest
+    {
+        protected CommTest()
+        {
+            CommunicationEngine.APIRoot = Server.BaseUrl + "/game_client/";
+            // The main of scene 0, held before its Start: only its ServerURL is used here.
+            var main = new GameObject("NoranecoMain").AddComponent<NoranecoMain>();
+            main.enabled = false;
+            main.ServerURL = Server.BaseUrl + "/game_client/";
+        }
+
+        protected static void Send(params ICommand[] commands)
+        {
+            foreach (var command in commands)
+                CommunicationEngine.GetInstance().AddCommand(command);
+        }
+
+        protected int[] RetryCounts(string path)
+        {
+            return Server.Requests.Where(r => r.Path == path).Select(r => (int)r.Body["retryCount"]).ToArray();
+        }
+
+        /// <summary>Loads the player from home/get as the start-up's StateLoadPlayer does.</summary>
+        protected void LoadPlayer()
+        {
+            string json = null;
+            var home = new HomeGet();
+            home.onReceiveResponse = response => json = response.json;
+            Send(home);
+            Assert.True(RunUntil(() => json != null));
+            GameDataManager.Load(json);
         }
     }
 }
