@@ -856,8 +856,9 @@ namespace Jalsato.Service.Noraneco.GameData
                 }
 
                 // 2.2. テクニカルストーンを減らす
-                this.player_.sc.Subtract (price);
+                // Made before the spend, as in Evolve, so that its before balances are the unspent ones.
                 var command = new Service.Noraneco.ServerAPI.PlayerCharacterLevelUp ();
+                this.player_.sc.Subtract (price);
                 // As in Evolve, the local levels are applied straight away and are not rolled
                 // back, whatever the server responds.
                 command.UpdateAfter ();

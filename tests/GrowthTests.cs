@@ -1,0 +1,454 @@
+// Growth jobs (J11, J17-J25): the data calls the deck, upgrade and weapon screens make, through CommunicationEngine to the server stand-in.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
+using Jalsato.Master;
+using Jalsato.Service.Noraneco;
+using Jalsato.Service.Noraneco.GameData;
+using Jalsato.Service.Noraneco.Master;
+using UnityEngine;
+using Xunit;
+using MObject = Jalsato.Service.Noraneco.Master.Object;
+using Player = Jalsato.Service.Noraneco.GameData.Player;
+
+namespace Tests
+{
+    /// <summary>
+    /// The seed player loaded from home/get, over the master rows the growth jobs read. Ids follow the shipped
+    /// master (stubs/GameServer/cdn) and the seed player; the evolved forms 1000011 and 2000011 are added here.
+    /// </summary>
+    public abstract class GrowthTest : CommTest
+    {
+        const string ScCurve = "growth_sc", MaterialCurve = "growth_material";
+        readonly List<IMasterWrapper> wrappers = new List<IMasterWrapper>();
+
+        protected GrowthTest()
+        {
+            Register<MasterObject, MObject, MObject.Element>(
+                new MObject.Element { id = 1000001, name = "Character A", rarity = 3, element = 1, weaponCategory = 1, masterWeaponId = 2000001, cost = 5, evolveOriginMasterObjectId = 1000001, evolveToMasterObjectId = 1000011 },
+                new MObject.Element { id = 1000002, name = "Character B", rarity = 3, element = 2, weaponCategory = 2, masterWeaponId = 2000002, cost = 5, evolveOriginMasterObjectId = 1000002 },
+                new MObject.Element { id = 1000013, name = "Character C", rarity = 4, element = 3, weaponCategory = 3, masterWeaponId = 2000013, cost = 8, evolveOriginMasterObjectId = 1000013 },
+                new MObject.Element { id = 1000011, name = "Character A+", rarity = 4, element = 1, weaponCategory = 1, masterWeaponId = 2000001, cost = 6, evolveOriginMasterObjectId = 1000001 });
+            Register<MasterCharacterEnhancement, CharacterEnhancement, CharacterEnhancement.Element>(
+                Enhancement(1000001), Enhancement(1000002), Enhancement(1000013), Enhancement(1000011));
+            Register<MasterWeapon, Jalsato.Service.Noraneco.Master.Weapon, Jalsato.Service.Noraneco.Master.Weapon.Element>(
+                Weapon(2000001, 1, 2000001, 2000011), Weapon(2000002, 2, 2000002, 0), Weapon(2000013, 3, 2000013, 0), Weapon(2000011, 1, 2000001, 0));
+            Register<MasterItem, Item, Item.Element>(
+                new Item.Element { id = 3000001, name = "Material A", rarity = 1 },
+                new Item.Element { id = 3000002, name = "Material B", rarity = 2 });
+            var curves = new List<LevelParameter.Element>();
+            for (int level = 2; level <= 10; level++)
+            {
+                curves.Add(new LevelParameter.Element { id = ScCurve + "_" + level, value = 100 * level });
+                curves.Add(new LevelParameter.Element { id = MaterialCurve + "_" + level, value = 2 });
+            }
+            Register<MasterLevelParameter, LevelParameter, LevelParameter.Element>(curves.ToArray());
+            Register<MasterExchange, Exchange, Exchange.Element>(
+                Rate(1, Exchange.Type.PlayerRankToBattleDeckCost, 1, 20),
+                Rate(2, Exchange.Type.CharacterActiveSkillLevelToRequiredExp, 1, 0),
+                Rate(3, Exchange.Type.CharacterActiveSkillLevelToRequiredExp, 2, 2),
+                Rate(4, Exchange.Type.CharacterActiveSkillLevelToRequiredExp, 5, 4),
+                Rate(5, Exchange.Type.CharacterPassiveSkillLevelToRequiredExp, 1, 0),
+                Rate(6, Exchange.Type.CharacterPassiveSkillLevelToRequiredExp, 2, 3),
+                Rate(7, Exchange.Type.CharacterPassiveSkillLevelToRequiredExp, 5, 5),
+                Rate(8, Exchange.Type.WeaponLevelToRequiredExpBase, 2, 20),
+                Rate(9, Exchange.Type.WeaponLevelToRequiredExpBase, 3, 40),
+                Rate(10, Exchange.Type.WeaponLevelToRequiredExpBase, 4, 80),
+                Rate(11, Exchange.Type.WeaponLevelToRequiredExpBase, 5, 1000),
+                Rate(12, Exchange.Type.WeaponSkillLevelToRequiredExp, 1, 0),
+                Rate(13, Exchange.Type.WeaponSkillLevelToRequiredExp, 2, 1),
+                Rate(14, Exchange.Type.WeaponSkillLevelToRequiredExp, 3, 3),
+                Rate(15, Exchange.Type.WeaponSkillLevelToRequiredExp, 5, 10),
+                Rate(16, Exchange.Type.WeaponEvolvedCountToSellingScFactor, 0, 100),
+                Rate(17, Exchange.Type.WeaponEvolvedCountToSellingScFactor, 1, 150));
+            Register<MasterParameter, Parameter, Parameter.Element>(
+                new Parameter.Element { id = "weapon_compose_sc_exp_factor", value = "1", type = "double" },
+                new Parameter.Element { id = "weapon_compose_sc_base_weapon_level_exponent", value = "0", type = "double" },
+                new Parameter.Element { id = "character_limit_break_count_max", value = "5", type = "int" });
+
+            // The server's side of the two evolutions (it has no master: the document maps a form to the next).
+            lock (Server.Sync)
+            {
+                Server.Document["evolve"] = new JsonObject
+                {
+                    ["characters"] = new JsonObject { ["1000001"] = 1000011 },
+                    ["weapons"] = new JsonObject { ["2000001"] = 2000011 },
+                };
+            }
+        }
+
+        public override void Dispose()
+        {
+            foreach (var wrapper in wrappers)
+                wrapper.Destroy();
+            base.Dispose();
+        }
+
+        void Register<W, T, E>(params E[] rows) where W : IMasterWrapper, new() where T : MasterBase<E>
+        {
+            var table = ScriptableObject.CreateInstance<T>();
+            table.list.AddRange(rows);
+            var wrapper = new W();
+            wrapper.SetData(table);
+            wrappers.Add(wrapper);
+        }
+
+        static CharacterEnhancement.Element Enhancement(int id)
+        {
+            return new CharacterEnhancement.Element
+            {
+                id = id,
+                attackLevelInit = 1, defenseLevelInit = 1, hpLevelInit = 1, spChargeLevelInit = 1, criticalLevelInit = 1,
+                attackLevelMax = 10, defenseLevelMax = 10, hpLevelMax = 10, spChargeLevelMax = 10, criticalLevelMax = 10,
+                attackScMasterLevelParameterSequence = ScCurve, defenseScMasterLevelParameterSequence = ScCurve,
+                hpScMasterLevelParameterSequence = ScCurve, spChargeScMasterLevelParameterSequence = ScCurve,
+                criticalScMasterLevelParameterSequence = ScCurve,
+                attackMasterItemId1 = 3000001, attackMaterial1MasterLevelParameterSequence = MaterialCurve,
+                activeSkillMasterItemId = 3000002, passiveSkillMasterItemId = 3000002,
+                awakeMasterItemId1 = 3000002, awakeMaterialQuantity1 = 3,
+                evolveMasterItemId1 = 3000001, evolveMaterialQuantity1 = 5, evolveSc = 1000,
+            };
+        }
+
+        static Jalsato.Service.Noraneco.Master.Weapon.Element Weapon(int id, int category, int origin, int evolveTo)
+        {
+            return new Jalsato.Service.Noraneco.Master.Weapon.Element
+            {
+                id = id, category = category, element = category, part = Jalsato.Service.Noraneco.Master.Weapon.Part.Whole,
+                rarity = 3, maxLevel = 50, attackMax = 100, expBase = 50, sellSc = 100,
+                evolveOriginMasterWeaponId = origin, evolveToMasterWeaponId = evolveTo,
+                evolveMasterItemId1 = 3000001, evolveMaterialQuantity1 = 5, evolveSc = 500,
+            };
+        }
+
+        static Exchange.Element Rate(int id, Exchange.Type type, int from, int to)
+        {
+            return new Exchange.Element { id = id, type = type, fromValue = from, toValue = to };
+        }
+
+        // ---- the player as the screens reach it ----
+
+        protected static Player Player => GameDataManager.Instance.player;
+
+        protected static IMyCharacter Character(int id)
+        {
+            return All(Player.characterCollection.GetEnumerator()).Single(c => c.id == id);
+        }
+
+        protected static IWeapon Weapon(int id)
+        {
+            return All(Player.weaponCollection.GetEnumerator()).SingleOrDefault(w => w.id == id);
+        }
+
+        protected static int Material(int masterItemId)
+        {
+            return Player.materialCollection.TryGetByMasterItemId(masterItemId).quantity;
+        }
+
+        static IEnumerable<T> All<T>(IEnumerator<T> e)
+        {
+            while (e.MoveNext())
+                yield return e.Current;
+        }
+
+        /// <summary>Sets fields of a seed entry before the player is loaded: id 0 names the "player" object, else the entry of the array.</summary>
+        protected void Seed(string collection, int id, params (string key, int value)[] fields)
+        {
+            lock (Server.Sync)
+            {
+                var entry = id == 0 ? Server.Document[collection].AsObject()
+                    : Server.Document[collection].AsArray().OfType<JsonObject>().Single(o => (int)o["id"] == id);
+                foreach (var (key, value) in fields)
+                    entry[key] = value;
+            }
+        }
+
+        /// <summary>Runs frames until the stand-in has handled a request to the path, and returns its body.</summary>
+        protected JsonNode Handled(string path)
+        {
+            Assert.True(RunUntil(() => Server.Requests.Any(r => r.Path == path)), path + " was not sent");
+            return Server.Requests.Last(r => r.Path == path).Body;
+        }
+
+        protected JsonObject Doc(string collection, int id)
+        {
+            lock (Server.Sync)
+                return (JsonObject)Server.Document[collection].AsArray().OfType<JsonObject>().Single(o => (int)o["id"] == id).DeepClone();
+        }
+
+        protected int DocPlayer(string key)
+        {
+            lock (Server.Sync)
+                return (int)Server.Document["player"][key];
+        }
+    }
+
+    /// <summary>J11 pre-battle helper list and deck switch, J17 deck formation and its default-slot rule.</summary>
+    public class GrowthDeckTests : GrowthTest
+    {
+        [Fact]
+        public void J11_HelperList_ThenNextDeck_GivesTheHelpers_AndSwitchesTheServersDeck()
+        {
+            LoadPlayer();
+            List<Helper> helpers = null;
+            var result = ErrorCode.Unknown;
+            Player.GetHelperList((error, list) => { result = error; helpers = list; });
+            Assert.True(RunUntil(() => helpers != null));
+            Assert.Equal(ErrorCode.Ok, result);
+            Assert.Equal(new[] { 2, 3, 4 }, helpers.Select(h => h.playerId));
+            Assert.True(helpers[0].isFriend);
+            Assert.False(helpers[1].isFriend);
+            Assert.Equal("Open Guild", helpers[0].guild.name);
+            Assert.Equal(1000002, helpers[0].character.masterObjectId);
+            Assert.Equal(2000002, helpers[0].character.weapon.masterWeaponId);
+
+            // BattleDeckSelectController.SetNextDeck.
+            var decks = Player.characterDeckCollection;
+            int index = decks.index + 1;
+            if (index >= decks.Count()) index = 0;
+            Assert.Equal(ErrorCode.Ok, decks.SwitchCurrentDeck(index));
+            decks.CommitChangeDeck();
+
+            Assert.Equal(2, (int)Handled("player/character/deck/switch")["deckId"]);
+            Assert.Equal(2, DocPlayer("deckId"));
+            Assert.Equal(2, decks.GetCurrentDeck().id);
+        }
+
+        [Fact]
+        public void J17_DeckSetThenPreviousDeck_FillsTheThirdDeck_AndMakesItCurrent()
+        {
+            LoadPlayer();
+            var decks = Player.characterDeckCollection;
+            var third = decks.GetDeck(2);
+            // CharacterDeckScene's confirm: CanSetCharacter, then SetCharacter.
+            foreach (var (slot, id) in new[] { (0, 103), (1, 101) })
+            {
+                Assert.Equal(ErrorCode.Ok, third.CanSetCharacter(slot, Character(id)));
+                third.SetCharacter(slot, Character(id));
+            }
+            // CharaDeckController.SetPreviousDeck from the first deck wraps to the last.
+            int index = decks.index - 1;
+            if (index < 0) index = decks.Count() - 1;
+            decks.SwitchCurrentDeck(index);
+            decks.CommitChangeDeck();
+
+            Handled("player/character/deck/switch");
+            Assert.Equal(3, DocPlayer("deckId"));
+            lock (Server.Sync)
+                Assert.Equal("[103,101,0]", Server.Document["characterDeck"][2]["characterIds"].ToJsonString());
+            Assert.Equal(3, decks.GetCurrentDeck().id);
+            Assert.Equal(13, decks.GetCurrentDeck().GetCost());
+        }
+
+        [Fact]
+        public void J17_TheDefaultSlotCannotBeEmptied_AndNothingIsSent()
+        {
+            LoadPlayer();
+            var deck = Player.characterDeckCollection.GetCurrentDeck();
+            Assert.Equal(ErrorCode.InvalidOperation, deck.CanSetCharacter(0, null));
+            Assert.Throws<NoranecoException>(() => deck.SetCharacter(0, null));
+
+            RunUntil(() => false, 30);
+            Assert.DoesNotContain(Server.Requests, r => r.Path == "player/character/deck/set");
+            Assert.Equal(101, deck.GetCharacter(0).id);
+        }
+    }
+
+    /// <summary>J18 equipment change, J19 level-up, J20 skills, J21 evolution, J22 limit break, and a level-up short of sc.</summary>
+    public class GrowthCharacterTests : GrowthTest
+    {
+        [Fact]
+        public void J18_Equip_GivesTheCharacterTheFreeWeapon_AndFreesItsOldOne()
+        {
+            LoadPlayer();
+            var chara = Character(101);
+            var free = Weapon(204);
+            Assert.Equal(ErrorCode.Ok, chara.CanEquip(free));
+            chara.Equip(free);
+
+            Handled("player/character/equip");
+            Assert.Equal(204, (int)Doc("characters", 101)["weaponId"]);
+            Assert.Equal(204, chara.weapon.id);
+            Assert.Null(Weapon(201).GetOwner());
+        }
+
+        [Fact]
+        public void J19_LevelUp_SpendsScAndMaterials_AndTheServerKeepsTheNewLevelsAndBalance()
+        {
+            LoadPlayer();
+            var chara = Character(101);
+            // Attack 1 -> 3: sc 200 + 300, material A 2 + 2.
+            Assert.Equal(500, chara.GetRequiredScToLevelUp(3, 1, 1, 1, 1));
+            Assert.Equal(ErrorCode.Ok, chara.CanLevelUp(3, 1, 1, 1, 1));
+            chara.LevelUp(3, 1, 1, 1, 1);
+
+            var body = Handled("player/character/level/up");
+            Assert.Equal(10000, (int)body["scBefore"]);
+            Assert.Equal(9500, (int)body["scAfter"]);
+            Assert.Equal(9500, Player.sc.amount);
+            Assert.Equal(9500, DocPlayer("sc"));
+            Assert.Equal(16, Material(3000001));
+            Assert.Equal(3, (int)Doc("characters", 101)["attackLevel"]);
+            Assert.Equal(7, chara.level);
+        }
+
+        [Fact]
+        public void J19_LevelUpWithoutEnoughSc_IsRefused_AndNothingIsSent()
+        {
+            Seed("player", 0, ("sc", 400));
+            LoadPlayer();
+            var chara = Character(101);
+            Assert.Equal(ErrorCode.ScShortage, chara.CanLevelUp(3, 1, 1, 1, 1));
+            Assert.Throws<NoranecoException>(() => chara.LevelUp(3, 1, 1, 1, 1));
+
+            RunUntil(() => false, 30);
+            Assert.DoesNotContain(Server.Requests, r => r.Path == "player/character/level/up");
+            Assert.Equal(400, Player.sc.amount);
+            Assert.Equal(1, chara.attackLevel);
+            Assert.Equal(20, Material(3000001));
+        }
+
+        [Fact]
+        public void J20_ActiveAndPassiveSkillUpgrade_SpendSkillMaterial_AndRaiseBothLevels()
+        {
+            LoadPlayer();
+            var chara = Character(102);
+            // The screens upgrade one level at a time: active 1 -> 2 costs 2, passive 1 -> 2 costs 3.
+            Assert.Equal(ErrorCode.Ok, chara.CanEnhanceActiveSkill(chara.activeSkillLevel + 1));
+            chara.EnhanceActiveSkill(chara.activeSkillLevel + 1);
+            Assert.Equal(ErrorCode.Ok, chara.CanEnhancePassiveSkill(chara.passiveSkillLevel + 1));
+            chara.EnhancePassiveSkill(chara.passiveSkillLevel + 1);
+
+            Handled("player/character/enhance/active/skill");
+            Handled("player/character/enhance/passive/skill");
+            var doc = Doc("characters", 102);
+            Assert.Equal(2, (int)doc["activeSkillLevel"]);
+            Assert.Equal(2, (int)doc["passiveSkillLevel"]);
+            Assert.Equal(2, chara.activeSkillLevel);
+            Assert.Equal(2, chara.passiveSkillLevel);
+            Assert.Equal(5, Material(3000002));
+        }
+
+        [Fact]
+        public void J21_Evolve_AtMaxLevel_TurnsTheCharacterIntoItsNextForm_OnBothSides()
+        {
+            Seed("characters", 101, ("attackLevel", 10), ("defenseLevel", 10), ("hpLevel", 10), ("spChargeLevel", 10), ("criticalLevel", 10));
+            LoadPlayer();
+            var chara = Character(101);
+            Assert.Equal(50, chara.level);
+            Assert.Equal(ErrorCode.Ok, chara.CanEvolve());
+            chara.Evolve();
+
+            var body = Handled("player/character/evolve");
+            Assert.Equal(10000, (int)body["scBefore"]);
+            Assert.Equal(9000, (int)body["scAfter"]);
+            Assert.Equal(1000011, (int)Doc("characters", 101)["masterObjectId"]);
+            Assert.Equal(9000, DocPlayer("sc"));
+            Assert.Equal(1000011, chara.masterObject.id);
+            Assert.Equal(5, chara.level);
+            Assert.Equal(15, Material(3000001));
+        }
+
+        [Fact]
+        public void J22_LimitBreak_UnlocksTheParameter_AndRaisesItsCap()
+        {
+            LoadPlayer();
+            var chara = Character(103);
+            Assert.Equal(ErrorCode.Ok, chara.CanAwake(Player.CharacterParameter.Attack, 3000002));
+            chara.Awake(Player.CharacterParameter.Attack, 3000002);
+
+            var body = Handled("player/character/limit/break");
+            Assert.Equal(3000002, (int)body["masterItemId"]);
+            Assert.Equal(1, (int)Doc("characters", 103)["attackAwakeningUnlocked"]);
+            Assert.Equal(15, chara.self.GetAttackLevelMax());
+            Assert.Equal(7, Material(3000002));
+            Assert.Equal(ErrorCode.ExceedLimit, chara.CanAwake(Player.CharacterParameter.Attack, 3000002));
+        }
+    }
+
+    /// <summary>J23 compose, J24 evolution, J25 sale, and a sale refused for an equipped weapon.</summary>
+    public class GrowthWeaponTests : GrowthTest
+    {
+        [Fact]
+        public void J23_Compose_UsesUpTheMaterialWeapon_AndTakesTheServersExpAndLevel()
+        {
+            LoadPlayer();
+            var weapon = Weapon(201);
+            var materials = new[] { Weapon(204) };
+            ErrorCode result = ErrorCode.Unknown;
+            Player.DegreeOfSuccess degree = Player.DegreeOfSuccess.None;
+            // CharacterDeckScene.UpgradeWeapon.
+            Assert.Equal(ErrorCode.Ok, weapon.my.CanCompose(materials));
+            weapon.my.Compose(materials, (e, d) => { result = e; degree = d; });
+
+            Assert.True(RunUntil(() => result != ErrorCode.Unknown));
+            Assert.Equal(ErrorCode.Ok, result);
+            Assert.Equal(Player.DegreeOfSuccess.NormalSuccess, degree);
+            // 50 exp reaches level 3 (20, 40); one weapon of the same line gives skill level 2; sc 50 * 1.
+            Assert.Equal((50, 3, 2), (weapon.exp, weapon.level, weapon.skillLevel));
+            var doc = Doc("weapon", 201);
+            Assert.Equal((50, 3, 2), ((int)doc["exp"], (int)doc["level"], (int)doc["skillLevel"]));
+            Assert.Null(Weapon(204));
+            lock (Server.Sync)
+                Assert.DoesNotContain(Server.Document["weapon"].AsArray(), w => (int)w["id"] == 204);
+            Assert.Equal(9950, Player.sc.amount);
+            Assert.Equal(9950, DocPlayer("sc"));
+        }
+
+        [Fact]
+        public void J24_Evolve_AtMaxLevel_GivesTheNextForm_AtLevelOne()
+        {
+            Seed("weapon", 204, ("level", 50), ("exp", 1000));
+            LoadPlayer();
+            var weapon = Weapon(204);
+            // CharacterDeckScene.EvolveWeapon.
+            Assert.Equal(ErrorCode.Ok, weapon.my.CanEvolve());
+            weapon.my.Evolve();
+
+            var body = Handled("player/weapon/evolve");
+            Assert.Equal(9500, (int)body["scAfter"]);
+            var doc = Doc("weapon", 204);
+            Assert.Equal((2000011, 1), ((int)doc["masterWeaponId"], (int)doc["level"]));
+            Assert.Equal((2000011, 1), (weapon.masterWeaponId, weapon.level));
+            Assert.Equal(9500, DocPlayer("sc"));
+            Assert.Equal(15, Material(3000001));
+        }
+
+        [Fact]
+        public void J25_Sell_RemovesTheWeapons_AndPaysTheirPrice()
+        {
+            LoadPlayer();
+            // WeaponSaleListController.SellWeapon.
+            var weapons = Player.weaponCollection;
+            var sale = new[] { Weapon(204), Weapon(205) };
+            Assert.Equal(ErrorCode.Ok, weapons.CanSell(sale));
+            Assert.Equal(200, weapons.GetSellingPrice(sale));
+            weapons.Sell(sale);
+
+            var body = Handled("player/weapon/sell");
+            Assert.Equal((10000, 10200), ((int)body["scBefore"], (int)body["scAfter"]));
+            Assert.Equal(10200, DocPlayer("sc"));
+            Assert.Equal(10200, Player.sc.amount);
+            Assert.Null(Weapon(204));
+            lock (Server.Sync)
+                Assert.Equal(new[] { 201, 202, 203 }, Server.Document["weapon"].AsArray().Select(w => (int)w["id"]));
+        }
+
+        [Fact]
+        public void J25_AnEquippedWeapon_IsRefusedByCanSell_AndNothingIsSent()
+        {
+            LoadPlayer();
+            var weapons = Player.weaponCollection;
+            var sale = new[] { Weapon(205), Weapon(201) };
+            Assert.Equal(ErrorCode.Equipping, weapons.CanSell(sale));
+            Assert.Throws<NoranecoException>(() => weapons.Sell(sale));
+
+            RunUntil(() => false, 30);
+            Assert.DoesNotContain(Server.Requests, r => r.Path == "player/weapon/sell");
+            Assert.NotNull(Weapon(201));
+            Assert.NotNull(Weapon(205));
+            Assert.Equal(10000, Player.sc.amount);
+        }
+    }
+}
