@@ -18,6 +18,11 @@ namespace UnityEngine
 
         static readonly string[] extensions = { ".asset", ".txt", ".json", ".bytes", ".csv", ".xml", ".html" };
         static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
+        static readonly Dictionary<string, Object> placed = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
+
+        /// <summary>Not engine API: a test places at path an object that no file can hold (a prefab or mixer built in code);
+        /// Load gives it before any file. null removes it.</summary>
+        public static void Place(string path, Object asset) { if (asset == null) placed.Remove(path); else placed[path] = asset; }
 
         static string Root
         {
@@ -104,6 +109,8 @@ namespace UnityEngine
         public static Object Load(string path, Type systemTypeInstance)
         {
             var type = systemTypeInstance ?? typeof(Object);
+            Object p;
+            if (path != null && placed.TryGetValue(path, out p) && p && type.IsInstanceOfType(p)) return p;
             foreach (var f in FilesFor(path))
             {
                 var o = LoadFile(f, type);
