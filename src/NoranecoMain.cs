@@ -26,6 +26,7 @@ public class NoranecoMain : GameMain
 
     protected override void OnStart()
     {
+        NoranecoSoundEngine.GetInstance().Init(true);
         // The opening performance is the first launch's title; it leads into the basic tutorial.
         if (Singleton<TutorialManager>.Instance.GetBasicTutorialDone())
         {
