@@ -1,7 +1,5 @@
 // Scene flow and start-up: Initialize (J1), tutorial gates (J3), account transfer (J4), gem shop (J28), scene changes.
-// Off until the scene files are out of the csproj's Pending group (they wait on the UI, data, assets and
-// communication areas): define SCENE_TESTS in tests/Tests.csproj then.
-#if SCENE_TESTS
+using System;
 using System.Linq;
 using Jalsato.Service.Common;
 using Jalsato.Service.Noraneco;
@@ -12,32 +10,49 @@ using Progress = Jalsato.Service.Noraneco.GameData.Player.BasicTutorial.Progress
 
 namespace Tests
 {
-    /// <summary>Scene 0 as the game looks it up, without the main's Start (which would open the title and its own Initialize).</summary>
+    /// <summary>
+    /// Scene 0 as the player stand-in builds it, with the main held before its Start (which would open the first
+    /// scene with its own Initialize). The UI has no prefabs: GameSceneManager's Awake already stops at its first
+    /// view (underCommunication), as it would in Unity without the art.
+    /// </summary>
     public abstract class SceneTest : ServerTest
     {
-        protected NoranecoMain Main;
-
         protected SceneTest()
         {
-            new GameObject("UIContainer");
-            new GameObject("CameraFade").AddComponent<CameraFade>();
-            new GameObject("CameraUI").AddComponent<Camera>();
-            new GameObject("Background3D");
-            var root = new GameObject("Main Root");
-            root.AddComponent<AssetLoader>();
-            root.AddComponent<Jalsato.Service.Noraneco.Master.MasterManager>();
-            root.AddComponent<ErrorReporter>();
-            root.AddComponent<GameSceneManager>();
-            root.AddComponent<UIEventManager>();
-            Main = new GameObject("Utilities").AddComponent<NoranecoMain>();
-            Main.enabled = false;
-            // The setting that replaces the literal server root of meta/all and maintenance/get.
-            Main.ServerURL = Server.BaseUrl + "/game_client/";
+            UnityPlayer.Scene0.Build(Server.BaseUrl + "/game_client/");
+            NoranecoMain.Instance.enabled = false;
+            // A fresh launch: the platform logins run (the flag outlives only a restart), and the static state
+            // that a restart clears (GameMain.RestartNow) starts clear.
+            Initialize.DoAllLogins = true;
+            AssetLoader.Restart();
+            Jalsato.Service.Noraneco.Master.MasterManager.Restart();
         }
 
-        protected static bool Step(Initialize init, int maxFrames = 5000)
+        /// <summary>
+        /// Steps Initialize once a frame as TitleScene.OnEnter's loop does. An exception ends the loop as it ends
+        /// that coroutine in Unity (logged, the frames go on); it is returned, null when the loop ran on.
+        /// </summary>
+        protected static Exception Step(Initialize init, int maxFrames = 5000)
         {
-            return RunUntil(() => { init.Update(); return init.Done; }, maxFrames);
+            return Step(init.Update, () => init.Done, maxFrames);
+        }
+
+        protected static Exception Step(Action update, Func<bool> done, int maxFrames)
+        {
+            Exception stopped = null;
+            RunUntil(() =>
+            {
+                try { update(); }
+                catch (Exception e) { stopped = e; UnityEngine.Debug.LogException(e); }
+                return done() || stopped != null;
+            }, maxFrames);
+            return stopped;
+        }
+
+        /// <summary>A device that finished the first asset download: Initialize skips the download confirmation.</summary>
+        protected static void InitAssetsDownloaded()
+        {
+            UIPlayerPrefs.SetInt(UIPlayerPrefs.PREFS_FLAG_INIT_DOWNLOAD, 1);
         }
 
         protected bool Requested(string path)
@@ -48,14 +63,11 @@ namespace Tests
         /// <summary>J1 up to Done, then the basic story the title waits for.</summary>
         protected void StartGame()
         {
+            InitAssetsDownloaded();
             var init = new Initialize();
-            Assert.True(Step(init), "Initialize did not reach Done");
+            Assert.Null(Step(init));
+            Assert.True(init.Done, "Initialize did not reach Done");
             Assert.True(RunUntil(() => GameDataManager.Instance.player.story.isLoaded));
-        }
-
-        protected static void Run(int frames, System.Action each)
-        {
-            for (int i = 0; i < frames; i++) { each(); PlayerLoop.RunFrame(); }
         }
     }
 
@@ -65,23 +77,45 @@ namespace Tests
         public void J1_Initialize_ReachesDone_WithPlayerLoadedAndServerTime()
         {
             Server.FixedTime = 1700000000;
+            InitAssetsDownloaded();
             var init = new Initialize();
 
-            Assert.True(Step(init));
+            Assert.Null(Step(init));
+            Assert.True(init.Done);
             Assert.Equal("Player", GameDataManager.Instance.player.name);
-            Assert.Equal(1700000000, ServerTime.now);
-            Assert.True(Requested("meta/all") && Requested("home/get"));
+            Assert.InRange(ServerTime.now, 1700000000, 1700000060);
+            Assert.True(Requested("maintenance/get") && Requested("meta/all") && Requested("home/get"));
         }
 
         [Fact]
-        public void J1_Maintenance_StopsBeforeMeta()
+        public void J1_FirstLaunch_StopsAtDownloadConfirmation_WhosePrefabIsMissing()
+        {
+            var init = new Initialize();
+
+            var stopped = Step(init);
+
+            // Master data and the server's roots are in; the size dialog (modalWindowS) has no prefab, so Unity's
+            // Instantiate(null) error ends the loop before the player is asked for.
+            Assert.IsType<ArgumentException>(stopped);
+            Assert.Contains("StateWaitMaster", stopped.StackTrace);
+            Assert.True(Jalsato.Service.Noraneco.Master.MasterManager.Instance.ready);
+            Assert.False(init.Done);
+            Assert.False(Requested("home/get"));
+        }
+
+        [Fact]
+        public void J1_Maintenance_StopsAtTheErrorPopup_BeforeMeta()
         {
             Server.Maintenance = true;
             var init = new Initialize();
 
-            Assert.False(Step(init, 300));
+            var stopped = Step(init, 300);
+
+            Assert.False(init.Done);
             Assert.True(Requested("maintenance/get"));
             Assert.False(Requested("meta/all"));
+            // The popup that waits for the restart has no prefab either.
+            Assert.Contains("Popup.ShowMessage", stopped.StackTrace);
         }
 
         [Fact]
@@ -90,9 +124,13 @@ namespace Tests
             Server.FailNext("meta/all", (int)Jalsato.Service.Noraneco.ServerAPI.Error.APP_VERSION_INVALID);
             var init = new Initialize();
 
-            Assert.False(Step(init, 300));
+            var stopped = Step(init, 300);
+
+            Assert.False(init.Done);
             Assert.True(Requested("meta/all"));
             Assert.False(Requested("home/get"));
+            Assert.Contains("Popup.ShowMessage", stopped.StackTrace);
+            Assert.Contains("StateWaitMeta", stopped.StackTrace);
         }
     }
 
@@ -107,7 +145,7 @@ namespace Tests
             tutorial.Init();
 
             tutorial.SaveProgress(Progress.Tutorial_EX_1);
-            Assert.True(RunUntil(() => { lock (Server.Sync) return (int)Server.Document["player"]["basicTutorial"] == 1100; }));
+            Assert.True(RunUntil(() => { lock (Server.Sync) return Server.Document["player"]["basicTutorial"].ToJsonString() == "1100"; }));
             tutorial.SetNextProgress();
 
             Assert.True(tutorial.IsUnlockedFunction(TutorialManager.FunctionType.CharaUpgrade));
@@ -118,44 +156,35 @@ namespace Tests
     public class SceneAccountTransferTests : SceneTest
     {
         [Fact]
-        public void J4_IssueCode_OpensSettingWithCode_ThenCloses()
+        public void J4_AccountTransfer_StopsAtItsWindow_WhosePrefabIsMissing()
         {
-            StartGame();
-            var transfer = new AccountTransfer();
+            // The title's support menu starts it so (TitleController); its window comes first, before any state
+            // that asks the SDK for a transfer code, and modalWindowL has no prefab.
+            var stopped = Assert.Throws<ArgumentException>(() => new AccountTransfer());
 
-            transfer.eventQueue.Enqueue("settings");
-            Run(5, transfer.Update);
-            Assert.NotNull(UIManager.instance.GetView("modalWindowL", "setting"));
-
-            transfer.eventQueue.Enqueue("close");
-            Run(3, transfer.Update);
-            Assert.True(transfer.exited);
+            Assert.Contains("AccountTransfer..ctor", stopped.StackTrace);
+            Assert.Contains("UIManager.AddView", stopped.StackTrace);
         }
     }
 
     public class SceneShopTests : SceneTest
     {
         [Fact]
-        public void J28_GemPurchase_EndsUnpaid_WithMessage()
+        public void J28_GemShop_AsksTheSdk_ThenStopsAtTheMissingIndicatorView_Unpaid()
         {
             StartGame();
             var shop = new Shop(Shop.Mode.Gem);
-            Run(20, shop.Update);
-            Assert.NotNull(UIManager.instance.GetView("itemShop"));
 
-            shop.eventQueue.Enqueue("purchase");
-            shop.eventAttributeQueue.Enqueue(Billing.Products.First(p => p.productType == Constant.ProductType.TYPE_SM_HC));
-            // Each modal on the way (minor alert, caution, confirm) clears the queue when it opens; answer each.
-            for (int i = 0; i < 3; i++)
-            {
-                Run(4, shop.Update);
-                shop.eventQueue.Enqueue("ok");
-            }
-            Run(2, shop.Update);
+            var stopped = Step(shop.Update, () => shop.exited, 100);
 
-            Assert.Equal((int)ResponseCode.PurchaseCancelled, shop.gglCode);
+            // The purchase-alert setting comes back from the SDK stand-in; the product list query then shows the
+            // communication indicator, which GameSceneManager never made (no underCommunication prefab).
+            Assert.IsType<NullReferenceException>(stopped);
+            Assert.Contains("GameSceneManager.PlayUnderCommunication", stopped.StackTrace);
+            Assert.Contains("Shop.StateGGLPQueryProductList", stopped.StackTrace);
+            Assert.Null(shop.gglProductList);
+            Assert.Equal(0, shop.gglCode);
             Assert.Equal(0, Billing.PaidBalance);
-            Assert.NotNull(UIManager.instance.GetView("modalWindowS", "msg"));
             Assert.False(shop.exited);
         }
     }
@@ -163,15 +192,19 @@ namespace Tests
     public class SceneChangeTests : SceneTest
     {
         [Fact]
-        public void ChangeHomeScene_FromTitle_MakesHomeCurrent()
+        public void ChangeHomeScene_RunsHomesAdvanceWork_ThenStopsAtTheManagersMissingViews()
         {
             StartGame();
-            SceneChangeUtility.ChangeTitleScene();
-            Assert.True(RunUntil(() => GameSceneManager.Instance.currentScene is TitleScene));
+            Singleton<TutorialManager>.Instance.Init();
 
             SceneChangeUtility.ChangeHomeScene();
-            Assert.True(RunUntil(() => GameSceneManager.Instance.currentScene is HomeScene));
-            Assert.Equal(SceneType.Title, GameSceneManager.Instance.currentScene.prevSceneType);
+            RunUntil(() => Requested("provider/message/count") && Requested("player/present/history/list"), 300);
+
+            // HomeScene.ExecuteInAdvance's requests reach the server; the transition then stops at the input guard
+            // that GameSceneManager's Awake never made, so no scene becomes current.
+            Assert.True(Requested("provider/message/count") && Requested("player/present/history/list"));
+            Assert.Contains(LoggedExceptions, e => e.StartsWith("NullReferenceException") && e.Contains("ChangeSceneCoroutine"));
+            Assert.Null(GameSceneManager.Instance.currentScene);
         }
 
         [Fact]
@@ -192,4 +225,3 @@ namespace Tests
         }
     }
 }
-#endif

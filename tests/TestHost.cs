@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Jalsato.Service.Noraneco;
@@ -15,15 +16,25 @@ namespace Tests
     /// <summary>Starts each test on a fresh player (no objects, clock at zero, empty data folder).</summary>
     public abstract class EngineTest : IDisposable
     {
+        /// <summary>Exceptions the engine logged in this test (message, then stack), as Unity's console shows them.</summary>
+        protected readonly List<string> LoggedExceptions = new List<string>();
+
         protected EngineTest()
         {
             PlayerLoop.Reset();
             Application.DataFolder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+            Application.logMessageReceived += OnLog;
         }
 
         public virtual void Dispose()
         {
+            Application.logMessageReceived -= OnLog;
             PlayerLoop.Reset();
+        }
+
+        void OnLog(string message, string stack, LogType type)
+        {
+            if (type == LogType.Exception) LoggedExceptions.Add(message + "\n" + stack);
         }
 
         /// <summary>Runs frames until the condition holds, giving background I/O a moment between frames.</summary>

@@ -1,0 +1,31 @@
+// The program's start (issue 3): scene 0 as the player stand-in builds it, then a few frames.
+using System.Linq;
+using Jalsato.Service.Noraneco;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    public class StartTests : ServerTest
+    {
+        [Fact]
+        public void Scene0_FewFrames_StartTheFirstScenesTransition_WhichStopsAtTheMissingViews()
+        {
+            UnityPlayer.Scene0.Build(Server.BaseUrl + "/game_client/");
+
+            RunUntil(() => LoggedExceptions.Any(e => e.Contains("ChangeSceneCoroutine")), 30);
+
+            // GameMain.Start ran (it adds the global Debug) and OnStart asked GameSceneManager for the first scene
+            // (the opening, as no basic tutorial is done on this device).
+            Assert.NotNull(GameObject.Find("Utilities").GetComponent<global::Debug>());
+            Assert.False(Singleton<TutorialManager>.Instance.GetBasicTutorialDone());
+            Assert.Equal(GameSceneManager.TransitionType.AlphaFade, GameSceneManager.Instance.transitionType);
+            // Without prefabs GameSceneManager's Awake stopped at its first view (underCommunication), so the
+            // transition stops at the input guard it never made, before the scene becomes current.
+            Assert.StartsWith("ArgumentException", LoggedExceptions[0]);
+            Assert.Contains("GameSceneManager.Init", LoggedExceptions[0]);
+            Assert.Contains(LoggedExceptions, e => e.StartsWith("NullReferenceException") && e.Contains("ChangeSceneCoroutine"));
+            Assert.Null(GameSceneManager.Instance.currentScene);
+        }
+    }
+}
