@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Debug: writes the game's log to the console and raises Application.logMessageReceived.
 using System;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -28,6 +29,9 @@ namespace UnityEngine
         {
             var text = message == null ? "Null" : message.ToString();
             Console.WriteLine(type == LogType.Log ? text : "[" + type + "] " + text);
+            // As the player's log does, an exception comes with where it was thrown.
+            if (type == LogType.Exception && stack.Length > 0)
+                Console.WriteLine(string.Join(Environment.NewLine, stack.Split('\n').Take(4)));
             Application.RaiseLog(text, stack, type);
         }
     }
