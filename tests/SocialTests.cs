@@ -43,14 +43,18 @@ namespace Tests
 
         protected static Player Me => GameDataManager.Instance.player;
 
-        /// <summary>The master tables from the CDN, as start-up loads them before the player (AssetLoader, then MasterManager).</summary>
+        /// <summary>Start-up before the player: meta/all sets the clock and the CDN, then the master tables load (AssetLoader, MasterManager).</summary>
         private void LoadMasters()
         {
             var root = new GameObject("Main Root");
             var loader = root.AddComponent<AssetLoader>();
             root.AddComponent<MasterManager>();
-            Assert.True(RunUntil(() => loader.bundleManager != null));
-            loader.Init(Server.BaseUrl + "/cdn");
+            var meta = new Jalsato.Service.Noraneco.ServerAPI.MetaAll();
+            Send(meta);
+            Assert.True(RunUntil(() => meta.response != null && loader.bundleManager != null));
+            ServerTime.SetTime(meta.response.serverTime);
+            AssetLoader.Restart(); // the loader's flags are static: clear the last test's, as a restart does
+            loader.Init(meta.response.cdn);
             Assert.True(RunUntil(() => AssetLoader.initialized && AssetLoader.allAssetsReady), "master bundle not loaded");
             MasterManager.Instance.Load();
             Assert.True(RunUntil(() => MasterManager.Instance.ready), "master tables not loaded");
@@ -74,7 +78,7 @@ namespace Tests
         protected int DocPlayer(int playerId, string key) => Doc(d => (playerId == MyId ? d["player"]
             : d["players"].AsArray().First(p => (int)p["playerId"] == playerId))[key].GetValue<int>());
 
-        /// <summary>The guild of the player's choice joined as the recommend list's join button does (the open guild joins at once).</summary>
+        /// <summary>Joins the open guild (801) as the recommend list's join button does, then reloads the guild as the guild screen does.</summary>
         protected void JoinOpenGuild()
         {
             var request = new GuildJoinRequest();
