@@ -89,11 +89,6 @@ namespace Tests
             return 0;
         }
 
-        protected static int CountOf<K, E>(IGameDataCollection<K, E> collection) where E : IKey<K>
-        {
-            return collection.Count();
-        }
-
         protected const string Open = "2000-01-01 00:00:00", Close = "2099-12-31 00:00:00";
     }
 
@@ -236,7 +231,7 @@ namespace Tests
         {
             GachaMaster();
             lock (Server.Sync) Server.Document["gacha"][0]["pool"] = JsonNode.Parse("[{\"masterObjectId\":1000002,\"masterWeaponId\":2000002}]");
-            int characters = CountOf(Me.characterCollection), weapons = CountOf(Me.weaponCollection);
+            int characters = Me.characterCollection.Count(), weapons = Me.weaponCollection.Count();
 
             List<GachaData.Result> result = null;
             GameDataManager.Instance.gacha.RequestGachaLot(7000001, r => result = r);
@@ -245,8 +240,8 @@ namespace Tests
             Assert.Equal(1000002, result.Single().masterObject.id);
             Assert.Equal(400, Me.hc.amount);
             Assert.Equal(400, ServerInt("player", "hc"));
-            Assert.Equal(characters + 1, CountOf(Me.characterCollection));
-            Assert.Equal(weapons + 1, CountOf(Me.weaponCollection));
+            Assert.Equal(characters + 1, Me.characterCollection.Count());
+            Assert.Equal(weapons + 1, Me.weaponCollection.Count());
             Assert.Equal(1, GameDataManager.Instance.gacha.gachaData[7000001].totalPlayCount);
         }
 
