@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using Jalsato.Service.Noraneco;
 using Jalsato.Service.Noraneco.Map;
+using Jalsato.Service.Noraneco.Master;
 using Jalsato.Service.Noraneco.ServerAPI;
 using UnityEngine;
 using Xunit;
@@ -11,19 +12,19 @@ namespace Tests
     /// <summary>J13: a story battle from its start answer, through the native battle stand-in, to its finish request.</summary>
     public class BattleTests : CommTest
     {
-        const int Episode = 1;
+        const int Episode = 110001; // a story episode of the shipped master
 
         /// <summary>The shipped master over the stand-in's CDN, as start-up loads it (AssetLoader, then MasterManager).</summary>
         void LoadMaster()
         {
             var root = new GameObject("Main Root");
             root.AddComponent<AssetLoader>();
-            root.AddComponent<Jalsato.Service.Noraneco.Master.MasterManager>();
+            root.AddComponent<MasterManager>();
             PlayerLoop.RunFrame(); // the loader's Start makes its bundle manager
             AssetLoader.Instance.Init(Server.BaseUrl + "/cdn");
             Assert.True(RunUntil(() => AssetLoader.initialized && AssetLoader.allAssetsReady));
-            Jalsato.Service.Noraneco.Master.MasterManager.Instance.Load();
-            Assert.True(RunUntil(() => Jalsato.Service.Noraneco.Master.MasterManager.Instance.ready));
+            MasterManager.Instance.Load();
+            Assert.True(RunUntil(() => MasterManager.Instance.ready));
         }
 
         /// <summary>Loads the player from home/get and asks battle/pve/start through BattleLauncher, as PrepareBattleAsync does.</summary>
@@ -79,6 +80,12 @@ namespace Tests
             Assert.True(RunUntil(() => answer != null));
             var finish = Server.Requests.Last(r => r.Path.EndsWith("battle/pve/finish"));
             Assert.Equal(result, (string)finish.Body["result"]);
+
+            // The answer as BattleScene reads it: the won battle comes back cleared (state 2), with three mission statuses.
+            var served = LitJson.JsonMapper.ToObject<BattleScene.ServerResult>(answer);
+            Assert.Equal(0, served.error);
+            Assert.Equal(2, served.result.state);
+            Assert.Equal(3, served.player.questMissionStatus.Length);
             Destroy(engine);
         }
 
@@ -94,6 +101,64 @@ namespace Tests
             Assert.Equal(3, engine.GetStageLevel());
             Assert.Contains("\"stageLevel\":3,\"storyEpisodeId\":7", engine.GetResult());
             Destroy(engine);
+        }
+    
+        /// <summary>The master rows a rule reads, registered as DataTests does (the shipped master has none of them).</summary>
+        static void Register(Parameter.Element[] parameters, Exchange.Element[] exchanges)
+        {
+            var parameterTable = ScriptableObject.CreateInstance<Parameter>();
+            parameterTable.list.AddRange(parameters);
+            new MasterParameter().SetData(parameterTable);
+            var exchangeTable = ScriptableObject.CreateInstance<Exchange>();
+            exchangeTable.list.AddRange(exchanges);
+            new MasterExchange().SetData(exchangeTable);
+        }
+
+        // BattleScene's ParseBattleResultJson (private, run only inside its prefab-driven battle flow) applies the finish
+        // answer to the player through these public calls; the rules they hold are tested here.
+
+        [Fact]
+        public void FinishExpRaisesTheRankStepByStepUpToTheMaxAndNeverLowersIt()
+        {
+            LoadMaster();
+            LoadPlayer();
+            Register(new[] { new Parameter.Element { id = "player_rank_max", value = "3", type = "int" } }, new[]
+            {
+                new Exchange.Element { id = 1, type = Exchange.Type.PlayerRankToRequiredExp, fromValue = 2, toValue = 100 },
+                new Exchange.Element { id = 2, type = Exchange.Type.PlayerRankToRequiredExp, fromValue = 3, toValue = 300 },
+                new Exchange.Element { id = 3, type = Exchange.Type.PlayerRankToRequiredExp, fromValue = 4, toValue = 600 },
+            });
+            var player = GameDataManager.Instance.player;
+            Assert.Equal(1, player.rank);
+
+            player.UpdateExp(350);
+            Assert.Equal(3, player.rank);
+            Assert.Equal(350, player.exp);
+
+            player.UpdateExp(1000);
+            Assert.Equal(3, player.rank);
+
+            player.UpdateExp(50);
+            Assert.Equal(3, player.rank);
+            Assert.Equal(50, player.exp);
+        }
+
+        [Fact]
+        public void TreasureAddsMaterialUpToItsCapAndWeaponsOnlyUnderNewIds()
+        {
+            LoadMaster();
+            LoadPlayer();
+            Register(new[] { new Parameter.Element { id = "material_quantity_max", value = "30", type = "int" } }, new Exchange.Element[0]);
+            var player = GameDataManager.Instance.player;
+
+            Assert.Equal(10, player.AppendMaterial(3000001, 15));
+            Assert.Equal(30, player.materialCollection.TryGetByMasterItemId(3000001).quantity);
+            Assert.Equal(0, player.AppendMaterial(9999999, 1));
+
+            var weapons = player.weaponCollection.Count();
+            Assert.Equal(1, player.AppendWeaponByMasterWeaponId(301, 2000002));
+            Assert.Equal(0, player.AppendWeaponByMasterWeaponId(301, 2000002));
+            Assert.Equal(weapons + 1, player.weaponCollection.Count());
         }
     }
 }
