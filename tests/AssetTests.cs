@@ -1,6 +1,7 @@
 using System.IO;
 using Jalsato.Service.Noraneco;
 using Jalsato.Service.Noraneco.Master;
+using Jalsato.Service.Noraneco.Map;
 using LANVETIA.AssetBundle;
 using UnityEngine;
 using Xunit;
@@ -49,6 +50,47 @@ namespace Tests
             Assert.True(RunUntil(() => request.ready));
             Assert.False(manager.HasErrorRequest());
             Assert.True(manager.IsAssetBundleCached(Bundle));
+        }
+    }
+
+    /// <summary>J1's master load: AssetLoader over the CDN that meta/all names, then MasterManager.</summary>
+    public class AssetMasterLoadTests : ServerTest
+    {
+        [Fact]
+        public void MasterLoadFillsTheTablesFromTheShippedBundle()
+        {
+            LoadMaster();
+
+            Assert.False(string.IsNullOrEmpty(MasterManager.hash));
+            Assert.Equal("Weapon A", MasterWeapon.Get(2000001).name);
+            Assert.Equal(2000001, MasterObject.Get(1000001).masterWeaponId);
+            Assert.Equal(11001, MasterStoryEpisode.Get(110001).masterStoryChapterId);
+        }
+    }
+
+    /// <summary>J45: the full download over the shipped catalogue, up to the loading screen it opens (a prefab: art, not shipped).</summary>
+    public class AssetFullDownloadTests : ServerTest
+    {
+        [Fact]
+        public void FullDownloadListsTheUncachedCatalogueThenStopsAtItsMissingLoadingScreen()
+        {
+            var loader = LoadMaster();
+            AssetInfoMaster.SharedInstance().Init();
+            var all = AllAssetLoader.SharedInstance();
+            bool? complete = null;
+            all.onFinish = ok => complete = ok;
+
+            all.CreateLoadingAssetBundleNameList();
+            // The 14 catalogued bundles less the master (cached by the start-up load) and the sound (sound is on): 12 of 14 bytes.
+            Assert.Equal(12, all.GetLoadingCount());
+            Assert.Equal(12UL * 14, all.GetLoadingSize());
+
+            // Load opens the "loading" view first; its prefab is art, so Instantiate throws as Unity's does,
+            // and the download never starts: nothing more is fetched and onFinish is never called.
+            Assert.Throws<System.ArgumentException>(() => all.Load());
+            RunUntil(() => complete.HasValue, 300);
+            Assert.Null(complete);
+            Assert.False(loader.IsAssetBundleCached("dependencies/shader.unity3d"));
         }
     }
 }

@@ -55,6 +55,19 @@ namespace Tests
             base.Dispose();
             Server.Stop();
         }
+
+        /// <summary>J1's loads: AssetLoader over the CDN that meta/all names (as Initialize starts it), then MasterManager.</summary>
+        protected AssetLoader LoadMaster()
+        {
+            var loader = new GameObject("AssetLoader").AddComponent<AssetLoader>();
+            var master = new GameObject("MasterManager").AddComponent<Jalsato.Service.Noraneco.Master.MasterManager>();
+            Assert.True(RunUntil(() => loader.bundleManager != null));
+            loader.Init(Server.BaseUrl + "/cdn");
+            Assert.True(RunUntil(() => loader.canLoading && AssetLoader.allAssetsReady), loader.bundleManager.initError);
+            master.Load();
+            Assert.True(RunUntil(() => master.ready));
+            return loader;
+        }
     }
 
     /// <summary>Points the game at the stand-in as the start does: APIRoot from meta/all, ServerURL on the main.</summary>

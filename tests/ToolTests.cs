@@ -1,5 +1,6 @@
 using System.Linq;
 using com.adjust.sdk;
+using Jalsato.Service.Common;
 using Jalsato.Service.Noraneco;
 using UnityEngine;
 using Xunit;
@@ -62,9 +63,6 @@ namespace Tests
         }
     }
 
-    // The tests below wait until GameMain/NoranecoMain, CommunicationEngine/CommandBase, GameDataManager,
-    // UIManager/Widget and the debug launcher leave Pending: define TOOL_CHAIN_BUILDS then.
-#if TOOL_CHAIN_BUILDS
     /// <summary>Crash reports carry the signed-in player's id.</summary>
     public class ToolHockeyAppTests : EngineTest
     {
@@ -83,14 +81,15 @@ namespace Tests
     }
 
     /// <summary>The error reporter collects the game's error logs and uploads them with debug/log.</summary>
-    public class ToolErrorReporterTests : ServerTest
+    public class ToolErrorReporterTests : CommTest
     {
         [Fact]
         public void ErrorReporterSendsTheDebugLogThroughDebugLog()
         {
-            CommunicationEngine.APIRoot = Server.BaseUrl + "/game_client/";
             var root = new GameObject("Main Root");
             root.AddComponent<global::Debug>();
+            // Debug's first frame hands out the logs queued before (earlier tests' logs: Debug's queue is static).
+            PlayerLoop.RunFrame();
             var reporter = root.AddComponent<ErrorReporter>();
             PlayerLoop.RunFrame();
 
@@ -105,7 +104,7 @@ namespace Tests
     }
 
     /// <summary>The debug launcher's menu items run through their own code.</summary>
-    public class ToolDebugLauncherTests : ServerTest
+    public class ToolDebugLauncherTests : CommTest
     {
         /// <summary>The launcher as its prefab holds it: a canvas, the widget with its button template.</summary>
         static DebugLauncherController OpenLauncher()
@@ -119,6 +118,10 @@ namespace Tests
             widget.container = new GameObject("container").AddComponent<RectTransform>();
             widget.lineParent = new GameObject("lines").AddComponent<RectTransform>();
             widget.lineObject = new GameObject("line");
+            widget.lineObject.AddComponent<RectTransform>();
+            var viewport = new GameObject("Viewport").AddComponent<RectTransform>();
+            viewport.SetParent(widget.lineObject.transform);
+            new GameObject("Content").AddComponent<RectTransform>().SetParent(viewport);
             widget.item = new GameObject("item").AddComponent<RectTransform>();
             widget.item.gameObject.AddComponent<UIButton>();
             new GameObject("label").AddComponent<UIText>().transform.SetParent(widget.item.transform);
@@ -137,11 +140,8 @@ namespace Tests
         [Fact]
         public void ExpeditionResetAsksTheServerToResetTheExpedition()
         {
-            CommunicationEngine.APIRoot = Server.BaseUrl + "/game_client/";
-            var home = new Jalsato.Service.Noraneco.ServerAPI.HomeGet();
-            home.onReceiveResponse += r => GameDataManager.Load(r.json);
-            CommunicationEngine.GetInstance().AddCommand(home);
-            Assert.True(RunUntil(() => GameDataManager.Instance != null));
+            LoadMaster();
+            LoadPlayer();
             var launcher = OpenLauncher();
 
             Press(launcher, "遠征リセット");
@@ -151,5 +151,4 @@ namespace Tests
             Assert.Empty(Server.Document["expedition"].AsObject());
         }
     }
-#endif
 }
