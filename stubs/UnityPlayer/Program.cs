@@ -1,5 +1,5 @@
-// Stand-in for the Unity player: builds scene 0 and runs frames until a frame count or Application.Quit.
-// Usage: dotnet run --project stubs/UnityPlayer -- [--frames N] [--data DIR] [--server URL] [--player-id ID] [--fast]
+// Stand-in for the Unity player: builds scene 0 (or the viewer's scene) and runs frames until a frame count or Application.Quit.
+// Usage: dotnet run --project stubs/UnityPlayer -- [--frames N] [--data DIR] [--server URL] [--player-id ID] [--fast] [--viewer]
 using System;
 using System.Diagnostics;
 using System.Threading;
@@ -15,6 +15,7 @@ namespace UnityPlayer
             int frames = 600;
             string server = null;
             bool fast = false;
+            bool viewer = false;
             for (int i = 0; i < args.Length; i++)
             {
                 switch (args[i])
@@ -24,11 +25,13 @@ namespace UnityPlayer
                     case "--server": server = args[++i]; break;
                     case "--player-id": Environment.SetEnvironmentVariable("GAMELIB_PLAYER_ID", args[++i]); break;
                     case "--fast": fast = true; break;
+                    case "--viewer": viewer = true; break;
                     default: Console.Error.WriteLine("unknown argument " + args[i]); return 2;
                 }
             }
-            SceneManager.sceneBuilder = index => Scene0.Build(server);
-            Scene0.Build(server);
+            Action build = viewer ? (Action)ViewerScene.Build : () => Scene0.Build(server);
+            SceneManager.sceneBuilder = index => build();
+            build();
             var clock = Stopwatch.StartNew();
             for (int frame = 0; frame < frames && !Application.isQuitting; frame++)
             {
