@@ -103,10 +103,12 @@ namespace Tests
         }
     }
 
-    /// <summary>The debug launcher's menu items run through their own code.</summary>
+    /// <summary>The debug launcher's menu items run through their own code. (Its stage-select item only instantiates the
+    /// Prefabs/DevUI/DebugStageList prefab, art the tree doesn't ship: Unity's Instantiate throws on the missing asset,
+    /// so nothing of that item is reachable past the load.)</summary>
     public class ToolDebugLauncherTests : CommTest
     {
-        /// <summary>The launcher as its prefab holds it: a canvas, the widget with its button template.</summary>
+        /// <summary>The launcher as its prefab holds it: a canvas, the widget with its button and row templates.</summary>
         static DebugLauncherController OpenLauncher()
         {
             var go = new GameObject("debugLauncher");
