@@ -88,8 +88,11 @@ namespace Tests
         {
             var root = new GameObject("Main Root");
             root.AddComponent<global::Debug>();
-            // Debug's first frame hands out the logs queued before (earlier tests' logs: Debug's queue is static).
+            // Debug's first frame hands out the logs queued before (Debug's queue is static); earlier tests' reporters,
+            // still subscribed to its static events, write them to this data folder's log file: start without it.
             PlayerLoop.RunFrame();
+            var staleLog = Application.persistentDataPath + "/debug/log";
+            if (System.IO.File.Exists(staleLog)) System.IO.File.Delete(staleLog);
             var reporter = root.AddComponent<ErrorReporter>();
             PlayerLoop.RunFrame();
 
