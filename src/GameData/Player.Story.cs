@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System;
+using System.Linq;
 using LitJson;
 using Jalsato.Service.Noraneco.ServerAPI;
 using Jalsato.Service.Noraneco.Master;
@@ -181,8 +182,7 @@ namespace Jalsato.Service.Noraneco.GameData
 		public class Episode : StoryDataNode
 		{
 			/// <summary>
-			/// InitStatus compares missionStates to completeState by reference, so only this exact
-			/// array instance counts as complete.
+			/// Every quest mission got.
 			/// </summary>
 			private static readonly int[] completeState = new int[] { 1, 1, 1 };
 			/// <summary>
@@ -361,9 +361,7 @@ namespace Jalsato.Service.Noraneco.GameData
 					if ((bool)data["cleared"])
 					{
 						missionStates = Utils.TryGetArray(data, "questMissionStatus", 0);
-						// This is a reference comparison, so an array parsed from JSON never
-						// equals completeState and a cleared episode becomes Clear here.
-						if (missionStates == completeState)
+						if (missionStates.SequenceEqual(completeState))
 						{
 							currentState = StoryNodeState.Complete;
 						}
