@@ -14,19 +14,6 @@ namespace Tests
     {
         const int Episode = 110001; // a story episode of the shipped master
 
-        /// <summary>The shipped master over the stand-in's CDN, as start-up loads it (AssetLoader, then MasterManager).</summary>
-        void LoadMaster()
-        {
-            var root = new GameObject("Main Root");
-            root.AddComponent<AssetLoader>();
-            root.AddComponent<MasterManager>();
-            PlayerLoop.RunFrame(); // the loader's Start makes its bundle manager
-            AssetLoader.Instance.Init(Server.BaseUrl + "/cdn");
-            Assert.True(RunUntil(() => AssetLoader.initialized && AssetLoader.allAssetsReady));
-            MasterManager.Instance.Load();
-            Assert.True(RunUntil(() => MasterManager.Instance.ready));
-        }
-
         /// <summary>Loads the player from home/get and asks battle/pve/start through BattleLauncher, as PrepareBattleAsync does.</summary>
         BattleInfo StartPve(BattleInfo info)
         {

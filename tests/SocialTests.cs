@@ -24,7 +24,7 @@ namespace Tests
 
         protected SocialTest()
         {
-            LoadMasters();
+            LoadMaster();
             LoadPlayer();
             NoranecoMain.Instance.UserId = MyId;
             CommunicationEngine.GetInstance().SetPlayerId(MyId);
@@ -42,23 +42,6 @@ namespace Tests
         }
 
         protected static Player Me => GameDataManager.Instance.player;
-
-        /// <summary>Start-up before the player: meta/all sets the clock and the CDN, then the master tables load (AssetLoader, MasterManager).</summary>
-        private void LoadMasters()
-        {
-            var root = new GameObject("Main Root");
-            var loader = root.AddComponent<AssetLoader>();
-            root.AddComponent<MasterManager>();
-            var meta = new Jalsato.Service.Noraneco.ServerAPI.MetaAll();
-            Send(meta);
-            Assert.True(RunUntil(() => meta.response != null && loader.bundleManager != null));
-            ServerTime.SetTime(meta.response.serverTime);
-            AssetLoader.Restart(); // the loader's flags are static: clear the last test's, as a restart does
-            loader.Init(meta.response.cdn);
-            Assert.True(RunUntil(() => AssetLoader.initialized && AssetLoader.allAssetsReady), "master bundle not loaded");
-            MasterManager.Instance.Load();
-            Assert.True(RunUntil(() => MasterManager.Instance.ready), "master tables not loaded");
-        }
 
         /// <summary>Starts a call and runs frames until its callback has answered.</summary>
         protected static T Await<T>(Action<Action<T>> call)

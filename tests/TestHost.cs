@@ -22,6 +22,7 @@ namespace Tests
         protected EngineTest()
         {
             PlayerLoop.Reset();
+            ServerTime.SetTime((int)DateTimeOffset.UtcNow.ToUnixTimeSeconds());
             Application.DataFolder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
             Application.logMessageReceived += OnLog;
         }
@@ -70,6 +71,7 @@ namespace Tests
         /// <summary>J1's loads: AssetLoader over the CDN that meta/all names (as Initialize starts it), then MasterManager.</summary>
         protected AssetLoader LoadMaster()
         {
+            AssetLoader.Restart(); // the loader's flags are static: clear the last test's, as a restart does
             var loader = new GameObject("AssetLoader").AddComponent<AssetLoader>();
             var master = new GameObject("MasterManager").AddComponent<Jalsato.Service.Noraneco.Master.MasterManager>();
             Assert.True(RunUntil(() => loader.bundleManager != null));
