@@ -340,6 +340,17 @@ namespace Tests
         }
 
         [Fact]
+        public void J10_AClearedEpisodeWithEveryMissionGot_IsComplete()
+        {
+            StoryMaster();
+            Set("story", "{\"parts\":[{\"masterStoryPartId\":10001,\"completed\":false,\"cleared\":false,\"chapters\":[{\"masterStoryChapterId\":11001,\"completed\":false,\"cleared\":false,"
+                + "\"episodes\":[{\"masterStoryEpisodeId\":110001,\"cleared\":true,\"questMissionStatus\":[1,1,1],\"bosses\":[]}]}]}]}");
+            LoadStory();
+
+            Assert.Equal(StoryNodeState.Complete, StoryUtility.Instance.GetEpisodeDataById(110001).currentState);
+        }
+
+        [Fact]
         public void J15_EventQuestStart_SendsTheEventEpisodeWithTheCurrentDeck_AndGetsItsBattle()
         {
             StoryMaster();
