@@ -34,13 +34,6 @@ namespace Tests
                 masters[table.GetType()] = new KeyValuePair<IMasterWrapper, ScriptableObject>(wrapper, table);
             }
             bundle.Unload(false);
-            // The shipped Parameter table is empty; without these caps the collections hold nothing.
-            Rows<M.Parameter, M.Parameter.Element>(
-                new M.Parameter.Element { id = "item_quantity_max", value = "9999", type = "int" },
-                new M.Parameter.Element { id = "material_quantity_max", value = "9999", type = "int" });
-            // Nor is CharacterEnhancement: a character is made with its object's initial levels.
-            Rows<M.CharacterEnhancement, M.CharacterEnhancement.Element>(
-                Table<M.Object>().list.Select(o => new M.CharacterEnhancement.Element { id = o.id }).ToArray());
             LoadPlayer();
         }
 
