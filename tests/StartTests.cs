@@ -28,4 +28,25 @@ namespace Tests
             Assert.Null(GameSceneManager.Instance.currentScene);
         }
     }
+
+    /// <summary>NoranecoMain's time sync: the server clock is asked again when the app comes back, unless a battle turned it off.</summary>
+    public class StartTimeSyncTests : CommTest
+    {
+        [Fact]
+        public void Resume_SyncsTheServerClock_UnlessABattleTurnedSyncOff()
+        {
+            Server.FixedTime = 1500000000;
+            var main = NoranecoMain.Instance;
+
+            main.IsTimeSync = false;
+            PlayerLoop.SendApplicationPause(false);
+            RunUntil(() => false, 30);
+            Assert.DoesNotContain(Server.Requests, r => r.Path == "get/server/time");
+
+            main.IsTimeSync = true;
+            PlayerLoop.SendApplicationPause(false);
+            Assert.True(RunUntil(() => Server.Requests.Any(r => r.Path == "get/server/time") && ServerTime.now < 1500000100));
+            Assert.InRange(ServerTime.now, 1500000000, 1500000002);
+        }
+    }
 }
