@@ -2,8 +2,8 @@
 // game server stand-in: J8 login bonus, J10 story map, J15 event quest, J16 expedition, J27 gacha, J30 item shop,
 // J31 item use, J41 presents, J42 missions, J43 provider messages.
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.Json.Nodes;
 using Jalsato.Master;
 using Jalsato.Service.Noraneco;
@@ -16,46 +16,38 @@ using GachaData = Jalsato.Service.Noraneco.GameData.Gacha;
 
 namespace Tests
 {
-    /// <summary>The shipped master tables registered on their wrappers as the master manager does, then the player loaded as start-up loads it.</summary>
+    /// <summary>The shipped master loaded as start-up loads it, then the player.</summary>
     public abstract class JobTest : CommTest
     {
-        readonly Dictionary<System.Type, KeyValuePair<IMasterWrapper, ScriptableObject>> masters = new Dictionary<System.Type, KeyValuePair<IMasterWrapper, ScriptableObject>>();
-
         protected JobTest()
         {
-            var bundle = AssetBundle.LoadFromFile(Path.Combine(Server.CdnFolder, "1_0/android/AssetBundles", M.MasterManager.BUNDLE));
-            foreach (var table in bundle.LoadAllAssets<ScriptableObject>())
-            {
-                // MasterManager.Load<MasterX>() reads "master_X" onto a new MasterX.
-                var wrapperType = typeof(M.MasterManager).Assembly.GetType(typeof(M.MasterManager).Namespace + ".Master" + table.GetType().Name);
-                if (wrapperType == null) continue;
-                var wrapper = (IMasterWrapper)System.Activator.CreateInstance(wrapperType);
-                wrapper.SetData(table);
-                masters[table.GetType()] = new KeyValuePair<IMasterWrapper, ScriptableObject>(wrapper, table);
-            }
-            bundle.Unload(false);
+            LoadMaster();
             LoadPlayer();
         }
 
         public override void Dispose()
         {
-            foreach (var master in masters.Values)
-                master.Key.Destroy();
+            M.MasterManager.Restart();
             base.Dispose();
         }
 
-        /// <summary>The shipped table as registered.</summary>
-        protected T Table<T>() where T : ScriptableObject
+        /// <summary>The shipped table as registered on its wrapper.</summary>
+        protected static T Table<T>() where T : ScriptableObject
         {
-            return (T)masters[typeof(T)].Value;
+            return (T)Wrapper<T>().GetType().GetField("master").GetValue(Wrapper<T>());
         }
 
         /// <summary>Adds the test's rows to a shipped table and registers it again.</summary>
-        protected void Rows<T, E>(params E[] rows) where T : MasterBase<E>
+        protected static void Rows<T, E>(params E[] rows) where T : MasterBase<E>
         {
-            var master = masters[typeof(T)];
-            ((T)master.Value).list.AddRange(rows);
-            master.Key.SetData(master.Value);
+            var table = Table<T>();
+            table.list.AddRange(rows);
+            Wrapper<T>().SetData(table);
+        }
+
+        static IMasterWrapper Wrapper<T>()
+        {
+            return (IMasterWrapper)typeof(T).GetProperty("instance", BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy).GetValue(null);
         }
 
         protected void Set(string key, string json)
