@@ -8,7 +8,6 @@ using Jalsato.Service.Noraneco;
 using Jalsato.Service.Noraneco.GameData;
 using Jalsato.Service.Noraneco.Master;
 using LitJson;
-using UnityEngine;
 using Xunit;
 using Guild = Jalsato.Service.Noraneco.GameData.Guild;
 using GuildJoinRequest = Jalsato.Service.Noraneco.GameData.GuildJoinRequest;
@@ -20,7 +19,6 @@ namespace Tests
     public abstract class SocialTest : CommTest
     {
         protected const int MyId = 1;
-        private readonly MasterParameter parameters = new MasterParameter();
 
         protected SocialTest()
         {
@@ -28,15 +26,10 @@ namespace Tests
             LoadPlayer();
             NoranecoMain.Instance.UserId = MyId;
             CommunicationEngine.GetInstance().SetPlayerId(MyId);
-            var table = ScriptableObject.CreateInstance<Parameter>();
-            table.list.Add(new Parameter.Element { id = "guild_name_length_max", value = "12", type = "int" });
-            table.list.Add(new Parameter.Element { id = "guild_comment_length_max", value = "100", type = "int" });
-            parameters.SetData(table);
         }
 
         public override void Dispose()
         {
-            parameters.Destroy();
             Singleton<GuildDataManager>.Instance.Clear();
             base.Dispose();
         }
@@ -283,35 +276,19 @@ namespace Tests
         [Fact]
         public void J38_GuildShopBuy_SpendsGuildCoinsAndMarksTheItemBought()
         {
-            var lineups = new MasterGuildShopLineup();
-            var items = new MasterGuildShopItem();
-            try
-            {
-                var lineupTable = ScriptableObject.CreateInstance<GuildShopLineup>();
-                lineupTable.list.Add(new GuildShopLineup.Element { id = 1, masterGuildShopItemId1 = 11, masterGuildShopItemId2 = 12 });
-                lineups.SetData(lineupTable);
-                var itemTable = ScriptableObject.CreateInstance<GuildShopItem>();
-                itemTable.list.Add(new GuildShopItem.Element { id = 11, category = (int)GuildShopItem.Category.Material, itemId = 3000001, quantity = 5, buyGc = 30 });
-                itemTable.list.Add(new GuildShopItem.Element { id = 12, category = (int)GuildShopItem.Category.Material, itemId = 3000002, quantity = 1, buyGc = 80 });
-                items.SetData(itemTable);
-                JoinOpenGuild();
+            JoinOpenGuild();
 
-                var (infoError, shop) = Await<(ErrorCode, Player.PlayerGuildShop)>(cb => Me.GetGuildShopInfo((e, s) => cb((e, s))));
-                Assert.Equal(ErrorCode.Ok, infoError);
-                Assert.Equal(new[] { 11, 12 }, shop.GetShopItems().Select(i => i.id));
+            var (infoError, shop) = Await<(ErrorCode, Player.PlayerGuildShop)>(cb => Me.GetGuildShopInfo((e, s) => cb((e, s))));
+            Assert.Equal(ErrorCode.Ok, infoError);
+            Assert.Equal(new[] { 11, 12 }, shop.GetShopItems().Select(i => i.id));
 
-                Assert.Equal(ErrorCode.Ok, Await<ErrorCode>(cb => Me.BuyGuildShopItemByIndex(1, cb)));
+            Assert.Equal(ErrorCode.Ok, Await<ErrorCode>(cb => Me.BuyGuildShopItemByIndex(1, cb)));
 
-                Assert.Equal(70, Me.gc.amount);
-                Assert.False(shop.CanBuyByIndex(1));
-                Assert.Equal(70, DocPlayer(MyId, "gc"));
-                Assert.Equal(new[] { 1 }, Doc(d => d["guildShop"]["boughtItemIndices"].AsArray().Select(i => (int)i).ToArray()));
-            }
-            finally
-            {
-                lineups.Destroy();
-                items.Destroy();
-            }
+            Assert.Equal(70, Me.gc.amount); // item 11 costs 30 of the player's 100
+            Assert.False(shop.CanBuyByIndex(1));
+            Assert.True(shop.CanBuyByIndex(2));
+            Assert.Equal(70, DocPlayer(MyId, "gc"));
+            Assert.Equal(new[] { 1 }, Doc(d => d["guildShop"]["boughtItemIndices"].AsArray().Select(i => (int)i).ToArray()));
         }
     }
 
@@ -321,19 +298,27 @@ namespace Tests
         [Fact]
         public void J36_GuildBattle_GetStartFinish()
         {
-            lock (Server.Sync) Server.Document["guildBattle"]["masterStoryEpisodeId"] = 110001;
             JoinOpenGuild();
 
             var (error, info) = Await<(ErrorCode, GuildBattle)>(cb => Me.GetGuildBattleInfo((e, b) => cb((e, b))));
             Assert.Equal(ErrorCode.Ok, error);
             Assert.Same(info, Me.guildBattle);
             Assert.Equal(801, info.guildId);
-            Assert.Equal(110001, info.masterStoryEpisodeId);
 
-            var start = JsonMapper.ToObject(Await<string>(cb => BattleLauncher.RequestGuildBattleStart(info.masterStoryEpisodeId, 2, cb)));
-            Assert.Equal(110001, (int)start["stage"]["id"]);
+            // The battle info as the guild battle home builds it for the term's episode: its quest is a duel.
+            var battle = new BattleInfo { masterStoryEpisode = MasterStoryEpisode.Get(info.masterStoryEpisodeId) };
+            battle.SetModes(BattleInfo.BattleMode.GuildBattle, BattleInfo.PlayMode.Normal, BattleInfo.AttackMode.Offense);
+            battle.SetQuestId(MasterStoryEpisode.GetMasterQuestId(info.masterStoryEpisodeId));
+            battle.guildBattleDifficulty = 2;
+            Assert.True(battle.IsGuildBattle());
+
+            // The battle preparation sends the guild battle start and keeps its answer.
+            new BattleLauncher { battleInfo = battle }.PrepareBattleAsync().MoveNext();
+            Assert.True(RunUntil(() => battle.serverJson != null));
+            Assert.Equal(2, (int)Assert.Single(Server.Requests, r => r.Path == "guild/battle/start").Body["questLevel"]);
+            var start = JsonMapper.ToObject(battle.serverJson);
+            Assert.Equal(info.masterStoryEpisodeId, (int)start["stage"]["id"]);
             Assert.Equal(3, start["player"]["characters"].Count); // the current deck
-            Assert.Equal(2, (int)Server.Requests.Last(r => r.Path == "guild/battle/start").Body["questLevel"]);
 
             var json = Await<string>(cb => BattleLauncher.RequestGuildBattleFinish("{\"config\":{\"state\":2}}", cb));
             var result = JsonMapper.ToObject<BattleScene.ServerResult>(json); // as BattleScene reads it
