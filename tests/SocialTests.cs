@@ -135,6 +135,18 @@ namespace Tests
         }
 
         [Fact]
+        public void J33_CreateGuild_NameOverTheMastersLimit_IsRefusedBeforeItIsSent()
+        {
+            var guild = new Guild();
+            guild.SetName("Thirteen Owls"); // one over the shipped limit of 12
+
+            Assert.Equal(ErrorCode.InvalidGuildName, Await<ErrorCode>(cb => Me.CreateGuild(guild, cb)));
+
+            Assert.DoesNotContain(Server.Requests, r => r.Path == "guild/create");
+            Assert.False(Me.IsMemberOfGuild());
+        }
+
+        [Fact]
         public void J34_EditGuild_StoresTheNewProfile()
         {
             CreateGuild("Night Owls");
@@ -271,6 +283,22 @@ namespace Tests
             Assert.Equal(ErrorCode.Ok, resultError);
             Assert.Equal("Open Guild", result.guildName);
             Assert.Equal(1, result.guildRanking);
+
+            // The result popup on Home: its reward row, the rank band of the reward's term, shown once per window.
+            var reward = MasterGuildBattleReward.Get(result.masterGuildBattleRewardId);
+            Assert.Equal((GuildBattleReward.Category.Gc, 300, GuildBattleReward.Category.Hc, 50),
+                (reward.category1, reward.quantity1, reward.category2, reward.quantity2));
+            Assert.Equal((int)GuildRankIcon.Grade.Top1, MasterGuildRankIcon.GetByTermIdAndRanking(reward.masterGuildBattleTermId, result.guildRanking).gradeId);
+            Assert.True(UIGuildUtility.CanRecevieGuildReward(result));
+            UIGuildUtility.RecieveGuildReward();
+            Assert.False(UIGuildUtility.CanRecevieGuildReward(result));
+
+            // The ranking list's icons by last week's term, and the reward list of this week's term.
+            Await<ErrorCode>(cb => Me.GetGuildBattleInfo((e, b) => cb(e)));
+            var lastWeek = Me.guildBattle.lastWeekGuildBattleTermId;
+            Assert.Equal(new[] { (int)GuildRankIcon.Grade.Top1, (int)GuildRankIcon.Grade.Grade1 },
+                top.Select(g => MasterGuildRankIcon.GetByTermIdAndRanking(lastWeek, g.guildBattleRanking).gradeId));
+            Assert.Equal(new[] { 1, 2 }, MasterGuildBattleReward.GetByTermId(Me.guildBattle.masterGuildBattleTermId).Select(r => r.startRank));
         }
 
         [Fact]
