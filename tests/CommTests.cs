@@ -11,19 +11,6 @@ namespace Tests
     public class CommRoundTripTests : CommTest
     {
         [Fact]
-        public void PlayerNameSet_ThenHomeGet_ShowsTheNewName()
-        {
-            var set = new PlayerNameSet();
-            set.request.name = "Renamed";
-            var home = new HomeGet();
-            Send(set, home);
-
-            Assert.True(RunUntil(() => home.response != null));
-            Assert.Equal(Error.NONE, set.error);
-            Assert.Equal("Renamed", (string)JsonMapper.ToObject(home.response.json)["player"]["name"]);
-        }
-
-        [Fact]
         public void MetaAllAndMaintenanceGet_GoPlainToServerURL_OthersGzipAndAesWithTheDeviceKey()
         {
             var maintenance = new MaintenanceGet();

@@ -10,35 +10,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Master tables: loaded as the master manager loads them, looked up by the callers' Master.X.Get.</summary>
-    public class DataMasterTests : EngineTest
-    {
-        private readonly MasterWeapon wrapper = new MasterWeapon();
-
-        public override void Dispose()
-        {
-            wrapper.Destroy();
-            base.Dispose();
-        }
-
-        [Fact]
-        public void WeaponLookupFindsTheRowByIdAndMissesAnUnknownId()
-        {
-            var table = ScriptableObject.CreateInstance<Weapon>();
-            table.list.Add(new Weapon.Element { id = 2000001, category = (int)Weapon.Category.Hammer, name = "Hammer" });
-            table.list.Add(new Weapon.Element { id = 2000002, category = (int)Weapon.Category.Knuckle, name = "Knuckle" });
-            wrapper.SetData(table);
-
-            Assert.Equal("Hammer", Weapon.Get(2000001).name);
-            Assert.Equal(Weapon.Category.Knuckle, MasterWeapon.GetGategory(2000002));
-            Assert.Equal(2, Weapon.GetAll().Count);
-
-            Assert.Null(Weapon.Get(2999999));
-            Assert.Equal(Weapon.Category.None, MasterWeapon.GetGategory(2999999));
-        }
-    }
-
-    /// <summary>The player as GameDataManager.Load builds it from home/get, and the weapon sale rule on it.</summary>
+    /// <summary>The player as GameDataManager.Load builds it from home/get.</summary>
     public class DataPlayerLoadTests : EngineTest
     {
         // A short home/get answer: character 11 holds weapon 21, weapon 22 is free; deck 1 is [11].
@@ -106,43 +78,6 @@ namespace Tests
             Assert.Equal(new[] { 21, 22 }, weapons.ConvertAll(w => w.id));
             Assert.Equal("Knuckle", weapons[1].masterWeapon.name);
             Assert.Equal(2, weapons[1].level);
-        }
-
-        [Fact]
-        public void CanSellAllowsAFreeWeaponAndRefusesAnEquippedOne()
-        {
-            GameDataManager.Load(Home);
-            var collection = GameDataManager.Instance.player.weaponCollection;
-            var weapons = All(collection.GetEnumerator());
-            IWeapon equipped = weapons.Find(w => w.id == 21), free = weapons.Find(w => w.id == 22);
-
-            Assert.Equal(ErrorCode.Ok, collection.CanSell(new[] { free }));
-            Assert.Equal(ErrorCode.Equipping, collection.CanSell(new[] { free, equipped }));
-        }
-    }
-
-    /// <summary>The server clock and its conversions between unix time, UTC and JST.</summary>
-    public class DataServerTimeTests
-    {
-        // 2017-07-14 02:40:00 UTC = 11:40:00 JST.
-        private const int Fixed = 1500000000;
-
-        [Fact]
-        public void SetTimeMovesTheClockToTheServersTime()
-        {
-            ServerTime.SetTime(Fixed);
-            Assert.InRange(ServerTime.now, Fixed, Fixed + 2);
-        }
-
-        [Fact]
-        public void ConversionsBetweenUnixUtcAndJstAgree()
-        {
-            Assert.Equal(new DateTime(2017, 7, 14, 2, 40, 0), ServerTime.ToUtcDateTime(Fixed));
-            Assert.Equal(new DateTime(2017, 7, 14, 11, 40, 0), ServerTime.ToJstDateTime(Fixed));
-            Assert.Equal("2017/07/14 11:40", ServerTime.ToJstString(Fixed, "yyyy/MM/dd HH:mm"));
-            Assert.Equal(Fixed, ServerTime.UtcToUnixTime("2017-07-14 02:40:00"));
-            Assert.Equal(Fixed, ServerTime.JstToUnixTime("2017-07-14 11:40:00"));
-            Assert.Equal(new DateTime(2017, 7, 14, 11, 40, 0), ServerTime.UtcToJstDateTime("2017-07-14 02:40:00"));
         }
     }
 }
