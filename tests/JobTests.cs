@@ -1,4 +1,4 @@
-// Server-backed jobs (notes/jobs.md), each through the data call its screen makes, CommunicationEngine and the
+// Server-backed jobs, each through the data call its screen makes, CommunicationEngine and the
 // game server stand-in: J8 login bonus, J10 story map, J15 event quest, J16 expedition, J27 gacha, J30 item shop,
 // J31 item use, J41 presents, J42 missions, J43 provider messages.
 using System.Collections.Generic;

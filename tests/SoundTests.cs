@@ -1,6 +1,4 @@
 // Sound engine bookkeeping (play, stop, current BGM) and the volumes and switches that Settings give it.
-// Off until the sound files are out of the csproj's Pending group (they wait on the assets, UI, scenes, data
-// and communication areas; checked passing with those branches merged): define SOUND_TESTS in tests/Tests.csproj then.
 using System;
 using System.IO;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// The program's start (issue 3): scene 0 as the player stand-in builds it, then a few frames.
+// The program's start: scene 0 as the player stand-in builds it, then a few frames.
 using System.Linq;
 using Jalsato.Service.Noraneco;
 using UnityEngine;
