@@ -1,5 +1,6 @@
 // Server communication: ServerAPI commands through CommunicationEngine to the game server stand-in and back.
 using System.Linq;
+using Jalsato.Service.Common;
 using Jalsato.Service.Noraneco;
 using Jalsato.Service.Noraneco.ServerAPI;
 using LitJson;
@@ -87,34 +88,57 @@ namespace Tests
         {
             Server.Maintenance = true;
             Server.MaintenanceMessage = "Back at noon.";
+            PlacePopupPrefab();
             var maintenance = new MaintenanceGet();
             var delivered = false;
             maintenance.onReceiveResponse = r => delivered = true;
             var home = new HomeGet();
             Send(maintenance, home);
 
-            Assert.True(RunUntil(() => maintenance.shown != null));
-            Assert.Equal("Back at noon.", maintenance.shown.messageJa);
+            Assert.True(RunUntil(() => UIManager.instance.GetView("popup") != null));
+            Assert.Equal("Back at noon.", ((PopupController)UIManager.instance.GetView("popup")).message);
             // Cleared, so a caller waiting for the response (InitializeGamelib) waits for the restart.
             Assert.Null(maintenance.response);
             Assert.Equal(Error.NO_RESPONSE, maintenance.error);
             Assert.False(delivered);
             // The queue goes on: the next command is sent.
-            Assert.True(RunUntil(() => home.shown != null));
+            Assert.True(RunUntil(() => { lock (Server.Sync) return Server.Requests.Any(r => r.Path == "home/get"); }));
             Assert.Single(Server.Requests, r => r.Path == "maintenance/get");
         }
 
-        // The maintenance popup is an editor-made prefab the tree doesn't hold: these record what it would show.
-        class MaintenanceGet : Jalsato.Service.Noraneco.ServerAPI.MaintenanceGet
+        /// <summary>The popup prefab is editor-made art the tree doesn't hold: built here as the editor lays it out.</summary>
+        static void PlacePopupPrefab()
         {
-            public MaintenanceResponse shown;
-            protected override void OnReceiveMaintenance(MaintenanceResponse maintenance) { shown = maintenance; }
+            new GameObject("UIContainer");
+            var prefab = new GameObject("popup");
+            prefab.SetActive(false);
+            prefab.AddComponent<Canvas>();
+            var widget = prefab.AddComponent<PopupWidget>();
+            widget.popup_text = Child<UIText>(prefab, "popup_text");
+            widget.okButton = Child<CommonButtonWidget>(prefab, "popup_ok");
+            widget.cancelButton = Child<CommonButtonWidget>(prefab, "popup_cancel");
+            widget.genericButton = Child<CommonButtonWidget>(prefab, "popup_generic");
+            widget.debugButton = Child<CommonButtonWidget>(prefab, "popup_debug");
+            foreach (var button in new[] { widget.okButton, widget.cancelButton, widget.genericButton, widget.debugButton })
+                button.button = button.gameObject.AddComponent<UIButton>();
+            var controller = prefab.AddComponent<PopupController>();
+            controller.popupWidget = widget;
+            controller.title = Child<UIText>(prefab, "title");
+            Resources.Place("Prefabs/UI/popup", prefab);
         }
 
-        class HomeGet : Jalsato.Service.Noraneco.ServerAPI.HomeGet
+        static T Child<T>(GameObject parent, string name) where T : Component
         {
-            public MaintenanceResponse shown;
-            protected override void OnReceiveMaintenance(MaintenanceResponse maintenance) { shown = maintenance; }
+            var child = new GameObject(name);
+            child.transform.SetParent(parent.transform, false);
+            return child.AddComponent<T>();
+        }
+
+        public override void Dispose()
+        {
+            Resources.Place("Prefabs/UI/popup", null);
+            UIManager.DestroyInstance();
+            base.Dispose();
         }
     }
 }
