@@ -155,15 +155,65 @@ namespace Tests
 
     public class SceneAccountTransferTests : SceneTest
     {
+        /// <summary>
+        /// AccountTransfer's calls in its order (its windows have no prefab): the other account (the server's player 3)
+        /// issues a code and sets its password; this device is refused a wrong code or password, fetches that account's
+        /// profile with the right ones, migrates and restarts with every login.
+        /// </summary>
         [Fact]
-        public void J4_AccountTransfer_StopsAtItsWindow_WhosePrefabIsMissing()
+        public void J4_AccountTransfer_SignsTheRestartedStartUpInAsTheAccountThatIssuedTheCode()
         {
-            // The title's support menu starts it so (TitleController); its window comes first, before any state
-            // that asks the SDK for a transfer code, and modalWindowL has no prefab.
-            var stopped = Assert.Throws<ArgumentException>(() => new AccountTransfer());
+            StartGame();
+            var failures = new System.Collections.Generic.List<int>();
+            Action<int, string> failed = (code, error) => failures.Add(code);
+            GameLibSettings.PlayerId = "3";
+            string issued = null;
+            GGLP.requestMigrationCode(0, code => issued = code, failed);
+            GGLP.registerMigrationPassword("password3", () => { }, failed);
+            GameLibSettings.PlayerId = null;
 
-            Assert.Contains("AccountTransfer..ctor", stopped.StackTrace);
-            Assert.Contains("UIManager.AddView", stopped.StackTrace);
+            MigrationCodeVerifyResult verified = null;
+            GGLP.verifyMigrationCode("000000000000", "password3", result => verified = result, failed);
+            GGLP.verifyMigrationCode(issued, "password4", result => verified = result, failed);
+            Assert.Null(verified);
+            Assert.Equal(new[] { (int)ResponseCode.MigrationCodeNotFound, (int)ResponseCode.MigrationPasswordMismatch }, failures);
+            GGLP.verifyMigrationCode(issued, "password3", result => verified = result, failed);
+            var profile = new Jalsato.Service.Noraneco.ServerAPI.PlayerProfileGet();
+            profile.request.targetPlayerId = int.Parse(verified.sourceXUID);
+            string name = null;
+            profile.onReceiveResponse = response => name = response.player.name;
+            CommunicationEngine.GetInstance().AddCommand(profile);
+            Assert.True(RunUntil(() => name != null));
+            Assert.Equal("Stranger", name);
+
+            var migrated = false;
+            GGLP.requestMigration(verified, () => migrated = true, failed);
+            Assert.True(migrated);
+            GGLK.ResetAuthorization();
+            Initialize.DoAllLogins = true;
+            NoranecoMain.Instance.Restart(false);
+            // The main runs the restart; the host builds scene 0 again, its main held as before.
+            UnityEngine.SceneManagement.SceneManager.sceneBuilder = index =>
+            {
+                UnityPlayer.Scene0.Build(Server.BaseUrl + "/game_client/");
+                NoranecoMain.Instance.enabled = false;
+            };
+            var before = NoranecoMain.Instance;
+            before.enabled = true;
+            Assert.True(RunUntil(() => NoranecoMain.Instance != before, 100));
+            var init = new Initialize();
+            Assert.Null(Step(init));
+
+            Assert.True(init.Done);
+            Assert.Equal(3, NoranecoMain.Instance.UserId);
+            lock (Server.Sync) Assert.Equal(3, (int)Server.Document["player"]["id"]);
+        }
+
+        public override void Dispose()
+        {
+            UnityEngine.SceneManagement.SceneManager.sceneBuilder = null;
+            GameLibSettings.PlayerId = null;
+            base.Dispose();
         }
     }
 
