@@ -83,6 +83,8 @@ namespace Tests
             Assert.Null(Step(init));
             Assert.True(init.Done);
             Assert.Equal("Player", GameDataManager.Instance.player.name);
+            // The gem update's balance: the server's gems through the SDK, no paid ones.
+            lock (Server.Sync) Assert.Equal((int)Server.Document["player"]["hc"], GameDataManager.Instance.player.hc.amount);
             Assert.InRange(ServerTime.now, 1700000000, 1700000060);
             Assert.True(Requested("maintenance/get") && Requested("meta/all") && Requested("home/get"));
         }

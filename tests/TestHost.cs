@@ -60,6 +60,8 @@ namespace Tests
         {
             Server = new GameServer.Server();
             Server.Start(0);
+            // The SDK stand-in reads its free gems from this server, as the start's --server points it.
+            Environment.SetEnvironmentVariable(JalsatoGameLib.GameLibSettings.ServerVariable, Server.BaseUrl + "/game_client/");
         }
 
         public override void Dispose()

@@ -1,8 +1,10 @@
-// Stand-in for the platform SDK's facade (GGLP): sign-in with the player id from the settings, request signing, a store that takes no payment, account migration in this process.
+// Stand-in for the platform SDK's facade (GGLP): sign-in with the player id from the settings, request signing, a store that takes no payment (free gems from the game server stand-in), account migration in this process.
 using System;
 using System.Collections.Generic;
+using System.Net.Http;
 using System.Security.Cryptography;
 using System.Text;
+using System.Text.Json;
 using JalsatoGameLib;
 
 public static class GGLP
@@ -11,6 +13,7 @@ public static class GGLP
     static bool initialized, authorized;
     static int nextOrder;
     static readonly System.Random random = new System.Random();
+    static readonly HttpClient http = new HttpClient();
     // Migration codes issued in this process: code -> issuing account id, and the password registered for it.
     static readonly Dictionary<string, string> migrationCodes = new Dictionary<string, string>();
     static readonly Dictionary<string, string> migrationPasswords = new Dictionary<string, string>();
@@ -69,9 +72,23 @@ public static class GGLP
         callback(new ProductList(Billing.Products));
     }
 
+    /// <summary>One gem ledger: the free gems are the game server's (its sdk/balance at GameLibSettings.Server) plus those of paid packs.</summary>
     public static void queryBalance(Action<Balance> callback, Action<int, string> errorCallback, int retryCount)
     {
-        callback(new Balance(Billing.PaidBalance, Billing.FreeBalance));
+        int free;
+        try
+        {
+            using (var request = new HttpRequestMessage(HttpMethod.Post, GameLibSettings.Server + "sdk/balance") { Content = new StringContent("{}") })
+            using (var response = http.Send(request))
+            using (var body = JsonDocument.Parse(response.Content.ReadAsStream()))
+                free = body.RootElement.GetProperty("free").GetInt32();
+        }
+        catch (Exception e) when (e is HttpRequestException || e is InvalidOperationException || e is JsonException || e is KeyNotFoundException || e is UriFormatException)
+        {
+            Fail(errorCallback, ResponseCode.BalanceUnavailable);
+            return;
+        }
+        callback(new Balance(Billing.PaidBalance, Billing.FreeBalance + free));
     }
 
     /// <summary>Opens an order for the product; it stays unpaid until submit.</summary>

@@ -1,4 +1,5 @@
 // Stand-in for the game server's battle endpoints: story battles, expedition and guild battle.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json;
@@ -183,8 +184,8 @@ namespace GameServer
 				["id"] = I(c, "id"),
 				["masterObjectId"] = I(c, "masterObjectId"),
 				["level"] = I(c, "level", 1),
-				["hp"] = I(c, "hp"),
-				["hpMax"] = I(c, "hpMax", I(c, "hp")),
+				["hp"] = I(c, "hp", HpAtLevel(c)),
+				["hpMax"] = I(c, "hpMax", I(c, "hp", HpAtLevel(c))),
 				["spCharge"] = I(c, "spCharge"),
 				["spPercent"] = I(c, "spPercent"),
 				["attack"] = I(c, "attack"),
@@ -236,8 +237,23 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// Closes the open battle. The plug-in's result gives config.state (2 = cleared); a cleared
-		/// story episode in the document's story is marked cleared. Currencies and exp stay as they are.
+		/// A document character's hp at its hpLevel from the served master's Object and CharacterEnhancement
+		/// rows, worked out as the client's Character.GetHpAtLevel does.
+		/// </summary>
+		int HpAtLevel(JsonObject c)
+		{
+			var o = MasterRow("Object", I(c, "masterObjectId"));
+			var e = MasterRow("CharacterEnhancement", I(c, "masterObjectId"));
+			int level = I(c, "hpLevel"), levelMax = I(e, "hpLevelMax"), min = I(o, "hpMin"), max = I(o, "hpMax");
+			double rate = (double)level / levelMax, exponent = Math.Floor((o?["hpExponent"]?.GetValue<double>() ?? 0) * 1024) / 1024;
+			var hp = level + 1 <= 1 ? min : level + 1 >= levelMax + 1 || min >= max ? max : (int)Math.Floor(min + (max - min) * Math.Pow(rate, exponent));
+			return hp + I(e, "hpLimitBreak") * Math.Max(0, level - levelMax);
+		}
+
+		/// <summary>
+		/// Closes the open battle. The plug-in's result gives config.state (2 = cleared): a cleared episode is
+		/// marked in the story (the expedition's for an expedition battle), and the exp and sc of its quest row
+		/// in the served master go to the player. The answer carries the episode's mission marks as kept.
 		/// </summary>
 		JsonObject BattleFinish(string kind, string result)
 		{
@@ -256,8 +272,16 @@ namespace GameServer
 			{
 			}
 			var episodeId = I(battle, "masterStoryEpisodeId");
+			var episode = Episode(Arr(kind == "expedition" ? Expedition() : Obj(Document, "story"), "parts"), episodeId, state == 2);
+			int scBefore = I(Player, "sc"), expBefore = I(Player, "exp");
 			if (state == 2)
-				MarkEpisodeCleared(episodeId);
+			{
+				if (episode != null)
+					episode["cleared"] = true;
+				var quest = MasterRow("Quest", I(MasterRow("StoryEpisode", episodeId), "masterQuestId"));
+				Player["sc"] = scBefore + I(quest, "totalSc");
+				Player["exp"] = expBefore + I(quest, "totalExp");
+			}
 			var g = MyGuild();
 			var score = I(g, "guildBattleScore");
 			var rank = g == null ? 0 : GuildRank(g);
@@ -265,15 +289,15 @@ namespace GameServer
 			{
 				["player"] = new JsonObject
 				{
-					["scBefore"] = I(Player, "sc"), ["scAfter"] = I(Player, "sc"),
-					["expBefore"] = I(Player, "exp"), ["expAfter"] = I(Player, "exp"),
+					["scBefore"] = scBefore, ["scAfter"] = I(Player, "sc"),
+					["expBefore"] = expBefore, ["expAfter"] = I(Player, "exp"),
 					["rankBefore"] = I(Player, "rank"), ["rankAfter"] = I(Player, "rank"),
 					["helperHcBonus"] = false,
-					["questMissionStatus"] = new JsonArray(0, 0, 0),
+					["questMissionStatus"] = episode?["questMissionStatus"] is JsonArray marks ? Clone(marks) : new JsonArray(0, 0, 0),
 				},
 				["result"] = new JsonObject
 				{
-					["state"] = state, ["sc"] = 0, ["exp"] = 0, ["time"] = 0, ["timeBonus"] = 0, ["deadCount"] = 0, ["deadCountBonus"] = 0,
+					["state"] = state, ["sc"] = I(Player, "sc") - scBefore, ["exp"] = I(Player, "exp") - expBefore, ["time"] = 0, ["timeBonus"] = 0, ["deadCount"] = 0, ["deadCountBonus"] = 0,
 					["questLevel"] = 0, ["score"] = 0, ["totalScore"] = score, ["scoreBefore"] = score,
 					["guildScoreBefore"] = score, ["guildScoreAfter"] = score,
 					["guildRankingBefore"] = rank, ["guildRankingAfter"] = rank,
@@ -284,17 +308,34 @@ namespace GameServer
 			};
 		}
 
-		void MarkEpisodeCleared(int episodeId)
+		/// <summary>
+		/// The episode's entry in the story parts; when missing and <paramref name="add"/> is set, it is added
+		/// with its part and chapter entries, placed from the served master (null when the master lacks it).
+		/// </summary>
+		JsonObject Episode(JsonArray parts, int episodeId, bool add)
 		{
-			foreach (var part in Arr(Obj(Document, "story"), "parts").OfType<JsonObject>())
+			foreach (var part in parts.OfType<JsonObject>())
 			{
 				foreach (var chapter in Arr(part, "chapters").OfType<JsonObject>())
 				{
 					var episode = Find(Arr(chapter, "episodes"), "masterStoryEpisodeId", episodeId);
 					if (episode != null)
-						episode["cleared"] = true;
+						return episode;
 				}
 			}
+			var chapterId = I(MasterRow("StoryEpisode", episodeId), "masterStoryChapterId");
+			var partId = I(MasterRow("StoryChapter", chapterId), "masterStoryPartId");
+			if (!add || partId == 0)
+				return null;
+			var p = Find(parts, "masterStoryPartId", partId);
+			if (p == null)
+				parts.Add(p = new JsonObject { ["masterStoryPartId"] = partId, ["completed"] = false, ["cleared"] = false, ["chapters"] = new JsonArray() });
+			var c = Find(Arr(p, "chapters"), "masterStoryChapterId", chapterId);
+			if (c == null)
+				Arr(p, "chapters").Add(c = new JsonObject { ["masterStoryChapterId"] = chapterId, ["completed"] = false, ["cleared"] = false, ["episodes"] = new JsonArray() });
+			var e = new JsonObject { ["masterStoryEpisodeId"] = episodeId, ["cleared"] = false, ["questMissionStatus"] = new JsonArray(0, 0, 0), ["bosses"] = new JsonArray() };
+			Arr(c, "episodes").Add(e);
+			return e;
 		}
 	}
 }

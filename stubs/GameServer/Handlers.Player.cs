@@ -22,18 +22,10 @@ namespace GameServer
 			});
 			On("maintenance/get", r => Ok());
 			On("get/server/time", r => new JsonObject { ["serverTime"] = Now });
+			// The platform SDK stand-in's balance read (plain JSON): its free gems are this document's hc.
+			On("sdk/balance", r => new JsonObject { ["free"] = I(Player, "hc") });
 			On("home/get", r => HomeGet());
-			On("login/bonus", r =>
-			{
-				// The client indexes all six kinds, so absent ones go out as null.
-				var bonus = (JsonObject)Obj(Document, "loginBonus").DeepClone();
-				foreach (var kind in new[] { "beginner", "week", "total", "special1", "special2", "special3" })
-				{
-					if (!bonus.ContainsKey(kind))
-						bonus[kind] = null;
-				}
-				return new JsonObject { ["loginBonus"] = bonus, ["ticketBonuses"] = Clone(Arr(Document, "ticketBonuses")) };
-			});
+			On("login/bonus", LoginBonus);
 
 			// Logs and developer calls.
 			On("kpi/skit", r => Ok());
@@ -126,6 +118,16 @@ namespace GameServer
 				if (item == null || I(item, "quantity") < 1)
 					return Err(1016);
 				item["quantity"] = I(item, "quantity") - 1;
+				// Each boost the master row gives runs for its availableTime from the request's time, as the client counts.
+				var row = MasterRow("BoostItem", I(r, "masterItemId"));
+				var boost = Obj(Document, "boost");
+				foreach (var kind in new[] { "sc", "playerExp", "characterEnhanceMaterial", "characterEvolveMaterial", "weaponEvolveMaterial" })
+				{
+					if (I(row, kind + "Boost") == 0)
+						continue;
+					boost[kind] = I(row, kind + "Boost");
+					boost[kind + "ExpireAt"] = I(r, "eventTime", Now) + I(row, "availableTime");
+				}
 				return Ok();
 			});
 
@@ -192,6 +194,53 @@ namespace GameServer
 				return new JsonObject { ["items"] = items };
 			});
 			On("gacha/lot", GachaLot);
+		}
+
+		/// <summary>
+		/// Once a server day (the client's JST day): each bonus kind moves on to the next day of its master rows
+		/// (after the first call), and that day's reward goes to the gems (hc) or, for other categories, to the
+		/// present box. A ticket bonus still to issue (issuingResult 1) adds its gems and goes out once.
+		/// </summary>
+		JsonObject LoginBonus(JsonObject r)
+		{
+			var kinds = new[] { "beginner", "week", "total", "special1", "special2", "special3" };
+			var bonus = Obj(Document, "loginBonus");
+			var day = (Now + 9 * 3600) / 86400;
+			if (I(Document, "loginBonusDay") != day)
+			{
+				var advance = Document.ContainsKey("loginBonusDay");
+				Document["loginBonusDay"] = day;
+				foreach (var kind in kinds.Where(k => bonus[k] is JsonObject))
+				{
+					var entry = (JsonObject)bonus[kind];
+					var rows = MasterRows("LoginBonus").Where(b => EnumField(b, "type", kinds) == Array.IndexOf(kinds, kind) + 1).OrderBy(b => I(b, "requirement")).ToList();
+					var today = rows.FirstOrDefault(b => I(b, "id") == I(entry, "progress"));
+					if (advance && today != null)
+						today = rows.FirstOrDefault(b => I(b, "requirement") > I(today, "requirement")) ?? rows[0];
+					if (today == null)
+						continue;
+					entry["progress"] = I(today, "id");
+					var category = EnumField(today, "category", Categories);
+					if (category == 2)
+						Player["hc"] = I(Player, "hc") + I(today, "quantity");
+					else
+						AddPresent(category, I(today, "rewardId"), I(today, "quantity"), S(entry, "message"));
+				}
+			}
+			var tickets = Clone(Arr(Document, "ticketBonuses"));
+			foreach (var ticket in Arr(Document, "ticketBonuses").OfType<JsonObject>().Where(t => I(t, "issuingResult") == 1))
+			{
+				Player["hc"] = I(Player, "hc") + I(ticket, "quantity");
+				ticket["issuingResult"] = 0;
+			}
+			// The client indexes all six kinds, so absent ones go out as null.
+			var answer = (JsonObject)bonus.DeepClone();
+			foreach (var kind in kinds)
+			{
+				if (!answer.ContainsKey(kind))
+					answer[kind] = null;
+			}
+			return new JsonObject { ["loginBonus"] = answer, ["ticketBonuses"] = tickets };
 		}
 
 		JsonObject HomeGet()
@@ -483,6 +532,9 @@ namespace GameServer
 					mission["status"] = 3;
 					mission["completedAt"] = Now;
 					mission["isNew"] = false;
+					var row = MasterRow("Mission", id);
+					if (row != null)
+						AddPresent(EnumField(row, "rewardType", Categories), I(row, "rewardId"), I(row, "rewardQuantity"), S(row, "title"));
 				}
 				results.Add(new JsonObject { ["masterMissionId"] = id, ["error"] = error });
 			}

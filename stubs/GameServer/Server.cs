@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Security.Cryptography;
@@ -386,6 +387,36 @@ namespace GameServer
 		}
 
 		static JsonArray Clone(JsonArray array) => (JsonArray)array.DeepClone();
+
+		/// <summary>The rows of a table (e.g. "Quest") of the master bundle served under /cdn/; none when absent.</summary>
+		IEnumerable<JsonObject> MasterRows(string table)
+		{
+			var file = Path.Combine(CdnFolder ?? ".", "1_0", "android", "AssetBundles", "master", "master.unity3d");
+			var assets = File.Exists(file) ? JsonNode.Parse(File.ReadAllText(file))?["assets"] as JsonArray : null;
+			var asset = assets?.OfType<JsonObject>().FirstOrDefault(a => string.Equals(Path.GetFileNameWithoutExtension(S(a, "name")), "master_" + table, StringComparison.OrdinalIgnoreCase));
+			return (asset?["fields"]?["list"] as JsonArray)?.OfType<JsonObject>() ?? Enumerable.Empty<JsonObject>();
+		}
+
+		JsonObject MasterRow(string table, int id) => MasterRows(table).FirstOrDefault(row => I(row, "id") == id);
+
+		/// <summary>A master enum field, written as its number or its name (names in number order from 1).</summary>
+		static int EnumField(JsonObject row, string key, params string[] names)
+		{
+			var name = S(row, key);
+			return name == "" ? I(row, key) : Array.FindIndex(names, n => string.Equals(n, name, StringComparison.OrdinalIgnoreCase)) + 1;
+		}
+
+		/// <summary>Present (and reward) categories in number order.</summary>
+		static readonly string[] Categories = { "Sc", "Hc", "Item", "Weapon", "Character", "Material", "Gc" };
+
+		/// <summary>Puts a reward into the present box; a character comes with its master row's weapon.</summary>
+		void AddPresent(int category, int masterId, int quantity, string message)
+		{
+			var present = new JsonObject { ["id"] = NextId(), ["category"] = category, ["masterId"] = masterId, ["quantity"] = quantity, ["message"] = message, ["expireAt"] = 0 };
+			if (category == 5)
+				present["masterWeaponId"] = I(MasterRow("Object", masterId), "masterWeaponId");
+			Arr(Document, "presents").Add(present);
+		}
 
 		/// <summary>A fresh id for characters, weapons, presents, guilds, requests and battles.</summary>
 		int NextId()

@@ -22,7 +22,7 @@ namespace UnityPlayer
                 {
                     case "--frames": frames = int.Parse(args[++i]); break;
                     case "--data": Application.DataFolder = args[++i]; break;
-                    case "--server": server = args[++i]; break;
+                    case "--server": server = args[++i]; Environment.SetEnvironmentVariable("GAMELIB_SERVER", server); break;
                     case "--player-id": Environment.SetEnvironmentVariable("GAMELIB_PLAYER_ID", args[++i]); break;
                     case "--fast": fast = true; break;
                     case "--viewer": viewer = true; break;
