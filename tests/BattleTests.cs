@@ -74,6 +74,38 @@ namespace Tests
             Assert.Equal(2, served.result.state);
             Assert.Equal(3, served.player.questMissionStatus.Length);
             Destroy(engine);
+
+            // The first clear: the quest row's exp and sc go to the player, and the next loads show them and the cleared stage.
+            var quest = Quest.Get(StoryEpisode.Get(Episode).masterQuestId);
+            Assert.Equal(served.player.expBefore + quest.totalExp, served.player.expAfter);
+            Assert.Equal(served.player.scBefore + quest.totalSc, served.player.scAfter);
+            LoadPlayer();
+            Assert.Equal(served.player.expAfter, GameDataManager.Instance.player.exp);
+            Assert.Equal(served.player.scAfter, GameDataManager.Instance.player.sc.amount);
+            Assert.Equal(StoryNodeState.Clear, LoadStory().currentState);
+        }
+
+        [Fact]
+        public void J13_ReplayingAStageWithEveryMissionGot_KeepsItsMarks()
+        {
+            StartPve(new BattleInfo());
+            lock (Server.Sync) Server.Document["story"] = System.Text.Json.Nodes.JsonNode.Parse("{\"parts\":[{\"masterStoryPartId\":10001,\"completed\":false,\"cleared\":false,\"chapters\":[{\"masterStoryChapterId\":11001,"
+                + "\"completed\":false,\"cleared\":false,\"episodes\":[{\"masterStoryEpisodeId\":" + Episode + ",\"cleared\":true,\"questMissionStatus\":[1,1,1],\"bosses\":[]}]}]}]}");
+            string answer = null;
+            BattleLauncher.RequestPveFinish("{\"config\":{\"state\":2,\"storyEpisodeId\":" + Episode + "}}", j => answer = j);
+            Assert.True(RunUntil(() => answer != null));
+
+            Assert.Equal(new[] { 1, 1, 1 }, LitJson.JsonMapper.ToObject<BattleScene.ServerResult>(answer).player.questMissionStatus);
+            Assert.Equal(StoryNodeState.Complete, LoadStory().currentState);
+        }
+
+        /// <summary>The story as start-up loads it; the episode of these battles.</summary>
+        StoryDataNode LoadStory()
+        {
+            var player = GameDataManager.Instance.player;
+            player.story.RequestBasicStory(null);
+            Assert.True(RunUntil(() => player.story.isLoaded));
+            return StoryUtility.Instance.GetEpisodeDataById(Episode);
         }
 
         [Fact]

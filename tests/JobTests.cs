@@ -23,6 +23,24 @@ namespace Tests
         {
             LoadMaster();
             LoadPlayer();
+            GemUpdate();
+        }
+
+        /// <summary>The balance read that follows the player load at start-up and opens each shop: the SDK's gems become the player's HC.</summary>
+        protected static void GemUpdate()
+        {
+            var update = new GemUpdate();
+            while (!update.exited) update.Update();
+            Assert.True(update.success);
+        }
+
+        /// <summary>The newest present, as the present box lists it.</summary>
+        protected Player.Present NewestPresent()
+        {
+            IList<Player.Present> list = null;
+            Me.GetPresentList(Player.SortOrder.NewestFirst, 0, 1, (error, presents, total) => list = presents);
+            Assert.True(RunUntil(() => list != null));
+            return list.Single();
         }
 
         public override void Dispose()
@@ -107,10 +125,8 @@ namespace Tests
         }
 
         [Fact]
-        public void J42_Missions_CurrentListAndBadge_ThenCompletingAnAccomplishedOne()
+        public void J42_Missions_CurrentListAndBadge_ThenCompletingAnAccomplishedOne_PutsItsRewardInThePresentBox()
         {
-            Rows<M.Mission, M.Mission.Element>(
-                new M.Mission.Element { id = 9000001, requirement = 1 }, new M.Mission.Element { id = 9000002, requirement = 1 });
             var missions = Singleton<MissionManager>.Instance;
             var all = missions.GetMissionAll();
             Assert.True(RunUntil(() => !all.MoveNext() && missions.isFinishEvent && missions.isFinishDaily));
@@ -124,6 +140,11 @@ namespace Tests
             Assert.Equal(ErrorCode.Ok, result);
             Assert.Equal(0, missions.currentMissionBadge.normalSum);
             lock (Server.Sync) Assert.Equal(3, (int)Server.Document["missions"][0]["status"]);
+            var reward = M.Mission.Get(9000001);
+            var present = NewestPresent();
+            Assert.Equal((int)reward.rewardType, (int)present.category);
+            Assert.Equal(reward.rewardId, present.masterId);
+            Assert.Equal(reward.rewardQuantity, present.quantity);
         }
 
         [Fact]
@@ -160,11 +181,8 @@ namespace Tests
         }
 
         [Fact]
-        public void J8_LoginBonus_HandsTheDaysRewardsToTheHomePopup_AndCreditsTheTicketBonus()
+        public void J8_LoginBonus_HandsTheDaysRewardsToTheHomePopup_AndGrantsThemAndTheTicketBonus()
         {
-            Rows<M.LoginBonus, M.LoginBonus.Element>(
-                new M.LoginBonus.Element { id = 1, type = M.LoginBonus.Type.Beginner, category = M.LoginBonus.Category.Hc, quantity = 50 },
-                new M.LoginBonus.Element { id = 2, type = M.LoginBonus.Type.Week, category = M.LoginBonus.Category.Sc, quantity = 500 });
             Rows<M.Ticket, M.Ticket.Element>(new M.Ticket.Element { id = "ticket170", days = 30, defaultHc = 170 });
             Set("loginBonus", "{\"beginner\":{\"progress\":1,\"message\":\"Day 1\"},\"week\":{\"progress\":2,\"message\":\"Monday\"}}");
             Set("ticketBonuses", "[{\"amenityLabel\":\"ticket170\",\"day\":3,\"quantity\":170,\"issuingResult\":1}]");
@@ -184,6 +202,43 @@ namespace Tests
             Assert.Equal(3, bonus.GetTicketBonusDataList().Single().day);
             Assert.Equal(hc + 170, Me.hc.amount);
             Assert.False(bonus.ShouldShow(now));
+            // The next balance read holds the day's HC as well; the day's SC waits in the present box.
+            GemUpdate();
+            Assert.Equal(hc + 170 + M.LoginBonus.Get(1).quantity, Me.hc.amount);
+            Assert.Equal(M.LoginBonus.Get(2).quantity, NewestPresent().quantity);
+        }
+
+        [Fact]
+        public void J8_LoginBonus_GrantsNothingMoreTheSameDay_AndMovesOnTheNextDay()
+        {
+            Rows<M.Ticket, M.Ticket.Element>(new M.Ticket.Element { id = "ticket170", days = 30, defaultHc = 170 });
+            Set("loginBonus", "{\"beginner\":{\"progress\":1,\"message\":\"Day 1\"}}");
+            Set("ticketBonuses", "[{\"amenityLabel\":\"ticket170\",\"day\":3,\"quantity\":170,\"issuingResult\":1}]");
+            var bonus = GameDataManager.Instance.loginBonus;
+            int now = ServerTime.now;
+            Server.FixedTime = now;
+            Request(bonus);
+            GemUpdate();
+            int hc = Me.hc.amount;
+
+            Request(bonus);
+            Assert.Equal(1, bonus.loginBonusBeginner.master.id);
+            Assert.Null(bonus.GetTicketBonusDataList());
+            GemUpdate();
+            Assert.Equal(hc, Me.hc.amount);
+
+            Server.FixedTime = now + 86400;
+            Request(bonus);
+            var next = bonus.loginBonusBeginner.master;
+            Assert.Equal(M.LoginBonus.Get(1).requirement + 1, next.requirement);
+            Assert.Equal(next.rewardId, NewestPresent().masterId);
+        }
+
+        void Request(LoginBonus bonus)
+        {
+            var done = false;
+            bonus.RequestLoginBonus(() => done = true);
+            Assert.True(RunUntil(() => done));
         }
     }
 
@@ -204,13 +259,6 @@ namespace Tests
             Assert.True(RunUntil(() => info));
         }
 
-        void BoostMaster()
-        {
-            Table<M.Item>().list.Single(i => i.id == Boost).category = M.Item.Category.BoostItem;
-            Rows<M.BoostItem, M.BoostItem.Element>(
-                new M.BoostItem.Element { id = Boost, buyHc = 30, availableTime = 3600, scBoost = 20 });
-        }
-
         [Fact]
         public void J27_GachaDraw_SpendsHc_AndAddsTheCharacterWithItsWeapon()
         {
@@ -228,6 +276,8 @@ namespace Tests
             Assert.Equal(characters + 1, Me.characterCollection.Count());
             Assert.Equal(weapons + 1, Me.weaponCollection.Count());
             Assert.Equal(1, GameDataManager.Instance.gacha.gachaData[7000001].totalPlayCount);
+            GemUpdate();
+            Assert.Equal(400, Me.hc.amount);
         }
 
         [Fact]
@@ -245,7 +295,6 @@ namespace Tests
         [Fact]
         public void J30_ItemShopBuy_SpendsHc_AndAddsTheItems()
         {
-            BoostMaster();
             ErrorCode? result = null;
             Me.BuyBoostItem(Boost, 2, (error, presentId) => result = error);
             Assert.True(RunUntil(() => result != null));
@@ -254,12 +303,15 @@ namespace Tests
             Assert.Equal(440, Me.hc.amount);
             Assert.Equal(440, ServerInt("player", "hc"));
             Assert.Equal(4, Owned(Me.itemCollection, Boost));
+            GemUpdate();
+            LoadPlayer();
+            Assert.Equal(440, Me.hc.amount);
+            Assert.Equal(4, Owned(Me.itemCollection, Boost));
         }
 
         [Fact]
         public void J30_ItemShopBuy_BeyondTheHcBalance_IsRefusedBeforeAnyRequest()
         {
-            BoostMaster();
             ErrorCode? result = null;
             Me.BuyBoostItem(Boost, 17, (error, presentId) => result = error);
 
@@ -272,7 +324,6 @@ namespace Tests
         [Fact]
         public void J31_BoostItemUse_ConsumesOne_AndStartsTheBoost()
         {
-            BoostMaster();
             ErrorCode? result = null;
             int expireAt = 0;
             Me.UseBoostItem(Boost, (error, expire) => { result = error; expireAt = expire; });
@@ -284,6 +335,9 @@ namespace Tests
             Assert.Equal(expireAt, Me.GetBoost().scExpireAt);
             Assert.InRange(expireAt - ServerTime.now, 3590, 3600);
             lock (Server.Sync) Assert.Equal(1, (int)Server.Document["item"][0]["quantity"]);
+            LoadPlayer();
+            Assert.Equal(M.BoostItem.Get(Boost).scBoost, Me.GetBoost().sc);
+            Assert.Equal(expireAt, Me.GetBoost().scExpireAt);
         }
     }
 
@@ -384,6 +438,23 @@ namespace Tests
             Assert.Equal(new[] { 101, 102, 103 }, Me.expedition.teamCharacters.Select(c => c.id));
             Assert.Equal(new[] { 103, 101 }, Me.GetExpeditionDeckCharacters().Select(c => c.id));
             Assert.Equal(2000013, Me.expedition.teamCharacters[2].weapon.masterWeapon.id);
+            // Each member has the hp the client works out for the same character from the master.
+            var hp = new Dictionary<int, int>();
+            for (var all = Me.characterCollection.GetEnumerator(); all.MoveNext();) hp[all.Current.id] = all.Current.hp;
+            Assert.All(Me.expedition.teamCharacters, c => Assert.True(c.hp > 0 && c.hp == hp[c.id] && c.hpMax == c.hp));
+
+            // A won stage of the expedition's part shows cleared at the next get.
+            var stage = M.StoryEpisode.GetAll().Values.First(e => e.type == (int)M.StoryEpisode.EpisodeType.Expedition);
+            string start = null, finish = null;
+            BattleLauncher.RequestExpeditionStart(stage.id, j => start = j);
+            Assert.True(RunUntil(() => start != null));
+            BattleLauncher.RequestExpeditionFinish("{\"config\":{\"state\":2,\"storyEpisodeId\":" + stage.id + "}}", j => finish = j);
+            Assert.True(RunUntil(() => finish != null));
+            got = null;
+            Me.GetExpedition((e, expedition) => got = e);
+            Assert.True(RunUntil(() => got != null));
+            var part = Me.expedition.parts[M.StoryChapter.Get(stage.masterStoryChapterId).masterStoryPartId];
+            Assert.Equal(StoryNodeState.Clear, part.chapters.SelectMany(c => c.episodes).Single(e => e.id == stage.id).currentState);
         }
     }
 }
