@@ -3,12 +3,9 @@
 // J31 item use, J41 presents, J42 missions, J43 provider messages.
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using System.Text.Json.Nodes;
-using Jalsato.Master;
 using Jalsato.Service.Noraneco;
 using Jalsato.Service.Noraneco.GameData;
-using UnityEngine;
 using Xunit;
 using M = Jalsato.Service.Noraneco.Master;
 using Mission = Jalsato.Service.Noraneco.GameData.Mission;
@@ -29,25 +26,6 @@ namespace Tests
         {
             M.MasterManager.Restart();
             base.Dispose();
-        }
-
-        /// <summary>The shipped table as registered on its wrapper.</summary>
-        protected static T Table<T>() where T : ScriptableObject
-        {
-            return (T)Wrapper<T>().GetType().GetField("master").GetValue(Wrapper<T>());
-        }
-
-        /// <summary>Adds the test's rows to a shipped table and registers it again.</summary>
-        protected static void Rows<T, E>(params E[] rows) where T : MasterBase<E>
-        {
-            var table = Table<T>();
-            table.list.AddRange(rows);
-            Wrapper<T>().SetData(table);
-        }
-
-        static IMasterWrapper Wrapper<T>()
-        {
-            return (IMasterWrapper)typeof(T).GetProperty("instance", BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy).GetValue(null);
         }
 
         protected void Set(string key, string json)
@@ -73,8 +51,6 @@ namespace Tests
                 if (item.masterItem.id == masterItemId) return item.quantity;
             return 0;
         }
-
-        protected const string Open = "2000-01-01 00:00:00", Close = "2099-12-31 00:00:00";
     }
 
     /// <summary>J41 presents, J42 missions, J43 provider messages, J8 login bonus: what home and its header open.</summary>
@@ -109,8 +85,6 @@ namespace Tests
         [Fact]
         public void J42_Missions_CurrentListAndBadge_ThenCompletingAnAccomplishedOne()
         {
-            Rows<M.Mission, M.Mission.Element>(
-                new M.Mission.Element { id = 9000001, requirement = 1 }, new M.Mission.Element { id = 9000002, requirement = 1 });
             var missions = Singleton<MissionManager>.Instance;
             var all = missions.GetMissionAll();
             Assert.True(RunUntil(() => !all.MoveNext() && missions.isFinishEvent && missions.isFinishDaily));
@@ -162,11 +136,6 @@ namespace Tests
         [Fact]
         public void J8_LoginBonus_HandsTheDaysRewardsToTheHomePopup_AndCreditsTheTicketBonus()
         {
-            Rows<M.LoginBonus, M.LoginBonus.Element>(
-                new M.LoginBonus.Element { id = 1, type = M.LoginBonus.Type.Beginner, category = M.LoginBonus.Category.Hc, quantity = 50 },
-                new M.LoginBonus.Element { id = 2, type = M.LoginBonus.Type.Week, category = M.LoginBonus.Category.Sc, quantity = 500 });
-            Rows<M.Ticket, M.Ticket.Element>(new M.Ticket.Element { id = "ticket170", days = 30, defaultHc = 170 });
-            Set("loginBonus", "{\"beginner\":{\"progress\":1,\"message\":\"Day 1\"},\"week\":{\"progress\":2,\"message\":\"Monday\"}}");
             Set("ticketBonuses", "[{\"amenityLabel\":\"ticket170\",\"day\":3,\"quantity\":170,\"issuingResult\":1}]");
             int hc = Me.hc.amount;
 
@@ -179,8 +148,8 @@ namespace Tests
             bonus.RequestLoginBonus(() => done = true);
             Assert.True(RunUntil(() => done));
 
-            Assert.Equal(new[] { "HC", "SC" }, bonus.GetLoginBonusDataList().Select(b => b.name));
-            Assert.Equal("Monday", bonus.loginBonusWeek.description);
+            Assert.Equal(new[] { "HC", "SC", "Material A" }, bonus.GetLoginBonusDataList().Select(b => b.name));
+            Assert.Equal("Day 1", bonus.loginBonusWeek.description);
             Assert.Equal(3, bonus.GetTicketBonusDataList().Single().day);
             Assert.Equal(hc + 170, Me.hc.amount);
             Assert.False(bonus.ShouldShow(now));
@@ -192,29 +161,18 @@ namespace Tests
     {
         const int Boost = 4000001;
 
-        void GachaMaster()
+        /// <summary>The open gachas' specs as the gacha screen asks for them.</summary>
+        void GachaInfo()
         {
-            Rows<M.Gacha, M.Gacha.Element>(
-                new M.Gacha.Element { id = 70, type = M.Gacha.GachaType.Character, openAt = Open, closeAt = Close });
-            Rows<M.GachaSpec, M.GachaSpec.Element>(
-                new M.GachaSpec.Element { id = 7000001, masterGachaId = 70, type = M.GachaSpec.GachaSpecType.SingleGacha, hc = 100 },
-                new M.GachaSpec.Element { id = 7000002, masterGachaId = 70, type = M.GachaSpec.GachaSpecType.MultipleGacha, hc = 1000 });
             var info = false;
             GameDataManager.Instance.gacha.RequestGachaInfo(() => info = true);
             Assert.True(RunUntil(() => info));
         }
 
-        void BoostMaster()
-        {
-            Table<M.Item>().list.Single(i => i.id == Boost).category = M.Item.Category.BoostItem;
-            Rows<M.BoostItem, M.BoostItem.Element>(
-                new M.BoostItem.Element { id = Boost, buyHc = 30, availableTime = 3600, scBoost = 20 });
-        }
-
         [Fact]
         public void J27_GachaDraw_SpendsHc_AndAddsTheCharacterWithItsWeapon()
         {
-            GachaMaster();
+            GachaInfo();
             lock (Server.Sync) Server.Document["gacha"][0]["pool"] = JsonNode.Parse("[{\"masterObjectId\":1000002,\"masterWeaponId\":2000002}]");
             int characters = Me.characterCollection.Count(), weapons = Me.weaponCollection.Count();
 
@@ -233,7 +191,7 @@ namespace Tests
         [Fact]
         public void J27_GachaDraw_WithTooLittleHc_IsRefusedBeforeAnyRequest()
         {
-            GachaMaster();
+            GachaInfo();
             var error = Assert.Throws<NoranecoException>(() => GameDataManager.Instance.gacha.RequestGachaLot(7000002, r => { }));
 
             Assert.StartsWith("HC insufficient", error.Message);
@@ -245,7 +203,6 @@ namespace Tests
         [Fact]
         public void J30_ItemShopBuy_SpendsHc_AndAddsTheItems()
         {
-            BoostMaster();
             ErrorCode? result = null;
             Me.BuyBoostItem(Boost, 2, (error, presentId) => result = error);
             Assert.True(RunUntil(() => result != null));
@@ -259,7 +216,6 @@ namespace Tests
         [Fact]
         public void J30_ItemShopBuy_BeyondTheHcBalance_IsRefusedBeforeAnyRequest()
         {
-            BoostMaster();
             ErrorCode? result = null;
             Me.BuyBoostItem(Boost, 17, (error, presentId) => result = error);
 
@@ -272,7 +228,6 @@ namespace Tests
         [Fact]
         public void J31_BoostItemUse_ConsumesOne_AndStartsTheBoost()
         {
-            BoostMaster();
             ErrorCode? result = null;
             int expireAt = 0;
             Me.UseBoostItem(Boost, (error, expire) => { result = error; expireAt = expire; });
@@ -290,17 +245,7 @@ namespace Tests
     /// <summary>J10 story map, J15 event quest, J16 expedition: the story data the maps read and the battles they start.</summary>
     public class JobQuestTests : JobTest
     {
-        const int EventPart = 30001, EventChapter = 31001, EventEpisode = 310001;
-
-        void StoryMaster(string eventOpen = Open, string eventClose = Close)
-        {
-            Rows<M.StoryPart, M.StoryPart.Element>(
-                new M.StoryPart.Element { id = EventPart, type = (int)M.StoryPart.StoryPartType.Event, openAt = eventOpen, closeAt = eventClose });
-            Rows<M.StoryChapter, M.StoryChapter.Element>(
-                new M.StoryChapter.Element { id = EventChapter, masterStoryPartId = EventPart });
-            Rows<M.StoryEpisode, M.StoryEpisode.Element>(
-                new M.StoryEpisode.Element { id = EventEpisode, masterStoryChapterId = EventChapter, type = (int)M.StoryEpisode.EpisodeType.EventQuest });
-        }
+        const int EventPart = 30001, EventEpisode = 310001; // the shipped master's open event
 
         /// <summary>The basic story as start-up requests it and the quest map waits for it.</summary>
         void LoadStory()
@@ -312,7 +257,6 @@ namespace Tests
         [Fact]
         public void J10_StoryMap_LoadsTheServersProgress_IntoTheEpisodesTheMapShows()
         {
-            StoryMaster();
             Set("story", "{\"parts\":[{\"masterStoryPartId\":10001,\"completed\":false,\"cleared\":false,\"chapters\":[{\"masterStoryChapterId\":11001,\"completed\":false,\"cleared\":false,"
                 + "\"episodes\":[{\"masterStoryEpisodeId\":110001,\"cleared\":true,\"questMissionStatus\":[1,0,1],\"bosses\":[]}]}]}]}");
             LoadStory();
@@ -320,14 +264,15 @@ namespace Tests
             var first = StoryUtility.Instance.GetEpisodeDataById(110001);
             Assert.Equal(StoryNodeState.Clear, first.currentState);
             Assert.Equal(new[] { 1, 0, 1 }, first.missionStates);
-            Assert.Equal(StoryNodeState.New, StoryUtility.Instance.GetEpisodeDataById(110003).currentState);
+            // The next episode opens; the one after it waits for that one.
+            Assert.Equal(StoryNodeState.New, StoryUtility.Instance.GetEpisodeDataById(110002).currentState);
+            Assert.Equal(StoryNodeState.Disable, StoryUtility.Instance.GetEpisodeDataById(110003).currentState);
             Assert.Equal("Part 1", StoryUtility.Instance.GetPartDataById(10001).masterStoryPart.partTitle);
         }
 
         [Fact]
         public void J10_AClearedEpisodeWithEveryMissionGot_IsComplete()
         {
-            StoryMaster();
             Set("story", "{\"parts\":[{\"masterStoryPartId\":10001,\"completed\":false,\"cleared\":false,\"chapters\":[{\"masterStoryChapterId\":11001,\"completed\":false,\"cleared\":false,"
                 + "\"episodes\":[{\"masterStoryEpisodeId\":110001,\"cleared\":true,\"questMissionStatus\":[1,1,1],\"bosses\":[]}]}]}]}");
             LoadStory();
@@ -338,7 +283,6 @@ namespace Tests
         [Fact]
         public void J15_EventQuestStart_SendsTheEventEpisodeWithTheCurrentDeck_AndGetsItsBattle()
         {
-            StoryMaster();
             LoadStory();
             var part = M.StoryPart.Get(EventPart);
             Assert.True(EventQuestController.IsOpen(part, ServerTime.now));
@@ -359,14 +303,13 @@ namespace Tests
         [Fact]
         public void J15_AnEventPastItsCloseTime_IsNotOpen()
         {
-            StoryMaster(eventClose: "2001-01-01 00:00:00");
-            Assert.False(EventQuestController.IsOpen(M.StoryPart.Get(EventPart), ServerTime.now));
+            var part = M.StoryPart.Get(EventPart);
+            Assert.False(EventQuestController.IsOpen(part, ServerTime.UtcToUnixTime(part.closeAt)));
         }
 
         [Fact]
         public void J16_Expedition_TeamThenDeckSet_AndGetReturnsThem()
         {
-            StoryMaster();
             LoadStory();
             ErrorCode? team = null, deck = null, got = null;
             // As QuestMapScene.OnExpeditionMakeTeam: the team, then its first three as the deck.
