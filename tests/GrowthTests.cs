@@ -1,130 +1,27 @@
 // Growth jobs (J11, J17-J25): the data calls the deck, upgrade and weapon screens make, through CommunicationEngine to the server stand-in.
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
-using Jalsato.Master;
 using Jalsato.Service.Noraneco;
 using Jalsato.Service.Noraneco.GameData;
 using Jalsato.Service.Noraneco.Master;
-using UnityEngine;
 using Xunit;
-using MObject = Jalsato.Service.Noraneco.Master.Object;
 using Player = Jalsato.Service.Noraneco.GameData.Player;
 
 namespace Tests
 {
-    /// <summary>
-    /// The seed player loaded from home/get, over the master rows the growth jobs read. Ids follow the shipped
-    /// master (stubs/GameServer/cdn) and the seed player; the evolved forms 1000011 and 2000011 are added here.
-    /// </summary>
+    /// <summary>The shipped master loaded as start-up loads it; each test then loads the seed player from home/get.</summary>
     public abstract class GrowthTest : CommTest
     {
-        const string ScCurve = "growth_sc", MaterialCurve = "growth_material";
-        readonly List<IMasterWrapper> wrappers = new List<IMasterWrapper>();
-
         protected GrowthTest()
         {
-            Register<MasterObject, MObject, MObject.Element>(
-                new MObject.Element { id = 1000001, name = "Character A", rarity = 3, element = 1, weaponCategory = 1, masterWeaponId = 2000001, cost = 5, evolveOriginMasterObjectId = 1000001, evolveToMasterObjectId = 1000011 },
-                new MObject.Element { id = 1000002, name = "Character B", rarity = 3, element = 2, weaponCategory = 2, masterWeaponId = 2000002, cost = 5, evolveOriginMasterObjectId = 1000002 },
-                new MObject.Element { id = 1000013, name = "Character C", rarity = 4, element = 3, weaponCategory = 3, masterWeaponId = 2000013, cost = 8, evolveOriginMasterObjectId = 1000013 },
-                new MObject.Element { id = 1000011, name = "Character A+", rarity = 4, element = 1, weaponCategory = 1, masterWeaponId = 2000001, cost = 6, evolveOriginMasterObjectId = 1000001 });
-            Register<MasterCharacterEnhancement, CharacterEnhancement, CharacterEnhancement.Element>(
-                Enhancement(1000001), Enhancement(1000002), Enhancement(1000013), Enhancement(1000011));
-            Register<MasterWeapon, Jalsato.Service.Noraneco.Master.Weapon, Jalsato.Service.Noraneco.Master.Weapon.Element>(
-                Weapon(2000001, 1, 2000001, 2000011), Weapon(2000002, 2, 2000002, 0), Weapon(2000013, 3, 2000013, 0), Weapon(2000011, 1, 2000001, 0));
-            Register<MasterItem, Item, Item.Element>(
-                new Item.Element { id = 3000001, name = "Material A", rarity = 1 },
-                new Item.Element { id = 3000002, name = "Material B", rarity = 2 });
-            var curves = new List<LevelParameter.Element>();
-            for (int level = 2; level <= 10; level++)
-            {
-                curves.Add(new LevelParameter.Element { id = ScCurve + "_" + level, value = 100 * level });
-                curves.Add(new LevelParameter.Element { id = MaterialCurve + "_" + level, value = 2 });
-            }
-            Register<MasterLevelParameter, LevelParameter, LevelParameter.Element>(curves.ToArray());
-            Register<MasterExchange, Exchange, Exchange.Element>(
-                Rate(1, Exchange.Type.PlayerRankToBattleDeckCost, 1, 20),
-                Rate(2, Exchange.Type.CharacterActiveSkillLevelToRequiredExp, 1, 0),
-                Rate(3, Exchange.Type.CharacterActiveSkillLevelToRequiredExp, 2, 2),
-                Rate(4, Exchange.Type.CharacterActiveSkillLevelToRequiredExp, 5, 4),
-                Rate(5, Exchange.Type.CharacterPassiveSkillLevelToRequiredExp, 1, 0),
-                Rate(6, Exchange.Type.CharacterPassiveSkillLevelToRequiredExp, 2, 3),
-                Rate(7, Exchange.Type.CharacterPassiveSkillLevelToRequiredExp, 5, 5),
-                Rate(8, Exchange.Type.WeaponLevelToRequiredExpBase, 2, 20),
-                Rate(9, Exchange.Type.WeaponLevelToRequiredExpBase, 3, 40),
-                Rate(10, Exchange.Type.WeaponLevelToRequiredExpBase, 4, 80),
-                Rate(11, Exchange.Type.WeaponLevelToRequiredExpBase, 5, 1000),
-                Rate(12, Exchange.Type.WeaponSkillLevelToRequiredExp, 1, 0),
-                Rate(13, Exchange.Type.WeaponSkillLevelToRequiredExp, 2, 1),
-                Rate(14, Exchange.Type.WeaponSkillLevelToRequiredExp, 3, 3),
-                Rate(15, Exchange.Type.WeaponSkillLevelToRequiredExp, 5, 10),
-                Rate(16, Exchange.Type.WeaponEvolvedCountToSellingScFactor, 0, 100),
-                Rate(17, Exchange.Type.WeaponEvolvedCountToSellingScFactor, 1, 150));
-            Register<MasterParameter, Parameter, Parameter.Element>(
-                new Parameter.Element { id = "weapon_compose_sc_exp_factor", value = "1", type = "double" },
-                new Parameter.Element { id = "weapon_compose_sc_base_weapon_level_exponent", value = "0", type = "double" },
-                new Parameter.Element { id = "character_limit_break_count_max", value = "5", type = "int" });
-
-            // The server's side of the two evolutions (it has no master: the document maps a form to the next).
-            lock (Server.Sync)
-            {
-                Server.Document["evolve"] = new JsonObject
-                {
-                    ["characters"] = new JsonObject { ["1000001"] = 1000011 },
-                    ["weapons"] = new JsonObject { ["2000001"] = 2000011 },
-                };
-            }
+            LoadMaster();
         }
 
         public override void Dispose()
         {
-            foreach (var wrapper in wrappers)
-                wrapper.Destroy();
+            MasterManager.Restart();
             base.Dispose();
-        }
-
-        void Register<W, T, E>(params E[] rows) where W : IMasterWrapper, new() where T : MasterBase<E>
-        {
-            var table = ScriptableObject.CreateInstance<T>();
-            table.list.AddRange(rows);
-            var wrapper = new W();
-            wrapper.SetData(table);
-            wrappers.Add(wrapper);
-        }
-
-        static CharacterEnhancement.Element Enhancement(int id)
-        {
-            return new CharacterEnhancement.Element
-            {
-                id = id,
-                attackLevelInit = 1, defenseLevelInit = 1, hpLevelInit = 1, spChargeLevelInit = 1, criticalLevelInit = 1,
-                attackLevelMax = 10, defenseLevelMax = 10, hpLevelMax = 10, spChargeLevelMax = 10, criticalLevelMax = 10,
-                attackScMasterLevelParameterSequence = ScCurve, defenseScMasterLevelParameterSequence = ScCurve,
-                hpScMasterLevelParameterSequence = ScCurve, spChargeScMasterLevelParameterSequence = ScCurve,
-                criticalScMasterLevelParameterSequence = ScCurve,
-                attackMasterItemId1 = 3000001, attackMaterial1MasterLevelParameterSequence = MaterialCurve,
-                activeSkillMasterItemId = 3000002, passiveSkillMasterItemId = 3000002,
-                awakeMasterItemId1 = 3000002, awakeMaterialQuantity1 = 3,
-                evolveMasterItemId1 = 3000001, evolveMaterialQuantity1 = 5, evolveSc = 1000,
-            };
-        }
-
-        static Jalsato.Service.Noraneco.Master.Weapon.Element Weapon(int id, int category, int origin, int evolveTo)
-        {
-            return new Jalsato.Service.Noraneco.Master.Weapon.Element
-            {
-                id = id, category = category, element = category, part = Jalsato.Service.Noraneco.Master.Weapon.Part.Whole,
-                rarity = 3, maxLevel = 50, attackMax = 100, expBase = 50, sellSc = 100,
-                evolveOriginMasterWeaponId = origin, evolveToMasterWeaponId = evolveTo,
-                evolveMasterItemId1 = 3000001, evolveMaterialQuantity1 = 5, evolveSc = 500,
-            };
-        }
-
-        static Exchange.Element Rate(int id, Exchange.Type type, int from, int to)
-        {
-            return new Exchange.Element { id = id, type = type, fromValue = from, toValue = to };
         }
 
         // ---- the player as the screens reach it ----
