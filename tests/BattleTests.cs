@@ -89,17 +89,6 @@ namespace Tests
             Assert.Contains("\"stageLevel\":3,\"storyEpisodeId\":7", engine.GetResult());
             Destroy(engine);
         }
-    
-        /// <summary>The master rows a rule reads, registered as DataTests does (the shipped master has none of them).</summary>
-        static void Register(Parameter.Element[] parameters, Exchange.Element[] exchanges)
-        {
-            var parameterTable = ScriptableObject.CreateInstance<Parameter>();
-            parameterTable.list.AddRange(parameters);
-            new MasterParameter().SetData(parameterTable);
-            var exchangeTable = ScriptableObject.CreateInstance<Exchange>();
-            exchangeTable.list.AddRange(exchanges);
-            new MasterExchange().SetData(exchangeTable);
-        }
 
         // BattleScene's ParseBattleResultJson (private, run only inside its prefab-driven battle flow) applies the finish
         // answer to the player through these public calls; the rules they hold are tested here.
@@ -109,24 +98,22 @@ namespace Tests
         {
             LoadMaster();
             LoadPlayer();
-            Register(new[] { new Parameter.Element { id = "player_rank_max", value = "3", type = "int" } }, new[]
-            {
-                new Exchange.Element { id = 1, type = Exchange.Type.PlayerRankToRequiredExp, fromValue = 2, toValue = 100 },
-                new Exchange.Element { id = 2, type = Exchange.Type.PlayerRankToRequiredExp, fromValue = 3, toValue = 300 },
-                new Exchange.Element { id = 3, type = Exchange.Type.PlayerRankToRequiredExp, fromValue = 4, toValue = 600 },
-            });
             var player = GameDataManager.Instance.player;
+            int max = MasterParameter.GetValue<int>("player_rank_max");
             Assert.Equal(1, player.rank);
 
-            player.UpdateExp(350);
+            // Past rank 3's threshold, short of rank 4's: two steps at once.
+            int exp = player.GetRequiredExpToRank(3) + 1;
+            Assert.True(exp < player.GetRequiredExpToRank(4));
+            player.UpdateExp(exp);
             Assert.Equal(3, player.rank);
-            Assert.Equal(350, player.exp);
+            Assert.Equal(exp, player.exp);
 
-            player.UpdateExp(1000);
-            Assert.Equal(3, player.rank);
+            player.UpdateExp(player.GetRequiredExpToRank(max) * 10);
+            Assert.Equal(max, player.rank);
 
             player.UpdateExp(50);
-            Assert.Equal(3, player.rank);
+            Assert.Equal(max, player.rank);
             Assert.Equal(50, player.exp);
         }
 
@@ -135,11 +122,12 @@ namespace Tests
         {
             LoadMaster();
             LoadPlayer();
-            Register(new[] { new Parameter.Element { id = "material_quantity_max", value = "30", type = "int" } }, new Exchange.Element[0]);
             var player = GameDataManager.Instance.player;
+            int cap = MasterParameter.GetValue<int>("material_quantity_max");
+            int owned = player.materialCollection.TryGetByMasterItemId(3000001).quantity;
 
-            Assert.Equal(10, player.AppendMaterial(3000001, 15));
-            Assert.Equal(30, player.materialCollection.TryGetByMasterItemId(3000001).quantity);
+            Assert.Equal(cap - owned, player.AppendMaterial(3000001, cap - owned + 5));
+            Assert.Equal(cap, player.materialCollection.TryGetByMasterItemId(3000001).quantity);
             Assert.Equal(0, player.AppendMaterial(9999999, 1));
 
             var weapons = player.weaponCollection.Count();
