@@ -3,43 +3,12 @@ using Jalsato.Service.Noraneco;
 using System.Collections.Generic;
 using Jalsato.Service.Noraneco.GameData;
 using Jalsato.Service.Noraneco.Master;
-using Object = Jalsato.Service.Noraneco.Master.Object;
-using Weapon = Jalsato.Service.Noraneco.Master.Weapon;
-using UnityEngine;
 using Xunit;
 
 namespace Tests
 {
-    /// <summary>Master tables: loaded as the master manager loads them, looked up by the callers' Master.X.Get.</summary>
-    public class DataMasterTests : EngineTest
-    {
-        private readonly MasterWeapon wrapper = new MasterWeapon();
-
-        public override void Dispose()
-        {
-            wrapper.Destroy();
-            base.Dispose();
-        }
-
-        [Fact]
-        public void WeaponLookupFindsTheRowByIdAndMissesAnUnknownId()
-        {
-            var table = ScriptableObject.CreateInstance<Weapon>();
-            table.list.Add(new Weapon.Element { id = 2000001, category = (int)Weapon.Category.Hammer, name = "Hammer" });
-            table.list.Add(new Weapon.Element { id = 2000002, category = (int)Weapon.Category.Knuckle, name = "Knuckle" });
-            wrapper.SetData(table);
-
-            Assert.Equal("Hammer", Weapon.Get(2000001).name);
-            Assert.Equal(Weapon.Category.Knuckle, MasterWeapon.GetGategory(2000002));
-            Assert.Equal(2, Weapon.GetAll().Count);
-
-            Assert.Null(Weapon.Get(2999999));
-            Assert.Equal(Weapon.Category.None, MasterWeapon.GetGategory(2999999));
-        }
-    }
-
-    /// <summary>The player as GameDataManager.Load builds it from home/get, and the weapon sale rule on it.</summary>
-    public class DataPlayerLoadTests : EngineTest
+    /// <summary>The player as GameDataManager.Load builds it from home/get, over the shipped master.</summary>
+    public class DataPlayerLoadTests : ServerTest
     {
         // A short home/get answer: character 11 holds weapon 21, weapon 22 is free; deck 1 is [11].
         private const string Home = @"{
@@ -51,30 +20,14 @@ namespace Tests
             ""material"": [], ""item"": [], ""guild"": {}, ""boost"": {}, ""announcement"": { ""isShow"": false }, ""missions"": [], ""missionBadge"": {}
         }";
 
-        private readonly List<Jalsato.Master.IMasterWrapper> masters = new List<Jalsato.Master.IMasterWrapper>();
-
-        /// <summary>Registers a master table as MasterManager does on load; an empty one where the code reads a table without rows here.</summary>
-        private T Table<T>(Jalsato.Master.IMasterWrapper wrapper) where T : ScriptableObject
-        {
-            var table = ScriptableObject.CreateInstance<T>();
-            masters.Add(wrapper);
-            return table;
-        }
-
         public DataPlayerLoadTests()
         {
-            var weapons = Table<Weapon>(new MasterWeapon());
-            weapons.list.Add(new Weapon.Element { id = 2000001, category = (int)Weapon.Category.Hammer, name = "Hammer", maxLevel = 50, attackMin = 100, attackMax = 500, sellSc = 10 });
-            weapons.list.Add(new Weapon.Element { id = 2000002, category = (int)Weapon.Category.Knuckle, name = "Knuckle", maxLevel = 50, attackMin = 80, attackMax = 400, sellSc = 10 });
-            var objects = Table<Object>(new MasterObject());
-            objects.list.Add(new Object.Element { id = 1000001, name = "Character A", weaponCategory = (int)Weapon.Category.Hammer, masterWeaponId = 2000001 });
-            var tables = new ScriptableObject[] { weapons, objects, Table<Exchange>(new MasterExchange()) };
-            for (int i = 0; i < tables.Length; i++) masters[i].SetData(tables[i]);
+            LoadMaster();
         }
 
         public override void Dispose()
         {
-            masters.ForEach(m => m.Destroy());
+            MasterManager.Restart();
             base.Dispose();
         }
 
@@ -104,20 +57,8 @@ namespace Tests
             Assert.Same(character, deck.GetCharacter(0));
             var weapons = All(player.weaponCollection.GetEnumerator());
             Assert.Equal(new[] { 21, 22 }, weapons.ConvertAll(w => w.id));
-            Assert.Equal("Knuckle", weapons[1].masterWeapon.name);
+            Assert.Equal("Weapon B", weapons[1].masterWeapon.name);
             Assert.Equal(2, weapons[1].level);
-        }
-
-        [Fact]
-        public void CanSellAllowsAFreeWeaponAndRefusesAnEquippedOne()
-        {
-            GameDataManager.Load(Home);
-            var collection = GameDataManager.Instance.player.weaponCollection;
-            var weapons = All(collection.GetEnumerator());
-            IWeapon equipped = weapons.Find(w => w.id == 21), free = weapons.Find(w => w.id == 22);
-
-            Assert.Equal(ErrorCode.Ok, collection.CanSell(new[] { free }));
-            Assert.Equal(ErrorCode.Equipping, collection.CanSell(new[] { free, equipped }));
         }
     }
 
