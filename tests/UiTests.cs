@@ -5,29 +5,35 @@ using Jalsato.Service.Noraneco;
 using Jalsato.Service.Noraneco.GameData;
 using UnityEngine;
 using Xunit;
-using MasterWeaponTable = Jalsato.Service.Noraneco.Master.Weapon;
 
 namespace Tests
 {
     /// <summary>The sort rules behind the list screens, through the weapon icon list that the weapon screens show.</summary>
-    public class UiListSortTests : EngineTest
+    public class UiListSortTests : ServerTest
     {
-        // Three weapons: (id, rarity, category, level, createdAt).
-        static readonly int[][] Rows = { new[] { 1, 3, 2, 5, 300 }, new[] { 2, 5, 1, 1, 100 }, new[] { 3, 3, 1, 9, 200 } };
+        // Three weapons of the shipped master's: (id, masterWeaponId, level, createdAt). 1 and 3 are rarity 3, 2 is rarer.
+        static readonly int[][] Rows = { new[] { 1, 2000002, 5, 300 }, new[] { 2, 2000013, 1, 100 }, new[] { 3, 2000001, 9, 200 } };
+
+        public UiListSortTests()
+        {
+            LoadMaster();
+        }
+
+        public override void Dispose()
+        {
+            Jalsato.Service.Noraneco.Master.MasterManager.Restart();
+            base.Dispose();
+        }
 
         static IWeapon[] Weapons()
         {
-            var table = ScriptableObject.CreateInstance<MasterWeaponTable>();
-            foreach (var r in Rows)
-                table.list.Add(new MasterWeaponTable.Element { id = 100 + r[0], rarity = r[1], category = r[2], maxLevel = 10 });
-            new Jalsato.Service.Noraneco.Master.MasterWeapon().SetData(table);
             return Rows.Select(r =>
             {
                 var w = new Weapon();
                 w.SetId(r[0]);
-                w.SetMasterWeaponId(100 + r[0]);
-                w.SetLevel(r[3]);
-                w.SetCreatedAt(r[4]);
+                w.SetMasterWeaponId(r[1]);
+                w.SetLevel(r[2]);
+                w.SetCreatedAt(r[3]);
                 return (IWeapon)w;
             }).ToArray();
         }
