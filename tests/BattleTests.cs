@@ -1,24 +1,32 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using Jalsato.Service.Noraneco;
 using Jalsato.Service.Noraneco.Map;
 using Jalsato.Service.Noraneco.Master;
 using Jalsato.Service.Noraneco.ServerAPI;
 using UnityEngine;
 using Xunit;
+using MasterItem = Jalsato.Service.Noraneco.Master.Item;
 
 namespace Tests
 {
-    /// <summary>J13: a story battle from its start answer, through the native battle stand-in, to its finish request.</summary>
+    /// <summary>J13: a story battle from its start answer, through the native battle stand-in, to its finish request; J14: its answer applied.</summary>
     public class BattleTests : CommTest
     {
         const int Episode = 110001; // a story episode of the shipped master
 
-        /// <summary>Loads the player from home/get and asks battle/pve/start through BattleLauncher, as PrepareBattleAsync does.</summary>
-        BattleInfo StartPve(BattleInfo info)
+        /// <summary>
+        /// Loads the player from home/get and its story, and asks battle/pve/start through BattleLauncher, as PrepareBattleAsync
+        /// does. Without an info, the quest map's own is made.
+        /// </summary>
+        BattleInfo StartPve(BattleInfo info = null)
         {
             LoadMaster();
             LoadPlayer();
+            GameDataManager.Instance.player.story.RequestBasicStory(null);
+            Assert.True(RunUntil(() => GameDataManager.Instance.player.story.isLoaded));
+            info = info ?? QuestMapScene.CreateBattleInfoOfSingleModeBattle(Episode);
 
             string json = null;
             BattleLauncher.RequestPveStart(Episode, 0, 0, j => json = j);
@@ -50,17 +58,22 @@ namespace Tests
             ((NoranecoPlugin)engine).Destroy();
         }
 
+        /// <summary>Runs the native battle to its end and returns its result.</summary>
+        static string Fight(BattleEngine engine)
+        {
+            engine.StartBattle();
+            for (var i = 0; i < 400 && !engine.Done; i++)
+                engine.Update();
+            Assert.True(engine.Done);
+            return engine.GetResult();
+        }
+
         [Fact]
         public void J13_PveBattleRunsOnTheNativeEngineAndTheFinishRequestCarriesItsResult()
         {
             var info = StartPve(new BattleInfo());
             var engine = Initialize(info);
-            engine.StartBattle();
-            for (var i = 0; i < 400 && !engine.Done; i++)
-                engine.Update();
-            Assert.True(engine.Done);
-
-            var result = engine.GetResult();
+            var result = Fight(engine);
             Assert.Contains("\"state\":2", result);
             string answer = null;
             BattleLauncher.RequestPveFinish(result, j => answer = j);
@@ -74,6 +87,34 @@ namespace Tests
             Assert.Equal(2, served.result.state);
             Assert.Equal(3, served.player.questMissionStatus.Length);
             Destroy(engine);
+        }
+
+        [Fact]
+        public void J14_BattleResult_TheFinishAnswerGivesExpScDropsAndMissionMarks()
+        {
+            var info = StartPve();
+            var engine = Initialize(info);
+            string answer = null;
+            BattleLauncher.RequestPveFinish(Fight(engine), j => answer = j);
+            Assert.True(RunUntil(() => answer != null));
+            Destroy(engine);
+            var player = GameDataManager.Instance.player;
+            var served = LitJson.JsonMapper.ToObject<BattleScene.ServerResult>(answer);
+            // The material drops, each with the quantity it should come to.
+            var drops = served.result.treasures.Where(t => t.masterItemId != 0 && MasterItem.Get(t.masterItemId).type == MasterItem.Type.Material)
+                .GroupBy(t => t.masterItemId).ToDictionary(g => g.Key, g => (player.materialCollection.TryGetByMasterItemId(g.Key)?.quantity ?? 0) + g.Sum(t => t.quantity));
+
+            // BattleScene's own handler of the answer (private: the battle flow calls it once its prefabs have played).
+            typeof(BattleScene).GetMethod("ParseBattleResultJson", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(BattleScene.Create(info), new object[] { answer });
+
+            Assert.Equal(served.player.expAfter, player.exp);
+            Assert.Equal(served.player.scAfter, player.sc.amount);
+            foreach (var drop in drops)
+                Assert.Equal(drop.Value, player.materialCollection.TryGetByMasterItemId(drop.Key).quantity);
+            var episode = StoryUtility.Instance.GetEpisodeDataById(Episode);
+            Assert.Equal(StoryNodeState.Clear, episode.currentState);
+            Assert.Equal(served.player.questMissionStatus, episode.missionStates);
         }
 
         [Fact]
