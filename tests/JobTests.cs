@@ -8,6 +8,7 @@ using System.Text.Json.Nodes;
 using Jalsato.Master;
 using Jalsato.Service.Noraneco;
 using Jalsato.Service.Noraneco.GameData;
+using JalsatoGameLib;
 using UnityEngine;
 using Xunit;
 using M = Jalsato.Service.Noraneco.Master;
@@ -284,6 +285,89 @@ namespace Tests
             Assert.Equal(expireAt, Me.GetBoost().scExpireAt);
             Assert.InRange(expireAt - ServerTime.now, 3590, 3600);
             lock (Server.Sync) Assert.Equal(1, (int)Server.Document["item"][0]["quantity"]);
+        }
+    }
+
+    /// <summary>
+    /// J29 HC box, J32 gem history: the store's calls that Shop and GemHistory make between their views (whose first,
+    /// the communication indicator, is art). The store stays unpaid unless the test lets its orders through.
+    /// </summary>
+    public class JobGemStoreTests : JobTest
+    {
+        public override void Dispose()
+        {
+            Billing.CompletePurchasesForTest(false);
+            base.Dispose();
+        }
+
+        /// <summary>The store's products of a type, as Shop counts them (1: the ticket shop's, 0: the gem shop's).</summary>
+        static List<Product> Products(int type)
+        {
+            ProductList list = null;
+            GGLP.queryProductList(l => list = l, null);
+            return Enumerable.Range(0, list.getProductCount()).Select(list.getProduct).Where(p => p.getProductType() == type).ToList();
+        }
+
+        /// <summary>A purchase as Shop makes it once confirmed: the order, then its submit. The store's error code, 0 when paid.</summary>
+        static int Buy(Product product)
+        {
+            Order order = null;
+            int code = 0;
+            GGLP.queryOrder(product, o => order = o, (c, e) => code = c, o => order = o);
+            GGLP.submit(order, () => { }, (c, e) => code = c);
+            return code;
+        }
+
+        /// <summary>A ticket after the list is read again, as home and the after-purchase step read it.</summary>
+        static Jalsato.Service.Noraneco.GameData.Ticket TicketAfterList(string amenityLabel)
+        {
+            ErrorCode? listed = null;
+            Me.GetTicketList(e => listed = e);
+            Assert.Equal(ErrorCode.Ok, listed);
+            return Me.GetTicket(amenityLabel);
+        }
+
+        [Fact]
+        public void J29_HcBox_AnUnpaidBuyGivesNoTicket_APaidOneTheThirtyDayTicketFromToday()
+        {
+            var box = Products(1).Single();
+
+            Assert.Equal((int)ResponseCode.PurchaseCancelled, Buy(box));
+            Assert.Null(TicketAfterList("ticket170"));
+
+            Billing.CompletePurchasesForTest(true);
+            Assert.Equal(0, Buy(box));
+            // The ticket the home header asks for.
+            var ticket = TicketAfterList("ticket170");
+            Assert.Equal(30, ticket.validDays);
+            // The header shows the box as its first day.
+            Assert.Equal(1, ticket.GetDays(ServerTime.now));
+            Assert.True(ticket.GetDays(ServerTime.now) <= ticket.GetTotal());
+        }
+
+        [Fact]
+        public void J32_GemHistory_PagesOverThePaidOrders_NewestFirst()
+        {
+            Billing.CompletePurchasesForTest(true);
+            var packs = Products(0);
+            var bought = Enumerable.Range(0, 7).Select(i => packs[i % packs.Count]).ToList();
+            Assert.All(bought, p => Assert.Equal(0, Buy(p)));
+            // GemHistory's first step: the balance, pushed into the player.
+            var update = new GemUpdate();
+            Assert.True(RunUntil(() => { update.Update(); return update.exited; }));
+            Assert.True(update.success);
+            Assert.Equal(update.getCharge() + update.getFree(), Me.hc.amount);
+
+            // Its pages, five orders each.
+            TransactionHistory first = null, second = null;
+            GGLP.queryTransactionHistory(h => first = h, null, 0, 5);
+            GGLP.queryTransactionHistory(h => second = h, null, 5, 5);
+
+            bought.Reverse();
+            Assert.Equal(bought.Take(5).Select(p => p.getName()), first.getTransactions().Select(t => t.getReason()));
+            Assert.True(first.hasMore());
+            Assert.Equal(bought.Skip(5).Select(p => p.getCharge()), second.getTransactions().Select(t => t.getCharge()));
+            Assert.False(second.hasMore());
         }
     }
 

@@ -33,7 +33,7 @@ namespace JalsatoGameLib
         public static int PaidBalance { get; private set; }
         public static int FreeBalance { get; private set; }
         /// <summary>False unless a test sets it: then submitted orders are paid.</summary>
-        public static bool PurchasesComplete { get; private set; }
+        static bool purchasesComplete;
         public static readonly List<Transaction> Transactions = new List<Transaction>();
         public static readonly List<Ticket> Tickets = new List<Ticket>();
         public static readonly PurchaseAlertSetting AlertSetting = new PurchaseAlertSetting();
@@ -41,11 +41,18 @@ namespace JalsatoGameLib
         public static string Birthday;
         public static bool IsMinor;
 
-        /// <summary>Test hook: sets the paid balance. Nothing in the game or the host calls it.</summary>
-        public static void SetPaidBalanceForTest(int paid) { PaidBalance = paid; }
-
-        /// <summary>Test hook: lets submitted orders be paid (balance, history and tickets follow). Nothing in the game or the host calls it.</summary>
-        public static void CompletePurchasesForTest(bool complete) { PurchasesComplete = complete; }
+        /// <summary>
+        /// Test hook: lets submitted orders be paid (balance, history and tickets follow); false returns the account to
+        /// unpaid, with none of them. Nothing in the game or the host calls it.
+        /// </summary>
+        public static void CompletePurchasesForTest(bool complete)
+        {
+            purchasesComplete = complete;
+            if (complete) return;
+            PaidBalance = FreeBalance = 0;
+            Transactions.Clear();
+            Tickets.Clear();
+        }
 
         /// <summary>0: none registered; 1: under 16; 2: 16 to 19; 3: 20 or over.</summary>
         public static int AgeGroup()
@@ -62,7 +69,7 @@ namespace JalsatoGameLib
         /// <summary>Pays the order when a test allowed it; false (not paid) otherwise.</summary>
         internal static bool Pay(Order order)
         {
-            if (!PurchasesComplete || order == null || order.product == null) return false;
+            if (!purchasesComplete || order == null || order.product == null) return false;
             var p = order.product;
             order.receipt = "receipt-" + order.purchaseId;
             order.signature = GGLP.sign(order.receipt);
