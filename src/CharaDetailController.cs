@@ -250,9 +250,7 @@ namespace Jalsato.Service.Noraneco
 			Master.Object.Element masterObject = chara.masterObject;
 			Master.Weapon.Element weapon = chara.weapon.masterWeapon;
 
-			// Uses the character's master default weapon for the model, while the status panel
-			// shows chara.weapon.
-			SetupCharacterModel(masterObject.id, masterObject.masterWeaponId);
+			SetupCharacterModel(masterObject.id, weapon.id);
 			this.gameObject.SetActive(true);
 
 			var common = UIManager.instance.GetView("commonFrame") as CommonFrameController;

@@ -379,9 +379,7 @@ namespace Jalsato.Service.Noraneco
             }
             else
             {
-                // This waits a single frame for story data; it does not loop until the data is
-                // ready.
-                if (battleInfo.hasStoryCollection && !battleInfo.isStoryCollectionReady)
+                while (battleInfo.hasStoryCollection && !battleInfo.isStoryCollectionReady)
                 {
                     yield return null;
                 }

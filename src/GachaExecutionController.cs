@@ -96,9 +96,7 @@ namespace Jalsato.Service.Noraneco
 			List<string> list = new List<string>();
 			foreach (Jalsato.Service.Noraneco.GameData.Gacha.Result current in this.currentResult.characterList)
 			{
-				// This lookup uses masterObject.id, while the 2D preload uses masterAssetId. Both
-				// are passed to the same Asset master Get.
-				string assetName = Jalsato.Master.MasterWrapperBase<Jalsato.Service.Noraneco.Master.Asset, Jalsato.Service.Noraneco.Master.Asset.Element, int>.Get(current.masterObject.id).assetName;
+				string assetName = Jalsato.Master.MasterWrapperBase<Jalsato.Service.Noraneco.Master.Asset, Jalsato.Service.Noraneco.Master.Asset.Element, int>.Get(current.masterObject.masterAssetId).assetName;
 				list.Add(Jalsato.Service.Noraneco.Map.CharacterModel.GetAssetBundlePath(assetName));
 				list.Add(Jalsato.Service.Noraneco.Sound.SoundUtility.GetAssetBundleNameOfCharaHomeVoice(assetName));
 			}

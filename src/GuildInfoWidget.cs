@@ -90,8 +90,7 @@ namespace Jalsato.Service.Noraneco
 			this.onChange = onChange;
 			this.onShowDetail = onShowDetail;
 
-			// Uses the master term id, while the ranking rows use last week's term id.
-			rankIcon.InitializeByRanking(GameDataManager.Instance.player.guildBattle.masterGuildBattleTermId, guild.lastWeekRanking);
+			rankIcon.InitializeByRanking(GameDataManager.Instance.player.guildBattle.lastWeekGuildBattleTermId, guild.lastWeekRanking);
 
 			guildIdValue.text = guild.id.ToString();
 

@@ -195,12 +195,11 @@ public class GuildScene : BaseScene<GuildScene.State> {
 
 		yield return SingletonMonoBehaviour<UIEventManager>.Instance.Preload();
 
-		// dist and theta are taken from the camera's x and y here, while UpdateCamera places the
-		// orbit on x and z. With FOCUS at zero, dist is the distance from the origin on that
-		// plane.
+		// dist and theta are taken from the camera's x and z, the plane UpdateCamera orbits on.
+		// With FOCUS at zero, dist is the distance from the origin on that plane.
 		Camera cam = camera;
 		if(cam != null) {
-			Vector2 cameraPos = new Vector2(cam.transform.position.x, cam.transform.position.y);
+			Vector2 cameraPos = new Vector2(cam.transform.position.x, cam.transform.position.z);
 			dist = Vector2.Distance(FOCUS, cameraPos);
 			theta = Mathf.Atan2(cameraPos.y, cameraPos.x);
 		}

@@ -169,9 +169,7 @@ namespace Jalsato.Service.Noraneco
                     datas.Add(new UIMissionListData(mission, onReload, onUpdate, onClose));
                 }
             }
-            // Checks the raw list count, so the empty text stays hidden when every mission was
-            // filtered out as invalid or expired.
-            noMissionDescription.gameObject.SetActive((missionList.Count < 1));
+            noMissionDescription.gameObject.SetActive((datas.Count < 1));
             this.uiMissionList.InitializeWithInstantiate(datas.ToArray(), this.uiMissionListNode, MissionSortType.TimeStamp, SortOrder.None, null, null, null, true);
             this.listItem.gameObject.SetActive(false);
 

@@ -62,25 +62,23 @@ namespace Jalsato.Service.Noraneco
 		}
 
 		/// <summary>
-		/// Character and weapon stats are computed at their maximum levels. The level and
-		/// weaponLevel arguments are not read.
+		/// Character and weapon stats are computed at the given levels on their curves up to the
+		/// maximum levels.
 		/// </summary>
 		public void Init(Jalsato.Service.Noraneco.Master.Object.Element masterObject, int level, int masterWeaponId, int weaponLevel)
 		{
 			Jalsato.Service.Noraneco.Master.Weapon.Element masterWeapon = Jalsato.Service.Noraneco.Master.MasterWeapon.Get(masterWeaponId);
 			int maxLevel = masterObject.GetCharacterEnhancement().GetLevelMax();
 			int weaponMaxLevel = masterWeapon.maxLevel;
-			// The 1.0 argument is passed the same way to every stat, with each stat's min, max and
-			// exponent from master data.
-			int charaHp = (int)Jalsato.Service.Noraneco.GameData.Utils.CalculateLevelParameter(1.0, maxLevel, masterObject.hpMin, masterObject.hpMax, masterObject.hpExponent);
-			int charaAttack = (int)Jalsato.Service.Noraneco.GameData.Utils.CalculateLevelParameter(1.0, maxLevel, masterObject.attackMin, masterObject.attackMax, masterObject.attackExponent);
-			int charaDefense = (int)Jalsato.Service.Noraneco.GameData.Utils.CalculateLevelParameter(1.0, maxLevel, masterObject.defenseMin, masterObject.defenseMax, masterObject.defenseExponent);
-			int charaSpCharge = (int)Jalsato.Service.Noraneco.GameData.Utils.CalculateLevelParameter(1.0, maxLevel, masterObject.spChargeMin, masterObject.spChargeMax, masterObject.spChargeExponent);
-			int charaCritical = (int)Jalsato.Service.Noraneco.GameData.Utils.CalculateLevelParameter(1.0, maxLevel, masterObject.criticalMin, masterObject.criticalMax, masterObject.criticalExponent);
+			int charaHp = (int)Jalsato.Service.Noraneco.GameData.Utils.CalculateLevelParameter(level, maxLevel, masterObject.hpMin, masterObject.hpMax, masterObject.hpExponent);
+			int charaAttack = (int)Jalsato.Service.Noraneco.GameData.Utils.CalculateLevelParameter(level, maxLevel, masterObject.attackMin, masterObject.attackMax, masterObject.attackExponent);
+			int charaDefense = (int)Jalsato.Service.Noraneco.GameData.Utils.CalculateLevelParameter(level, maxLevel, masterObject.defenseMin, masterObject.defenseMax, masterObject.defenseExponent);
+			int charaSpCharge = (int)Jalsato.Service.Noraneco.GameData.Utils.CalculateLevelParameter(level, maxLevel, masterObject.spChargeMin, masterObject.spChargeMax, masterObject.spChargeExponent);
+			int charaCritical = (int)Jalsato.Service.Noraneco.GameData.Utils.CalculateLevelParameter(level, maxLevel, masterObject.criticalMin, masterObject.criticalMax, masterObject.criticalExponent);
 			// Weapons have no HP or SP charge curve here, so those weapon columns stay at 0.
-			int weaponAttack = (int)Jalsato.Service.Noraneco.GameData.Utils.CalculateLevelParameter(1.0, weaponMaxLevel, masterWeapon.attackMin, masterWeapon.attackMax, masterWeapon.attackExponent);
-			int weaponDefense = (int)Jalsato.Service.Noraneco.GameData.Utils.CalculateLevelParameter(1.0, weaponMaxLevel, masterWeapon.defenseMin, masterWeapon.defenseMax, masterWeapon.defenseExponent);
-			int weaponCritical = (int)Jalsato.Service.Noraneco.GameData.Utils.CalculateLevelParameter(1.0, weaponMaxLevel, masterWeapon.criticalMin, masterWeapon.criticalMax, masterWeapon.criticalExponent);
+			int weaponAttack = (int)Jalsato.Service.Noraneco.GameData.Utils.CalculateLevelParameter(weaponLevel, weaponMaxLevel, masterWeapon.attackMin, masterWeapon.attackMax, masterWeapon.attackExponent);
+			int weaponDefense = (int)Jalsato.Service.Noraneco.GameData.Utils.CalculateLevelParameter(weaponLevel, weaponMaxLevel, masterWeapon.defenseMin, masterWeapon.defenseMax, masterWeapon.defenseExponent);
+			int weaponCritical = (int)Jalsato.Service.Noraneco.GameData.Utils.CalculateLevelParameter(weaponLevel, weaponMaxLevel, masterWeapon.criticalMin, masterWeapon.criticalMax, masterWeapon.criticalExponent);
 			// Skill bonuses are all 0 in this window, so the skill rows always read 0.
 			int charaSkillHp = 0;
 			int charaSkillAttack = 0;

@@ -26,6 +26,10 @@ public class NoranecoMain : GameMain
 
     protected override void OnStart()
     {
+        // 30 a second: the rate that the battle's frame counts and the viewer's frame rate assume.
+        ClientCapability.Init(30);
+        // Error 1012: the server holds a newer master, which the restarted start-up loads.
+        CommunicationEngine.GetInstance().onDataMismatch += (expected, actual) => Restart(false);
         NoranecoSoundEngine.GetInstance().Init(true);
         // The opening performance is the first launch's title; it leads into the basic tutorial.
         if (Singleton<TutorialManager>.Instance.GetBasicTutorialDone())

@@ -202,10 +202,7 @@ namespace Jalsato.Service.Noraneco
 
             public bool IsAllyCharacter()
             {
-                // This compares the whole team value, color byte included, so an offense member
-                // with a nonzero color byte is not counted as an ally. IsDefense masks the low
-                // byte instead.
-                return team == (int)Team.Offense && role != (int)Role.PlayerCharacter;
+                return (team & 0x00FF) == (int)Team.Offense && role != (int)Role.PlayerCharacter;
             }
 
             public bool IsSubBoss()

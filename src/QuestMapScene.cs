@@ -1263,19 +1263,19 @@ namespace Jalsato.Service.Noraneco
                 return b.total - a.total;
             });
 
-            // Each dead deck member opens at most one slot, and the deck is capped at three.
-            // Example: with two alive deck members, one dead, and living team members sorted [A,
-            // B], only A is considered. Because the candidate index is i, a candidate already in
-            // the deck is skipped rather than replaced by the next one, so a slot can stay empty.
-            for (int i = 0; i < deathDeckCharas.Count; i++)
+            // Each dead deck member opens one slot, and the deck is capped at three. A candidate
+            // already in the deck is passed over for the next one.
+            int emptySlots = deathDeckCharas.Count;
+            for (int i = 0; i < aliveTeamCharas.Count && emptySlots > 0; i++)
             {
-                if (aliveDeckCharas.Count >= 3 || i >= aliveTeamCharas.Count)
+                if (aliveDeckCharas.Count >= 3)
                 {
                     break;
                 }
                 if (!aliveDeckCharas.Contains(aliveTeamCharas[i].id))
                 {
                     aliveDeckCharas.Add(aliveTeamCharas[i].id);
+                    emptySlots--;
                 }
             }
 

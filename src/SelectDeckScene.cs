@@ -76,9 +76,7 @@ namespace Jalsato.Service.Noraneco
 				GoToBattle();
 
 			} else {
-				// Waits just one frame for the story collection; if it is still not ready,
-				// GetStoryCollection below may return null and the battle starts without a skit.
-				if (battleInfo.hasStoryCollection && !battleInfo.isStoryCollectionReady) {
+				while (battleInfo.hasStoryCollection && !battleInfo.isStoryCollectionReady) {
 					yield return null;
 				}
 

@@ -160,7 +160,7 @@ public class WeaponDetailWeaponStatusWidget : Widget {
 			var restExp = 0;
 			if (weapon.skillLevel < MasterExchange.GetWeaponSkillLevelMax())
 			{
-				restExp = weapon.my.GetRequiredSkillExpToLevel(weapon.skillLevel + 1);
+				restExp = weapon.my.GetRequiredSkillExpToLevel(weapon.skillLevel + 1) - weapon.skillExp;
 			}
 			// Replaces the text set above, so the label always shows this "あと" form; at max skill
 			// level it shows 0.

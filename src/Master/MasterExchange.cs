@@ -12,14 +12,19 @@ namespace Jalsato.Service.Noraneco.Master
     public class MasterExchange : Jalsato.Master.MasterWrapperBase<Exchange, Exchange.Element, int>
     {
         /// <summary>
-        /// 0 means not computed yet. The cached maximums are stored statically and are not reset
-        /// when the table reloads.
+        /// 0 means not computed yet. The cached maximums are stored statically and reset by
+        /// MasterManager.Restart, before the table reloads.
         /// </summary>
         private static int characterActiveSkillLevelMax = 0;
 
         private static int characterPassiveSkillLevelMax = 0;
 
         private static int weaponSkillLevelMax = 0;
+
+        public static void ResetSkillLevelMax()
+        {
+            characterActiveSkillLevelMax = characterPassiveSkillLevelMax = weaponSkillLevelMax = 0;
+        }
 
         /// <summary>
         /// Returns the rows of one type sorted by fromValue ascending; the search for the highest

@@ -107,6 +107,7 @@ namespace Jalsato.Service.Noraneco.Master {
                 Instance.dictionary.Clear();
             }
             hash = null;
+            MasterExchange.ResetSkillLevelMax();
             Instance.loadProgress = 0;
             // Dropping the loader stops Update from stepping a load that is still part-way
             // through.
