@@ -2,6 +2,7 @@
 using System.Linq;
 using Jalsato.Service.Noraneco;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Tests
@@ -26,6 +27,50 @@ namespace Tests
             Assert.Contains("GameSceneManager.Init", LoggedExceptions[0]);
             Assert.Contains(LoggedExceptions, e => e.StartsWith("NullReferenceException") && e.Contains("ChangeSceneCoroutine"));
             Assert.Null(GameSceneManager.Instance.currentScene);
+        }
+
+        [Fact]
+        public void Start_SetsTheFrameRateTheBattleCountsIn_AndTheScreenScale()
+        {
+            Application.targetFrameRate = -1; // Unity's "no target" until the game sets one
+            UnityPlayer.Scene0.Build(Server.BaseUrl + "/game_client/");
+
+            RunUntil(() => false, 2);
+
+            Assert.Equal(30, Application.targetFrameRate);
+            Assert.True(Jalsato.Ville.ClientCapability.SCALE >= 1);
+        }
+    }
+
+    /// <summary>Error 1012 (the server holds another master): the main restarts the game, and the start-up runs again.</summary>
+    public class StartMasterMismatchTests : SceneTest
+    {
+        [Fact]
+        public void MasterMismatch_RestartsOnce_AndTheStartUpLoadsTheMasterAgain()
+        {
+            int builds = 0;
+            SceneManager.sceneBuilder = index => { builds++; UnityPlayer.Scene0.Build(Server.BaseUrl + "/game_client/"); };
+            try
+            {
+                var first = NoranecoMain.Instance;
+                first.enabled = true;
+                Server.FailNext("home/get", (int)Jalsato.Service.Noraneco.ServerAPI.Error.INCORRECT_MASTER_HASH, 1, "incorrect master hash 6559d703");
+                InitAssetsDownloaded();
+
+                Step(new Initialize().Update, () => NoranecoMain.Instance != first, 5000);
+
+                Assert.NotSame(first, NoranecoMain.Instance);
+                // The restarted scene's start-up (the title's Initialize) loads the master again.
+                StartGame();
+                RunUntil(() => false, 30);
+                Assert.Equal(1, builds);
+                Assert.True(Jalsato.Service.Noraneco.Master.MasterManager.Instance.ready);
+                Assert.Equal(2, Server.Requests.Count(r => r.Path == "meta/all"));
+            }
+            finally
+            {
+                SceneManager.sceneBuilder = null;
+            }
         }
     }
 

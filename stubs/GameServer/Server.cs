@@ -34,7 +34,7 @@ namespace GameServer
 
 		readonly Dictionary<string, Func<JsonObject, JsonObject>> handlers = new Dictionary<string, Func<JsonObject, JsonObject>>();
 		readonly List<ReceivedRequest> requests = new List<ReceivedRequest>();
-		readonly Dictionary<string, (int error, int count)> faults = new Dictionary<string, (int, int)>();
+		readonly Dictionary<string, (int error, int count, string message)> faults = new Dictionary<string, (int, int, string)>();
 		HttpListener listener;
 		Thread loop;
 
@@ -91,10 +91,10 @@ namespace GameServer
 			get { lock (Sync) return requests.ToArray(); }
 		}
 
-		/// <summary>The next <paramref name="count"/> requests to <paramref name="path"/> answer {"error": error}.</summary>
-		public void FailNext(string path, int error, int count = 1)
+		/// <summary>The next <paramref name="count"/> requests to <paramref name="path"/> answer {"error": error}, with the message when one is given.</summary>
+		public void FailNext(string path, int error, int count = 1, string message = null)
 		{
-			lock (Sync) faults[path] = (error, count);
+			lock (Sync) faults[path] = (error, count, message);
 		}
 
 		/// <summary>Listens on 127.0.0.1:port; 0 picks a free port (see <see cref="Port"/>).</summary>
@@ -214,8 +214,10 @@ namespace GameServer
 					Player["id"] = xuid;
 				if (faults.TryGetValue(path, out var fault) && fault.count > 0)
 				{
-					faults[path] = (fault.error, fault.count - 1);
+					faults[path] = (fault.error, fault.count - 1, fault.message);
 					answer = Err(fault.error);
+					if (fault.message != null)
+						answer["message"] = fault.message;
 				}
 				else if (Maintenance)
 				{
