@@ -385,5 +385,29 @@ namespace Tests
             Assert.Equal(new[] { 103, 101 }, Me.GetExpeditionDeckCharacters().Select(c => c.id));
             Assert.Equal(2000013, Me.expedition.teamCharacters[2].weapon.masterWeapon.id);
         }
+
+        [Fact]
+        public void J16_DeckSelect_RefillsAFallenMembersSlot_WithTheStrongestLivingMemberNotInTheDeck()
+        {
+            // (id, hp, attack): 103 fell; the living rank 101, 102, 104, and the first two are in the deck already.
+            var team = new[] { (101, 100, 40), (102, 100, 30), (103, 0, 20), (104, 100, 10) };
+            Set("expedition", "{\"startedAt\":1,\"deckCharacterIds\":[101,102,103],\"characters\":["
+                + string.Join(",", team.Select(c => $"{{\"id\":{c.Item1},\"masterObjectId\":1000001,\"hp\":{c.Item2},\"attack\":{c.Item3},\"weaponId\":{c.Item1 + 100}}}"))
+                + "],\"weapons\":[" + string.Join(",", team.Select(c => $"{{\"id\":{c.Item1 + 100},\"masterWeaponId\":2000001}}")) + "]}");
+            ErrorCode? got = null;
+            Me.GetExpedition((e, expedition) => got = e);
+            Assert.True(RunUntil(() => got == ErrorCode.Ok));
+
+            // As the quest map does before it opens the expedition deck.
+            typeof(QuestMapScene).GetMethod("SwapDeckCharacters", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(QuestMapScene.Create(), null);
+
+            Assert.Equal(new[] { 101, 102, 104 }, Me.GetExpeditionDeckCharacters().Select(c => c.id));
+            Assert.True(RunUntil(() => ServerDeck() == "[101,102,104]"), ServerDeck());
+        }
+
+        string ServerDeck()
+        {
+            lock (Server.Sync) return Server.Document["expedition"]["deckCharacterIds"].ToJsonString();
+        }
     }
 }
