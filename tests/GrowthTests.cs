@@ -451,4 +451,53 @@ namespace Tests
             Assert.Equal(10000, Player.sc.amount);
         }
     }
+
+    /// <summary>The numbers the detail windows show: the status breakdown at the given levels, the weapon skill's exp left.</summary>
+    public class GrowthDetailTests : GrowthTest
+    {
+        /// <summary>The widget with a bare part in each field that its prefab links (a widget part gets its own).</summary>
+        static T Widget<T>() where T : Component
+        {
+            var widget = new GameObject(typeof(T).Name, typeof(RectTransform)).AddComponent<T>();
+            Link(widget);
+            return widget;
+        }
+
+        static void Link(Component owner)
+        {
+            foreach (var field in owner.GetType().GetFields())
+            {
+                if (field.FieldType.IsArray) field.SetValue(owner, Array.CreateInstance(field.FieldType.GetElementType(), 0));
+                if (!typeof(Component).IsAssignableFrom(field.FieldType)) continue;
+                var go = new GameObject(field.Name, typeof(RectTransform));
+                var part = go.GetComponent(field.FieldType) ?? go.AddComponent(field.FieldType);
+                field.SetValue(owner, part);
+                if (part is Jalsato.Service.Common.Widget) Link(part);
+            }
+        }
+
+        [Fact]
+        public void CharaStatusDetail_ShowsTheStatsAtTheCharactersAndWeaponsLevels()
+        {
+            var widget = Widget<ModalWindowSCharaStatusDetailWidget>();
+            // Character A's curve reaches 3,000 hp at level 50, its cap; the weapon's attack is 100 from level 2.
+            widget.Init(new MObject.Element { id = 1000001, hpMin = 1000, hpMax = 3000, hpExponent = 1 }, 50, 2000001, 5);
+
+            Assert.Equal(3000.ToString("N0"), widget.charaParameterHpValue.text);
+            Assert.Equal("100", widget.weaponParameterAttackValue.text);
+        }
+
+        [Fact]
+        public void WeaponDetail_ShowsTheSkillExpLeftToTheNextSkillLevel()
+        {
+            Seed("weapon", 201, ("skillLevel", 2), ("skillExp", 2));
+            LoadPlayer();
+            var widget = Widget<WeaponDetailWeaponStatusWidget>();
+            var weapon = Weapon(201);
+            widget.Init(weapon.masterWeapon.id, weapon.level, weapon.skillLevel, 0, 0, 0, weapon);
+
+            // Skill level 3 takes 3 exp in all; 2 are in.
+            Assert.Equal(UIUtility.AddColorTag("あと ", UIUtility.UIColor_LightBlue) + "1", widget.weaponSkillGradeUpNum.text);
+        }
+    }
 }
