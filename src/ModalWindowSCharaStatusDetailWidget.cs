@@ -62,8 +62,8 @@ namespace Jalsato.Service.Noraneco
 		}
 
 		/// <summary>
-		/// Character and weapon stats are computed at the given levels on their curves up to the
-		/// maximum levels.
+		/// Character and weapon stats are computed at the given levels, as the character detail
+		/// shows them.
 		/// </summary>
 		public void Init(Jalsato.Service.Noraneco.Master.Object.Element masterObject, int level, int masterWeaponId, int weaponLevel)
 		{
