@@ -1,11 +1,14 @@
 // Growth jobs (J11, J17-J25): the data calls the deck, upgrade and weapon screens make, through CommunicationEngine to the server stand-in.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
 using Jalsato.Service.Noraneco;
 using Jalsato.Service.Noraneco.GameData;
 using Jalsato.Service.Noraneco.Master;
+using UnityEngine;
 using Xunit;
+using MObject = Jalsato.Service.Noraneco.Master.Object;
 using Player = Jalsato.Service.Noraneco.GameData.Player;
 
 namespace Tests
@@ -346,6 +349,57 @@ namespace Tests
             Assert.NotNull(Weapon(201));
             Assert.NotNull(Weapon(205));
             Assert.Equal(10000, Player.sc.amount);
+        }
+    }
+
+    /// <summary>The numbers the detail windows show: the status breakdown at the given levels, the weapon skill's exp left.</summary>
+    public class GrowthDetailTests : GrowthTest
+    {
+        /// <summary>The widget with a bare part in each field that its prefab links (a widget part gets its own).</summary>
+        static T Widget<T>() where T : Component
+        {
+            var widget = new GameObject(typeof(T).Name, typeof(RectTransform)).AddComponent<T>();
+            Link(widget);
+            return widget;
+        }
+
+        static void Link(Component owner)
+        {
+            foreach (var field in owner.GetType().GetFields())
+            {
+                if (field.FieldType.IsArray) field.SetValue(owner, Array.CreateInstance(field.FieldType.GetElementType(), 0));
+                if (!typeof(Component).IsAssignableFrom(field.FieldType)) continue;
+                var go = new GameObject(field.Name, typeof(RectTransform));
+                var part = go.GetComponent(field.FieldType) ?? go.AddComponent(field.FieldType);
+                field.SetValue(owner, part);
+                if (part is Jalsato.Service.Common.Widget) Link(part);
+            }
+        }
+
+        [Fact]
+        public void CharaStatusDetail_ShowsTheStatsAtTheCharactersAndWeaponsLevels()
+        {
+            var widget = Widget<ModalWindowSCharaStatusDetailWidget>();
+            // Character A and its weapon at their caps reach the top of their curves.
+            var chara = MObject.Get(1000001);
+            var weapon = MasterWeapon.Get(chara.masterWeaponId);
+            widget.Init(chara, chara.GetCharacterEnhancement().GetLevelMax(), weapon.id, weapon.maxLevel);
+
+            Assert.Equal(chara.hpMax.ToString("N0"), widget.charaParameterHpValue.text);
+            Assert.Equal(weapon.attackMax.ToString(), widget.weaponParameterAttackValue.text);
+        }
+
+        [Fact]
+        public void WeaponDetail_ShowsTheSkillExpLeftToTheNextSkillLevel()
+        {
+            Seed("weapon", 201, ("skillLevel", 2), ("skillExp", 2));
+            LoadPlayer();
+            var widget = Widget<WeaponDetailWeaponStatusWidget>();
+            var weapon = Weapon(201);
+            widget.Init(weapon.masterWeapon.id, weapon.level, weapon.skillLevel, 0, 0, 0, weapon);
+
+            // Skill level 3 takes 3 exp in all; 2 are in.
+            Assert.Equal(UIUtility.AddColorTag("あと ", UIUtility.UIColor_LightBlue) + "1", widget.weaponSkillGradeUpNum.text);
         }
     }
 }
