@@ -87,12 +87,12 @@ namespace Jalsato.Service.Noraneco
 	}
 	
 	public void OnPlayVoice(){
-		var asset = Jalsato.Service.Noraneco.Master.MasterAsset.Get(character.masterObject.masterAssetId);
+		var asset = Jalsato.Service.Noraneco.Master.Asset.Get(character.masterObject.masterAssetId);
 		NoranecoSoundEngine.GetInstance().Play("voice_home_"+asset.assetName+"_lv_up",false);
 	}
 	
 	public void OnPlaySpecialVoice(){
-		var asset = Jalsato.Service.Noraneco.Master.MasterAsset.Get(character.masterObject.masterAssetId);
+		var asset = Jalsato.Service.Noraneco.Master.Asset.Get(character.masterObject.masterAssetId);
 		NoranecoSoundEngine.GetInstance().Play("voice_home_"+asset.assetName+"_sp_lv_up",false);
 	}
 	

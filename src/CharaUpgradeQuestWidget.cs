@@ -130,7 +130,7 @@ namespace Jalsato.Service.Noraneco
             }
             charaQuestList.Clear();
 
-            Jalsato.Service.Noraneco.Master.StoryPart.Element masterStoryPart = Jalsato.Service.Noraneco.Master.MasterStoryPart.Get(masterStoryPartId);
+            Jalsato.Service.Noraneco.Master.StoryPart.Element masterStoryPart = Jalsato.Service.Noraneco.Master.StoryPart.Get(masterStoryPartId);
             // An unknown story part leaves the list empty, so the scroll view shows no rows and no
             // badge.
             if (masterStoryPart == null) return;

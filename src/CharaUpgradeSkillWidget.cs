@@ -100,7 +100,7 @@ namespace Jalsato.Service.Noraneco
                 // Entries with no skill, or with an id missing from the master table, take no row.
                 if (masterPassiveSkillId == 0) continue;
 
-                PassiveSkill.Element master = Jalsato.Service.Noraneco.Master.MasterPassiveSkill.Get(masterPassiveSkillId);
+                PassiveSkill.Element master = Jalsato.Service.Noraneco.Master.PassiveSkill.Get(masterPassiveSkillId);
                 if (master == null) continue;
 
                 // More valid passives than rows would index past the array and throw.

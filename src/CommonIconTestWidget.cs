@@ -285,7 +285,7 @@ namespace Jalsato.Service.Noraneco
 		public void GetItemData()
 		{
 			masterItemCache.Clear();
-			foreach (Master.Item.Element element in Master.MasterItem.instance)
+			foreach (Master.Item.Element element in Master.Item.instance)
 			{
 				masterItemCache.Add(element);
 			}
@@ -294,7 +294,7 @@ namespace Jalsato.Service.Noraneco
 		public void GetCharacterData()
 		{
 			masterCharacterCache.Clear();
-			foreach (Master.Object.Element element in Master.MasterObject.instance)
+			foreach (Master.Object.Element element in Master.Object.instance)
 			{
 				masterCharacterCache.Add(element);
 			}
@@ -304,7 +304,7 @@ namespace Jalsato.Service.Noraneco
 		public void GetWeaponData()
 		{
 			masterWeaponCache.Clear();
-			foreach (Master.Weapon.Element element in Master.MasterWeapon.instance)
+			foreach (Master.Weapon.Element element in Master.Weapon.instance)
 			{
 				// Entries without a weapon asset are skipped so the weapon browser only cycles
 				// loadable weapons.

@@ -230,7 +230,7 @@ namespace Jalsato.Service.Noraneco
             this.InitializeCommon();
             this.HideNumberLabel();
             this.SetItemFrameColor();
-            Master.Item.Element element = Master.MasterItem.Get(masterItemId);
+            Master.Item.Element element = Master.Item.Get(masterItemId);
             if (element == null)
             {
                 Debug.LogError("not found masterItem :" + masterItemId);
@@ -303,10 +303,10 @@ namespace Jalsato.Service.Noraneco
         {
             this.InitializeCommon();
             this.iconMode = CommonIconWidget.IconMode.Character;
-            Master.Object.Element element = Master.MasterObject.Get(masterObjectId);
+            Master.Object.Element element = Master.Object.Get(masterObjectId);
             if (element != null)
             {
-                Master.Asset.Element element2 = Master.MasterAsset.Get(element.masterAssetId);
+                Master.Asset.Element element2 = Master.Asset.Get(element.masterAssetId);
                 if (element2 != null)
                 {
                     this.thumbnailOrigin = element2.assetName;
@@ -342,7 +342,7 @@ namespace Jalsato.Service.Noraneco
             this.iconMode = CommonIconWidget.IconMode.Character;
             // The huge boss ID is looked up directly as an asset ID. Unlike the soldier path, a
             // missing asset throws here.
-            this.thumbnailOrigin = Master.MasterAsset.Get(masterHugeBossId).assetName;
+            this.thumbnailOrigin = Master.Asset.Get(masterHugeBossId).assetName;
             this.thumbnailID = string.Format("charaIcon_{0:D3}", this.thumbnailOrigin);
             this.elementType = elementType;
             this.HideRarity();
@@ -393,7 +393,7 @@ namespace Jalsato.Service.Noraneco
         public void InitializeWeaponMode(int masterWeaponId)
         {
             this.InitializeCommon();
-            global::Jalsato.Service.Noraneco.Master.Weapon.Element element = Master.MasterWeapon.Get(masterWeaponId);
+            global::Jalsato.Service.Noraneco.Master.Weapon.Element element = Master.Weapon.Get(masterWeaponId);
             if (element != null)
             {
                 this.weaponPart = element.part;

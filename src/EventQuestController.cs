@@ -150,7 +150,7 @@ namespace Jalsato.Service.Noraneco
 
             questListWidget.Init(masterStoryPartIds, (masterStoryPartId) =>
             {
-                Master.StoryPart.Element masterStoryPart = Master.MasterStoryPart.Get(masterStoryPartId);
+                Master.StoryPart.Element masterStoryPart = Master.StoryPart.Get(masterStoryPartId);
 
                 // Open state is checked again on tap, because the event may have closed since the
                 // list was built.
@@ -319,7 +319,7 @@ namespace Jalsato.Service.Noraneco
 
             //マスターデータから現在開催中の event quest を取得する
 
-            foreach (var masterStoryPart in Master.MasterStoryPart.instance)
+            foreach (var masterStoryPart in Master.StoryPart.instance)
             {
                 if (IsEventQuestType(masterStoryPart.type) && IsOpen(masterStoryPart, ServerTime.now))
                 {

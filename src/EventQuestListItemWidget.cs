@@ -37,7 +37,7 @@ namespace Jalsato.Service.Noraneco
 			clearIcon.enabled = false;
 			completeIcon.enabled = false;
 
-			var masterStoryPart = Jalsato.Service.Noraneco.Master.MasterStoryPart.Get(masterStoryPartId);
+			var masterStoryPart = Jalsato.Service.Noraneco.Master.StoryPart.Get(masterStoryPartId);
 			if (masterStoryPart != null)
 			{
 				var current_time = ServerTime.ToUtcDateTime();

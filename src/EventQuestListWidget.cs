@@ -58,7 +58,7 @@ namespace Jalsato.Service.Noraneco
 				UIEventQuestQuestItem item = obj.GetComponent<UIEventQuestQuestItem>();
 				item.Init(masterStoryPartIds[i], onTapAction);
 				obj.SetActive(true);
-				var masterStoryPart = Jalsato.Service.Noraneco.Master.MasterStoryPart.Get(masterStoryPartIds[i]);
+				var masterStoryPart = Jalsato.Service.Noraneco.Master.StoryPart.Get(masterStoryPartIds[i]);
 				// Only parts of type Energy go to the stamina tab; every other type, and an
 				// unknown id, goes to the limited tab.
 				if (masterStoryPart != null && masterStoryPart.type == (int)Master.StoryPart.StoryPartType.Energy)

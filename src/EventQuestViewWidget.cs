@@ -26,7 +26,7 @@ namespace Jalsato.Service.Noraneco
 		{
 			this.masterStoryPartId = masterStoryPartId;
 			// No null check here, unlike the list row, so the id must exist in the master data.
-			var masterStoryPart = Master.MasterStoryPart.Get(masterStoryPartId);
+			var masterStoryPart = Master.StoryPart.Get(masterStoryPartId);
 			var imageName = string.Format("detail_banner_story_part_{0:D}", (int)masterStoryPart.id);
 			var assetName = UIUtility.GetStoryPartAssetBundlePath(string.Format("story_part_{0:D}", masterStoryPart.id));
 			banner.imageName = imageName;

@@ -41,10 +41,10 @@ public class ExpeditionStageDetailWidget : Widget
 
     public void Initialize(int masterStoryEpisodeId)
     {
-        var masterStoryEpisode = MasterStoryEpisode.Get(masterStoryEpisodeId);
+        var masterStoryEpisode = StoryEpisode.Get(masterStoryEpisodeId);
         // step1 set episode title
         stageTitle.text = MasterText.Localize(masterStoryEpisode.episodeTitle);
-        var masterQuest = MasterQuest.Get(masterStoryEpisode.masterQuestId);
+        var masterQuest = Quest.Get(masterStoryEpisode.masterQuestId);
         SetEnemyInfo(masterStoryEpisode, masterQuest);
     }
 
@@ -64,7 +64,7 @@ public class ExpeditionStageDetailWidget : Widget
             questOfficerList.Add(officer);
         }
 
-        var masterStoryChapter = MasterStoryChapter.Get(masterStoryEpisode.masterStoryChapterId);
+        var masterStoryChapter = StoryChapter.Get(masterStoryEpisode.masterStoryChapterId);
 
         var expedition = GameDataManager.Instance.player.expedition;
         var currentPart = expedition.parts[masterStoryChapter.masterStoryPartId];
@@ -97,7 +97,7 @@ public class ExpeditionStageDetailWidget : Widget
                     Debug.LogError("unexpected index: " + index);
                     continue;
                 }
-                var masterOfficer = Master.MasterObject.Get(questOfficerList[index]);
+                var masterOfficer = Master.Object.Get(questOfficerList[index]);
                 enemyInfo.bossIcon.InitializeCharacterMode(masterOfficer.id, true);
                 enemyInfo.bossIcon.HideRarity();
                 enemyInfo.bossLabel.text = string.Format(MasterText.Localize("ui_expedition_boss_label_format"), i + 1);
@@ -127,7 +127,7 @@ public class ExpeditionStageDetailWidget : Widget
                 var weakElementName = UIUtility.GetElementName(UIUtility.GetWeakElement(masterOfficer.element));
                 // Quest buff plus the global battle parameter, in hundredths: 50 + 100 = 150 is
                 // shown as 1.5.
-                var strongElementRatio = masterQuest.strongElementBuff + (int)MasterBattleParameter.Get(UIUtility.BATTLE_PARAMETER_ID_STRONG_ELEMENT_RATIO).value;
+                var strongElementRatio = masterQuest.strongElementBuff + (int)BattleParameter.Get(UIUtility.BATTLE_PARAMETER_ID_STRONG_ELEMENT_RATIO).value;
 
                 var descriptionFormat = MasterText.Localize("ui_expedition_strong_element_format");
                 enemyInfo.description.text = string.Format(descriptionFormat, weakElementName, strongElementRatio / 100f);

@@ -42,7 +42,7 @@ namespace Jalsato.Service.Noraneco
         /// </summary>
         public void SetCharacter(int masterObjectId)
         {
-            Master.Object.Element objectElement = Master.MasterObject.Get(masterObjectId);
+            Master.Object.Element objectElement = Master.Object.Get(masterObjectId);
 
             if(objectElement == null)
             {
@@ -52,7 +52,7 @@ namespace Jalsato.Service.Noraneco
 
             // The weapon entry is looked up only as a check; the shown data comes from the
             // character itself.
-            Master.Weapon.Element weaponElement = Master.MasterWeapon.Get(objectElement.masterWeaponId);
+            Master.Weapon.Element weaponElement = Master.Weapon.Get(objectElement.masterWeaponId);
 
             if(weaponElement == null)
             {
@@ -79,7 +79,7 @@ namespace Jalsato.Service.Noraneco
         /// </summary>
         public void SetWeapon(int masterWeaponId)
         {
-            Master.Weapon.Element weaponElement = Master.MasterWeapon.Get(masterWeaponId);
+            Master.Weapon.Element weaponElement = Master.Weapon.Get(masterWeaponId);
 
             if(weaponElement == null)
             {

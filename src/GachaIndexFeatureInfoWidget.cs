@@ -23,7 +23,7 @@ namespace Jalsato.Service.Noraneco
         /// </summary>
         public void SetCharacter(int masterObjectId)
         {
-            Master.Object.Element objectElement = Master.MasterObject.Get(masterObjectId);
+            Master.Object.Element objectElement = Master.Object.Get(masterObjectId);
 
             if(objectElement == null)
             {
@@ -37,7 +37,7 @@ namespace Jalsato.Service.Noraneco
 
         public void SetWeapon(int masterWeaponId)
         {
-            Master.Weapon.Element weaponElement = Master.MasterWeapon.Get(masterWeaponId);
+            Master.Weapon.Element weaponElement = Master.Weapon.Get(masterWeaponId);
 
             if(weaponElement == null)
             {

@@ -48,7 +48,7 @@ namespace Jalsato.Service.Noraneco
 		/// Fills the time-left text once at init so it is set before Update's first refresh.
 		/// </summary>
 		void InitStageInfo (int masterStoryEpisodeId) {
-			var episode = MasterStoryEpisode.Get (masterStoryEpisodeId);
+			var episode = StoryEpisode.Get (masterStoryEpisodeId);
 			if (episode != null) {
 				this.guildStageInfo.stageName.text = MasterText.Localize (episode.episodeTitle);
 			}

@@ -35,7 +35,7 @@ namespace Jalsato.Service.Noraneco
 			// BattleParameter から最大値 (stage_level_max) を取得。
 			levelMax = 99;
 			// If this master row is missing, the maximum stays at 99.
-			Master.BattleParameter.Element e = Master.MasterBattleParameter.Get(MASTER_BATTLE_PARAMETER_STAGE_LEVEL_MAX);
+			Master.BattleParameter.Element e = Master.BattleParameter.Get(MASTER_BATTLE_PARAMETER_STAGE_LEVEL_MAX);
 			if( e != null ) {
 				levelMax = (int)e.value;
 			}

@@ -80,7 +80,7 @@ namespace Jalsato.Service.Noraneco
 
             guildName.text = guildBattleResult.guildName;
 
-            GuildBattleReward.Element reward = MasterGuildBattleReward.Get(guildBattleResult.masterGuildBattleRewardId);
+            GuildBattleReward.Element reward = GuildBattleReward.Get(guildBattleResult.masterGuildBattleRewardId);
 
             // The badge takes its term from the reward row, not from the result itself, so the
             // reward id must belong to the same term as the ranking.
@@ -202,13 +202,13 @@ namespace Jalsato.Service.Noraneco
                 case GuildBattleReward.Category.Item:
                     icon.InitializeItemMode(rewardId);
                     icon.HideNumberLabel();
-                    Item.Element itemData = MasterItem.Get(rewardId);
+                    Item.Element itemData = Item.Get(rewardId);
                     desc.text = string.Format(MasterText.Localize("guild_reward_desc_0001"), MasterText.Localize(itemData.name), quantity);
                     break;
                 case GuildBattleReward.Category.Weapon:
                     icon.InitializeWeaponMode(rewardId);
                     icon.HideNumberLabel();
-                    Master.Weapon.Element weaponData = Master.MasterWeapon.Get(rewardId);
+                    Master.Weapon.Element weaponData = Master.Weapon.Get(rewardId);
                     desc.text = string.Format(MasterText.Localize("guild_reward_desc_0001"), MasterText.Localize(weaponData.name), quantity);
                     break;
             }

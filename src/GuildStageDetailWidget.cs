@@ -184,12 +184,12 @@ namespace Jalsato.Service.Noraneco
 			for (int i = 0; i < 10; ++i) {
 				int masterSpawnPointId;
 				if (MasterQuest.TryGetGimmickObjectId (masterStoryEpisode.masterQuestId, i, out masterSpawnPointId)) {
-					var masterObject = Jalsato.Service.Noraneco.Master.MasterObject.Get (masterSpawnPointId);
+					var masterObject = Jalsato.Service.Noraneco.Master.Object.Get (masterSpawnPointId);
 					if (masterObject == null) {
 						continue;
 					}
 					
-					var masterAsset = Jalsato.Service.Noraneco.Master.MasterAsset.Get (masterObject.masterAssetId);
+					var masterAsset = Jalsato.Service.Noraneco.Master.Asset.Get (masterObject.masterAssetId);
 					if (masterAsset == null) {
 						continue;
 					}
@@ -210,7 +210,7 @@ namespace Jalsato.Service.Noraneco
 			for (var i = 0; i < enemyIcons.Length; ++i) {
 				if (i < iconGetCounter) {
 					enemyIcons [i].gameObject.SetActive (true);
-					var masterObject = Jalsato.Service.Noraneco.Master.MasterObject.Get (enemyMasterOjbectList [i].Key);
+					var masterObject = Jalsato.Service.Noraneco.Master.Object.Get (enemyMasterOjbectList [i].Key);
 					enemyIcons [i].InitializeSoldierMode (masterObject.id, masterObject.element);
 					
 					enemyIcons[i].information.gameObject.SetActive (false);
@@ -247,7 +247,7 @@ namespace Jalsato.Service.Noraneco
 						continue;
 					}
 					
-					var masterObject = Jalsato.Service.Noraneco.Master.MasterObject.Get (obj.id);
+					var masterObject = Jalsato.Service.Noraneco.Master.Object.Get (obj.id);
 					enemyMasterObjectIdDict.Add (obj.id, masterObject.pointMax);
 				}
 			}
@@ -281,13 +281,13 @@ namespace Jalsato.Service.Noraneco
 			for (var i = 0; i < enemyIcons.Length; ++i) {
 				if (i < countTotal) {
 					if (i < officerObjectIdList.Count) {
-						var masterObject = Jalsato.Service.Noraneco.Master.MasterObject.Get (officerObjectIdList [i]);
+						var masterObject = Jalsato.Service.Noraneco.Master.Object.Get (officerObjectIdList [i]);
 						enemyIcons [i].InitializeCharacterMode (masterObject.id, true);
 						enemyIcons [i].information.gameObject.SetActive (false);
 					} else {
 						// Soldier index counts from the end of the officer run.
 						int j = i - officerObjectIdList.Count;
-						var masterObject = Jalsato.Service.Noraneco.Master.MasterObject.Get (soldierObjectIdList [j]);
+						var masterObject = Jalsato.Service.Noraneco.Master.Object.Get (soldierObjectIdList [j]);
 						enemyIcons [i].InitializeSoldierMode (masterObject.id, masterObject.element);
 						enemyIcons [i].information.gameObject.SetActive (false);
 					}

@@ -62,12 +62,12 @@ namespace Jalsato.Service.Noraneco
 			for (int i = 0; i < 10; ++i) {
 				int masterSpawnPointId;
 				if (MasterQuest.TryGetGimmickObjectId (masterStoryEpisode.masterQuestId, i, out masterSpawnPointId)) {
-					var masterObject = Jalsato.Service.Noraneco.Master.MasterObject.Get (masterSpawnPointId);
+					var masterObject = Jalsato.Service.Noraneco.Master.Object.Get (masterSpawnPointId);
 					if (masterObject == null) {
 						continue;
 					}
 					
-					var masterAsset = Jalsato.Service.Noraneco.Master.MasterAsset.Get (masterObject.masterAssetId);
+					var masterAsset = Jalsato.Service.Noraneco.Master.Asset.Get (masterObject.masterAssetId);
 					if (masterAsset == null) {
 						continue;
 					}

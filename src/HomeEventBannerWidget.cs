@@ -57,7 +57,7 @@ public class HomeEventBannerWidget : Jalsato.Service.Common.Widget {
         }
         foreach (var gachaDataKVP in this.gacha.gachaGroup) {
             if (gachaDataKVP.Key == masterGachaId) {
-                var master = MasterGacha.Get(gachaDataKVP.Key);
+                var master = Gacha.Get(gachaDataKVP.Key);
                 if (!GachaIndexController.IsOpen(master, now)) {
                     return false;
                 }
@@ -99,7 +99,7 @@ public class HomeEventBannerWidget : Jalsato.Service.Common.Widget {
         int now = ServerTime.now;
         var originalList = new List<HomeBanner.Element>();
         this.nextUpdate = int.MaxValue;
-        foreach (Jalsato.Service.Noraneco.Master.HomeBanner.Element element in MasterHomeBanner.instance) {
+        foreach (Jalsato.Service.Noraneco.Master.HomeBanner.Element element in HomeBanner.instance) {
             if (!this.IsOpen(now, element)) {
                 continue;
             }

@@ -713,7 +713,7 @@ namespace Jalsato.Service.Noraneco
 		/// <param name="masterObjectId"></param>
 		public static void LoadCharaIcon(UIImage thumbnail, int masterObjectId)
 		{	
-			Jalsato.Service.Noraneco.Master.Asset.Element masterCast = Jalsato.Service.Noraneco.Master.MasterAsset.Get(masterObjectId);
+			Jalsato.Service.Noraneco.Master.Asset.Element masterCast = Jalsato.Service.Noraneco.Master.Asset.Get(masterObjectId);
 			// Nothing is loaded when there is no Asset master for the id.
 			if(masterCast == null){return;}
 			string imageOrigin = masterCast.assetName;
@@ -806,7 +806,7 @@ namespace Jalsato.Service.Noraneco
 				// Ids of 0 or less and ids with no Asset master are skipped without counting as
 				// failures.
 				if(assetId <= 0) continue;
-				Jalsato.Service.Noraneco.Master.Asset.Element masterCast = Jalsato.Service.Noraneco.Master.MasterAsset.Get(assetId);
+				Jalsato.Service.Noraneco.Master.Asset.Element masterCast = Jalsato.Service.Noraneco.Master.Asset.Get(assetId);
 				if(masterCast == null){ continue; }
 
 				string imageOrigin = masterCast.assetName;
@@ -857,7 +857,7 @@ namespace Jalsato.Service.Noraneco
 		/// <returns>パッシブスキルレベル+パッシブスキル名</returns>
 		public static string GetCharacterPassiveSkillName(int masterPassiveSkillId, int level)
 		{
-			Master.PassiveSkill.Element element = Master.MasterPassiveSkill.Get(masterPassiveSkillId);
+			Master.PassiveSkill.Element element = Master.PassiveSkill.Get(masterPassiveSkillId);
 			if (element != null){
 				return string.Format ("Lv.{0} {1}", level, Jalsato.Service.Noraneco.Master.MasterText.Localize (element.name));
 			}
@@ -877,7 +877,7 @@ namespace Jalsato.Service.Noraneco
 				if (masterSkill.finalMasterPassiveSkillId > 0) {
 					masterPassiveSkillId = masterSkill.finalMasterPassiveSkillId;
 				}
-				Master.PassiveSkill.Element masterPassiveSKillElement = Master.MasterPassiveSkill.Get (masterPassiveSkillId);
+				Master.PassiveSkill.Element masterPassiveSKillElement = Master.PassiveSkill.Get (masterPassiveSkillId);
 				// Skills with no PassiveSkill master are left out entirely instead of being greyed
 				// out.
 				if (masterPassiveSKillElement == null) {
@@ -923,7 +923,7 @@ namespace Jalsato.Service.Noraneco
 						valid = false;
 					}
 				}
-				Master.PassiveSkill.Element element = Master.MasterPassiveSkill.Get (masterPassiveSkillId);
+				Master.PassiveSkill.Element element = Master.PassiveSkill.Get (masterPassiveSkillId);
 				if (element == null) {
 					continue;
 				}
@@ -954,7 +954,7 @@ namespace Jalsato.Service.Noraneco
 		
 		public static string GetCharacterSpacialAttackName(Master.Object.Element masterObject)
 		{			
-			Master.CharacterSpecialAttack.Element element = Master.MasterCharacterSpecialAttack.Get (masterObject.masterCharacterSpecialAttackId);
+			Master.CharacterSpecialAttack.Element element = Master.CharacterSpecialAttack.Get (masterObject.masterCharacterSpecialAttackId);
 			// Without a special attack master, this reuses the passive-skill "empty" text.
 			if (element == null) {
 				return Jalsato.Service.Noraneco.Master.MasterText.Localize ("weapon_passive_skill_empty");
@@ -978,7 +978,7 @@ namespace Jalsato.Service.Noraneco
 		/// <returns>パッシブスキルレベル+パッシブスキル名</returns>
 		public static string GetWeaponPassiveSkillName(int masterPassiveSkillId, int level)
 		{
-			var masterObject = Master.MasterPassiveSkill.Get(masterPassiveSkillId);
+			var masterObject = Master.PassiveSkill.Get(masterPassiveSkillId);
 			if (masterObject != null)
 				return "Lv." + level + " " + masterObject.localizedName;
 			return string.Empty;
@@ -986,7 +986,7 @@ namespace Jalsato.Service.Noraneco
 		}
 		public static List<int> GetWeaponPassiveSkills(int masterWeaponId)
 		{
-			Jalsato.Service.Noraneco.Master.Weapon.Element masterWeapon = Jalsato.Service.Noraneco.Master.MasterWeapon.Get (masterWeaponId);
+			Jalsato.Service.Noraneco.Master.Weapon.Element masterWeapon = Jalsato.Service.Noraneco.Master.Weapon.Get (masterWeaponId);
 			if (masterWeapon == null) {
 				return null;
 			}
@@ -1003,7 +1003,7 @@ namespace Jalsato.Service.Noraneco
 						
 		public static string GetWeaponPassiveSkillNames(int masterWeaponId, int level)
 		{
-			Jalsato.Service.Noraneco.Master.Weapon.Element masterWeapon = Jalsato.Service.Noraneco.Master.MasterWeapon.Get (masterWeaponId);
+			Jalsato.Service.Noraneco.Master.Weapon.Element masterWeapon = Jalsato.Service.Noraneco.Master.Weapon.Get (masterWeaponId);
 			if (masterWeapon == null) {
 				return string.Empty;
 			}
@@ -1011,7 +1011,7 @@ namespace Jalsato.Service.Noraneco
 			string passiveSkillContent = string.Empty;
 			List<int> masterWeaponPassiveSkills = GetWeaponPassiveSkills(masterWeaponId);
 			for (Master.Weapon.Element checkMaster = masterWeapon; checkMaster.evolveToMasterWeaponId != 0; 
-			     checkMaster = Master.MasterWeapon.Get(checkMaster.evolveToMasterWeaponId)); 
+			     checkMaster = Master.Weapon.Get(checkMaster.evolveToMasterWeaponId)); 
 			List<int> masterPassiveSkillList = GetWeaponPassiveSkills(masterWeaponId);
 			foreach(int masterPassiveSkillId in masterPassiveSkillList)
 			{
@@ -1056,7 +1056,7 @@ namespace Jalsato.Service.Noraneco
 			switch(present.category)
 			{
 			case GameData.Player.Present.Category.Character:
-				Master.Object.Element masterObject = Master.MasterObject.Get(present.masterId);
+				Master.Object.Element masterObject = Master.Object.Get(present.masterId);
 				commonIcon.InitializeCharacterMode(masterObject);
 				break;
 			case GameData.Player.Present.Category.Hc:
@@ -1073,7 +1073,7 @@ namespace Jalsato.Service.Noraneco
 			{
 				// When the item master is missing, the icon is disabled and its labels hidden, and
 				// an error is logged instead of throwing.
-				Master.Item.Element masterItem = Master.MasterItem.Get(present.masterId);
+				Master.Item.Element masterItem = Master.Item.Get(present.masterId);
 				if (masterItem != null){
 					commonIcon.InitializeItemMode(present.masterId);
 				} else {
@@ -1090,7 +1090,7 @@ namespace Jalsato.Service.Noraneco
 				// The icon is initialised before the master check. A missing weapon leaves the
 				// icon initialised but disabled.
 				commonIcon.InitializeWeaponMode(present.masterId);
-				Master.Weapon.Element masterWeapon = Master.MasterWeapon.Get(present.masterId);
+				Master.Weapon.Element masterWeapon = Master.Weapon.Get(present.masterId);
 				if (masterWeapon == null)
 				{
 					commonIcon.Disable();
@@ -1113,7 +1113,7 @@ namespace Jalsato.Service.Noraneco
 			case GameData.Player.Present.Category.Character:
 				// Character rewards show only the name. The master must exist, because its name is
 				// read unchecked.
-				Master.Object.Element masterObject = Master.MasterObject.Get(present.masterId);
+				Master.Object.Element masterObject = Master.Object.Get(present.masterId);
 				return Master.MasterText.Localize(masterObject.name);
 			case GameData.Player.Present.Category.Hc:
 				return NewLine(Jalsato.Service.Noraneco.Master.MasterText.Localize("hc_name"), string.Format("x{0}", present.quantity));
@@ -1124,7 +1124,7 @@ namespace Jalsato.Service.Noraneco
 			case GameData.Player.Present.Category.Item:
 			case GameData.Player.Present.Category.Material:
 			{
-				Master.Item.Element masterItem = Master.MasterItem.Get(present.masterId);
+				Master.Item.Element masterItem = Master.Item.Get(present.masterId);
 				if (masterItem != null){
 					return NewLine(Master.MasterText.Localize(masterItem.name), string.Format("x{0}", present.quantity));
 				} else {
@@ -1133,7 +1133,7 @@ namespace Jalsato.Service.Noraneco
 				}
 			}
 			case GameData.Player.Present.Category.Weapon:
-				Master.Weapon.Element masterWeapon = Master.MasterWeapon.Get(present.masterId);
+				Master.Weapon.Element masterWeapon = Master.Weapon.Get(present.masterId);
 				if (masterWeapon != null)
 				{
 					string messageText = string.Empty;
@@ -1160,7 +1160,7 @@ namespace Jalsato.Service.Noraneco
 			switch(loginBonus.category)
 			{
 			case Jalsato.Service.Noraneco.Master.LoginBonus.Category.Character:
-				Master.Object.Element masterObject = Master.MasterObject.Get(loginBonus.rewardId);
+				Master.Object.Element masterObject = Master.Object.Get(loginBonus.rewardId);
 				commonIcon.InitializeCharacterMode(masterObject);
 				// Login bonus characters show rarity, unlike present and mission character icons.
 				commonIcon.ShowRarity();
@@ -1174,7 +1174,7 @@ namespace Jalsato.Service.Noraneco
 			case Jalsato.Service.Noraneco.Master.LoginBonus.Category.Item:
 			case Jalsato.Service.Noraneco.Master.LoginBonus.Category.Material:
 			{
-				Master.Item.Element masterItem = Master.MasterItem.Get(loginBonus.rewardId);
+				Master.Item.Element masterItem = Master.Item.Get(loginBonus.rewardId);
 				if (masterItem != null){
 					commonIcon.InitializeItemMode(loginBonus.rewardId);
 				} else {
@@ -1189,7 +1189,7 @@ namespace Jalsato.Service.Noraneco
 			}
 			case Jalsato.Service.Noraneco.Master.LoginBonus.Category.Weapon:
 				commonIcon.InitializeWeaponMode(loginBonus.rewardId);
-				Master.Weapon.Element masterWeapon = Master.MasterWeapon.Get(loginBonus.rewardId);
+				Master.Weapon.Element masterWeapon = Master.Weapon.Get(loginBonus.rewardId);
 				if (masterWeapon == null)
 				{
 					commonIcon.Disable();
@@ -1209,7 +1209,7 @@ namespace Jalsato.Service.Noraneco
 			switch(loginBonus.category)
 			{
 			case Jalsato.Service.Noraneco.Master.LoginBonus.Category.Character:
-				Master.Object.Element masterObject = Master.MasterObject.Get(loginBonus.rewardId);
+				Master.Object.Element masterObject = Master.Object.Get(loginBonus.rewardId);
 				return Master.MasterText.Localize(masterObject.name);
 			case Jalsato.Service.Noraneco.Master.LoginBonus.Category.Hc:
 				return NewLine(Jalsato.Service.Noraneco.Master.MasterText.Localize("hc_name"), string.Format("x{0}", loginBonus.quantity));
@@ -1218,7 +1218,7 @@ namespace Jalsato.Service.Noraneco
 			case Jalsato.Service.Noraneco.Master.LoginBonus.Category.Item:
 			case Jalsato.Service.Noraneco.Master.LoginBonus.Category.Material:
 			{
-				Master.Item.Element masterItem = Master.MasterItem.Get(loginBonus.rewardId);
+				Master.Item.Element masterItem = Master.Item.Get(loginBonus.rewardId);
 				if (masterItem != null){
 					return NewLine(Master.MasterText.Localize(masterItem.name), string.Format("x{0}", loginBonus.quantity));
 				} else {
@@ -1227,7 +1227,7 @@ namespace Jalsato.Service.Noraneco
 				}
 			}
 			case Jalsato.Service.Noraneco.Master.LoginBonus.Category.Weapon:
-				Master.Weapon.Element masterWeapon = Master.MasterWeapon.Get(loginBonus.rewardId);
+				Master.Weapon.Element masterWeapon = Master.Weapon.Get(loginBonus.rewardId);
 				if (masterWeapon != null)
 				{
 					string messageText = string.Empty;
@@ -1253,7 +1253,7 @@ namespace Jalsato.Service.Noraneco
 			switch (masterStoryRewardSet.rewardType) {
 			case StoryRewardSet.RewardType.Item:
 				itemIcon.InitializeItemMode (masterStoryRewardSet.rewardId);
-				Master.Item.Element masterItem = Master.MasterItem.Get (masterStoryRewardSet.rewardId);
+				Master.Item.Element masterItem = Master.Item.Get (masterStoryRewardSet.rewardId);
 				// Item, weapon and character masters must exist, because their names are read
 				// without null checks.
 				itemName = Master.MasterText.Localize (masterItem.name);
@@ -1268,12 +1268,12 @@ namespace Jalsato.Service.Noraneco
 				break;
 			case StoryRewardSet.RewardType.Weapon:
 				itemIcon.InitializeWeaponMode (masterStoryRewardSet.rewardId);
-				Master.Weapon.Element masterWeapon = Master.MasterWeapon.Get (masterStoryRewardSet.rewardId);
+				Master.Weapon.Element masterWeapon = Master.Weapon.Get (masterStoryRewardSet.rewardId);
 				itemName = Master.MasterText.Localize (masterWeapon.name);
 				break;
 			case StoryRewardSet.RewardType.Character:
 				itemIcon.InitializeCharacterMode (masterStoryRewardSet.rewardId, true);
-				Master.Object.Element masterObject = Master.MasterObject.Get (masterStoryRewardSet.rewardId);
+				Master.Object.Element masterObject = Master.Object.Get (masterStoryRewardSet.rewardId);
 				itemName = Master.MasterText.Localize (masterObject.name);
 				break;
 			default:
@@ -1291,7 +1291,7 @@ namespace Jalsato.Service.Noraneco
 			switch(master.rewardType)
 			{
 			case Jalsato.Service.Noraneco.Master.Mission.RewardType.Character:
-				Master.Object.Element masterObject = Master.MasterObject.Get(master.rewardId);
+				Master.Object.Element masterObject = Master.Object.Get(master.rewardId);
 				commonIcon.InitializeCharacterMode(masterObject);
 				break;
 			case Jalsato.Service.Noraneco.Master.Mission.RewardType.Hc:
@@ -1308,7 +1308,7 @@ namespace Jalsato.Service.Noraneco
 			case Jalsato.Service.Noraneco.Master.Mission.RewardType.Item:
 			case Jalsato.Service.Noraneco.Master.Mission.RewardType.Material:
 			{
-				Master.Item.Element masterItem = Master.MasterItem.Get(master.rewardId);
+				Master.Item.Element masterItem = Master.Item.Get(master.rewardId);
 				if (masterItem != null){
 					commonIcon.InitializeItemMode(master.rewardId);
 				} else {
@@ -1322,7 +1322,7 @@ namespace Jalsato.Service.Noraneco
 			}
 			case Jalsato.Service.Noraneco.Master.Mission.RewardType.Weapon:
 				commonIcon.InitializeWeaponMode(master.rewardId);
-				Master.Weapon.Element masterWeapon = Master.MasterWeapon.Get(master.rewardId);
+				Master.Weapon.Element masterWeapon = Master.Weapon.Get(master.rewardId);
 				if (masterWeapon == null)
 				{
 					commonIcon.Disable();
@@ -1347,7 +1347,7 @@ namespace Jalsato.Service.Noraneco
 			// Character, item and weapon masters are assumed to exist here, because their names
 			// are read without null checks.
 			case Jalsato.Service.Noraneco.Master.Mission.RewardType.Character:
-				Master.Object.Element masterObject = Master.MasterObject.Get(mission.rewardId);
+				Master.Object.Element masterObject = Master.Object.Get(mission.rewardId);
 				return string.Format(format, Master.MasterText.Localize(masterObject.name), mission.rewardQuantity.ToString("#,0"));
 			case Jalsato.Service.Noraneco.Master.Mission.RewardType.Hc:
 				return string.Format(format, Jalsato.Service.Noraneco.Master.MasterText.Localize("hc_name"), mission.rewardQuantity.ToString("#,0"));
@@ -1358,11 +1358,11 @@ namespace Jalsato.Service.Noraneco
 			case Jalsato.Service.Noraneco.Master.Mission.RewardType.Item:
 			case Jalsato.Service.Noraneco.Master.Mission.RewardType.Material:
 			{
-				Master.Item.Element masterItem = Master.MasterItem.Get(mission.rewardId);
+				Master.Item.Element masterItem = Master.Item.Get(mission.rewardId);
 				return string.Format(format, Jalsato.Service.Noraneco.Master.MasterText.Localize(masterItem.name), mission.rewardQuantity.ToString("#,0"));
 			}
 			case Jalsato.Service.Noraneco.Master.Mission.RewardType.Weapon:
-				Master.Weapon.Element masterWeapon = Master.MasterWeapon.Get(mission.rewardId);
+				Master.Weapon.Element masterWeapon = Master.Weapon.Get(mission.rewardId);
 				return string.Format(format, Jalsato.Service.Noraneco.Master.MasterText.Localize(masterWeapon.name), mission.rewardQuantity.ToString("#,0"));
 			default:
 				Debug.LogError("not found : category = " + mission.rewardType);
@@ -1375,7 +1375,7 @@ namespace Jalsato.Service.Noraneco
 			switch(mission.rewardType)
 			{
 			case Jalsato.Service.Noraneco.Master.Mission.RewardType.Character:
-				Master.Object.Element masterObject = Master.MasterObject.Get(mission.rewardId);
+				Master.Object.Element masterObject = Master.Object.Get(mission.rewardId);
 				return Master.MasterText.Localize(masterObject.name);
 			case Jalsato.Service.Noraneco.Master.Mission.RewardType.Hc:
 				return string.Format(NewLine(Jalsato.Service.Noraneco.Master.MasterText.Localize("hc_name"), string.Format("x{0}", mission.rewardQuantity)));
@@ -1386,7 +1386,7 @@ namespace Jalsato.Service.Noraneco
 			case Jalsato.Service.Noraneco.Master.Mission.RewardType.Item:
 			case Jalsato.Service.Noraneco.Master.Mission.RewardType.Material:
 			{
-				Master.Item.Element masterItem = Master.MasterItem.Get(mission.rewardId);
+				Master.Item.Element masterItem = Master.Item.Get(mission.rewardId);
 				if (masterItem != null){
 					return string.Format(NewLine(Master.MasterText.Localize(masterItem.name), string.Format("x{0}", mission.rewardQuantity)));
 				} else {
@@ -1395,7 +1395,7 @@ namespace Jalsato.Service.Noraneco
 				}
 			}
 			case Jalsato.Service.Noraneco.Master.Mission.RewardType.Weapon:
-				Master.Weapon.Element masterWeapon = Master.MasterWeapon.Get(mission.rewardId);
+				Master.Weapon.Element masterWeapon = Master.Weapon.Get(mission.rewardId);
 				if (masterWeapon != null)
 				{
 					string messageText = string.Empty;
@@ -1915,7 +1915,7 @@ namespace Jalsato.Service.Noraneco
 		{
 			// The master object must exist, because its masterWeaponId is read without a null
 			// check.
-			var masterObject = Jalsato.Service.Noraneco.Master.MasterObject.Get (masterObjectId);
+			var masterObject = Jalsato.Service.Noraneco.Master.Object.Get (masterObjectId);
 
 			CharaDetailController.Preload(masterObjectId, masterObject.masterWeaponId);
 			// フェードイン
@@ -2170,7 +2170,7 @@ namespace Jalsato.Service.Noraneco
 		
 		public static void ShowWeaponDetail(int masteWeaponId, int level, int passiveSkillLevel, System.Action onEnter, System.Action onExit)
 		{
-			Master.Weapon.Element master = Master.MasterWeapon.Get (masteWeaponId);
+			Master.Weapon.Element master = Master.Weapon.Get (masteWeaponId);
 			if (master == null) {
 				return;
 			}
@@ -2185,7 +2185,7 @@ namespace Jalsato.Service.Noraneco
 		public static void ShowExpeditionWeaponDetail(Jalsato.Service.Noraneco.GameData.Weapon weapon, System.Action onEnter, System.Action onExit)
 		{
 			// The weapon must be non-null, because masterWeaponId is read before any check.
-			Master.Weapon.Element master = Master.MasterWeapon.Get (weapon.masterWeaponId);
+			Master.Weapon.Element master = Master.Weapon.Get (weapon.masterWeaponId);
 			if (master == null) {
 				return;
 			}
@@ -2312,7 +2312,7 @@ namespace Jalsato.Service.Noraneco
 			
 			foreach (KeyValuePair<int, List<GachaData>> pair in GameDataManager.Instance.gacha.gachaGroup)
 			{
-				Jalsato.Service.Noraneco.Master.Gacha.Element masterGacha = Jalsato.Service.Noraneco.Master.MasterGacha.Get(pair.Key);
+				Jalsato.Service.Noraneco.Master.Gacha.Element masterGacha = Jalsato.Service.Noraneco.Master.Gacha.Get(pair.Key);
 				
 				// Gacha groups that are not open at "now" are skipped before their data is
 				// checked.

@@ -81,7 +81,7 @@ namespace Jalsato.Service.Noraneco
             specialItemDescription.gameObject.SetActive(false);
             daysLeftLabel.gameObject.SetActive(false);
             daysLeftValue.gameObject.SetActive(false);
-            Asset.Element secretaryAsset = MasterAsset.Get(SECRETARY_ASSET_ID);
+            Asset.Element secretaryAsset = Asset.Get(SECRETARY_ASSET_ID);
             
             weekDescription.text = GetWeekItemDescription(todayReward);
             specialItemTitle.text = MasterText.Localize(secretaryAsset.name);

@@ -330,7 +330,7 @@ namespace Jalsato.Service.Noraneco
                     }
                 }
 
-                Master.PassiveSkill.Element skill = Master.MasterPassiveSkill.Get(masterSkillId);
+                Master.PassiveSkill.Element skill = Master.PassiveSkill.Get(masterSkillId);
 
                 // Ids with no master entry are skipped before the slot check, so they never use up
                 // a row.

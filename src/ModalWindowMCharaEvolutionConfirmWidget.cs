@@ -78,7 +78,7 @@ public partial class ModalWindowMCharaEvolutionConfirmWidget : Widget
     {
         // The evolve target comes from the master table by ID, and its value is used below without
         // a null check.
-        var evolve = Noraneco.Master.MasterObject.Get(character.masterObject.evolveToMasterObjectId);
+        var evolve = Noraneco.Master.Object.Get(character.masterObject.evolveToMasterObjectId);
         var enhancement = evolve.GetCharacterEnhancement();
 
         var afterLevel = 1;

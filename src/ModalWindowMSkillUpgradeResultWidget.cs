@@ -81,7 +81,7 @@ namespace Jalsato.Service.Noraneco
                 }
 
                 
-                Master.PassiveSkill.Element passiveSkill = Master.MasterPassiveSkill.Get(passiveSkillMasterId);
+                Master.PassiveSkill.Element passiveSkill = Master.PassiveSkill.Get(passiveSkillMasterId);
                 // Skills missing from the master data are skipped without advancing count.
                 if (passiveSkill == null)
                 {

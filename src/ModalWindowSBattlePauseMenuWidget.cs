@@ -69,7 +69,7 @@ namespace Jalsato.Service.Noraneco
 			this.resume.button.onUpAction = onCancel;
 			this.retire.button.onUpAction = onDecide;
 			this.retry.button.onUpAction = onDecide2;
-			Jalsato.Service.Noraneco.Master.StoryEpisode.Element masterStoryEpisode = Jalsato.Service.Noraneco.Master.MasterStoryEpisode.Get(episodeId);
+			Jalsato.Service.Noraneco.Master.StoryEpisode.Element masterStoryEpisode = Jalsato.Service.Noraneco.Master.StoryEpisode.Get(episodeId);
 			if (masterStoryEpisode == null)
 			{
 				Debug.LogError("MasterStoryEpisode is not found: " + episodeId);
@@ -81,7 +81,7 @@ namespace Jalsato.Service.Noraneco
 				Debug.LogError("GetEpisodeDataById() return null: " + episodeId);
 				return;
 			}
-			Jalsato.Service.Noraneco.Master.Quest.Element masterQuest = Jalsato.Service.Noraneco.Master.MasterQuest.Get(episode.masterStoryEpisode.masterQuestId);
+			Jalsato.Service.Noraneco.Master.Quest.Element masterQuest = Jalsato.Service.Noraneco.Master.Quest.Get(episode.masterStoryEpisode.masterQuestId);
 			if (masterQuest == null)
 			{
 				Debug.LogError("not found masterQuest:" + episode.masterStoryEpisode.masterQuestId);
@@ -109,7 +109,7 @@ namespace Jalsato.Service.Noraneco
 			{
 				this.mission.gameObject.SetActive(true);
 				this.noMission.gameObject.SetActive(false);
-				Jalsato.Service.Noraneco.Master.QuestMission.Element questMission = Jalsato.Service.Noraneco.Master.MasterQuestMission.Get(masterQuest.masterQuestMissionId1);
+				Jalsato.Service.Noraneco.Master.QuestMission.Element questMission = Jalsato.Service.Noraneco.Master.QuestMission.Get(masterQuest.masterQuestMissionId1);
 				if (questMission != null)
 				{
 					this.mission1Value.text	= MasterText.Localize(questMission.description);
@@ -120,14 +120,14 @@ namespace Jalsato.Service.Noraneco
 				// A slot whose mission id does not resolve is hidden, so missions shown can be
 				// fewer than three.
 				this.mission1.gameObject.SetActive(questMission != null);
-				Jalsato.Service.Noraneco.Master.QuestMission.Element questMission2 = Jalsato.Service.Noraneco.Master.MasterQuestMission.Get(masterQuest.masterQuestMissionId2);
+				Jalsato.Service.Noraneco.Master.QuestMission.Element questMission2 = Jalsato.Service.Noraneco.Master.QuestMission.Get(masterQuest.masterQuestMissionId2);
 				if (questMission2 != null)
 				{
 					this.mission2Value.text	= MasterText.Localize(questMission2.description);
 					this.mission2Star.gameObject.SetActive(episode.missionStates[1] > 0);
 				}
 				this.mission2.gameObject.SetActive(questMission2 != null);
-				Jalsato.Service.Noraneco.Master.QuestMission.Element questMission3 = Jalsato.Service.Noraneco.Master.MasterQuestMission.Get(masterQuest.masterQuestMissionId3);
+				Jalsato.Service.Noraneco.Master.QuestMission.Element questMission3 = Jalsato.Service.Noraneco.Master.QuestMission.Get(masterQuest.masterQuestMissionId3);
 				if (questMission3 != null)
 				{
 					this.mission3Value.text	= MasterText.Localize(questMission3.description);

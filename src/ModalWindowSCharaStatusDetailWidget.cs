@@ -67,7 +67,7 @@ namespace Jalsato.Service.Noraneco
 		/// </summary>
 		public void Init(Jalsato.Service.Noraneco.Master.Object.Element masterObject, int level, int masterWeaponId, int weaponLevel)
 		{
-			Jalsato.Service.Noraneco.Master.Weapon.Element masterWeapon = Jalsato.Service.Noraneco.Master.MasterWeapon.Get(masterWeaponId);
+			Jalsato.Service.Noraneco.Master.Weapon.Element masterWeapon = Jalsato.Service.Noraneco.Master.Weapon.Get(masterWeaponId);
 			int maxLevel = masterObject.GetCharacterEnhancement().GetLevelMax();
 			int weaponMaxLevel = masterWeapon.maxLevel;
 			// The 1.0 argument is passed the same way to every stat, with each stat's min, max and

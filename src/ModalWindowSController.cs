@@ -261,7 +261,7 @@ namespace Jalsato.Service.Noraneco
         {
             Open(ModalWindowSType.IconAndText, () =>
                 {
-                    var masterItem = Jalsato.Service.Noraneco.Master.MasterItem.Get(masterItemId);
+                    var masterItem = Jalsato.Service.Noraneco.Master.Item.Get(masterItemId);
                     headerWidget.title.text = MasterText.Localize("modal_title_gacha_overlap");
                     iconAndTextWidget.commonIcon.InitializeItemMode(masterItemId);
                     iconAndTextWidget.itemNameAndNum.text = UIUtility.NewLine(MasterText.Localize(masterItem.name), string.Format("x{0}", quantity));
@@ -378,7 +378,7 @@ namespace Jalsato.Service.Noraneco
         {
             Open(ModalWindowSType.IconAndText, () =>
                 {
-                    var masterStoryRewardSet = Jalsato.Service.Noraneco.Master.MasterStoryRewardSet.Get(masterStoryRewardSetIds[0]);
+                    var masterStoryRewardSet = Jalsato.Service.Noraneco.Master.StoryRewardSet.Get(masterStoryRewardSetIds[0]);
                     headerWidget.title.text = MasterText.Localize("ui_expedition_reward_confirm_title");
                     UIUtility.SetupRewardCommonIcon(
                         iconAndTextWidget.commonIcon,
@@ -595,7 +595,7 @@ namespace Jalsato.Service.Noraneco
         /// </summary>
         public void SetBuyItemConfirmMode(Jalsato.Service.Noraneco.Master.Item.Element masterItem, Action onDecide, Action onCancel)
         {
-            var masterBoostItem = Jalsato.Service.Noraneco.Master.MasterBoostItem.Get(masterItem.id);
+            var masterBoostItem = Jalsato.Service.Noraneco.Master.BoostItem.Get(masterItem.id);
             var description = string.Format(MasterText.Localize("item_shop_desc_0003"), MasterText.Localize("hc_name"), masterBoostItem.buyHc, MasterText.Localize(masterItem.name));
             headerWidget.title.text = MasterText.Localize("modal_title_item_buy");
             Open(ModalWindowSType.HcUsecConfirm, () =>
@@ -1024,7 +1024,7 @@ namespace Jalsato.Service.Noraneco
         /// </summary>
         public void SetMissionRewardMode(string title, Jalsato.Service.Noraneco.GameData.Mission mission, Action onDecide)
         {
-            var master = Jalsato.Service.Noraneco.Master.MasterMission.Get(mission.masterMissionId);
+            var master = Jalsato.Service.Noraneco.Master.Mission.Get(mission.masterMissionId);
             Open(ModalWindowSType.IconAndText, () =>
                 {
                     headerWidget.title.text = MasterText.Localize("modal_title_mission_completed");

@@ -65,7 +65,7 @@ namespace Jalsato.Service.Noraneco
 			//報酬
 			description.text = string.Format(MasterText.Localize("quest_reward_desc_0001"), questName);
 
-			StoryRewardSet.Element rewardSet = MasterStoryRewardSet.Get(masterStoryRewardSetId);
+			StoryRewardSet.Element rewardSet = StoryRewardSet.Get(masterStoryRewardSetId);
 
 			// A missing reward set hides the icon and the name instead of showing stale data.
 			if(rewardSet != null) {
@@ -99,7 +99,7 @@ namespace Jalsato.Service.Noraneco
 			case StoryRewardSet.RewardType.Character:
 				// Character rewards look up Master.Object, and the name carries no quantity
 				// suffix.
-				Master.Object.Element masterObject = Master.MasterObject.Get(rewardSet.rewardId);
+				Master.Object.Element masterObject = Master.Object.Get(rewardSet.rewardId);
 				if (masterObject != null)
 				{
 					icon.InitializeCharacterMode(masterObject);
@@ -120,7 +120,7 @@ namespace Jalsato.Service.Noraneco
 				icon.InitializeWeaponMode(rewardSet.rewardId);
 				icon.DisableTap();
 				icon.Enable();
-				Master.Weapon.Element weapon = Master.MasterWeapon.Get(rewardSet.rewardId);
+				Master.Weapon.Element weapon = Master.Weapon.Get(rewardSet.rewardId);
 				if(weapon != null) {
 					itemName.text = MasterText.Localize(weapon.name) + "\n×" + rewardSet.quantity;
 				}
@@ -130,7 +130,7 @@ namespace Jalsato.Service.Noraneco
 				icon.InitializeItemMode(rewardSet.rewardId);
 				icon.DisableTap();
 				icon.Enable();
-				Item.Element item = MasterItem.Get(rewardSet.rewardId);
+				Item.Element item = Item.Get(rewardSet.rewardId);
 				if(item != null) {
 					itemName.text = MasterText.Localize(item.name) + "\n×" + rewardSet.quantity;
 				}

@@ -96,7 +96,7 @@ namespace Jalsato.Service.Noraneco {
 		/// </summary>
 		protected override Player.Chapter GetOriginChapter(int masterStoryChapterId)
 		{
-			var chapterMaster = MasterStoryChapter.Get(masterStoryChapterId);
+			var chapterMaster = StoryChapter.Get(masterStoryChapterId);
 			if (chapterMaster == null)
 			{
 				return null;

@@ -47,7 +47,7 @@ namespace Jalsato.Service.Noraneco
 
             int addCount = 0;
 
-            foreach (Jalsato.Service.Noraneco.Master.ItemShop.Element current in Jalsato.Service.Noraneco.Master.MasterItemShop.instance)
+            foreach (Jalsato.Service.Noraneco.Master.ItemShop.Element current in Jalsato.Service.Noraneco.Master.ItemShop.instance)
             {
                 // check if UnixTime starts later than now, if so, don't go any further
                 //開始時間が早過ぎる

@@ -121,7 +121,7 @@ namespace Jalsato.Service.Noraneco
 
         public void Initialize(int masterStoryEpisodeId)
         {
-            Jalsato.Service.Noraneco.Master.StoryEpisode.Element masterStoryEpisode = Jalsato.Service.Noraneco.Master.MasterStoryEpisode.Get(masterStoryEpisodeId);
+            Jalsato.Service.Noraneco.Master.StoryEpisode.Element masterStoryEpisode = Jalsato.Service.Noraneco.Master.StoryEpisode.Get(masterStoryEpisodeId);
 
             this.stageTitle.text = MasterText.Localize(masterStoryEpisode.episodeTitle);
 
@@ -134,7 +134,7 @@ namespace Jalsato.Service.Noraneco
             }
 
             Episode episodedata = StoryUtility.Instance.GetEpisodeDataById(masterStoryEpisodeId);
-            Master.Quest.Element masterQuest = Master.MasterQuest.Get(episodedata.masterStoryEpisode.masterQuestId);
+            Master.Quest.Element masterQuest = Master.Quest.Get(episodedata.masterStoryEpisode.masterQuestId);
             if (masterQuest != null)
             {
                 // The load must begin before SetEnemyInfo starts, because that coroutine waits
@@ -144,7 +144,7 @@ namespace Jalsato.Service.Noraneco
                 this.noMission.gameObject.SetActive(false);
 
                 // フレーバーテキストをクエストテキストに変更
-                Master.QuestMission.Element questMissionElement = MasterQuestMission.Get(masterQuest.masterQuestMissionId1);
+                Master.QuestMission.Element questMissionElement = QuestMission.Get(masterQuest.masterQuestMissionId1);
                 mission1Value.text = MasterText.Localize(questMissionElement.description);
                 if(mission1Star == null)
                 {
@@ -167,14 +167,14 @@ namespace Jalsato.Service.Noraneco
                 mission1RewardIcon.DisableTap();
                 mission1RewardName.text = MasterText.Localize("hc_name") + System.Environment.NewLine + "×1";
 
-                questMissionElement = MasterQuestMission.Get(masterQuest.masterQuestMissionId2);
+                questMissionElement = QuestMission.Get(masterQuest.masterQuestMissionId2);
                 mission2Value.text = MasterText.Localize(questMissionElement.description);
                 mission2Star.gameObject.SetActive(episodedata.missionStates[1] > 0);
                 mission2RewardIcon.InitializeHCMode(1);
                 mission2RewardIcon.DisableTap();
                 mission2RewardName.text = MasterText.Localize("hc_name") + System.Environment.NewLine + "×1";
 
-                questMissionElement = MasterQuestMission.Get(masterQuest.masterQuestMissionId3);
+                questMissionElement = QuestMission.Get(masterQuest.masterQuestMissionId3);
                 mission3Value.text = MasterText.Localize(questMissionElement.description);
                 mission3Star.gameObject.SetActive(episodedata.missionStates[2] > 0);
                 mission3RewardIcon.InitializeHCMode(1);
@@ -306,7 +306,7 @@ namespace Jalsato.Service.Noraneco
                 int priority = 0;
                 if (masterWeaponId > 0)
                 {
-                    Master.Weapon.Element weapon = Master.MasterWeapon.Get(masterWeaponId);
+                    Master.Weapon.Element weapon = Master.Weapon.Get(masterWeaponId);
                     if (weapon != null)
                     {
                         if (weapon.part == Master.Weapon.Part.Whole)
@@ -322,7 +322,7 @@ namespace Jalsato.Service.Noraneco
                 }
                 if (masterItemId > 0)
                 {
-                    Master.Item.Element item = Master.MasterItem.Get(masterItemId);
+                    Master.Item.Element item = Master.Item.Get(masterItemId);
                     if (item != null)
                     {
                         // 大元を辿ると ★順にソートしてるだけだが、複雑なので堅く実装
@@ -381,7 +381,7 @@ namespace Jalsato.Service.Noraneco
                 {
                     int masterObjectId;
                     if (masterQuest.TryGetOfficerObjectId(officerIndex, out masterObjectId)
-                        && ShowEnemyIcon(Master.MasterObject.Get(masterObjectId), iconIndex))
+                        && ShowEnemyIcon(Master.Object.Get(masterObjectId), iconIndex))
                     {
                         // A boss label shares the slot index of its icon. It appears only when the
                         // quest reports a boss, even though officer types 0 and 1 are placed here
@@ -403,7 +403,7 @@ namespace Jalsato.Service.Noraneco
                     int masterObjectId;
                     if (masterQuest.TryGetOfficerObjectId(officerIndex, out masterObjectId))
                     {
-                        Master.Object.Element masterObject = Master.MasterObject.Get(masterObjectId);
+                        Master.Object.Element masterObject = Master.Object.Get(masterObjectId);
                         if (masterObject == null)
                         {
                             continue;
@@ -422,13 +422,13 @@ namespace Jalsato.Service.Noraneco
                 HashSet<int> soldierHash = new HashSet<int>();
                 foreach (int masterObjectId in spawnPointSoldierHash)
                 {
-                    Master.Object.Element masterObject = Master.MasterObject.Get(masterObjectId);
+                    Master.Object.Element masterObject = Master.Object.Get(masterObjectId);
                     if (masterObject == null)
                     {
                         continue;
                     }
 
-                    Jalsato.Service.Noraneco.Master.Asset.Element asset = Jalsato.Service.Noraneco.Master.MasterAsset.Get(masterObject.masterAssetId);
+                    Jalsato.Service.Noraneco.Master.Asset.Element asset = Jalsato.Service.Noraneco.Master.Asset.Get(masterObject.masterAssetId);
                     if (asset == null)
                     {
                         continue;
@@ -460,12 +460,12 @@ namespace Jalsato.Service.Noraneco
                 List<Master.Object.Element> towerSoldiers = new List<Master.Object.Element>();
                 foreach (int objectId in soldierHash)
                 {
-                    Master.Object.Element masterObject = Master.MasterObject.Get(objectId);
+                    Master.Object.Element masterObject = Master.Object.Get(objectId);
                     if (masterObject == null)
                     {
                         continue;
                     }
-                    Master.Weapon.Element masterWeapon = Master.MasterWeapon.Get(masterObject.masterWeaponId);
+                    Master.Weapon.Element masterWeapon = Master.Weapon.Get(masterObject.masterWeaponId);
                     if (masterWeapon == null)
                     {
                         continue;
@@ -506,7 +506,7 @@ namespace Jalsato.Service.Noraneco
                 return string.Empty;
             }
 
-            Jalsato.Service.Noraneco.Master.Asset.Element asset = Jalsato.Service.Noraneco.Master.MasterAsset.Get(masterObject.masterAssetId);
+            Jalsato.Service.Noraneco.Master.Asset.Element asset = Jalsato.Service.Noraneco.Master.Asset.Get(masterObject.masterAssetId);
             if (asset == null)
             {
                 return string.Empty;
@@ -611,13 +611,13 @@ namespace Jalsato.Service.Noraneco
                 int masterObjectId;
                 if (masterQuest.TryGetGimmickObjectId(info.index, out masterObjectId))
                 {
-                    Master.Object.Element masterObject = Master.MasterObject.Get(masterObjectId);
+                    Master.Object.Element masterObject = Master.Object.Get(masterObjectId);
                     if (masterObject == null)
                     {
                         continue;
                     }
 
-                    Jalsato.Service.Noraneco.Master.Asset.Element asset = Jalsato.Service.Noraneco.Master.MasterAsset.Get(masterObject.masterAssetId);
+                    Jalsato.Service.Noraneco.Master.Asset.Element asset = Jalsato.Service.Noraneco.Master.Asset.Get(masterObject.masterAssetId);
                     if (asset == null)
                     {
                         continue;

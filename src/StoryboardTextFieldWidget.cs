@@ -148,7 +148,7 @@ namespace Jalsato.Service.Noraneco
 
             //IDから、キャラクターの名前を取得
             var id = cmd.argument1;
-            var target = MasterCastName.Get(id);
+            var target = CastName.Get(id);
             if (target != null)
             {
                 currentSpeaker = target.name;

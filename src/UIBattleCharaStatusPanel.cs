@@ -267,7 +267,7 @@ namespace Jalsato.Service.Noraneco
 				page = 0;
 			}
 			int key = this.buffIdList[page];
-			Buff.Element element = MasterBuff.Get(key);
+			Buff.Element element = Buff.Get(key);
 			bool flag2 = element != null;
 			if (flag2)
 			{

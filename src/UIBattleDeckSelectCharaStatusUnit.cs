@@ -203,7 +203,7 @@ namespace Jalsato.Service.Noraneco
 				this.SetCharaElement(helper.character.masterObject.element);
 				this.thumbnailFrame.color = UIUtility.GetElementColor(helper.character.masterObject.element);
 				this.thumbnailFrame.type = Image.Type.Sliced;
-				Jalsato.Service.Noraneco.Master.Weapon.Element element = Jalsato.Service.Noraneco.Master.MasterWeapon.Get(helper.character.weapon.masterWeaponId);
+				Jalsato.Service.Noraneco.Master.Weapon.Element element = Jalsato.Service.Noraneco.Master.Weapon.Get(helper.character.weapon.masterWeaponId);
 				// Weapon bonuses are computed from the helper weapon's own level and are not
 				// capped.
 				int num4 = (int)Utils.CalculateLevelParameter(helper.character.weapon.level, element.maxLevel, element.attackMin, element.attackMax, element.attackExponent);

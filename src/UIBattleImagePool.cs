@@ -42,10 +42,10 @@ namespace Jalsato.Service.Noraneco
 			/// </summary>
 			public void Load(Character character)
 			{
-				ObjData.Element element = Master.MasterObject.Get(character.masterObjectId);
+				ObjData.Element element = Master.Object.Get(character.masterObjectId);
 				if (element != null)
 				{
-					ASAsset.Element element2 = Master.MasterAsset.Get(element.masterAssetId);
+					ASAsset.Element element2 = Master.Asset.Get(element.masterAssetId);
 					elementType = element.element;
 					if (element2 != null)
 					{
@@ -58,7 +58,7 @@ namespace Jalsato.Service.Noraneco
 					{
 						Debug.LogError($"MasterAsset not found : id = {element.masterAssetId}");
 					}
-					WeaponElement weaponElement = Master.MasterWeapon.Get(character.weapon.masterWeaponId);
+					WeaponElement weaponElement = Master.Weapon.Get(character.weapon.masterWeaponId);
 					if (weaponElement != null)
 					{
 						weaponCategory = (MasterWeaponCategory)weaponElement.category;

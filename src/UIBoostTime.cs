@@ -151,15 +151,15 @@ namespace Jalsato.Service.Noraneco
 			Master.Item.Element element = null;
 			if (factor == 3)
 			{
-				element = Master.MasterItem.Get(600004);
+				element = Master.Item.Get(600004);
 			}
 			else if (factor == 4)
 			{
-				element = Master.MasterItem.Get(600005);
+				element = Master.Item.Get(600005);
 			}
 			else
 			{
-				element = Master.MasterItem.Get(600003);
+				element = Master.Item.Get(600003);
 			}
 			if (element == null)
 			{
@@ -173,15 +173,15 @@ namespace Jalsato.Service.Noraneco
 			Master.Item.Element element = null;
 			if (factor == 3)
 			{
-				element = Master.MasterItem.Get(600004);
+				element = Master.Item.Get(600004);
 			}
 			else if (factor == 4)
 			{
-				element = Master.MasterItem.Get(600005);
+				element = Master.Item.Get(600005);
 			}
 			else
 			{
-				element = Master.MasterItem.Get(600002);
+				element = Master.Item.Get(600002);
 			}
 			if (element == null)
 			{
@@ -195,15 +195,15 @@ namespace Jalsato.Service.Noraneco
 			Master.Item.Element element = null;
 			if (factor == 3)
 			{
-				element = Master.MasterItem.Get(600004);
+				element = Master.Item.Get(600004);
 			}
 			else if (factor == 4)
 			{
-				element = Master.MasterItem.Get(600005);
+				element = Master.Item.Get(600005);
 			}
 			else
 			{
-				element = Master.MasterItem.Get(600001);
+				element = Master.Item.Get(600001);
 			}
 			if (element == null)
 			{

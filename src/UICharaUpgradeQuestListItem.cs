@@ -64,7 +64,7 @@ namespace Jalsato.Service.Noraneco
 				conditionValue.text = string.Empty;
 
 				// 受注に必要なエピソード判定
-				StoryEpisode.Element masterNeedStoryEpisode = MasterStoryEpisode.Get(masterStoryEpisode.from);
+				StoryEpisode.Element masterNeedStoryEpisode = StoryEpisode.Get(masterStoryEpisode.from);
 
 				// An episode with no prerequisite episode skips this check.
 				if (masterNeedStoryEpisode != null)

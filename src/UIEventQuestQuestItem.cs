@@ -37,7 +37,7 @@ namespace Jalsato.Service.Noraneco
 
         public void UpdateTimeLeft()
         {
-            Jalsato.Service.Noraneco.Master.StoryPart.Element element = Jalsato.Service.Noraneco.Master.MasterStoryPart.Get(this.masterStoryPartId);
+            Jalsato.Service.Noraneco.Master.StoryPart.Element element = Jalsato.Service.Noraneco.Master.StoryPart.Get(this.masterStoryPartId);
             // If the story part id is not in the master data, the text is cleared and the banner
             // colour stays as it was.
             if (element != null)

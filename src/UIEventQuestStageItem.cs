@@ -25,7 +25,7 @@ namespace Jalsato.Service.Noraneco
         public void Init(int masterStoryEpisodeId, Action<int> onTapAction, Action<int> onInfoButtonAction)
         {
             this.masterStoryEpisodeId = masterStoryEpisodeId;
-            StoryEpisode.Element element = Jalsato.Service.Noraneco.Master.MasterStoryEpisode.Get(masterStoryEpisodeId);
+            StoryEpisode.Element element = Jalsato.Service.Noraneco.Master.StoryEpisode.Get(masterStoryEpisodeId);
             // Expects the episode id to be in the master data. A missing id throws here.
             this.stageTitle.text = MasterText.Localize(element.episodeTitle);
             if (!string.IsNullOrEmpty(element.note))

@@ -19,7 +19,7 @@ public class UIExpeditionLevelListItem : MonoBehaviour {
 		// title stays unchanged.
 		this.masterStoryPartId = masterStoryPartId;
 		
-		var record = MasterStoryPart.Get(masterStoryPartId);
+		var record = StoryPart.Get(masterStoryPartId);
 		
 		if( record == null )
 			return;

@@ -145,14 +145,14 @@ namespace Jalsato.Service.Noraneco
 				case GuildBattleReward.Category.Material:
 					icon.InitializeItemMode(rewardId);
 					icon.HideNumberLabel();
-					var item = MasterItem.Get(rewardId);
+					var item = Item.Get(rewardId);
                     desc.text = string.Format(MasterText.Localize("guild_reward_desc_0001"), MasterText.Localize(item.name), quantity);
 					break;
 				
 				case GuildBattleReward.Category.Weapon:
 					icon.InitializeWeaponMode(rewardId);
 					icon.HideNumberLabel();
-					var weapon = MasterWeapon.Get(rewardId);
+					var weapon = Weapon.Get(rewardId);
                     desc.text = string.Format(MasterText.Localize("guild_reward_desc_0001"), MasterText.Localize(weapon.name), quantity);
 					break;
 			}

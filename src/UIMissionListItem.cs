@@ -44,7 +44,7 @@ namespace Jalsato.Service.Noraneco
             this.onUpdate = onUpdate;
             // If master is null only the NEW mark and the deadline are set; title, reward, gauge
             // and buttons keep whatever they had.
-            master = Master.MasterMission.Get(mission.masterMissionId);
+            master = Master.Mission.Get(mission.masterMissionId);
 
             //NEWの画像は表示非表示を操作するだけ
             newImage.gameObject.SetActive(mission.isNew);
@@ -125,7 +125,7 @@ namespace Jalsato.Service.Noraneco
         public void InitForHistory(GameData.Mission mission)
         {
             this.mission = mission;
-            master = Master.MasterMission.Get(mission.masterMissionId);
+            master = Master.Mission.Get(mission.masterMissionId);
             // History rows never show a deadline or the NEW mark, and the gauge is always drawn
             // full.
             deadLine.gameObject.SetActive(false);
@@ -194,7 +194,7 @@ namespace Jalsato.Service.Noraneco
             else
             {
                 //期限切れで受け取れなくなりました
-                Master.Mission.Element master = Master.MasterMission.Get(tryToCompleteMission.masterMissionId);
+                Master.Mission.Element master = Master.Mission.Get(tryToCompleteMission.masterMissionId);
                 string title = string.Format(MasterText.Localize(master.title), master.requirement);
 
                 ModalWindowSController modal = UIManager.instance.AddView("modalWindowS", "msg") as ModalWindowSController;
@@ -375,7 +375,7 @@ namespace Jalsato.Service.Noraneco
 
             // 200 days is used when the parameter is missing.
             int daysInAdvance = 200;
-            var masterParameter = Master.MasterParameter.Get("mission_display_remainig_days");
+            var masterParameter = Master.Parameter.Get("mission_display_remainig_days");
             if (masterParameter != null)
             {
                 daysInAdvance = masterParameter.GetValue<int>();

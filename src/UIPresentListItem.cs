@@ -75,7 +75,7 @@ namespace Jalsato.Service.Noraneco
 			commonIcon.DisableTap();
 			switch (present.category) {
 				case Present.Category.Character:
-					Master.Object.Element master = Master.MasterObject.Get (present.masterId);
+					Master.Object.Element master = Master.Object.Get (present.masterId);
 					commonIcon.InitializeCharacterMode (master);
 					break;
 
@@ -148,7 +148,7 @@ namespace Jalsato.Service.Noraneco
 			{
 				case Present.Category.Character:
 					{
-						var masterObj = Master.MasterObject.Get(present.masterId);
+						var masterObj = Master.Object.Get(present.masterId);
 						return MasterText.Localize(masterObj.name);
 					}
 				case Present.Category.Hc:
@@ -160,12 +160,12 @@ namespace Jalsato.Service.Noraneco
 				case Present.Category.Item:
 				case Present.Category.Material:
 					{
-						var master = MasterItem.Get(present.masterId);
+						var master = Item.Get(present.masterId);
 						return MasterText.Localize(master.name);
 					}
 				case Present.Category.Weapon:
 					{
-						var master = Master.MasterWeapon.Get(present.masterId);
+						var master = Master.Weapon.Get(present.masterId);
 						return MasterText.Localize(master.name);
 					}
 			}

@@ -80,10 +80,10 @@ namespace Jalsato.Service.Noraneco
 				return 0;
 
 			var index = 0;
-			var element = Master.MasterStoryChapter.Get(chapter.masterStoryChapter.id);
+			var element = Master.StoryChapter.Get(chapter.masterStoryChapter.id);
 			while (element.from != 0)
 			{
-				element = Master.MasterStoryChapter.Get(element.from);
+				element = Master.StoryChapter.Get(element.from);
 				// Stops when a predecessor id has no master entry, so the count covers only the
 				// links that resolve.
 				if (element == null)

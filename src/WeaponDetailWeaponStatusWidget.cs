@@ -100,7 +100,7 @@ public class WeaponDetailWeaponStatusWidget : Widget {
 		// Kept for the skill detail window opened later from the info button.
 		this.masterWeaponId = masterWeaponId;
 		this.skillLevel = skillLevel;
-		var masterWeapon = Master.MasterWeapon.Get(masterWeaponId);
+		var masterWeapon = Master.Weapon.Get(masterWeaponId);
 		if (masterWeapon == null)
 		{
 			// An unknown id leaves every field as it was before.

@@ -872,7 +872,7 @@ namespace Jalsato.Service.Noraneco
 				frame.icon.button.onPressAction = () =>
 				{
 					ModalWindowSController openView = UIManager.instance.AddView( "modalWindowS" ) as ModalWindowSController;
-					Jalsato.Service.Noraneco.Master.Item.Element item = Jalsato.Service.Noraneco.Master.MasterItem.Get( material.Key );
+					Jalsato.Service.Noraneco.Master.Item.Element item = Jalsato.Service.Noraneco.Master.Item.Get( material.Key );
 					openView.SetItemDetailMode( item, material.Value, false, () => { } );
 				};
 

@@ -510,13 +510,13 @@ namespace Jalsato.Service.Noraneco.GameData
                                         completedIds.Add(response.missions[i].masterMissionId);
                                         error = ErrorCode.Ok;
                                         break;
-                                    case Jalsato.Service.Noraneco.ServerAPI.Error.MISSION_NOT_ACCOMPLISHED:
+                                    case Jalsato.Service.Noraneco.ServerAPI.Error.PLAYER_MISSION_NOT_ACCOMPLISHED:
                                         error = ErrorCode.MissionNotAccomplished;
                                         break;
-                                    case Jalsato.Service.Noraneco.ServerAPI.Error.MISSION_ALREADY_COMPLETED:
+                                    case Jalsato.Service.Noraneco.ServerAPI.Error.PLAYER_MISSION_ALREADY_COMPLETED:
                                         error = ErrorCode.MissionAlreadyCompleted;
                                         break;
-                                    case Jalsato.Service.Noraneco.ServerAPI.Error.MISSION_IS_OUT_OF_PERIOD:
+                                    case Jalsato.Service.Noraneco.ServerAPI.Error.PLAYER_MISSION_IS_OUT_OF_PERIOD:
                                         error = ErrorCode.MissionIsOutOfPeriod;
                                         break;
                                 }
