@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.AssetBundle, AssetBundleRequest and AssetBundleCreateRequest: a bundle is a plain JSON file of named assets.
+// Stand-in for UnityEngine.AssetBundle and AssetBundleRequest: a bundle is a plain JSON file of named assets.
 //
 // Bundle file format (UTF-8 JSON, one document):
 //   { "assets": [
@@ -95,22 +95,6 @@ namespace UnityEngine
             return "The AssetBundle '" + source + "' can't be loaded because it was not built with the right version or build target.";
         }
 
-        public static AssetBundle LoadFromFile(string path) { return LoadFromFile(path, 0u, 0ul); }
-        public static AssetBundle LoadFromFile(string path, uint crc) { return LoadFromFile(path, crc, 0ul); }
-        public static AssetBundle LoadFromFile(string path, uint crc, ulong offset)
-        {
-            if (!File.Exists(path)) { Debug.LogError("Unable to open archive file: " + path); return null; }
-            var data = File.ReadAllBytes(path);
-            if (offset > 0) data = data.Skip((int)Math.Min(offset, (ulong)data.Length)).ToArray();
-            return FromBytes(data, crc, path);
-        }
-        public static AssetBundleCreateRequest LoadFromFileAsync(string path) { return LoadFromFileAsync(path, 0u); }
-        public static AssetBundleCreateRequest LoadFromFileAsync(string path, uint crc) { return new AssetBundleCreateRequest(LoadFromFile(path, crc)); }
-        public static AssetBundle LoadFromMemory(byte[] binary) { return LoadFromMemory(binary, 0u); }
-        public static AssetBundle LoadFromMemory(byte[] binary, uint crc) { return FromBytes(binary, crc, "memory"); }
-        public static AssetBundleCreateRequest LoadFromMemoryAsync(byte[] binary) { return LoadFromMemoryAsync(binary, 0u); }
-        public static AssetBundleCreateRequest LoadFromMemoryAsync(byte[] binary, uint crc) { return new AssetBundleCreateRequest(LoadFromMemory(binary, crc)); }
-
         bool Usable()
         {
             if (!destroyed) return true;
@@ -124,13 +108,6 @@ namespace UnityEngine
             return e.obj != null && e.obj.destroyed ? null : e.obj;
         }
 
-        public bool Contains(string name) { return !destroyed && entries.Any(e => AssetJson.NameMatches(e.name, name)); }
-        public string[] GetAllAssetNames() { return entries.Select(e => e.name.ToLowerInvariant()).ToArray(); }
-        public string[] GetAllScenePaths() { return new string[0]; }
-        public bool isStreamedSceneAssetBundle { get { return false; } }
-
-        public Object LoadAsset(string name) { return LoadAsset(name, typeof(Object)); }
-        public T LoadAsset<T>(string name) where T : Object { return (T)LoadAsset(name, typeof(T)); }
         public Object LoadAsset(string name, Type type)
         {
             if (name == null) throw new NullReferenceException("The input asset name cannot be null.");
@@ -143,41 +120,22 @@ namespace UnityEngine
             return null;
         }
 
-        public Object[] LoadAssetWithSubAssets(string name) { return LoadAssetWithSubAssets(name, typeof(Object)); }
-        public T[] LoadAssetWithSubAssets<T>(string name) where T : Object { return LoadAssetWithSubAssets(name, typeof(T)).Cast<T>().ToArray(); }
         public Object[] LoadAssetWithSubAssets(string name, Type type)
         {
             var o = LoadAsset(name, type);
             return o == null ? new Object[0] : new[] { o };
         }
 
-        public Object[] LoadAllAssets() { return LoadAllAssets(typeof(Object)); }
-        public T[] LoadAllAssets<T>() where T : Object { return LoadAllAssets(typeof(T)).Cast<T>().ToArray(); }
-        public Object[] LoadAllAssets(Type type)
-        {
-            if (!Usable()) return new Object[0];
-            return entries.Select(Make).Where(o => o != null && (type == null || type.IsInstanceOfType(o))).ToArray();
-        }
-
-        public AssetBundleRequest LoadAssetAsync(string name) { return LoadAssetAsync(name, typeof(Object)); }
         public AssetBundleRequest LoadAssetAsync<T>(string name) { return LoadAssetAsync(name, typeof(T)); }
         public AssetBundleRequest LoadAssetAsync(string name, Type type)
         {
             var o = LoadAsset(name, type);
             return new AssetBundleRequest(o, o == null ? new Object[0] : new[] { o });
         }
-        public AssetBundleRequest LoadAssetWithSubAssetsAsync(string name) { return LoadAssetWithSubAssetsAsync(name, typeof(Object)); }
         public AssetBundleRequest LoadAssetWithSubAssetsAsync<T>(string name) { return LoadAssetWithSubAssetsAsync(name, typeof(T)); }
         public AssetBundleRequest LoadAssetWithSubAssetsAsync(string name, Type type)
         {
             var all = LoadAssetWithSubAssets(name, type);
-            return new AssetBundleRequest(all.FirstOrDefault(), all);
-        }
-        public AssetBundleRequest LoadAllAssetsAsync() { return LoadAllAssetsAsync(typeof(Object)); }
-        public AssetBundleRequest LoadAllAssetsAsync<T>() { return LoadAllAssetsAsync(typeof(T)); }
-        public AssetBundleRequest LoadAllAssetsAsync(Type type)
-        {
-            var all = LoadAllAssets(type);
             return new AssetBundleRequest(all.FirstOrDefault(), all);
         }
 
@@ -198,12 +156,5 @@ namespace UnityEngine
         internal AssetBundleRequest(Object asset, Object[] allAssets) { assetValue = asset; allAssetsValue = allAssets; }
         public Object asset { get { return assetValue; } }
         public Object[] allAssets { get { return allAssetsValue; } }
-    }
-
-    public class AssetBundleCreateRequest : AsyncOperation
-    {
-        readonly AssetBundle bundle;
-        internal AssetBundleCreateRequest(AssetBundle bundle) { this.bundle = bundle; }
-        public AssetBundle assetBundle { get { return bundle; } }
     }
 }

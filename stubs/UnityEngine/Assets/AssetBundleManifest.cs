@@ -26,7 +26,6 @@ namespace UnityEngine
             }
         }
 
-        public string[] GetAllAssetBundles() { return order.ToArray(); }
         public string[] GetAllAssetBundlesWithVariant() { return order.Where(n => bundles[n].variant).ToArray(); }
 
         /// <summary>The bundle's hash; an invalid (zero) hash for a bundle the manifest does not list.</summary>

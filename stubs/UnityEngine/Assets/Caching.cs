@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Caching: downloaded bundles kept in a folder under Application.DataFolder, keyed by URL and hash or version.
+// Stand-in for UnityEngine.Caching: downloaded bundles kept in a folder under Application.DataFolder, keyed by URL and hash.
 using System;
 using System.IO;
 using System.Security.Cryptography;
@@ -18,13 +18,11 @@ namespace UnityEngine
             return Path.Combine(Root, BitConverter.ToString(h).Replace("-", "").ToLowerInvariant(), key);
         }
         internal static string KeyOf(Hash128 hash) { return hash.ToString(); }
-        internal static string KeyOf(int version) { return "v" + version; }
 
         /// <summary>The cache needs no start-up here, so it is always ready.</summary>
         public static bool ready { get { return true; } }
 
         public static bool IsVersionCached(string url, Hash128 hash) { return File.Exists(PathFor(url, KeyOf(hash))); }
-        public static bool IsVersionCached(string url, int version) { return File.Exists(PathFor(url, KeyOf(version))); }
 
         /// <summary>Deletes every cached file.</summary>
         public static bool CleanCache()

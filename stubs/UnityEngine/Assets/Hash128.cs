@@ -10,8 +10,6 @@ namespace UnityEngine
 
         public Hash128(uint u32_0, uint u32_1, uint u32_2, uint u32_3) { u0 = u32_0; u1 = u32_1; u2 = u32_2; u3 = u32_3; }
 
-        public bool isValid { get { return (u0 | u1 | u2 | u3) != 0; } }
-
         /// <summary>Reads up to 32 hex digits; digits that are missing or not hex leave the rest zero.</summary>
         public static Hash128 Parse(string hashString)
         {

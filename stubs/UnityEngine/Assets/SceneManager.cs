@@ -15,8 +15,6 @@ namespace UnityEngine.SceneManagement
         SceneManager.Data Info { get { return SceneManager.Find(handle); } }
         internal int Handle { get { return handle; } }
         public bool IsValid() { return Info != null; }
-        public bool isLoaded { get { var d = Info; return d != null && d.loaded; } }
-        public int buildIndex { get { var d = Info; return d == null ? -1 : d.buildIndex; } }
         public string name { get { var d = Info; return d == null ? null : d.name; } }
 
         /// <summary>The scene's root objects; objects kept with DontDestroyOnLoad are in no scene.</summary>
@@ -52,7 +50,6 @@ namespace UnityEngine.SceneManagement
         static string NameOf(int buildIndex) { return buildIndex >= 0 && buildIndex < scenesInBuild.Length ? scenesInBuild[buildIndex] : ""; }
 
         public static int sceneCount { get { return scenes.Count(s => s.loaded); } }
-        public static int sceneCountInBuildSettings { get { return scenesInBuild.Length; } }
 
         public static Scene GetActiveScene()
         {
@@ -66,19 +63,10 @@ namespace UnityEngine.SceneManagement
             var d = scenes.FirstOrDefault(s => s.loaded && string.Equals(s.name, name, StringComparison.OrdinalIgnoreCase));
             return new Scene(d == null ? 0 : d.handle);
         }
-        public static Scene GetSceneByBuildIndex(int buildIndex)
-        {
-            var d = scenes.FirstOrDefault(s => s.loaded && s.buildIndex == buildIndex);
-            return new Scene(d == null ? 0 : d.handle);
-        }
-        public static Scene GetSceneAt(int index) { return new Scene(scenes.Where(s => s.loaded).ElementAt(index).handle); }
 
         public static void LoadScene(int sceneBuildIndex) { LoadSceneAsync(sceneBuildIndex, LoadSceneMode.Single); }
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) { LoadSceneAsync(sceneBuildIndex, mode); }
         public static void LoadScene(string sceneName) { LoadSceneAsync(sceneName, LoadSceneMode.Single); }
         public static void LoadScene(string sceneName, LoadSceneMode mode) { LoadSceneAsync(sceneName, mode); }
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) { return LoadSceneAsync(sceneBuildIndex, LoadSceneMode.Single); }
-        public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
 
         /// <summary>A name must be one of scenesInBuild; else Unity's error is logged and null returned.</summary>
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
@@ -122,7 +110,6 @@ namespace UnityEngine.SceneManagement
         }
 
         public static AsyncOperation UnloadSceneAsync(string sceneName) { return UnloadSceneAsync(GetSceneByName(sceneName)); }
-        public static AsyncOperation UnloadSceneAsync(int sceneBuildIndex) { return UnloadSceneAsync(GetSceneByBuildIndex(sceneBuildIndex)); }
         /// <summary>Unloads an additive scene; the last loaded scene can't be unloaded (Unity warns and returns null).</summary>
         public static AsyncOperation UnloadSceneAsync(Scene scene)
         {

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
-using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -29,8 +28,6 @@ namespace UnityEngine
         bool bundleMade;
 
         public WWW(string url) : this(url, (byte[])null, null) { }
-        public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
-        public WWW(string url, byte[] postData) : this(url, postData, null) { }
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
             urlValue = url;
@@ -44,29 +41,13 @@ namespace UnityEngine
             Task.Run(() => Run(null, null));
         }
 
-        public static WWW LoadFromCacheOrDownload(string url, int version) { return LoadFromCacheOrDownload(url, version, 0u); }
-        public static WWW LoadFromCacheOrDownload(string url, int version, uint crc) { return new WWW(url, Caching.PathFor(url, Caching.KeyOf(version)), crc); }
-        public static WWW LoadFromCacheOrDownload(string url, Hash128 hash) { return LoadFromCacheOrDownload(url, hash, 0u); }
         public static WWW LoadFromCacheOrDownload(string url, Hash128 hash, uint crc) { return new WWW(url, Caching.PathFor(url, Caching.KeyOf(hash)), crc); }
 
-        public string url { get { return urlValue; } }
         public bool isDone { get { return done; } }
         public float progress { get { return progressValue; } }
-        public float uploadProgress { get { return done ? 1f : 0f; } }
-        public int bytesDownloaded { get { return downloaded; } }
         public override bool keepWaiting { get { return !done; } }
         /// <summary>Null on success; else Unity's text ("404 Not Found", "Couldn't open file ...", a CRC mismatch) or the exception's message.</summary>
         public string error { get { return done ? errorValue : null; } }
-        public byte[] bytes { get { return done ? data : new byte[0]; } }
-        public string text
-        {
-            get
-            {
-                var d = bytes;
-                int skip = d.Length >= 3 && d[0] == 0xEF && d[1] == 0xBB && d[2] == 0xBF ? 3 : 0;
-                return Encoding.UTF8.GetString(d, skip, d.Length - skip);
-            }
-        }
         /// <summary>Header names in upper case, plus "STATUS" (e.g. "HTTP/1.1 200 OK") for http responses.</summary>
         public Dictionary<string, string> responseHeaders { get { return done ? headersValue : new Dictionary<string, string>(); } }
         /// <summary>Images are art: there is none to decode.</summary>

@@ -91,9 +91,6 @@ namespace UnityEngine
         internal static void QueueDestroy(Object o) { if (!destroyQueue.Contains(o)) destroyQueue.Add(o); }
         internal static void QueueDestroyAt(Object o, float at) { timedDestroy.Add(new KeyValuePair<Object, float>(o, at)); }
 
-        /// <summary>Frames run so far.</summary>
-        public static int FrameCount { get { return Time.frameCount; } }
-
         /// <summary>Runs one frame: Start, Update, coroutines, Invoke, LateUpdate, end-of-frame, then deferred destroys.</summary>
         public static void RunFrame()
         {

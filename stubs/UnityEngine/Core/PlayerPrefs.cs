@@ -58,7 +58,6 @@ namespace UnityEngine
             string v;
             return Values.TryGetValue(key, out v) && v[0] == 's' ? v.Substring(1) : defaultValue;
         }
-        public static bool HasKey(string key) { return Values.ContainsKey(key); }
         public static void DeleteKey(string key) { Values.Remove(key); Save(); }
         public static void DeleteAll() { Values.Clear(); Save(); }
         public static void Save()

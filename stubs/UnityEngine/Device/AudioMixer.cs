@@ -10,8 +10,6 @@ namespace UnityEngine.Audio
         readonly List<AudioMixerGroup> groups = new List<AudioMixerGroup>();
         readonly Dictionary<string, float> floats = new Dictionary<string, float>();
 
-        public AudioMixerGroup outputAudioMixerGroup { get; set; }
-
         /// <summary>Not engine API: adds a group by its path ("Master", "Master/BGM"); the group is named after the last part. Asset loaders and tests build a mixer with it.</summary>
         public AudioMixerGroup AddGroup(string path)
         {
@@ -27,7 +25,6 @@ namespace UnityEngine.Audio
         }
 
         public bool SetFloat(string name, float value) { floats[name] = value; return true; }
-        public bool ClearFloat(string name) { return floats.Remove(name); }
         /// <summary>False (and 0) for a name that was never set.</summary>
         public bool GetFloat(string name, out float value) { return floats.TryGetValue(name, out value); }
     }

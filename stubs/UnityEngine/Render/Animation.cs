@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.AnimationClip, AnimationEvent, AnimationCurve and Keyframe: data kept; curves evaluate linearly between keys.
 using System.Collections.Generic;
-using System.Linq;
 
 namespace UnityEngine
 {
@@ -17,8 +16,6 @@ namespace UnityEngine
     {
         List<AnimationEvent> eventList = new List<AnimationEvent>();
 
-        public float length { get; set; } = Animator.StateLength;
-        public AnimationEvent[] events { get { return eventList.ToArray(); } set { eventList = new List<AnimationEvent>(value ?? new AnimationEvent[0]); } }
         public void AddEvent(AnimationEvent evt) { eventList.Add(evt); }
 
         internal override Object CloneObject()
@@ -31,7 +28,6 @@ namespace UnityEngine
 
     public struct Keyframe
     {
-        public Keyframe(float time, float value) { this.time = time; this.value = value; }
         public float time { get; set; }
         public float value { get; set; }
     }
@@ -41,9 +37,6 @@ namespace UnityEngine
         List<Keyframe> keyList;
 
         public AnimationCurve() { keyList = new List<Keyframe>(); }
-        public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
-
-        public Keyframe[] keys { get { return keyList.ToArray(); } set { keyList = (value ?? new Keyframe[0]).OrderBy(k => k.time).ToList(); } }
 
         /// <summary>The value at time: linear between the surrounding keys, held flat before the first and after the last.</summary>
         public float Evaluate(float time)

@@ -11,8 +11,6 @@ namespace UnityEngine
         internal float time, len;
 
         public bool IsName(string name) { int h = Animator.StringToHash(name); return h == fullPath || h == shortName; }
-        public int fullPathHash { get { return fullPath; } }
-        public int shortNameHash { get { return shortName; } }
         public float normalizedTime { get { return time; } }
         public float length { get { return len; } }
     }
@@ -53,19 +51,11 @@ namespace UnityEngine
         void Mark() { normalizedAtMark = Normalized; markTime = Time.time; }
 
         public void Play(string stateName) { Play(stateName, -1, float.NegativeInfinity); }
-        public void Play(string stateName, int layer) { Play(stateName, layer, float.NegativeInfinity); }
         public void Play(string stateName, int layer, float normalizedTime)
         {
             int dot = stateName.LastIndexOf('.');
             stateFullHash = StringToHash(dot < 0 ? "Base Layer." + stateName : stateName);
             stateShortHash = StringToHash(dot < 0 ? stateName : stateName.Substring(dot + 1));
-            Start(normalizedTime);
-        }
-        public void Play(int stateNameHash) { Play(stateNameHash, -1, float.NegativeInfinity); }
-        public void Play(int stateNameHash, int layer) { Play(stateNameHash, layer, float.NegativeInfinity); }
-        public void Play(int stateNameHash, int layer, float normalizedTime)
-        {
-            stateFullHash = stateShortHash = stateNameHash;
             Start(normalizedTime);
         }
         void Start(float normalizedTime)
@@ -82,32 +72,16 @@ namespace UnityEngine
 
         /// <summary>Advances the current state by deltaTime, as a manual update does.</summary>
         public void Update(float deltaTime) { Mark(); normalizedAtMark += deltaTime * speedValue / StateLength; }
-        public void Rebind()
-        {
-            parameters.Clear();
-            stateFullHash = stateShortHash = 0;
-            Start(0f);
-        }
         public void Stop() { Mark(); stopped = true; }
 
         T Get<T>(int id) { object v; return parameters.TryGetValue(id, out v) && v is T ? (T)v : default(T); }
 
         public void SetBool(string name, bool value) { parameters[StringToHash(name)] = value; }
         public void SetBool(int id, bool value) { parameters[id] = value; }
-        public bool GetBool(string name) { return Get<bool>(StringToHash(name)); }
-        public bool GetBool(int id) { return Get<bool>(id); }
-        public void SetInteger(string name, int value) { parameters[StringToHash(name)] = value; }
-        public void SetInteger(int id, int value) { parameters[id] = value; }
-        public int GetInteger(string name) { return Get<int>(StringToHash(name)); }
-        public int GetInteger(int id) { return Get<int>(id); }
         public void SetFloat(string name, float value) { parameters[StringToHash(name)] = value; }
-        public void SetFloat(int id, float value) { parameters[id] = value; }
         public float GetFloat(string name) { return Get<float>(StringToHash(name)); }
-        public float GetFloat(int id) { return Get<float>(id); }
         public void SetTrigger(string name) { parameters[StringToHash(name)] = true; }
-        public void SetTrigger(int id) { parameters[id] = true; }
         public void ResetTrigger(string name) { parameters[StringToHash(name)] = false; }
-        public void ResetTrigger(int id) { parameters[id] = false; }
     }
 
     public class RuntimeAnimatorController : Object

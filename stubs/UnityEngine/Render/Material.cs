@@ -46,29 +46,16 @@ namespace UnityEngine
         }
 
         public void SetFloat(string name, float value) { props[Id(name)] = value; }
-        public void SetFloat(int nameID, float value) { props[nameID] = value; }
         public float GetFloat(string name) { return Get(Id(name), 0f); }
-        public float GetFloat(int nameID) { return Get(nameID, 0f); }
         public void SetColor(string name, Color value) { props[Id(name)] = value; }
-        public void SetColor(int nameID, Color value) { props[nameID] = value; }
         public Color GetColor(string name) { return Get(Id(name), default(Color)); }
-        public Color GetColor(int nameID) { return Get(nameID, default(Color)); }
-        public void SetVector(string name, Vector4 value) { props[Id(name)] = value; }
-        public void SetVector(int nameID, Vector4 value) { props[nameID] = value; }
-        public Vector4 GetVector(string name) { return Get(Id(name), default(Vector4)); }
-        public Vector4 GetVector(int nameID) { return Get(nameID, default(Vector4)); }
         public void SetTexture(string name, Texture value) { props[Id(name)] = value; }
-        public void SetTexture(int nameID, Texture value) { props[nameID] = value; }
         public Texture GetTexture(string name) { return Get<Texture>(Id(name), null); }
-        public Texture GetTexture(int nameID) { return Get<Texture>(nameID, null); }
         public void SetTextureOffset(string name, Vector2 value) { props[Id(name + "_Offset")] = value; }
-        public Vector2 GetTextureOffset(string name) { return Get(Id(name + "_Offset"), Vector2.zero); }
 
         public void EnableKeyword(string keyword) { keywords.Add(keyword); }
         public void DisableKeyword(string keyword) { keywords.Remove(keyword); }
-        public bool IsKeywordEnabled(string keyword) { return keywords.Contains(keyword); }
 
         public void SetOverrideTag(string tag, string val) { if (string.IsNullOrEmpty(val)) tags.Remove(tag); else tags[tag] = val; }
-        public string GetTag(string tag, bool searchFallbacks, string defaultValue) { string v; return tags.TryGetValue(tag, out v) ? v : defaultValue; }
     }
 }

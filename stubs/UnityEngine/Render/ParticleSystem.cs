@@ -24,14 +24,13 @@ namespace UnityEngine
             readonly ParticleSystem ps;
             internal MainModule(ParticleSystem ps) { this.ps = ps; }
             public bool loop { get { return ps.loop; } set { ps.loop = value; } }
-            public float duration { get { return ps.duration; } set { ps.duration = value; } }
             public float simulationSpeed { get { return ps.simulationSpeed; } set { ps.simulationSpeed = value; } }
             public int maxParticles { get { return ps.maxParticles; } set { ps.maxParticles = value; } }
             public MinMaxGradient startColor { get { return ps.startColor; } set { ps.startColor = value; } }
         }
 
         bool loop = true;
-        float duration = 5f, simulationSpeed = 1f;
+        float simulationSpeed = 1f;
         int maxParticles = 1000;
         MinMaxGradient startColor = Color.white;
         List<Particle> particles = new List<Particle>();
@@ -47,9 +46,6 @@ namespace UnityEngine
             return p;
         }
 
-        /// <summary>True from Play until Stop, or until the duration has passed for a system that does not loop.</summary>
-        public bool isPlaying { get { return playing && !paused && (loop || (Time.time - playStart) * simulationSpeed < duration); } }
-
         IEnumerable<ParticleSystem> Tree(bool withChildren) { return withChildren ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this }; }
 
         public void Play() { Play(true); }
@@ -63,7 +59,6 @@ namespace UnityEngine
         }
         public void Stop() { Stop(true); }
         public void Stop(bool withChildren) { foreach (var p in Tree(withChildren)) { p.playing = false; p.paused = false; } }
-        public void Pause() { Pause(true); }
         public void Pause(bool withChildren) { foreach (var p in Tree(withChildren)) if (p.playing) p.paused = true; }
         public void Clear() { Clear(true); }
         public void Clear(bool withChildren) { foreach (var p in Tree(withChildren)) p.particles.Clear(); }

@@ -9,15 +9,12 @@ namespace UnityEngine
         bool[] instanced = new bool[0];
 
         public bool enabled { get; set; } = true;
-        public bool isVisible { get { return enabled && gameObject != null && gameObject.activeInHierarchy; } }
         public int sortingOrder { get; set; }
         public string sortingLayerName { get; set; } = "Default";
         public ShadowCastingMode shadowCastingMode { get; set; } = ShadowCastingMode.On;
         public bool receiveShadows { get; set; } = true;
         public LightProbeUsage lightProbeUsage { get; set; } = LightProbeUsage.BlendProbes;
         public ReflectionProbeUsage reflectionProbeUsage { get; set; } = ReflectionProbeUsage.BlendProbes;
-        /// <summary>The world box: the transform's position with a size of zero (there is no geometry to measure).</summary>
-        public virtual Bounds bounds { get { return new Bounds(transform == null ? Vector3.zero : transform.position, Vector3.zero); } }
 
         public Material sharedMaterial
         {
@@ -41,11 +38,6 @@ namespace UnityEngine
         {
             get { return Instance(0); }
             set { sharedMaterial = value; }
-        }
-        public Material[] materials
-        {
-            get { for (int i = 0; i < sharedMaterialsValue.Length; i++) Instance(i); return sharedMaterials; }
-            set { sharedMaterials = value; }
         }
 
         internal override Component CloneFor(GameObject go)
@@ -75,7 +67,6 @@ namespace UnityEngine
 
     public class SkinnedMeshRenderer : Renderer
     {
-        public Mesh sharedMesh { get; set; }
     }
 
     public class SpriteRenderer : Renderer

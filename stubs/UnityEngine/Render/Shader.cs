@@ -36,7 +36,6 @@ namespace UnityEngine
         public static void DisableKeyword(string keyword) { globalKeywords.Remove(keyword); }
 
         public static void SetGlobalTexture(string name, Texture value) { globals[PropertyToID(name)] = value; }
-        public static void SetGlobalTexture(int nameID, Texture value) { globals[nameID] = value; }
 
         public static void WarmupAllShaders() { }
     }

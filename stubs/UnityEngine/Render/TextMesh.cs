@@ -8,7 +8,6 @@ namespace UnityEngine
     public class Font : Object
     {
         public Font() { }
-        public Font(string name) { this.name = name; }
         public Material material { get; set; }
     }
 
@@ -16,12 +15,9 @@ namespace UnityEngine
     {
         public string text { get; set; } = "";
         public Font font { get; set; }
-        public int fontSize { get; set; }
-        public FontStyle fontStyle { get; set; }
         public float characterSize { get; set; } = 1f;
         public float lineSpacing { get; set; } = 1f;
         public TextAnchor anchor { get; set; }
         public TextAlignment alignment { get; set; }
-        public Color color { get; set; } = Color.white;
     }
 }

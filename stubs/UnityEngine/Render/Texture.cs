@@ -49,7 +49,6 @@ namespace UnityEngine
             x = Mathf.Clamp(x, 0, widthValue - 1); y = Mathf.Clamp(y, 0, heightValue - 1);
             return Pixels[y * widthValue + x];
         }
-        public Color[] GetPixels() { return (Color[])Pixels.Clone(); }
         public void SetPixels(Color[] colors)
         {
             if (colors == null || colors.Length != widthValue * heightValue) throw new ArgumentException("SetPixels: array size does not match the texture");

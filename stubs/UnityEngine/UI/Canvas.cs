@@ -6,8 +6,6 @@ namespace UnityEngine
         public RenderMode renderMode { get; set; }
         public Camera worldCamera { get; set; }
         public int sortingOrder { get; set; }
-        public bool overrideSorting { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
         public float planeDistance { get; set; } = 100f;
         public float scaleFactor { get; set; } = 1f;
     }
@@ -24,7 +22,6 @@ namespace UnityEngine
     {
         float alphaValue = 1f;
         public void SetAlpha(float alpha) { alphaValue = alpha; }
-        public float GetAlpha() { return alphaValue; }
     }
 
     public interface ICanvasRaycastFilter

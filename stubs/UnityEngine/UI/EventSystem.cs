@@ -57,13 +57,11 @@ namespace UnityEngine.EventSystems
 
     public class BaseEventData
     {
-        public BaseEventData(EventSystem eventSystem) { }
     }
 
     public class PointerEventData : BaseEventData
     {
         public enum InputButton { Left, Right, Middle }
-        public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 
         public int pointerId { get; set; }
         public Vector2 position { get; set; }
@@ -100,14 +98,8 @@ namespace UnityEngine.EventSystems
             if (d == null) throw new ArgumentException("Invalid type: " + data.GetType() + " passed to event expecting " + typeof(T1));
             return d;
         }
-        public static EventFunction<IPointerExitHandler> pointerExitHandler { get { return (h, e) => h.OnPointerExit(Data<PointerEventData>(e)); } }
-        public static EventFunction<IPointerDownHandler> pointerDownHandler { get { return (h, e) => h.OnPointerDown(Data<PointerEventData>(e)); } }
-        public static EventFunction<IPointerUpHandler> pointerUpHandler { get { return (h, e) => h.OnPointerUp(Data<PointerEventData>(e)); } }
-        public static EventFunction<IPointerClickHandler> pointerClickHandler { get { return (h, e) => h.OnPointerClick(Data<PointerEventData>(e)); } }
         public static EventFunction<IInitializePotentialDragHandler> initializePotentialDrag { get { return (h, e) => h.OnInitializePotentialDrag(Data<PointerEventData>(e)); } }
         public static EventFunction<IBeginDragHandler> beginDragHandler { get { return (h, e) => h.OnBeginDrag(Data<PointerEventData>(e)); } }
-        public static EventFunction<IDragHandler> dragHandler { get { return (h, e) => h.OnDrag(Data<PointerEventData>(e)); } }
-        public static EventFunction<IEndDragHandler> endDragHandler { get { return (h, e) => h.OnEndDrag(Data<PointerEventData>(e)); } }
 
         // The handlers on the target: components implementing T that are active and enabled (any non-Behaviour counts).
         static List<T> Handlers<T>(GameObject target) where T : IEventSystemHandler

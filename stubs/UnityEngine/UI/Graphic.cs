@@ -19,16 +19,12 @@ namespace UnityEngine.UI
         {
             get { var rt = transform as RectTransform; return rt != null ? rt : gameObject.AddComponent<RectTransform>(); }
         }
-        public Canvas canvas { get { return GetComponentInParent<Canvas>(); } }
         public CanvasRenderer canvasRenderer
         {
             get { var cr = GetComponent<CanvasRenderer>(); return cr != null ? cr : gameObject.AddComponent<CanvasRenderer>(); }
         }
 
-        public virtual void SetAllDirty() { SetLayoutDirty(); SetVerticesDirty(); SetMaterialDirty(); }
-        public virtual void SetLayoutDirty() { }
         public virtual void SetVerticesDirty() { }
-        public virtual void SetMaterialDirty() { }
         public virtual void SetNativeSize() { }
         protected virtual void OnPopulateMesh(VertexHelper vh) { vh.Clear(); }
 
@@ -43,12 +39,10 @@ namespace UnityEngine.UI
         public enum Type { Simple, Sliced, Tiled, Filled }
 
         [SerializeField] Sprite m_Sprite;
-        [SerializeField] float m_FillAmount = 1f;
 
         public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
         public Type type { get; set; }
         public bool preserveAspect { get; set; }
-        public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
     }
 
     public class RawImage : MaskableGraphic
@@ -66,9 +60,7 @@ namespace UnityEngine.UI
         public virtual string text { get { return m_Text; } set { m_Text = value ?? ""; } }
         public Font font { get; set; }
         public int fontSize { get; set; } = 14;
-        public FontStyle fontStyle { get; set; }
         public TextAnchor alignment { get; set; }
-        public float lineSpacing { get; set; } = 1f;
 
         // Nothing lays the glyphs out: rich-text tags dropped, an estimate of half the font size for an ASCII character, the full size otherwise.
         string[] Lines() { return Regex.Replace(m_Text, "<[^>]*>", "").Split('\n'); }
@@ -86,6 +78,5 @@ namespace UnityEngine.UI
                 return best;
             }
         }
-        public virtual float preferredHeight { get { return m_Text.Length == 0 ? 0f : Lines().Length * fontSize * lineSpacing; } }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI.InputField: text kept within the character limit and content type, onValueChanged fired (nobody types, so onEndEdit only holds listeners).
+// Stand-in for UnityEngine.UI.InputField: text kept within the character limit and content type, onValueChanged fired.
 using System;
 using System.Linq;
 using UnityEngine.Events;
@@ -9,17 +9,14 @@ namespace UnityEngine.UI
     {
         public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
         [Serializable] public class OnChangeEvent : UnityEvent<string> { }
-        [Serializable] public class SubmitEvent : UnityEvent<string> { }
 
         [SerializeField] protected string m_Text = "";
         [SerializeField] OnChangeEvent m_OnValueChanged = new OnChangeEvent();
-        [SerializeField] SubmitEvent m_OnEndEdit = new SubmitEvent();
         [SerializeField] int m_CharacterLimit;
 
         public ContentType contentType { get; set; }
         public int characterLimit { get { return m_CharacterLimit; } set { m_CharacterLimit = Math.Max(0, value); } }
         public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-        public SubmitEvent onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
 
         public string text
         {

@@ -6,9 +6,6 @@ namespace UnityEngine
 {
     public sealed class RectTransform : Transform
     {
-        public enum Axis { Horizontal, Vertical }
-        public enum Edge { Left, Right, Top, Bottom }
-
         Vector2 anchorMinValue = new Vector2(0.5f, 0.5f), anchorMaxValue = new Vector2(0.5f, 0.5f);
         Vector2 sizeDeltaValue = new Vector2(100f, 100f), pivotValue = new Vector2(0.5f, 0.5f);
 
@@ -81,31 +78,6 @@ namespace UnityEngine
             }
         }
 
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            int i = (int)axis;
-            var d = sizeDelta;
-            d[i] = size - ParentSize()[i] * (anchorMaxValue[i] - anchorMinValue[i]);
-            sizeDelta = d;
-        }
-        public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size)
-        {
-            int i = (edge == Edge.Top || edge == Edge.Bottom) ? 1 : 0;
-            bool end = edge == Edge.Top || edge == Edge.Right;
-            var min = anchorMin; min[i] = end ? 1f : 0f; anchorMin = min;
-            var max = anchorMax; max[i] = end ? 1f : 0f; anchorMax = max;
-            var d = sizeDelta; d[i] = size; sizeDelta = d;
-            var a = anchoredPosition; a[i] = end ? -inset - size * (1f - pivot[i]) : inset + size * pivot[i]; anchoredPosition = a;
-        }
-
-        public void GetWorldCorners(Vector3[] corners)
-        {
-            var r = rect;
-            corners[0] = TransformPoint(new Vector3(r.x, r.y, 0f));
-            corners[1] = TransformPoint(new Vector3(r.x, r.y + r.height, 0f));
-            corners[2] = TransformPoint(new Vector3(r.x + r.width, r.y + r.height, 0f));
-            corners[3] = TransformPoint(new Vector3(r.x + r.width, r.y, 0f));
-        }
     }
 
     [System.Serializable]
