@@ -16,7 +16,6 @@ namespace GameServer
 				return BattleStart("pve", I(r, "masterStoryEpisodeId"), DeckCharacters(I(r, "deckId")), helper);
 			});
 			On("battle/pve/finish", r => BattleFinish("pve", S(r, "result")));
-			On("dev/battle/pve", r => Ok());
 
 			// Expedition: the document's "expedition" as ExpeditionGet reads it, plus its story "parts".
 			On("expedition/get", r =>

@@ -37,22 +37,13 @@ namespace GameServer
 
 			// Logs and developer calls.
 			On("kpi/skit", r => Ok());
-			On("log/measure", r => Ok());
 			On("debug/log", r => { UploadedLogs.Add(r.DeepClone()); return Ok(); });
 			On("dev/log", r => { UploadedLogs.Add(r.DeepClone()); return Ok(); });
-			On("dev/install", r => new JsonObject { ["uuid"] = DeviceId });
 			On("dev/xuid", r => new JsonObject { ["x_uid"] = MyId });
 
 			// Profile.
 			On("player/name/set", r => { Player["name"] = S(r, "name"); return Ok(); });
 			On("player/comment/set", r => { Player["comment"] = S(r, "comment"); return Ok(); });
-			On("player/name/get", r =>
-			{
-				var target = I(r, "targetPlayerId");
-				var other = Find(Arr(Document, "players"), "playerId", target);
-				return target == MyId ? new JsonObject { ["name"] = S(Player, "name") }
-					: other != null ? new JsonObject { ["name"] = S(other, "name") } : Err(1002);
-			});
 			On("player/profile/get", r => ProfileGet(I(r, "targetPlayerId")));
 			On("player/tutorial/progress", r =>
 			{
