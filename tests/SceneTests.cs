@@ -1,4 +1,5 @@
-// Scene flow and start-up: Initialize (J1), tutorial gates (J3), account transfer (J4), gem shop (J28), scene changes.
+// Scene flow and start-up: Initialize (J1), first launch (J2), tutorial gates (J3), account transfer (J4), support menu (J5), gem shop (J28),
+// web pages (J46), scene changes.
 using System;
 using System.Linq;
 using Jalsato.Service.Common;
@@ -186,6 +187,23 @@ namespace Tests
             Assert.Equal(0, shop.gglCode);
             Assert.Equal(0, Billing.PaidBalance);
             Assert.False(shop.exited);
+        }
+    }
+
+    public class SceneWebPageTests : SceneTest
+    {
+        [Fact]
+        public void J46_WebPages_TakeTheirUrlsFromMetaAll_WithThePlayersId()
+        {
+            StartGame();
+            int me = NoranecoMain.Instance.UserId;
+            var web = Server.BaseUrl + "/webview";
+
+            // The news page (home menu, announcement popup) and an event's page, as their widgets open them.
+            Assert.Equal(web + "/announcement?player_id=" + me, UIUtility.GetInformationWebURL(me));
+            Assert.Equal(web + "/event?player_id=" + me + "&event_id=30001", UIUtility.GetEventInformationWebURL(30001, me));
+            Assert.Equal(web + "/qa", UIUtility.NORANECO_QA_URL);
+            Assert.Equal(web + "/gacha", UIUtility.NORANECO_GACHA_RATE_URL);
         }
     }
 

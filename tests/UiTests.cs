@@ -69,6 +69,35 @@ namespace Tests
         }
     }
 
+    /// <summary>J44: the options window's settings, kept in PlayerPrefs across launches.</summary>
+    public class UiOptionTests : EngineTest
+    {
+        [Fact]
+        public void J44_Options_AreReadBackOnTheNextLaunch_AndABadSavedVolumeFallsBackIntoRange()
+        {
+            Settings.DestroyInstance();
+            var options = Settings.SharedInstance();
+            options.SetVoice(false);
+            options.SetSEVolume(0.25f);
+            options.SetEnegySave(true);
+            options.SetStoryPlaySetting(true);
+            PlayerPrefs.SetFloat("ConfigBGMVolume", 3f);
+
+            // The next launch reads them back, as the options window's Init does.
+            Settings.DestroyInstance();
+            options = Settings.SharedInstance();
+
+            Assert.False(options.AllowedVoice());
+            Assert.True(options.AllowedSE());
+            Assert.Equal(0.25f, options.GetSEVolumePercent());
+            Assert.True(options.AllowedEnegySave());
+            Assert.True(options.GetStoryPlaySetting());
+            Assert.Equal(1f, options.GetBGMVolumePercent());
+            Assert.Equal(1f, PlayerPrefs.GetFloat("ConfigBGMVolume"));
+            Settings.DestroyInstance();
+        }
+    }
+
     /// <summary>The UIUtility rules that screens show.</summary>
     public class UiUtilityTests : EngineTest
     {
