@@ -1,7 +1,9 @@
 // Scene flow and start-up: Initialize (J1), first launch (J2), tutorial gates (J3), account transfer (J4), support menu (J5), gem shop (J28),
 // web pages (J46), scene changes.
 using System;
+using System.Collections;
 using System.Linq;
+using System.Reflection;
 using Jalsato.Service.Common;
 using Jalsato.Service.Noraneco;
 using JalsatoGameLib;
@@ -132,6 +134,49 @@ namespace Tests
             Assert.False(Requested("home/get"));
             Assert.Contains("Popup.ShowMessage", stopped.StackTrace);
             Assert.Contains("StateWaitMeta", stopped.StackTrace);
+        }
+    }
+
+    public class SceneFirstLaunchTests : SceneTest
+    {
+        /// <summary>Runs one of the opening scene's own steps, which its (editor-made) windows would call.</summary>
+        static object Call(object scene, string step)
+        {
+            return scene.GetType().GetMethod(step, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(scene, null);
+        }
+
+        [Fact]
+        public void J2_FirstLaunch_TermsAgreed_NameStepStored_AndAnEmptyNameRefused()
+        {
+            // A new account: no name, no tutorial step.
+            lock (Server.Sync) { Server.Document["player"]["name"] = ""; Server.Document["player"]["basicTutorial"] = 0; }
+            var opening = OpeningPerformanceScene.Create();
+            Assert.False(OpeningPerformanceScene.IsTermsOfServiceAgreed);
+            Call(opening, "AgreeTermsOfService");
+            Assert.True(OpeningPerformanceScene.IsTermsOfServiceAgreed);
+
+            // OnEnter: Initialize, the tutorial from the server's step, then the name entry, whose window has no prefab.
+            StartGame();
+            TutorialManager.Instance.Init();
+            var nameEntry = (IEnumerator)Call(opening, "CoroutineInputPlayerName");
+            Assert.Contains("UIManager.AddView", Assert.Throws<ArgumentException>(() => nameEntry.MoveNext()).StackTrace);
+            Assert.True(RunUntil(() => { lock (Server.Sync) return Server.Document["player"]["basicTutorial"].ToJsonString() == "120"; }));
+
+            // The window's name widget: a blank name is refused (its warning has no prefab either) before any request;
+            // a name goes on to the communication indicator, which GameSceneManager never made, before it is sent.
+            var name = new GameObject("modalWindowSPlayerNameInput").AddComponent<ModalWindowSPlayerNameInputWidget>();
+            name.ok = new GameObject("ok").AddComponent<CommonButtonWidget>();
+            name.ok.button = name.ok.gameObject.AddComponent<UIButton>();
+            name.inputField = new GameObject("input").AddComponent<UnityEngine.UI.InputField>();
+            name.Init(string.Empty, null);
+            name.inputField.text = " ";
+            Assert.Contains("ShowMessage", Assert.Throws<ArgumentException>(() => name.ok.button.onUpAction()).StackTrace);
+            name.inputField.text = "Hero";
+            name.ok.button.onUpAction();
+            RunUntil(() => false, 30);
+            Assert.Contains(LoggedExceptions, e => e.Contains("GameSceneManager.PlayUnderCommunication") && e.Contains("DecidePlayerName"));
+            Assert.False(Requested("player/name/set"));
+            Assert.False(name.done);
         }
     }
 
