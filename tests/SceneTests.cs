@@ -2,12 +2,14 @@
 // web pages (J46), scene changes.
 using System;
 using System.Collections;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using Jalsato.Service.Common;
 using Jalsato.Service.Noraneco;
 using JalsatoGameLib;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 using Progress = Jalsato.Service.Noraneco.GameData.Player.BasicTutorial.Progress;
 
@@ -210,6 +212,35 @@ namespace Tests
 
             Assert.Contains("AccountTransfer..ctor", stopped.StackTrace);
             Assert.Contains("UIManager.AddView", stopped.StackTrace);
+        }
+    }
+
+    public class SceneSupportTests : SceneTest
+    {
+        [Fact]
+        public void J5_SupportCacheClear_WipesPersistentData_AndRestartsWithoutThePlatformLogin()
+        {
+            StartGame();
+            var cache = Path.Combine(Application.DataFolder, "UnityCache");
+            Assert.NotEmpty(Directory.EnumerateFileSystemEntries(cache));
+            Assert.NotEmpty(Directory.EnumerateFileSystemEntries(Application.persistentDataPath));
+            SceneManager.sceneBuilder = index => UnityPlayer.Scene0.Build(Server.BaseUrl + "/game_client/");
+            try
+            {
+                // The support menu's cache-clear, once its confirmation (a popup without prefab) is accepted.
+                var main = NoranecoMain.Instance;
+                main.Restart(true);
+                main.enabled = true;
+                Assert.True(RunUntil(() => NoranecoMain.Instance != main));
+
+                Assert.False(Directory.Exists(cache));
+                Assert.Empty(Directory.EnumerateFileSystemEntries(Application.persistentDataPath));
+                // The new title's Initialize signs in with the cached player id: no platform login, which checks the server first.
+                StartGame();
+                Assert.Single(Server.Requests, r => r.Path == "maintenance/get");
+                Assert.Equal(2, Server.Requests.Count(r => r.Path == "meta/all"));
+            }
+            finally { SceneManager.sceneBuilder = null; }
         }
     }
 
