@@ -1,6 +1,6 @@
 // Server-backed jobs (notes/jobs.md), each through the data call its screen makes, CommunicationEngine and the
-// game server stand-in: J8 login bonus, J10 story map, J15 event quest, J16 expedition, J27 gacha, J30 item shop,
-// J31 item use, J41 presents, J42 missions, J43 provider messages.
+// game server stand-in: J6 error recovery, J8 login bonus, J10 story map, J15 event quest, J16 expedition, J27 gacha,
+// J30 item shop, J31 item use, J41 presents, J42 missions, J43 provider messages.
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -184,6 +184,38 @@ namespace Tests
             Assert.Equal(3, bonus.GetTicketBonusDataList().Single().day);
             Assert.Equal(hc + 170, Me.hc.amount);
             Assert.False(bonus.ShouldShow(now));
+        }
+    }
+
+    /// <summary>J6: the error recovery a player meets during a session.</summary>
+    public class JobRecoveryTests : JobTest
+    {
+        [Fact]
+        public void J6_ARefusedCallIsResentOnce_ThenMaintenanceMidSessionStopsTheNextCallAtItsPopup()
+        {
+            int sc = Me.sc.amount;
+            Server.FailNext("player/present/receive", (int)Jalsato.Service.Noraneco.ServerAPI.Error.INVALID_DATA);
+            IList<Player.Present> list = null;
+            Me.GetPresentList(Player.SortOrder.NewestFirst, 0, 10, (error, presents, total) => list = presents);
+            Assert.True(RunUntil(() => list != null));
+            List<Player.Present> received = null;
+            Me.ReceivePresent(list.ToList(), (error, r) => received = r);
+            Assert.True(RunUntil(() => received != null));
+
+            // Resent once and credited once.
+            Assert.Equal(new[] { 0, 1 }, RetryCounts("player/present/receive"));
+            Assert.Equal(sc + 1000, Me.sc.amount);
+
+            Server.Maintenance = true;
+            var answered = false;
+            Me.CountProviderMessage((error, count) => answered = true);
+            RunUntil(() => false, 60);
+
+            // Not resent, and the caller is never answered. The maintenance popup, whose OK restarts, has no prefab; the
+            // engine's fallback, its network error popup, then stops at the error catalogue (Resources Error/ErrorData).
+            Assert.Contains(LoggedExceptions, e => e.Contains("CommunicationEngine.OpenRetryPopup") && e.Contains("ErrorPopup.LoadErrorData"));
+            Assert.False(answered);
+            Assert.Single(Server.Requests, r => r.Path == "provider/message/count");
         }
     }
 
