@@ -1,5 +1,5 @@
 // Server-backed jobs (notes/jobs.md), each through the data call its screen makes, CommunicationEngine and the
-// game server stand-in: J6 error recovery, J8 login bonus, J10 story map, J15 event quest, J16 expedition, J27 gacha,
+// game server stand-in: J6 error recovery, J7 home, J8 login bonus, J10 story map, J15 event quest, J16 expedition, J27 gacha,
 // J30 item shop, J31 item use, J41 presents, J42 missions, J43 provider messages.
 using System.Collections.Generic;
 using System.Linq;
@@ -184,6 +184,44 @@ namespace Tests
             Assert.Equal(3, bonus.GetTicketBonusDataList().Single().day);
             Assert.Equal(hc + 170, Me.hc.amount);
             Assert.False(bonus.ShouldShow(now));
+        }
+    }
+
+    /// <summary>J7: the home screen's work before its view, and the badges it asks for once the view is up.</summary>
+    public class JobHomeTests : JobTest
+    {
+        static T Held<T>(HomeScene home, string field)
+        {
+            return (T)typeof(HomeScene).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(home);
+        }
+
+        [Fact]
+        public void J7_Home_AdvanceRequestsGiveTheHeadersCounts_AndTheBadges()
+        {
+            var home = HomeScene.Create();
+            home.ExecuteInAdvance();
+            Assert.True(RunUntil(() => Held<bool>(home, "providerBadgeReady") && Held<bool>(home, "hcBoxReady")
+                && Held<bool>(home, "ticketReady") && Held<bool>(home, "gachaInfoReady")));
+
+            // The header's warning count and the unread ones that become popups; the HC box sale, as the store lists its
+            // ticket and the player holds none.
+            Assert.Equal(1, Held<int>(home, "providerMessageCount"));
+            Assert.Equal(1, Held<int>(home, "providerUnreadMessageCount"));
+            Assert.True(Held<bool>(home, "showHcBox"));
+            Assert.Null(Me.GetTicket("ticket170"));
+            Assert.True(Requested("player/present/history/list") && Requested("player/mission/completed/get") && Requested("gacha/info"));
+
+            // The badges, as OnBeforeEnter asks for them past its views.
+            bool missions = false;
+            int presents = -1;
+            Player.FriendCount friends = null;
+            Singleton<MissionManager>.Instance.GetMissionBadge(() => missions = true);
+            Singleton<PresentManager>.Instance.GetPresentCount((error, count) => presents = count);
+            Singleton<FriendManager>.Instance.GetFriendCount((error, count) => friends = count);
+            Assert.True(RunUntil(() => missions && presents >= 0 && friends != null));
+            Assert.Equal(1, Singleton<MissionManager>.Instance.currentMissionBadge.total);
+            Assert.Equal(2, presents);
+            Assert.Equal(1, friends.approvals);
         }
     }
 
