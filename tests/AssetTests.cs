@@ -81,9 +81,10 @@ namespace Tests
             all.onFinish = ok => complete = ok;
 
             all.CreateLoadingAssetBundleNameList();
-            // The 14 catalogued bundles less the master (cached by the start-up load) and the sound (sound is on): 12 of 14 bytes.
-            Assert.Equal(12, all.GetLoadingCount());
-            Assert.Equal(12UL * 14, all.GetLoadingSize());
+            // The 15 catalogued bundles less the master (cached by the start-up load) and the sound (sound is on): 12 of 14 bytes
+            // and a story skit of 339.
+            Assert.Equal(13, all.GetLoadingCount());
+            Assert.Equal(12UL * 14 + 339, all.GetLoadingSize());
 
             // Load opens the "loading" view first; its prefab is art, so Instantiate throws as Unity's does,
             // and the download never starts: nothing more is fetched and onFinish is never called.

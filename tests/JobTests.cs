@@ -1,6 +1,6 @@
 // Server-backed jobs (notes/jobs.md), each through the data call its screen makes, CommunicationEngine and the
-// game server stand-in: J6 error recovery, J7 home, J8 login bonus, J10 story map, J15 event quest, J16 expedition, J27 gacha,
-// J30 item shop, J31 item use, J41 presents, J42 missions, J43 provider messages.
+// game server stand-in: J6 error recovery, J7 home, J8 login bonus, J10 story map, J12 story skit, J15 event quest,
+// J16 expedition, J27 gacha, J30 item shop, J31 item use, J41 presents, J42 missions, J43 provider messages.
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -250,8 +250,8 @@ namespace Tests
             RunUntil(() => false, 60);
 
             // Not resent, and the caller is never answered. The maintenance popup, whose OK restarts, has no prefab; the
-            // engine's fallback, its network error popup, then stops at the error catalogue (Resources Error/ErrorData).
-            Assert.Contains(LoggedExceptions, e => e.Contains("CommunicationEngine.OpenRetryPopup") && e.Contains("ErrorPopup.LoadErrorData"));
+            // engine's fallback, its network error popup, then stops at its error catalogue (Resources Error/ErrorData).
+            Assert.Contains(LoggedExceptions, e => e.Contains("CommunicationEngine.OpenRetryPopup") && e.Contains("ErrorPopup.Show"));
             Assert.False(answered);
             Assert.Single(Server.Requests, r => r.Path == "provider/message/count");
         }
@@ -357,7 +357,7 @@ namespace Tests
         }
     }
 
-    /// <summary>J10 story map, J15 event quest, J16 expedition: the story data the maps read and the battles they start.</summary>
+    /// <summary>J10 story map, J12 story skit, J15 event quest, J16 expedition: the story data the maps read and the battles they start.</summary>
     public class JobQuestTests : JobTest
     {
         const int EventPart = 30001, EventChapter = 31001, EventEpisode = 310001;
@@ -403,6 +403,23 @@ namespace Tests
             LoadStory();
 
             Assert.Equal(StoryNodeState.Complete, StoryUtility.Instance.GetEpisodeDataById(110001).currentState);
+        }
+
+        [Fact]
+        public void J12_StorySkit_TheEpisodesSkitLoadsFromTheCdn_WithItsBeforeBattleDialogue()
+        {
+            LoadStory();
+            // As the story map starts episode 3's battle: its skit is fetched while the deck is chosen.
+            var info = QuestMapScene.CreateBattleInfoOfSingleModeBattle(110003);
+            Assert.True(info.hasStoryCollection);
+            Assert.True(RunUntil(() => info.isStoryCollectionReady));
+
+            // What GoBattle reads to open the storyboard scene before the battle.
+            var skit = info.GetStoryCollection();
+            Assert.Equal(110003, skit.masterStoryEpisodeId);
+            Assert.True(skit.ContainsDialogue(StoryCommands.DialogueType.BeforeBattle));
+            Assert.False(skit.ContainsDialogue(StoryCommands.DialogueType.AfterBattle));
+            Assert.Equal("They are coming. Get ready.", skit.startStory.timeline[0].commands[0].textArgument);
         }
 
         [Fact]
