@@ -1,5 +1,5 @@
-// Scene flow and start-up: Initialize (J1), first launch (J2), tutorial gates (J3), account transfer (J4), support menu (J5), gem shop (J28),
-// web pages (J46), scene changes.
+// Scene flow and start-up: Initialize (J1), first launch (J2), tutorial gates (J3), account transfer (J4), support menu (J5),
+// gem shop (J28), web pages (J46), scene changes.
 using System;
 using System.Collections;
 using System.IO;
@@ -273,6 +273,7 @@ namespace Tests
         {
             StartGame();
             int me = NoranecoMain.Instance.UserId;
+            Assert.NotEqual(0, me);
             var web = Server.BaseUrl + "/webview";
 
             // The news page (home menu, announcement popup) and an event's page, as their widgets open them.
