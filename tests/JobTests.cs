@@ -1,6 +1,7 @@
 // Server-backed jobs, each through the data call its screen makes, CommunicationEngine and the
-// game server stand-in: J8 login bonus, J10 story map, J15 event quest, J16 expedition, J27 gacha, J30 item shop,
-// J31 item use, J41 presents, J42 missions, J43 provider messages.
+// game server stand-in: J6 error recovery, J7 home, J8 login bonus, J10 story map, J12 story skit, J15 event quest,
+// J16 expedition, J27 gacha, J29 HC box, J30 item shop, J31 item use, J32 gem history, J41 presents, J42 missions,
+// J43 provider messages.
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -218,6 +219,76 @@ namespace Tests
         }
     }
 
+    /// <summary>J7: the home screen's work before its view, and the badges it asks for once the view is up.</summary>
+    public class JobHomeTests : JobTest
+    {
+        static T Held<T>(HomeScene home, string field)
+        {
+            return (T)typeof(HomeScene).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(home);
+        }
+
+        [Fact]
+        public void J7_Home_AdvanceRequestsGiveTheHeadersCounts_AndTheBadges()
+        {
+            var home = HomeScene.Create();
+            home.ExecuteInAdvance();
+            Assert.True(RunUntil(() => Held<bool>(home, "providerBadgeReady") && Held<bool>(home, "hcBoxReady")
+                && Held<bool>(home, "ticketReady") && Held<bool>(home, "gachaInfoReady")));
+
+            // The header's warning count and the unread ones that become popups; the HC box sale, as the store lists its
+            // ticket and the player holds none.
+            Assert.Equal(1, Held<int>(home, "providerMessageCount"));
+            Assert.Equal(1, Held<int>(home, "providerUnreadMessageCount"));
+            Assert.True(Held<bool>(home, "showHcBox"));
+            Assert.Null(Me.GetTicket("ticket170"));
+            Assert.True(Requested("player/present/history/list") && Requested("player/mission/completed/get") && Requested("gacha/info"));
+
+            // The badges, as OnBeforeEnter asks for them past its views.
+            bool missions = false;
+            int presents = -1;
+            Player.FriendCount friends = null;
+            Singleton<MissionManager>.Instance.GetMissionBadge(() => missions = true);
+            Singleton<PresentManager>.Instance.GetPresentCount((error, count) => presents = count);
+            Singleton<FriendManager>.Instance.GetFriendCount((error, count) => friends = count);
+            Assert.True(RunUntil(() => missions && presents >= 0 && friends != null));
+            Assert.Equal(1, Singleton<MissionManager>.Instance.currentMissionBadge.total);
+            Assert.Equal(2, presents);
+            Assert.Equal(1, friends.approvals);
+        }
+    }
+
+    /// <summary>J6: the error recovery a player meets during a session.</summary>
+    public class JobRecoveryTests : JobTest
+    {
+        [Fact]
+        public void J6_ARefusedCallIsResentOnce_ThenMaintenanceMidSessionStopsTheNextCallAtItsPopup()
+        {
+            int sc = Me.sc.amount;
+            Server.FailNext("player/present/receive", (int)Jalsato.Service.Noraneco.ServerAPI.Error.INVALID_DATA);
+            IList<Player.Present> list = null;
+            Me.GetPresentList(Player.SortOrder.NewestFirst, 0, 10, (error, presents, total) => list = presents);
+            Assert.True(RunUntil(() => list != null));
+            List<Player.Present> received = null;
+            Me.ReceivePresent(list.ToList(), (error, r) => received = r);
+            Assert.True(RunUntil(() => received != null));
+
+            // Resent once and credited once.
+            Assert.Equal(new[] { 0, 1 }, RetryCounts("player/present/receive"));
+            Assert.Equal(sc + 1000, Me.sc.amount);
+
+            Server.Maintenance = true;
+            var answered = false;
+            Me.CountProviderMessage((error, count) => answered = true);
+            RunUntil(() => false, 60);
+
+            // Not resent, and the caller is never answered. The maintenance popup, whose OK restarts, has no prefab; the
+            // engine's fallback, its network error popup, then stops at its error catalogue (Resources Error/ErrorData).
+            Assert.Contains(LoggedExceptions, e => e.Contains("CommunicationEngine.OpenRetryPopup") && e.Contains("ErrorPopup.Show"));
+            Assert.False(answered);
+            Assert.Single(Server.Requests, r => r.Path == "provider/message/count");
+        }
+    }
+
     /// <summary>J27 gacha, J30 item shop, J31 item use: the HC and item spends.</summary>
     public class JobGachaAndShopTests : JobTest
     {
@@ -396,7 +467,7 @@ namespace Tests
         }
     }
 
-    /// <summary>J10 story map, J15 event quest, J16 expedition: the story data the maps read and the battles they start.</summary>
+    /// <summary>J10 story map, J12 story skit, J15 event quest, J16 expedition: the story data the maps read and the battles they start.</summary>
     public class JobQuestTests : JobTest
     {
         const int EventPart = 30001, EventEpisode = 310001; // the shipped master's open event
@@ -432,6 +503,23 @@ namespace Tests
             LoadStory();
 
             Assert.Equal(StoryNodeState.Complete, StoryUtility.Instance.GetEpisodeDataById(110001).currentState);
+        }
+
+        [Fact]
+        public void J12_StorySkit_TheEpisodesSkitLoadsFromTheCdn_WithItsBeforeBattleDialogue()
+        {
+            LoadStory();
+            // As the story map starts episode 3's battle: its skit is fetched while the deck is chosen.
+            var info = QuestMapScene.CreateBattleInfoOfSingleModeBattle(110003);
+            Assert.True(info.hasStoryCollection);
+            Assert.True(RunUntil(() => info.isStoryCollectionReady));
+
+            // What GoBattle reads to open the storyboard scene before the battle.
+            var skit = info.GetStoryCollection();
+            Assert.Equal(110003, skit.masterStoryEpisodeId);
+            Assert.True(skit.ContainsDialogue(StoryCommands.DialogueType.BeforeBattle));
+            Assert.False(skit.ContainsDialogue(StoryCommands.DialogueType.AfterBattle));
+            Assert.Equal("They are coming. Get ready.", skit.startStory.timeline[0].commands[0].textArgument);
         }
 
         [Fact]

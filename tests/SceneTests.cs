@@ -1,10 +1,15 @@
-// Scene flow and start-up: Initialize (J1), tutorial gates (J3), account transfer (J4), gem shop (J28), scene changes.
+// Scene flow and start-up: Initialize (J1), first launch (J2), tutorial gates (J3), account transfer (J4), support menu (J5),
+// gem shop (J28), web pages (J46), scene changes.
 using System;
+using System.Collections;
+using System.IO;
 using System.Linq;
+using System.Reflection;
 using Jalsato.Service.Common;
 using Jalsato.Service.Noraneco;
 using JalsatoGameLib;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 using Progress = Jalsato.Service.Noraneco.GameData.Player.BasicTutorial.Progress;
 
@@ -136,6 +141,49 @@ namespace Tests
         }
     }
 
+    public class SceneFirstLaunchTests : SceneTest
+    {
+        /// <summary>Runs one of the opening scene's own steps, which its (editor-made) windows would call.</summary>
+        static object Call(object scene, string step)
+        {
+            return scene.GetType().GetMethod(step, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(scene, null);
+        }
+
+        [Fact]
+        public void J2_FirstLaunch_TermsAgreed_NameStepStored_AndAnEmptyNameRefused()
+        {
+            // A new account: no name, no tutorial step.
+            lock (Server.Sync) { Server.Document["player"]["name"] = ""; Server.Document["player"]["basicTutorial"] = 0; }
+            var opening = OpeningPerformanceScene.Create();
+            Assert.False(OpeningPerformanceScene.IsTermsOfServiceAgreed);
+            Call(opening, "AgreeTermsOfService");
+            Assert.True(OpeningPerformanceScene.IsTermsOfServiceAgreed);
+
+            // OnEnter: Initialize, the tutorial from the server's step, then the name entry, whose window has no prefab.
+            StartGame();
+            TutorialManager.Instance.Init();
+            var nameEntry = (IEnumerator)Call(opening, "CoroutineInputPlayerName");
+            Assert.Contains("UIManager.AddView", Assert.Throws<ArgumentException>(() => nameEntry.MoveNext()).StackTrace);
+            Assert.True(RunUntil(() => { lock (Server.Sync) return Server.Document["player"]["basicTutorial"].ToJsonString() == "120"; }));
+
+            // The window's name widget: a blank name is refused (its warning has no prefab either) before any request;
+            // a name goes on to the communication indicator, which GameSceneManager never made, before it is sent.
+            var name = new GameObject("modalWindowSPlayerNameInput").AddComponent<ModalWindowSPlayerNameInputWidget>();
+            name.ok = new GameObject("ok").AddComponent<CommonButtonWidget>();
+            name.ok.button = name.ok.gameObject.AddComponent<UIButton>();
+            name.inputField = new GameObject("input").AddComponent<UnityEngine.UI.InputField>();
+            name.Init(string.Empty, null);
+            name.inputField.text = " ";
+            Assert.Contains("ShowMessage", Assert.Throws<ArgumentException>(() => name.ok.button.onUpAction()).StackTrace);
+            name.inputField.text = "Hero";
+            name.ok.button.onUpAction();
+            RunUntil(() => false, 30);
+            Assert.Contains(LoggedExceptions, e => e.Contains("GameSceneManager.PlayUnderCommunication") && e.Contains("DecidePlayerName"));
+            Assert.False(Requested("player/name/set"));
+            Assert.False(name.done);
+        }
+    }
+
     public class SceneTutorialTests : SceneTest
     {
         [Fact]
@@ -219,6 +267,35 @@ namespace Tests
         }
     }
 
+    public class SceneSupportTests : SceneTest
+    {
+        [Fact]
+        public void J5_SupportCacheClear_WipesPersistentData_AndRestartsWithoutThePlatformLogin()
+        {
+            StartGame();
+            var cache = Path.Combine(Application.DataFolder, "UnityCache");
+            Assert.NotEmpty(Directory.EnumerateFileSystemEntries(cache));
+            Assert.NotEmpty(Directory.EnumerateFileSystemEntries(Application.persistentDataPath));
+            SceneManager.sceneBuilder = index => UnityPlayer.Scene0.Build(Server.BaseUrl + "/game_client/");
+            try
+            {
+                // The support menu's cache-clear, once its confirmation (a popup without prefab) is accepted.
+                var main = NoranecoMain.Instance;
+                main.Restart(true);
+                main.enabled = true;
+                Assert.True(RunUntil(() => NoranecoMain.Instance != main));
+
+                Assert.False(Directory.Exists(cache));
+                Assert.Empty(Directory.EnumerateFileSystemEntries(Application.persistentDataPath));
+                // The new title's Initialize signs in with the cached player id: no platform login, which checks the server first.
+                StartGame();
+                Assert.Single(Server.Requests, r => r.Path == "maintenance/get");
+                Assert.Equal(2, Server.Requests.Count(r => r.Path == "meta/all"));
+            }
+            finally { SceneManager.sceneBuilder = null; }
+        }
+    }
+
     public class SceneShopTests : SceneTest
     {
         [Fact]
@@ -238,6 +315,24 @@ namespace Tests
             Assert.Equal(0, shop.gglCode);
             Assert.Equal(0, Billing.PaidBalance);
             Assert.False(shop.exited);
+        }
+    }
+
+    public class SceneWebPageTests : SceneTest
+    {
+        [Fact]
+        public void J46_WebPages_TakeTheirUrlsFromMetaAll_WithThePlayersId()
+        {
+            StartGame();
+            int me = NoranecoMain.Instance.UserId;
+            Assert.NotEqual(0, me);
+            var web = Server.BaseUrl + "/webview";
+
+            // The news page (home menu, announcement popup) and an event's page, as their widgets open them.
+            Assert.Equal(web + "/announcement?player_id=" + me, UIUtility.GetInformationWebURL(me));
+            Assert.Equal(web + "/event?player_id=" + me + "&event_id=30001", UIUtility.GetEventInformationWebURL(30001, me));
+            Assert.Equal(web + "/qa", UIUtility.NORANECO_QA_URL);
+            Assert.Equal(web + "/gacha", UIUtility.NORANECO_GACHA_RATE_URL);
         }
     }
 
