@@ -142,11 +142,17 @@ namespace Tests
 
             Assert.Equal(served.player.expAfter, player.exp);
             Assert.Equal(served.player.scAfter, player.sc.amount);
+            Assert.NotEmpty(drops);
             foreach (var drop in drops)
                 Assert.Equal(drop.Value, player.materialCollection.TryGetByMasterItemId(drop.Key).quantity);
             var episode = StoryUtility.Instance.GetEpisodeDataById(Episode);
             Assert.Equal(StoryNodeState.Clear, episode.currentState);
             Assert.Equal(served.player.questMissionStatus, episode.missionStates);
+
+            // The server kept them: the next load shows the same quantities.
+            LoadPlayer();
+            foreach (var drop in drops)
+                Assert.Equal(drop.Value, GameDataManager.Instance.player.materialCollection.TryGetByMasterItemId(drop.Key).quantity);
         }
 
         [Fact]

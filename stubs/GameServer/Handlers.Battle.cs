@@ -251,8 +251,8 @@ namespace GameServer
 
 		/// <summary>
 		/// Closes the open battle. The plug-in's result gives config.state (2 = cleared): a cleared episode is
-		/// marked in the story (the expedition's for an expedition battle), and the exp and sc of its quest row
-		/// in the served master go to the player. The answer carries the episode's mission marks as kept.
+		/// marked in the story (the expedition's for an expedition battle), and the exp, sc and drops of its quest
+		/// row in the served master go to the player. The answer carries the episode's mission marks as kept.
 		/// </summary>
 		JsonObject BattleFinish(string kind, string result)
 		{
@@ -273,6 +273,7 @@ namespace GameServer
 			var episodeId = I(battle, "masterStoryEpisodeId");
 			var episode = Episode(Arr(kind == "expedition" ? Expedition() : Obj(Document, "story"), "parts"), episodeId, state == 2);
 			int scBefore = I(Player, "sc"), expBefore = I(Player, "exp");
+			var treasures = new JsonArray();
 			if (state == 2)
 			{
 				if (episode != null)
@@ -280,6 +281,7 @@ namespace GameServer
 				var quest = MasterRow("Quest", I(MasterRow("StoryEpisode", episodeId), "masterQuestId"));
 				Player["sc"] = scBefore + I(quest, "totalSc");
 				Player["exp"] = expBefore + I(quest, "totalExp");
+				treasures = Drops(quest);
 			}
 			var g = MyGuild();
 			var score = I(g, "guildBattleScore");
@@ -302,9 +304,32 @@ namespace GameServer
 					["guildRankingBefore"] = rank, ["guildRankingAfter"] = rank,
 					["guildRankingAroundBefore"] = new JsonArray(), ["guildRankingAroundAfter"] = new JsonArray(),
 					["inGuildRankingBefore"] = 0, ["inGuildRankingAfter"] = 0,
-					["killObjects"] = new JsonArray(), ["treasures"] = new JsonArray(), ["rewards"] = new JsonArray(),
+					["killObjects"] = new JsonArray(), ["treasures"] = treasures, ["rewards"] = new JsonArray(),
 				},
 			};
+		}
+
+		/// <summary>
+		/// Drops without chance: each item that the quest's drop tables name at a rate above 0, once, at its least quantity (no weapons).
+		/// </summary>
+		JsonArray Drops(JsonObject quest)
+		{
+			var treasures = new JsonArray();
+			for (var t = 1; t <= 5; t++)
+			{
+				var row = MasterRow("DropItem", I(quest, "masterDropItemId" + t));
+				for (var n = 1; n <= 4; n++)
+				{
+					int masterItemId = I(row, "masterItemId" + n), quantity = I(row, "quantityMin" + n);
+					if (masterItemId == 0 || !(row["rate" + n]?.GetValue<double>() > 0))
+						continue;
+					var collection = I(MasterRow("Item", masterItemId), "type") == 5 ? "material" : "item";
+					var isNew = Find(Arr(Document, collection), "masterItemId", masterItemId) == null;
+					AddQuantity(collection, masterItemId, quantity);
+					treasures.Add(new JsonObject { ["id"] = 0, ["masterItemId"] = masterItemId, ["masterWeaponId"] = 0, ["presentId"] = 0, ["quantity"] = quantity, ["isNew"] = isNew });
+				}
+			}
+			return treasures;
 		}
 
 		/// <summary>
