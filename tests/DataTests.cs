@@ -8,39 +8,6 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>The skill caps that MasterExchange keeps follow the master loaded again after MasterManager.Restart.</summary>
-    public class DataMasterRestartTests : EngineTest
-    {
-        private readonly MasterExchange wrapper = new MasterExchange();
-
-        public override void Dispose()
-        {
-            MasterManager.Restart();
-            wrapper.Destroy();
-            base.Dispose();
-        }
-
-        [Fact]
-        public void SkillCapsFollowTheMasterLoadedAfterARestart()
-        {
-            new GameObject("MasterManager").AddComponent<MasterManager>();
-            var types = new[] { Exchange.Type.CharacterActiveSkillLevelToRequiredExp, Exchange.Type.CharacterPassiveSkillLevelToRequiredExp, Exchange.Type.WeaponSkillLevelToRequiredExp };
-            foreach (var cap in new[] { 5, 8 })
-            {
-                MasterManager.Restart();
-                // The exchange table as MasterManager.Load registers it, with this master's caps.
-                var table = ScriptableObject.CreateInstance<Exchange>();
-                foreach (var type in types)
-                    table.list.Add(new Exchange.Element { id = (int)type, type = type, fromValue = cap });
-                wrapper.SetData(table);
-
-                Assert.Equal(cap, MasterExchange.GetCharacterActiveSkillLevelMax());
-                Assert.Equal(cap, MasterExchange.GetCharacterPassiveSkillLevelMax());
-                Assert.Equal(cap, MasterExchange.GetWeaponSkillLevelMax());
-            }
-        }
-    }
-
     /// <summary>The player as GameDataManager.Load builds it from home/get, over the shipped master.</summary>
     public class DataPlayerLoadTests : ServerTest
     {

@@ -1,6 +1,12 @@
 // The program's start: scene 0 as the player stand-in builds it, then a few frames.
+using System;
+using System.IO;
 using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
 using Jalsato.Service.Noraneco;
+using Jalsato.Service.Noraneco.GameData;
+using Jalsato.Service.Noraneco.Master;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -42,11 +48,11 @@ namespace Tests
         }
     }
 
-    /// <summary>Error 1012 (the server holds another master): the main restarts the game, and the start-up runs again.</summary>
+    /// <summary>Error 1012 (the server holds another master): the main restarts the game, and the start-up loads the server's new master.</summary>
     public class StartMasterMismatchTests : SceneTest
     {
         [Fact]
-        public void MasterMismatch_RestartsOnce_AndTheStartUpLoadsTheMasterAgain()
+        public void MasterMismatch_RestartsOnce_AndTheStartUpLoadsTheNewMaster()
         {
             int builds = 0;
             SceneManager.sceneBuilder = index => { builds++; UnityPlayer.Scene0.Build(Server.BaseUrl + "/game_client/"); };
@@ -54,23 +60,93 @@ namespace Tests
             {
                 var first = NoranecoMain.Instance;
                 first.enabled = true;
+                StartGame();
+                // The shipped master caps the skill levels at 5.
+                Assert.Equal(ErrorCode.ExceedLimit, FirstCharacter().CanEnhanceActiveSkill(6));
+                Assert.Equal(ErrorCode.ExceedLimit, FirstCharacter().CanEnhancePassiveSkill(6));
+                Assert.Equal(5, MasterExchange.GetWeaponSkillLevelMax());
+
+                // The server moves to a master with higher caps, and answers the old one's requests with 1012.
+                Server.CdnFolder = CdnWithSkillCapsRaised();
                 Server.FailNext("home/get", (int)Jalsato.Service.Noraneco.ServerAPI.Error.INCORRECT_MASTER_HASH, 1, "incorrect master hash 6559d703");
-                InitAssetsDownloaded();
+                CommunicationEngine.GetInstance().AddCommand(new Jalsato.Service.Noraneco.ServerAPI.HomeGet());
+                Assert.True(RunUntil(() => NoranecoMain.Instance != first, 5000));
 
-                Step(new Initialize().Update, () => NoranecoMain.Instance != first, 5000);
-
-                Assert.NotSame(first, NoranecoMain.Instance);
                 // The restarted scene's start-up (the title's Initialize) loads the master again.
                 StartGame();
                 RunUntil(() => false, 30);
                 Assert.Equal(1, builds);
                 Assert.True(Jalsato.Service.Noraneco.Master.MasterManager.Instance.ready);
                 Assert.Equal(2, Server.Requests.Count(r => r.Path == "meta/all"));
+                Assert.Equal(ErrorCode.Ok, FirstCharacter().CanEnhanceActiveSkill(6));
+                Assert.Equal(ErrorCode.MaterialShortage, FirstCharacter().CanEnhancePassiveSkill(6));
+                Assert.Equal(8, MasterExchange.GetWeaponSkillLevelMax());
             }
             finally
             {
                 SceneManager.sceneBuilder = null;
             }
+        }
+
+        static IMyCharacter FirstCharacter()
+        {
+            var characters = GameDataManager.Instance.player.characterCollection.GetEnumerator();
+            characters.MoveNext();
+            return characters.Current;
+        }
+
+        /// <summary>A private copy of the CDN whose master raises the three skill caps to 8, listed with its new md5, crc and size.</summary>
+        string CdnWithSkillCapsRaised()
+        {
+            var shipped = Server.CdnFolder;
+            var cdn = Path.Combine(Application.DataFolder, "cdn");
+            foreach (var file in Directory.GetFiles(shipped, "*", SearchOption.AllDirectories))
+            {
+                var copy = Path.Combine(cdn, Path.GetRelativePath(shipped, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                File.Copy(file, copy);
+            }
+            var android = Path.Combine(cdn, "1_0", "android");
+            string master = Path.Combine(android, "AssetBundles", "master", "master.unity3d"), manifest = Path.Combine(android, "AssetBundles", "AssetBundles");
+            string info = Path.Combine(android, "AssetBundlesInfo", "assetbundlesinfo.unity3d"), infoManifest = Path.Combine(android, "AssetBundlesInfo", "AssetBundlesInfo");
+
+            var oldMaster = File.ReadAllBytes(master);
+            var text = Encoding.UTF8.GetString(oldMaster);
+            // The exchange rows of the weapon, passive and active skill levels: the highest fromValue is the cap.
+            foreach (var type in new[] { Exchange.Type.WeaponSkillLevelToRequiredExp, Exchange.Type.CharacterPassiveSkillLevelToRequiredExp, Exchange.Type.CharacterActiveSkillLevelToRequiredExp })
+                text = text.Replace("\"type\":" + (int)type + ",\"fromValue\":5,", "\"type\":" + (int)type + ",\"fromValue\":8,");
+            var newMaster = Encoding.UTF8.GetBytes(text);
+            var oldInfo = File.ReadAllBytes(info);
+            var newInfo = Encoding.UTF8.GetBytes(Relisted(Encoding.UTF8.GetString(oldInfo), oldMaster, newMaster));
+            File.WriteAllBytes(master, newMaster);
+            File.WriteAllBytes(info, newInfo);
+            File.WriteAllText(manifest, Relisted(File.ReadAllText(manifest), oldMaster, newMaster));
+            File.WriteAllText(infoManifest, Relisted(File.ReadAllText(infoManifest), oldInfo, newInfo));
+            return cdn;
+        }
+
+        /// <summary>A bundles list with one bundle's md5 (and crc and size, where it has them) moved from the old bytes to the new.</summary>
+        static string Relisted(string list, byte[] old, byte[] data)
+        {
+            return list.Replace(Md5(old), Md5(data))
+                .Replace("\"crc\":" + Crc32(old) + ",\"size\":" + old.Length + ",", "\"crc\":" + Crc32(data) + ",\"size\":" + data.Length + ",");
+        }
+
+        static string Md5(byte[] data)
+        {
+            return Convert.ToHexString(MD5.HashData(data)).ToLowerInvariant();
+        }
+
+        static uint Crc32(byte[] data)
+        {
+            uint crc = 0xFFFFFFFF;
+            foreach (var b in data)
+            {
+                crc ^= b;
+                for (int bit = 0; bit < 8; bit++)
+                    crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320 : crc >> 1;
+            }
+            return ~crc;
         }
     }
 
