@@ -3,8 +3,8 @@ using UnityEngine;
 
 public class DynamicBoneCollider : MonoBehaviour
 {
-    public enum Direction { X, Y, Z }
-    public enum Bound { Outside, Inside }
+    public enum Direction { X, Y }
+    public enum Bound { Outside }
 
     public Vector3 m_Center = Vector3.zero;
     public float m_Radius = 0.5f;

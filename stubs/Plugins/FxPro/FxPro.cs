@@ -28,8 +28,5 @@ public class FxPro : MonoBehaviour
     public float FogStrength;
     public bool HalfResolution;
 
-    /// <summary>True after Init has applied the settings.</summary>
-    public bool initialized;
-
-    public void Init(bool searchForNonDepthmapAlphaObjects) { initialized = true; }
+    public void Init(bool searchForNonDepthmapAlphaObjects) { }
 }

@@ -1,13 +1,5 @@
-// Stand-in for Google Play Games' PlayGamesPlatform: Activate makes it the active platform; no service is reached.
+// Stand-in for Google Play Games' PlayGamesPlatform: src only imports the namespace (its Activate call is in an Android-only block), so it holds the class to exist.
 namespace GooglePlayGames
 {
-    public class PlayGamesPlatform
-    {
-        public static PlayGamesPlatform Instance { get; private set; }
-        public static PlayGamesPlatform Activate()
-        {
-            if (Instance == null) Instance = new PlayGamesPlatform();
-            return Instance;
-        }
-    }
+    public class PlayGamesPlatform { }
 }

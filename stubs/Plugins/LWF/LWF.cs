@@ -1,11 +1,9 @@
-// Stand-in for the LWF runtime's movie (LWF.LWF) and its property (position); holds the loaded data.
+// Stand-in for the LWF runtime's movie (LWF.LWF) and its property (position).
 namespace LWF
 {
     public class LWF
     {
-        public readonly byte[] data;
         public readonly Property property = new Property();
-        public LWF(byte[] data) { this.data = data; }
     }
 
     public class Property

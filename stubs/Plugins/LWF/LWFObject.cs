@@ -5,12 +5,8 @@ using UnityEngine;
 public class LWFObject : MonoBehaviour
 {
     public LWF.LWF lwf;
-    /// <summary>True once UseUIVertexRenderer has chosen the uGUI vertex renderer.</summary>
-    public bool useUIVertexRenderer;
-    public string path;
-    public float fitWidth;
 
-    public void UseUIVertexRenderer() { useUIVertexRenderer = true; }
+    public void UseUIVertexRenderer() { }
 
     /// <summary>Reads the movie data through lwfDataLoader; false when there is none. The textures are named inside the data, which no decoder reads here.</summary>
     public bool Load(string path, string texturePrefix = "", string fontPrefix = "",
@@ -20,14 +16,13 @@ public class LWFObject : MonoBehaviour
         Func<string, byte[]> lwfDataLoader = null, Func<string, Texture2D> textureLoader = null, Action<Texture2D> textureUnloader = null,
         string shaderName = "LWF")
     {
-        this.path = path;
         var data = lwfDataLoader != null ? lwfDataLoader(path) : null;
         if (data == null) return false;
-        lwf = new LWF.LWF(data);
+        lwf = new LWF.LWF();
         if (lwfDataCallback != null) lwfDataCallback(lwf);
         if (lwfLoadCallback != null) lwfLoadCallback(this);
         return true;
     }
 
-    public void FitForWidth(float stageWidth) { fitWidth = stageWidth; }
+    public void FitForWidth(float stageWidth) { }
 }

@@ -30,7 +30,6 @@ public class LTDescr
     internal Action<float, object> onUpdateFloatObject;
     internal object onUpdateParam;
     internal Action<Color> onUpdateColor;
-    internal Action<Vector3> onUpdateVector3;
     internal Action<Vector2> onUpdateVector2;
 
     internal LTDescr(GameObject owner, float time)
@@ -50,7 +49,6 @@ public class LTDescr
     public LTDescr setOnUpdate(Action<float, object> onUpdate, object onUpdateParam = null) { onUpdateFloatObject = onUpdate; this.onUpdateParam = onUpdateParam; return this; }
     public LTDescr setOnUpdate(Action<Color> onUpdate) { onUpdateColor = onUpdate; return this; }
     public LTDescr setOnUpdateColor(Action<Color> onUpdate) { onUpdateColor = onUpdate; return this; }
-    public LTDescr setOnUpdate(Action<Vector3> onUpdate) { onUpdateVector3 = onUpdate; return this; }
     public LTDescr setOnUpdateVector2(Action<Vector2> onUpdate) { onUpdateVector2 = onUpdate; return this; }
 
     /// <summary>Runs the completion callback now (the tween itself is left as it is).</summary>
@@ -62,7 +60,7 @@ public class LTDescr
         passed = delay = 0f; direction = 1f; loopCount = 0; started = false;
         loopType = LeanTweenType.once; easeType = LeanTweenType.linear;
         begin = null; apply = null; onComplete = null; onStart = null;
-        onUpdateFloat = null; onUpdateFloatObject = null; onUpdateParam = null; onUpdateColor = null; onUpdateVector3 = null; onUpdateVector2 = null;
+        onUpdateFloat = null; onUpdateFloatObject = null; onUpdateParam = null; onUpdateColor = null; onUpdateVector2 = null;
     }
 
     /// <summary>Plays the tween this many times (-1: for ever); with ping-pong each leg counts once.</summary>

@@ -67,7 +67,6 @@ public class LeanTween : MonoBehaviour
         d.apply = r =>
         {
             var v = Vector3.LerpUnclamped(from, to, r);
-            if (d.onUpdateVector3 != null) d.onUpdateVector3(v);
             if (d.onUpdateVector2 != null) d.onUpdateVector2(v);
             d.FireFloat(r);
         };
@@ -88,7 +87,6 @@ public class LeanTween : MonoBehaviour
         {
             var v = Vector3.LerpUnclamped(from, to, r);
             set(v);
-            if (d.onUpdateVector3 != null) d.onUpdateVector3(v);
             d.FireFloat(r);
         };
         return d;
@@ -117,16 +115,6 @@ public class LeanTween : MonoBehaviour
     }
 
     // ---- transforms ----
-    public static LTDescr move(GameObject gameObject, Vector3 to, float time)
-    {
-        var t = gameObject.transform;
-        return Tween(gameObject, time, () => t.position, v => t.position = v, f => to);
-    }
-    public static LTDescr moveX(GameObject gameObject, float to, float time)
-    {
-        var t = gameObject.transform;
-        return Tween(gameObject, time, () => t.position, v => t.position = v, f => new Vector3(to, f.y, f.z));
-    }
     public static LTDescr moveY(GameObject gameObject, float to, float time)
     {
         var t = gameObject.transform;
@@ -152,7 +140,7 @@ public class LeanTween : MonoBehaviour
     {
         var t = gameObject.transform;
         var d = Add(gameObject, time);
-        d.apply = r => { var v = Bezier(path, r); t.localPosition = v; if (d.onUpdateVector3 != null) d.onUpdateVector3(v); d.FireFloat(r); };
+        d.apply = r => { var v = Bezier(path, r); t.localPosition = v; d.FireFloat(r); };
         return d;
     }
     /// <summary>Follows a Catmull-Rom spline through the points; the first and last points only shape the ends.</summary>
@@ -160,7 +148,7 @@ public class LeanTween : MonoBehaviour
     {
         var t = gameObject.transform;
         var d = Add(gameObject, time);
-        d.apply = r => { var v = Spline(path, r); t.localPosition = v; if (d.onUpdateVector3 != null) d.onUpdateVector3(v); d.FireFloat(r); };
+        d.apply = r => { var v = Spline(path, r); t.localPosition = v; d.FireFloat(r); };
         return d;
     }
     public static LTDescr scale(GameObject gameObject, Vector3 to, float time)

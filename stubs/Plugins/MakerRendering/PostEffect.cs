@@ -1,4 +1,4 @@
-// Stand-in for the maker's screen post-process component (colour filters, heat haze, distortion, screen capture): keeps its state; nothing is drawn.
+// Stand-in for the maker's screen post-process component (colour filters, heat haze, distortion, screen capture): nothing is drawn, so a capture answers no sprite.
 using System;
 using System.Collections;
 using UnityEngine;
@@ -7,27 +7,14 @@ namespace Jalsato.Unity.Noraneco.Presentation
 {
     public class PostEffect : MonoBehaviour
     {
-        /// <summary>The colour filter in use (0: none).</summary>
-        public int filterNumber;
-        public int heatHazePattern;
-        public bool isDistortionPlaying;
-        public bool isCapturedTextureShown;
-
-        public void Init()
-        {
-            filterNumber = 0;
-            heatHazePattern = 0;
-            isDistortionPlaying = false;
-            isCapturedTextureShown = false;
-        }
-
-        public void ChangeFilter(int number) { filterNumber = number; }
-        public void ResetFilter() { filterNumber = 0; }
-        public void ChangeHeatHazePattern(int number) { heatHazePattern = number; }
-        public void PlayDistortion() { isDistortionPlaying = true; }
-        public void StopDistortion() { isDistortionPlaying = false; }
-        public void ShownCapturedTexture() { isCapturedTextureShown = true; }
-        public void HiddenCapturedTexture() { isCapturedTextureShown = false; }
+        public void Init() { }
+        public void ChangeFilter(int number) { }
+        public void ResetFilter() { }
+        public void ChangeHeatHazePattern(int number) { }
+        public void PlayDistortion() { }
+        public void StopDistortion() { }
+        public void ShownCapturedTexture() { }
+        public void HiddenCapturedTexture() { }
         public Camera GetCamera() { return GetComponent<Camera>(); }
 
         /// <summary>Answers at the end of the frame, as a screen capture does; nothing is rendered here, so the sprite is null.</summary>

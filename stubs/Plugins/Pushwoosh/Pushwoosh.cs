@@ -1,10 +1,7 @@
-// Stand-in for the Pushwoosh push-notification SDK: keeps the tags set; nothing is registered.
-using System.Collections.Generic;
-
+// Stand-in for the Pushwoosh push-notification SDK: nothing is registered, so a tag set goes nowhere.
 public class Pushwoosh
 {
     public static readonly Pushwoosh Instance = new Pushwoosh();
-    public readonly Dictionary<string, string> tags = new Dictionary<string, string>();
 
-    public void SetStringTag(string tagName, string tagValue) { tags[tagName] = tagValue; }
+    public void SetStringTag(string tagName, string tagValue) { }
 }

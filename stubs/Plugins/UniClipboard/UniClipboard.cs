@@ -1,7 +1,5 @@
-// Stand-in for the UniClipboard plug-in: a process-local clipboard holding the last text set.
+// Stand-in for the UniClipboard plug-in: the game only sets the text, which nothing here reads back, so it is not kept.
 public static class UniClipboard
 {
-    static string text = "";
-    public static void SetText(string str) { text = str; }
-    public static string GetText() { return text; }
+    public static void SetText(string str) { }
 }
