@@ -5,20 +5,17 @@ using JalsatoGameLib;
 
 public static class GGLK
 {
-    static bool initialized, authorized;
-
-    public static bool IsAuthorized { get { return authorized; } }
+    static bool initialized;
 
     public static void InitializeService(string appId, string appKey, Dictionary<string, string> customerInfo) { initialized = true; }
 
     public static void Authorize(string userId, Action callback, Action<int, string> errorCallback)
     {
         if (!initialized) { if (errorCallback != null) errorCallback((int)ResponseCode.NotInitialized, ResponseCode.NotInitialized.ToString()); return; }
-        authorized = true;
         callback();
     }
 
-    public static void ResetAuthorization() { authorized = false; }
+    public static void ResetAuthorization() { }
 
     /// <summary>The word list is held here (KeywordFilter.NgWords), so there is nothing to download.</summary>
     public static void UpdateKeywordList(Action callback, Action<int, string> errorCallback) { callback(); }

@@ -10,7 +10,7 @@ using JalsatoGameLib;
 public static class GGLP
 {
     static string appId;
-    static bool initialized, authorized;
+    static bool initialized;
     static int nextOrder;
     static readonly System.Random random = new System.Random();
     static readonly HttpClient http = new HttpClient();
@@ -18,8 +18,6 @@ public static class GGLP
     static readonly Dictionary<string, string> migrationCodes = new Dictionary<string, string>();
     static readonly Dictionary<string, string> migrationPasswords = new Dictionary<string, string>();
     static string currentMigrationCode;
-
-    public static bool IsAuthorized { get { return authorized; } }
 
     static void Fail(Action<int, string> errorCallback, ResponseCode code)
     {
@@ -36,11 +34,10 @@ public static class GGLP
     public static void authorize(string customerId, Action callback, Action<int, string> errorCallback)
     {
         if (!initialized) { Fail(errorCallback, ResponseCode.NotInitialized); return; }
-        authorized = true;
         callback();
     }
 
-    public static void resetAuthorization() { authorized = false; }
+    public static void resetAuthorization() { }
     public static bool isDeviceChanged() { return false; }
     public static void updateUserToken(Action callback, Action<int, string> errorCallback) { callback(); }
     public static string getUUID() { return GameLibSettings.DeviceId; }

@@ -3,9 +3,7 @@ namespace JalsatoGameLib
 {
     public enum ResponseCode
     {
-        Success = 0,
         NotInitialized = 9001,
-        NotAuthorized = 9002,
         /// <summary>The store took no payment: the purchase was not completed.</summary>
         PurchaseCancelled = 9010,
         OrChkPurchaseErrOrderNotFound = 9011,
