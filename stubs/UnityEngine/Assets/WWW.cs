@@ -20,7 +20,6 @@ namespace UnityEngine
         readonly uint crc;
         volatile bool done;
         volatile float progressValue;
-        volatile int downloaded;
         string errorValue;
         byte[] data = new byte[0];
         Dictionary<string, string> headersValue = new Dictionary<string, string>();
@@ -77,7 +76,6 @@ namespace UnityEngine
                 if (cachePath != null && File.Exists(cachePath))
                 {
                     data = File.ReadAllBytes(cachePath);
-                    downloaded = data.Length;
                     CheckCached(false);
                     return;
                 }
@@ -118,7 +116,6 @@ namespace UnityEngine
                 var path = uri.LocalPath;
                 if (!File.Exists(path)) { errorValue = "Couldn't open file " + path; return; }
                 data = await File.ReadAllBytesAsync(path, cancel.Token);
-                downloaded = data.Length;
                 return;
             }
             if (uri.Scheme != Uri.UriSchemeHttp && uri.Scheme != Uri.UriSchemeHttps) { errorValue = "Unsupported protocol"; return; }
@@ -150,7 +147,6 @@ namespace UnityEngine
                         while ((n = await stream.ReadAsync(buf, 0, buf.Length, cancel.Token)) > 0)
                         {
                             ms.Write(buf, 0, n);
-                            downloaded = (int)ms.Length;
                             if (total > 0) progressValue = Math.Min(0.99f, (float)ms.Length / total.Value);
                         }
                     }

@@ -1,16 +1,8 @@
-// Stand-in for UnityEngine.WWWForm: holds the fields added.
-using System.Collections.Generic;
-using System.Text;
-
+// Stand-in for UnityEngine.WWWForm: nothing is uploaded here, so the fields added are not kept.
 namespace UnityEngine
 {
     public class WWWForm
     {
-        class Field { public string name, value; public byte[] data; }
-        readonly List<Field> fields = new List<Field>();
-
-        public void AddField(string fieldName, string value) { AddField(fieldName, value, Encoding.UTF8); }
-        public void AddField(string fieldName, string value, Encoding e) { fields.Add(new Field { name = fieldName, value = value ?? "", data = e.GetBytes(value ?? "") }); }
-        public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString(System.Globalization.CultureInfo.InvariantCulture)); }
+        public void AddField(string fieldName, int i) { }
     }
 }

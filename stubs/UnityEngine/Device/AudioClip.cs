@@ -4,7 +4,6 @@ namespace UnityEngine
     public sealed class AudioClip : Object
     {
         public int samples { get; private set; }
-        public int channels { get; private set; }
         public int frequency { get; private set; }
         /// <summary>Length in seconds: samples / frequency.</summary>
         public float length { get { return frequency > 0 ? (float)samples / frequency : 0f; } }
@@ -12,7 +11,7 @@ namespace UnityEngine
         /// <summary>The engine's way to make a clip in code (asset loaders and tests use it).</summary>
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
-            return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
+            return new AudioClip { name = name, samples = lengthSamples, frequency = frequency };
         }
     }
 }

@@ -12,7 +12,6 @@ namespace UnityEngine.SocialPlatforms
     public interface ILocalUser
     {
         bool authenticated { get; }
-        void Authenticate(Action<bool> callback);
     }
 
     public interface ISocialPlatform
@@ -20,8 +19,6 @@ namespace UnityEngine.SocialPlatforms
         ILocalUser localUser { get; }
         void ReportProgress(string achievementID, double progress, Action<bool> callback);
         void LoadAchievements(Action<IAchievement[]> callback);
-        void ShowAchievementsUI();
-        void ShowLeaderboardUI();
     }
 
     /// <summary>The platform in use when none is set: nobody signs in, nothing is reported or loaded.</summary>
@@ -29,11 +26,8 @@ namespace UnityEngine.SocialPlatforms
     {
         public ILocalUser localUser { get { return this; } }
         public bool authenticated { get { return false; } }
-        public void Authenticate(Action<bool> callback) { if (callback != null) callback(false); }
         public void ReportProgress(string achievementID, double progress, Action<bool> callback) { if (callback != null) callback(false); }
         public void LoadAchievements(Action<IAchievement[]> callback) { if (callback != null) callback(new IAchievement[0]); }
-        public void ShowAchievementsUI() { }
-        public void ShowLeaderboardUI() { }
     }
 }
 

@@ -1,6 +1,4 @@
-// Stand-in for UnityEngine.AnimationClip, AnimationEvent, AnimationCurve and Keyframe: data kept; curves evaluate linearly between keys.
-using System.Collections.Generic;
-
+// Stand-in for UnityEngine.AnimationClip, AnimationEvent and AnimationCurve: nothing is played; no key can be set here, so a curve evaluates to 0 as an empty one does.
 namespace UnityEngine
 {
     public sealed class AnimationEvent
@@ -14,42 +12,11 @@ namespace UnityEngine
 
     public sealed class AnimationClip : Object
     {
-        List<AnimationEvent> eventList = new List<AnimationEvent>();
-
-        public void AddEvent(AnimationEvent evt) { eventList.Add(evt); }
-
-        internal override Object CloneObject()
-        {
-            var c = (AnimationClip)ShallowClone();
-            c.eventList = new List<AnimationEvent>(eventList);
-            return c;
-        }
-    }
-
-    public struct Keyframe
-    {
-        public float time { get; set; }
-        public float value { get; set; }
+        public void AddEvent(AnimationEvent evt) { }
     }
 
     public sealed class AnimationCurve
     {
-        List<Keyframe> keyList;
-
-        public AnimationCurve() { keyList = new List<Keyframe>(); }
-
-        /// <summary>The value at time: linear between the surrounding keys, held flat before the first and after the last.</summary>
-        public float Evaluate(float time)
-        {
-            if (keyList.Count == 0) return 0f;
-            if (time <= keyList[0].time) return keyList[0].value;
-            for (int i = 1; i < keyList.Count; i++)
-            {
-                var a = keyList[i - 1]; var b = keyList[i];
-                if (time <= b.time) return b.time == a.time ? b.value : a.value + (b.value - a.value) * (time - a.time) / (b.time - a.time);
-            }
-            return keyList[keyList.Count - 1].value;
-        }
-
+        public float Evaluate(float time) { return 0f; }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Material: a table of shader properties, keywords and tags (nothing is drawn).
+// Stand-in for UnityEngine.Material: a table of shader properties (nothing is drawn).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -6,8 +6,6 @@ namespace UnityEngine
     public class Material : Object
     {
         Dictionary<int, object> props = new Dictionary<int, object>();
-        HashSet<string> keywords = new HashSet<string>();
-        Dictionary<string, string> tags = new Dictionary<string, string>();
         int renderQueueValue = -1;
 
         public Material(Shader shader) { this.shader = shader; name = shader == null ? "" : shader.name; }
@@ -16,8 +14,6 @@ namespace UnityEngine
             shader = source.shader;
             name = source.name;
             props = new Dictionary<int, object>(source.props);
-            keywords = new HashSet<string>(source.keywords);
-            tags = new Dictionary<string, string>(source.tags);
             renderQueueValue = source.renderQueueValue;
         }
         internal override Object CloneObject() { return new Material(this); }
@@ -53,9 +49,9 @@ namespace UnityEngine
         public Texture GetTexture(string name) { return Get<Texture>(Id(name), null); }
         public void SetTextureOffset(string name, Vector2 value) { props[Id(name + "_Offset")] = value; }
 
-        public void EnableKeyword(string keyword) { keywords.Add(keyword); }
-        public void DisableKeyword(string keyword) { keywords.Remove(keyword); }
+        public void EnableKeyword(string keyword) { }
+        public void DisableKeyword(string keyword) { }
 
-        public void SetOverrideTag(string tag, string val) { if (string.IsNullOrEmpty(val)) tags.Remove(tag); else tags[tag] = val; }
+        public void SetOverrideTag(string tag, string val) { }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.ParticleSystem: play state, main module settings and emitted particles kept; nothing is simulated.
+// Stand-in for UnityEngine.ParticleSystem: main module settings and emitted particles kept; nothing is simulated.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -7,7 +7,6 @@ namespace UnityEngine
     {
         public struct Particle
         {
-            public Vector3 position { get; set; }
             public Color32 startColor { get; set; }
         }
 
@@ -34,8 +33,6 @@ namespace UnityEngine
         int maxParticles = 1000;
         MinMaxGradient startColor = Color.white;
         List<Particle> particles = new List<Particle>();
-        bool playing, paused;
-        float playStart;
 
         public MainModule main { get { return new MainModule(this); } }
 
@@ -49,17 +46,10 @@ namespace UnityEngine
         IEnumerable<ParticleSystem> Tree(bool withChildren) { return withChildren ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this }; }
 
         public void Play() { Play(true); }
-        public void Play(bool withChildren)
-        {
-            foreach (var p in Tree(withChildren))
-            {
-                if (!p.paused || !p.playing) p.playStart = Time.time;
-                p.playing = true; p.paused = false;
-            }
-        }
+        public void Play(bool withChildren) { }
         public void Stop() { Stop(true); }
-        public void Stop(bool withChildren) { foreach (var p in Tree(withChildren)) { p.playing = false; p.paused = false; } }
-        public void Pause(bool withChildren) { foreach (var p in Tree(withChildren)) if (p.playing) p.paused = true; }
+        public void Stop(bool withChildren) { }
+        public void Pause(bool withChildren) { }
         public void Clear() { Clear(true); }
         public void Clear(bool withChildren) { foreach (var p in Tree(withChildren)) p.particles.Clear(); }
 
@@ -67,7 +57,7 @@ namespace UnityEngine
         public void Emit(int count)
         {
             for (int i = 0; i < count && particles.Count < maxParticles; i++)
-                particles.Add(new Particle { position = transform.position, startColor = startColor.color });
+                particles.Add(new Particle { startColor = startColor.color });
         }
         public int GetParticles(Particle[] result)
         {

@@ -21,16 +21,11 @@ namespace UnityEngine
             get { return sharedMaterialsValue.Length > 0 ? sharedMaterialsValue[0] : null; }
             set
             {
-                if (sharedMaterialsValue.Length == 0) { sharedMaterials = new[] { value }; return; }
+                if (sharedMaterialsValue.Length == 0) { sharedMaterialsValue = new[] { value }; instanced = new bool[1]; return; }
                 var m = (Material[])sharedMaterialsValue.Clone(); m[0] = value;
                 var f = (bool[])instanced.Clone(); f[0] = false;
                 sharedMaterialsValue = m; instanced = f;
             }
-        }
-        public Material[] sharedMaterials
-        {
-            get { return (Material[])sharedMaterialsValue.Clone(); }
-            set { sharedMaterialsValue = value == null ? new Material[0] : (Material[])value.Clone(); instanced = new bool[sharedMaterialsValue.Length]; }
         }
 
         /// <summary>This renderer's own copy of the first material, made on first use (as Unity does).</summary>
@@ -77,13 +72,11 @@ namespace UnityEngine
 
     public class LineRenderer : Renderer
     {
-        Vector3[] positions = new Vector3[0];
-
         public bool useWorldSpace { get; set; } = true;
-        public int numPositions { get { return positions.Length; } set { System.Array.Resize(ref positions, value); } }
+        public int numPositions { get; set; }
 
-        public void SetPosition(int index, Vector3 position) { positions[index] = position; }
-        public void SetPositions(Vector3[] newPositions) { var p = (Vector3[])positions.Clone(); System.Array.Copy(newPositions, p, System.Math.Min(p.Length, newPositions.Length)); positions = p; }
+        public void SetPosition(int index, Vector3 position) { }
+        public void SetPositions(Vector3[] newPositions) { }
     }
 
     public class ParticleSystemRenderer : Renderer { }

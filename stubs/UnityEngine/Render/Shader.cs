@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Shader: shaders by name, property ids, global keywords and values (nothing is drawn).
+// Stand-in for UnityEngine.Shader: shaders by name and property ids (nothing is drawn).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -8,8 +8,6 @@ namespace UnityEngine
         static readonly Dictionary<string, Shader> byName = new Dictionary<string, Shader>();
         static readonly Dictionary<string, int> ids = new Dictionary<string, int>();
         static readonly Dictionary<int, string> names = new Dictionary<int, string>();
-        static readonly HashSet<string> globalKeywords = new HashSet<string>();
-        static readonly Dictionary<int, object> globals = new Dictionary<int, object>();
 
         Shader(string name) { this.name = name; }
 
@@ -32,10 +30,10 @@ namespace UnityEngine
         }
         internal static string IDToName(int id) { string n; return names.TryGetValue(id, out n) ? n : null; }
 
-        public static void EnableKeyword(string keyword) { globalKeywords.Add(keyword); }
-        public static void DisableKeyword(string keyword) { globalKeywords.Remove(keyword); }
+        public static void EnableKeyword(string keyword) { }
+        public static void DisableKeyword(string keyword) { }
 
-        public static void SetGlobalTexture(string name, Texture value) { globals[PropertyToID(name)] = value; }
+        public static void SetGlobalTexture(string name, Texture value) { }
 
         public static void WarmupAllShaders() { }
     }

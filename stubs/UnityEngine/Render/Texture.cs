@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Texture, Texture2D and RenderTexture: sizes, formats and (for Texture2D) a plain pixel array.
+// Stand-in for UnityEngine.Texture, Texture2D and RenderTexture: sizes and (for Texture2D) a plain pixel array.
 using System;
 using System.IO;
 using System.IO.Compression;
@@ -25,10 +25,8 @@ namespace UnityEngine
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
         public Texture2D(int width, int height, TextureFormat format, bool mipmap)
         {
-            widthValue = width; heightValue = height; this.format = format;
+            widthValue = width; heightValue = height;
         }
-
-        public TextureFormat format { get; private set; }
 
         public static Texture2D whiteTexture { get { return white ?? (white = Filled(Color.white)); } }
         static Texture2D Filled(Color c) { var t = new Texture2D(4, 4, TextureFormat.RGBA32, false); var p = new Color[16]; for (int i = 0; i < 16; i++) p[i] = c; t.SetPixels(p); return t; }
@@ -109,12 +107,10 @@ namespace UnityEngine
         public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default) { }
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format)
         {
-            widthValue = width; heightValue = height; this.depth = depth; this.format = format;
+            widthValue = width; heightValue = height;
         }
 
         public static RenderTexture active { get; set; }
-        public int depth { get; set; }
-        public RenderTextureFormat format { get; set; }
         public int antiAliasing { get; set; } = 1;
         public void Release() { }
         public void DiscardContents() { }

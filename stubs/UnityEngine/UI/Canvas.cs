@@ -20,8 +20,7 @@ namespace UnityEngine
 
     public sealed class CanvasRenderer : Component
     {
-        float alphaValue = 1f;
-        public void SetAlpha(float alpha) { alphaValue = alpha; }
+        public void SetAlpha(float alpha) { }
     }
 
     public interface ICanvasRaycastFilter

@@ -58,10 +58,7 @@ namespace UnityEngine.UI
         }
         void Changed()
         {
-            var n = normalizedPosition;
-            if (horizontalScrollbar != null) horizontalScrollbar.Set(n.x, false);
-            if (verticalScrollbar != null) verticalScrollbar.Set(n.y, false);
-            m_OnValueChanged.Invoke(n);
+            m_OnValueChanged.Invoke(normalizedPosition);
         }
 
         public Vector2 normalizedPosition

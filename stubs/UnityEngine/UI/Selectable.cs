@@ -8,27 +8,7 @@ namespace UnityEngine.UI
     [Serializable]
     public struct ColorBlock
     {
-        public Color normalColor { get; set; }
-        public Color highlightedColor { get; set; }
-        public Color pressedColor { get; set; }
         public Color disabledColor { get; set; }
-        public float colorMultiplier { get; set; }
-        public float fadeDuration { get; set; }
-        public static ColorBlock defaultColorBlock
-        {
-            get
-            {
-                return new ColorBlock
-                {
-                    normalColor = Color.white,
-                    highlightedColor = new Color(245f / 255f, 245f / 255f, 245f / 255f, 1f),
-                    pressedColor = new Color(200f / 255f, 200f / 255f, 200f / 255f, 1f),
-                    disabledColor = new Color(200f / 255f, 200f / 255f, 200f / 255f, 128f / 255f),
-                    colorMultiplier = 1f,
-                    fadeDuration = 0.1f
-                };
-            }
-        }
     }
 
     public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerExitHandler
@@ -40,7 +20,7 @@ namespace UnityEngine.UI
         public Graphic targetGraphic { get { return m_TargetGraphic; } set { m_TargetGraphic = value; } }
         public Image image { get { return m_TargetGraphic as Image; } set { m_TargetGraphic = value; } }
         public Animator animator { get { return GetComponent<Animator>(); } }
-        public ColorBlock colors { get; set; } = ColorBlock.defaultColorBlock;
+        public ColorBlock colors { get; set; }
 
         // Interactable unless a CanvasGroup above says otherwise, as the engine reads it.
         public virtual bool IsInteractable()
@@ -137,21 +117,5 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Scrollbar : Selectable
-    {
-        [Serializable] public class ScrollEvent : UnityEvent<float> { }
-
-        [SerializeField] float m_Value;
-        [SerializeField] ScrollEvent m_OnValueChanged = new ScrollEvent();
-
-        public float value { get { return m_Value; } set { Set(value, true); } }
-
-        internal void Set(float input, bool sendCallback)
-        {
-            float v = Mathf.Clamp01(input);
-            if (m_Value == v) return;
-            m_Value = v;
-            if (sendCallback) m_OnValueChanged.Invoke(value);
-        }
-    }
+    public class Scrollbar : Selectable { }
 }
