@@ -279,11 +279,11 @@ namespace Tests
             Server.Maintenance = true;
             var answered = false;
             Me.CountProviderMessage((error, count) => answered = true);
-            RunUntil(() => false, 60);
 
             // Not resent, and the caller is never answered. The maintenance popup, whose OK restarts, has no prefab; the
             // engine's fallback, its network error popup, then stops at its error catalogue (Resources Error/ErrorData).
-            Assert.Contains(LoggedExceptions, e => e.Contains("CommunicationEngine.OpenRetryPopup") && e.Contains("ErrorPopup.Show"));
+            Assert.True(RunUntil(() => LoggedExceptions.Any(e => e.Contains("CommunicationEngine.OpenRetryPopup") && e.Contains("ErrorPopup.Show"))));
+            RunUntil(() => false, 60);
             Assert.False(answered);
             Assert.Single(Server.Requests, r => r.Path == "provider/message/count");
         }
