@@ -45,7 +45,7 @@ namespace Tests
             {
                 if (condition()) return true;
                 PlayerLoop.RunFrame();
-                if (i % 10 == 9) Thread.Sleep(1);
+                Thread.Sleep(1);
             }
             return condition();
         }
