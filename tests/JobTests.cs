@@ -121,6 +121,7 @@ namespace Tests
             Assert.Equal(0, missions.currentMissionBadge.normalSum);
             lock (Server.Sync) Assert.Equal(3, (int)Server.Document["missions"][0]["status"]);
             var reward = M.Mission.Get(9000001);
+            Assert.Equal(M.Mission.RewardType.Material, reward.rewardType); // so its rewardId names the item
             var present = NewestPresent();
             Assert.Equal((int)reward.rewardType, (int)present.category);
             Assert.Equal(reward.rewardId, present.masterId);

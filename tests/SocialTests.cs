@@ -355,6 +355,7 @@ namespace Tests
             Assert.Equal(120, result.result.guildScoreAfter);
             Assert.Equal(1, result.result.guildRankingAfter);
             Assert.True(Doc(d => (bool)d["battle"]["finished"]));
+            Assert.Empty(Doc(d => d["story"]["parts"].AsArray())); // a guild battle marks no story progress
         }
 
         [Fact]

@@ -178,13 +178,14 @@ namespace GameServer
 		/// <summary>A character in the shape the battle start data and the expedition use.</summary>
 		JsonObject BattleCharacter(JsonObject c, JsonObject w)
 		{
+			var hp = c.ContainsKey("hp") ? I(c, "hp") : HpAtLevel(c);
 			return new JsonObject
 			{
 				["id"] = I(c, "id"),
 				["masterObjectId"] = I(c, "masterObjectId"),
 				["level"] = I(c, "level", 1),
-				["hp"] = I(c, "hp", HpAtLevel(c)),
-				["hpMax"] = I(c, "hpMax", I(c, "hp", HpAtLevel(c))),
+				["hp"] = hp,
+				["hpMax"] = I(c, "hpMax", hp),
 				["spCharge"] = I(c, "spCharge"),
 				["spPercent"] = I(c, "spPercent"),
 				["attack"] = I(c, "attack"),
@@ -253,6 +254,7 @@ namespace GameServer
 		/// Closes the open battle. The plug-in's result gives config.state (2 = cleared): a cleared episode is
 		/// marked in the story (the expedition's for an expedition battle), and the exp, sc and drops of its quest
 		/// row in the served master go to the player. The answer carries the episode's mission marks as kept.
+		/// A guild battle's finish only closes it: its result screen shows the guild score and ranking.
 		/// </summary>
 		JsonObject BattleFinish(string kind, string result)
 		{
@@ -271,10 +273,10 @@ namespace GameServer
 			{
 			}
 			var episodeId = I(battle, "masterStoryEpisodeId");
-			var episode = Episode(Arr(kind == "expedition" ? Expedition() : Obj(Document, "story"), "parts"), episodeId, state == 2);
+			var episode = kind == "guild" ? null : Episode(Arr(kind == "expedition" ? Expedition() : Obj(Document, "story"), "parts"), episodeId, state == 2);
 			int scBefore = I(Player, "sc"), expBefore = I(Player, "exp");
 			var treasures = new JsonArray();
-			if (state == 2)
+			if (state == 2 && kind != "guild")
 			{
 				if (episode != null)
 					episode["cleared"] = true;

@@ -204,14 +204,14 @@ namespace GameServer
 				foreach (var kind in kinds.Where(k => bonus[k] is JsonObject))
 				{
 					var entry = (JsonObject)bonus[kind];
-					var rows = MasterRows("LoginBonus").Where(b => EnumField(b, "type", kinds) == Array.IndexOf(kinds, kind) + 1).OrderBy(b => I(b, "requirement")).ToList();
+					var rows = MasterRows("LoginBonus").Where(b => I(b, "type") == Array.IndexOf(kinds, kind) + 1).OrderBy(b => I(b, "requirement")).ToList();
 					var today = rows.FirstOrDefault(b => I(b, "id") == I(entry, "progress"));
 					if (advance && today != null)
 						today = rows.FirstOrDefault(b => I(b, "requirement") > I(today, "requirement")) ?? rows[0];
 					if (today == null)
 						continue;
 					entry["progress"] = I(today, "id");
-					var category = EnumField(today, "category", Categories);
+					var category = I(today, "category");
 					if (category == 2)
 						Player["hc"] = I(Player, "hc") + I(today, "quantity");
 					else
@@ -525,7 +525,7 @@ namespace GameServer
 					mission["isNew"] = false;
 					var row = MasterRow("Mission", id);
 					if (row != null)
-						AddPresent(EnumField(row, "rewardType", Categories), I(row, "rewardId"), I(row, "rewardQuantity"), S(row, "title"));
+						AddPresent(I(row, "rewardType"), I(row, "rewardId"), I(row, "rewardQuantity"), S(row, "title"));
 				}
 				results.Add(new JsonObject { ["masterMissionId"] = id, ["error"] = error });
 			}

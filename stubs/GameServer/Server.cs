@@ -390,26 +390,24 @@ namespace GameServer
 
 		static JsonArray Clone(JsonArray array) => (JsonArray)array.DeepClone();
 
+		// The master bundle's assets as last read, and the file they were read from.
+		string masterFile;
+		JsonArray masterAssets;
+
 		/// <summary>The rows of a table (e.g. "Quest") of the master bundle served under /cdn/; none when absent.</summary>
 		IEnumerable<JsonObject> MasterRows(string table)
 		{
 			var file = Path.Combine(CdnFolder ?? ".", "1_0", "android", "AssetBundles", "master", "master.unity3d");
-			var assets = File.Exists(file) ? JsonNode.Parse(File.ReadAllText(file))?["assets"] as JsonArray : null;
-			var asset = assets?.OfType<JsonObject>().FirstOrDefault(a => string.Equals(Path.GetFileNameWithoutExtension(S(a, "name")), "master_" + table, StringComparison.OrdinalIgnoreCase));
+			if (file != masterFile)
+			{
+				masterAssets = File.Exists(file) ? JsonNode.Parse(File.ReadAllText(file))?["assets"] as JsonArray : null;
+				masterFile = file;
+			}
+			var asset = masterAssets?.OfType<JsonObject>().FirstOrDefault(a => string.Equals(Path.GetFileNameWithoutExtension(S(a, "name")), "master_" + table, StringComparison.OrdinalIgnoreCase));
 			return (asset?["fields"]?["list"] as JsonArray)?.OfType<JsonObject>() ?? Enumerable.Empty<JsonObject>();
 		}
 
 		JsonObject MasterRow(string table, int id) => MasterRows(table).FirstOrDefault(row => I(row, "id") == id);
-
-		/// <summary>A master enum field, written as its number or its name (names in number order from 1).</summary>
-		static int EnumField(JsonObject row, string key, params string[] names)
-		{
-			var name = S(row, key);
-			return name == "" ? I(row, key) : Array.FindIndex(names, n => string.Equals(n, name, StringComparison.OrdinalIgnoreCase)) + 1;
-		}
-
-		/// <summary>Present (and reward) categories in number order.</summary>
-		static readonly string[] Categories = { "Sc", "Hc", "Item", "Weapon", "Character", "Material", "Gc" };
 
 		/// <summary>Puts a reward into the present box; a character comes with its master row's weapon.</summary>
 		void AddPresent(int category, int masterId, int quantity, string message)
