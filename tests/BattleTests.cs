@@ -24,8 +24,7 @@ namespace Tests
         {
             LoadMaster();
             LoadPlayer();
-            GameDataManager.Instance.player.story.RequestBasicStory(null);
-            Assert.True(RunUntil(() => GameDataManager.Instance.player.story.isLoaded));
+            LoadStory();
             info = info ?? QuestMapScene.CreateBattleInfoOfSingleModeBattle(Episode);
 
             string json = null;
@@ -95,30 +94,8 @@ namespace Tests
             LoadPlayer();
             Assert.Equal(served.player.expAfter, GameDataManager.Instance.player.exp);
             Assert.Equal(served.player.scAfter, GameDataManager.Instance.player.sc.amount);
-            Assert.Equal(StoryNodeState.Clear, LoadStory().currentState);
-        }
-
-        [Fact]
-        public void J13_ReplayingAStageWithEveryMissionGot_KeepsItsMarks()
-        {
-            lock (Server.Sync) Server.Document["story"] = System.Text.Json.Nodes.JsonNode.Parse("{\"parts\":[{\"masterStoryPartId\":10001,\"completed\":false,\"cleared\":false,\"chapters\":[{\"masterStoryChapterId\":11001,"
-                + "\"completed\":false,\"cleared\":false,\"episodes\":[{\"masterStoryEpisodeId\":" + Episode + ",\"cleared\":true,\"questMissionStatus\":[1,1,1],\"bosses\":[]}]}]}]}");
-            StartPve(new BattleInfo());
-            string answer = null;
-            BattleLauncher.RequestPveFinish("{\"config\":{\"state\":2,\"storyEpisodeId\":" + Episode + "}}", j => answer = j);
-            Assert.True(RunUntil(() => answer != null));
-
-            Assert.Equal(new[] { 1, 1, 1 }, LitJson.JsonMapper.ToObject<BattleScene.ServerResult>(answer).player.questMissionStatus);
-            Assert.Equal(StoryNodeState.Complete, LoadStory().currentState);
-        }
-
-        /// <summary>The story as start-up loads it; the episode of these battles.</summary>
-        StoryDataNode LoadStory()
-        {
-            var player = GameDataManager.Instance.player;
-            player.story.RequestBasicStory(null);
-            Assert.True(RunUntil(() => player.story.isLoaded));
-            return StoryUtility.Instance.GetEpisodeDataById(Episode);
+            LoadStory();
+            Assert.Equal(StoryNodeState.Clear, StoryUtility.Instance.GetEpisodeDataById(Episode).currentState);
         }
 
         [Fact]

@@ -102,7 +102,7 @@ namespace Tests
             Assert.Equal(Error.NO_RESPONSE, maintenance.error);
             Assert.False(delivered);
             // The queue goes on: the next command is sent.
-            Assert.True(RunUntil(() => { lock (Server.Sync) return Server.Requests.Any(r => r.Path == "home/get"); }));
+            Assert.True(RunUntil(() => Requested("home/get")));
             Assert.Single(Server.Requests, r => r.Path == "maintenance/get");
         }
 

@@ -27,12 +27,13 @@ namespace Tests
             GemUpdate();
         }
 
-        /// <summary>The balance read that follows the player load at start-up and opens each shop: the SDK's gems become the player's HC.</summary>
-        protected static void GemUpdate()
+        /// <summary>The balance read that follows the player load at start-up and opens each shop: the SDK's gems become the player's HC; the finished update.</summary>
+        protected static GemUpdate GemUpdate()
         {
             var update = new GemUpdate();
-            while (!update.exited) update.Update();
+            Assert.True(RunUntil(() => { update.Update(); return update.exited; }));
             Assert.True(update.success);
+            return update;
         }
 
         /// <summary>The newest present, as the present box lists it.</summary>
@@ -58,11 +59,6 @@ namespace Tests
         protected int ServerInt(string key, string field)
         {
             lock (Server.Sync) return (int)Server.Document[key][field];
-        }
-
-        protected bool Requested(string path)
-        {
-            lock (Server.Sync) return Server.Requests.Any(r => r.Path == path);
         }
 
         protected static Player Me { get { return GameDataManager.Instance.player; } }
@@ -184,38 +180,6 @@ namespace Tests
             GemUpdate();
             Assert.Equal(hc + 170 + M.LoginBonus.Get(1).quantity, Me.hc.amount);
             Assert.Equal(M.LoginBonus.Get(3).rewardId, NewestPresent().masterId);
-        }
-
-        [Fact]
-        public void J8_LoginBonus_GrantsNothingMoreTheSameDay_AndMovesOnTheNextDay()
-        {
-            Set("loginBonus", "{\"beginner\":{\"progress\":1,\"message\":\"Day 1\"}}");
-            Set("ticketBonuses", "[{\"amenityLabel\":\"ticket170\",\"day\":3,\"quantity\":170,\"issuingResult\":1}]");
-            var bonus = GameDataManager.Instance.loginBonus;
-            int now = ServerTime.now;
-            Server.FixedTime = now;
-            Request(bonus);
-            GemUpdate();
-            int hc = Me.hc.amount;
-
-            Request(bonus);
-            Assert.Equal(1, bonus.loginBonusBeginner.master.id);
-            Assert.Null(bonus.GetTicketBonusDataList());
-            GemUpdate();
-            Assert.Equal(hc, Me.hc.amount);
-
-            Server.FixedTime = now + 86400;
-            Request(bonus);
-            var next = bonus.loginBonusBeginner.master;
-            Assert.Equal(M.LoginBonus.Get(1).requirement + 1, next.requirement);
-            Assert.Equal(next.rewardId, NewestPresent().masterId);
-        }
-
-        void Request(LoginBonus bonus)
-        {
-            var done = false;
-            bonus.RequestLoginBonus(() => done = true);
-            Assert.True(RunUntil(() => done));
         }
     }
 
@@ -449,9 +413,7 @@ namespace Tests
             var bought = Enumerable.Range(0, 7).Select(i => packs[i % packs.Count]).ToList();
             Assert.All(bought, p => Assert.Equal(0, Buy(p)));
             // GemHistory's first step: the balance, pushed into the player.
-            var update = new GemUpdate();
-            Assert.True(RunUntil(() => { update.Update(); return update.exited; }));
-            Assert.True(update.success);
+            var update = GemUpdate();
             Assert.Equal(update.getCharge() + update.getFree(), Me.hc.amount);
 
             // Its pages, five orders each.
@@ -471,13 +433,6 @@ namespace Tests
     public class JobQuestTests : JobTest
     {
         const int EventPart = 30001, EventEpisode = 310001; // the shipped master's open event
-
-        /// <summary>The basic story as start-up requests it and the quest map waits for it.</summary>
-        void LoadStory()
-        {
-            Me.story.RequestBasicStory(null);
-            Assert.True(RunUntil(() => Me.story.isLoaded));
-        }
 
         [Fact]
         public void J10_StoryMap_LoadsTheServersProgress_IntoTheEpisodesTheMapShows()

@@ -60,9 +60,31 @@ namespace Tests
             UIPlayerPrefs.SetInt(UIPlayerPrefs.PREFS_FLAG_INIT_DOWNLOAD, 1);
         }
 
-        protected bool Requested(string path)
+        /// <summary>The scene 0 builds of the restarts RestartAndRebuild ran.</summary>
+        protected int Builds;
+
+        /// <summary>
+        /// The main, enabled, runs the restart that the call starts; the host builds scene 0 again (its new main held
+        /// before its Start when hold), within the frames given.
+        /// </summary>
+        protected void RestartAndRebuild(Action restart, bool hold = false, int maxFrames = 3000)
         {
-            lock (Server.Sync) return Server.Requests.Any(r => r.Path == path);
+            SceneManager.sceneBuilder = index =>
+            {
+                Builds++;
+                UnityPlayer.Scene0.Build(Server.BaseUrl + "/game_client/");
+                if (hold) NoranecoMain.Instance.enabled = false;
+            };
+            var main = NoranecoMain.Instance;
+            main.enabled = true;
+            restart();
+            Assert.True(RunUntil(() => NoranecoMain.Instance != main, maxFrames));
+        }
+
+        public override void Dispose()
+        {
+            SceneManager.sceneBuilder = null;
+            base.Dispose();
         }
 
         /// <summary>J1 up to Done, then the basic story the title waits for.</summary>
@@ -241,16 +263,8 @@ namespace Tests
             Assert.True(migrated);
             GGLK.ResetAuthorization();
             Initialize.DoAllLogins = true;
-            NoranecoMain.Instance.Restart(false);
-            // The main runs the restart; the host builds scene 0 again, its main held as before.
-            UnityEngine.SceneManagement.SceneManager.sceneBuilder = index =>
-            {
-                UnityPlayer.Scene0.Build(Server.BaseUrl + "/game_client/");
-                NoranecoMain.Instance.enabled = false;
-            };
-            var before = NoranecoMain.Instance;
-            before.enabled = true;
-            Assert.True(RunUntil(() => NoranecoMain.Instance != before, 100));
+            // The host builds scene 0 again, its main held as before.
+            RestartAndRebuild(() => NoranecoMain.Instance.Restart(false), true, 100);
             var init = new Initialize();
             Assert.Null(Step(init));
 
@@ -261,7 +275,6 @@ namespace Tests
 
         public override void Dispose()
         {
-            UnityEngine.SceneManagement.SceneManager.sceneBuilder = null;
             GameLibSettings.PlayerId = null;
             base.Dispose();
         }
@@ -276,23 +289,15 @@ namespace Tests
             var cache = Path.Combine(Application.DataFolder, "UnityCache");
             Assert.NotEmpty(Directory.EnumerateFileSystemEntries(cache));
             Assert.NotEmpty(Directory.EnumerateFileSystemEntries(Application.persistentDataPath));
-            SceneManager.sceneBuilder = index => UnityPlayer.Scene0.Build(Server.BaseUrl + "/game_client/");
-            try
-            {
-                // The support menu's cache-clear, once its confirmation (a popup without prefab) is accepted.
-                var main = NoranecoMain.Instance;
-                main.Restart(true);
-                main.enabled = true;
-                Assert.True(RunUntil(() => NoranecoMain.Instance != main));
+            // The support menu's cache-clear, once its confirmation (a popup without prefab) is accepted.
+            RestartAndRebuild(() => NoranecoMain.Instance.Restart(true));
 
-                Assert.False(Directory.Exists(cache));
-                Assert.Empty(Directory.EnumerateFileSystemEntries(Application.persistentDataPath));
-                // The new title's Initialize signs in with the cached player id: no platform login, which checks the server first.
-                StartGame();
-                Assert.Single(Server.Requests, r => r.Path == "maintenance/get");
-                Assert.Equal(2, Server.Requests.Count(r => r.Path == "meta/all"));
-            }
-            finally { SceneManager.sceneBuilder = null; }
+            Assert.False(Directory.Exists(cache));
+            Assert.Empty(Directory.EnumerateFileSystemEntries(Application.persistentDataPath));
+            // The new title's Initialize signs in with the cached player id: no platform login, which checks the server first.
+            StartGame();
+            Assert.Single(Server.Requests, r => r.Path == "maintenance/get");
+            Assert.Equal(2, Server.Requests.Count(r => r.Path == "meta/all"));
         }
     }
 

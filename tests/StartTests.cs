@@ -4,11 +4,11 @@ using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
+using System.Text.RegularExpressions;
 using Jalsato.Service.Noraneco;
 using Jalsato.Service.Noraneco.GameData;
 using Jalsato.Service.Noraneco.Master;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Tests
@@ -54,38 +54,27 @@ namespace Tests
         [Fact]
         public void MasterMismatch_RestartsOnce_AndTheStartUpLoadsTheNewMaster()
         {
-            int builds = 0;
-            SceneManager.sceneBuilder = index => { builds++; UnityPlayer.Scene0.Build(Server.BaseUrl + "/game_client/"); };
-            try
-            {
-                var first = NoranecoMain.Instance;
-                first.enabled = true;
-                StartGame();
-                // The shipped master caps the skill levels at 5.
-                Assert.Equal(ErrorCode.ExceedLimit, FirstCharacter().CanEnhanceActiveSkill(6));
-                Assert.Equal(ErrorCode.ExceedLimit, FirstCharacter().CanEnhancePassiveSkill(6));
-                Assert.Equal(5, MasterExchange.GetWeaponSkillLevelMax());
+            NoranecoMain.Instance.enabled = true;
+            StartGame();
+            // The shipped master caps the skill levels at 5.
+            Assert.Equal(ErrorCode.ExceedLimit, FirstCharacter().CanEnhanceActiveSkill(6));
+            Assert.Equal(ErrorCode.ExceedLimit, FirstCharacter().CanEnhancePassiveSkill(6));
+            Assert.Equal(5, MasterExchange.GetWeaponSkillLevelMax());
 
-                // The server moves to a master with higher caps, and answers the old one's requests with 1012.
-                Server.CdnFolder = CdnWithSkillCapsRaised();
-                Server.FailNext("home/get", (int)Jalsato.Service.Noraneco.ServerAPI.Error.INCORRECT_MASTER_HASH, 1, "incorrect master hash 6559d703");
-                CommunicationEngine.GetInstance().AddCommand(new Jalsato.Service.Noraneco.ServerAPI.HomeGet());
-                Assert.True(RunUntil(() => NoranecoMain.Instance != first, 5000));
+            // The server moves to a master with higher caps, and answers the old one's requests with 1012.
+            Server.CdnFolder = CdnWithSkillCapsRaised();
+            Server.FailNext("home/get", (int)Jalsato.Service.Noraneco.ServerAPI.Error.INCORRECT_MASTER_HASH, 1, "incorrect master hash 6559d703");
+            RestartAndRebuild(() => CommunicationEngine.GetInstance().AddCommand(new Jalsato.Service.Noraneco.ServerAPI.HomeGet()), false, 5000);
 
-                // The restarted scene's start-up (the title's Initialize) loads the master again.
-                StartGame();
-                RunUntil(() => false, 30);
-                Assert.Equal(1, builds);
-                Assert.True(Jalsato.Service.Noraneco.Master.MasterManager.Instance.ready);
-                Assert.Equal(2, Server.Requests.Count(r => r.Path == "meta/all"));
-                Assert.Equal(ErrorCode.Ok, FirstCharacter().CanEnhanceActiveSkill(6));
-                Assert.Equal(ErrorCode.MaterialShortage, FirstCharacter().CanEnhancePassiveSkill(6));
-                Assert.Equal(8, MasterExchange.GetWeaponSkillLevelMax());
-            }
-            finally
-            {
-                SceneManager.sceneBuilder = null;
-            }
+            // The restarted scene's start-up (the title's Initialize) loads the master again.
+            StartGame();
+            RunUntil(() => false, 30);
+            Assert.Equal(1, Builds);
+            Assert.True(Jalsato.Service.Noraneco.Master.MasterManager.Instance.ready);
+            Assert.Equal(2, Server.Requests.Count(r => r.Path == "meta/all"));
+            Assert.Equal(ErrorCode.Ok, FirstCharacter().CanEnhanceActiveSkill(6));
+            Assert.Equal(ErrorCode.MaterialShortage, FirstCharacter().CanEnhancePassiveSkill(6));
+            Assert.Equal(8, MasterExchange.GetWeaponSkillLevelMax());
         }
 
         static IMyCharacter FirstCharacter()
@@ -95,7 +84,7 @@ namespace Tests
             return characters.Current;
         }
 
-        /// <summary>A private copy of the CDN whose master raises the three skill caps to 8, listed with its new md5, crc and size.</summary>
+        /// <summary>A private copy of the CDN whose master raises the three skill caps to 8, listed with its new md5 and size (crc 0).</summary>
         string CdnWithSkillCapsRaised()
         {
             var shipped = Server.CdnFolder;
@@ -125,28 +114,16 @@ namespace Tests
             return cdn;
         }
 
-        /// <summary>A bundles list with one bundle's md5 (and crc and size, where it has them) moved from the old bytes to the new.</summary>
+        /// <summary>A bundles list with one bundle's md5 moved from the old bytes to the new; where it lists its crc and size, crc 0 (no CRC check) and the new size.</summary>
         static string Relisted(string list, byte[] old, byte[] data)
         {
-            return list.Replace(Md5(old), Md5(data))
-                .Replace("\"crc\":" + Crc32(old) + ",\"size\":" + old.Length + ",", "\"crc\":" + Crc32(data) + ",\"size\":" + data.Length + ",");
+            string md5 = Md5(data);
+            return Regex.Replace(list.Replace(Md5(old), md5), "(\"hash\":\"" + md5 + "\",\"crc\":)\\d+(,\"size\":)\\d+", "${1}0${2}" + data.Length);
         }
 
         static string Md5(byte[] data)
         {
             return Convert.ToHexString(MD5.HashData(data)).ToLowerInvariant();
-        }
-
-        static uint Crc32(byte[] data)
-        {
-            uint crc = 0xFFFFFFFF;
-            foreach (var b in data)
-            {
-                crc ^= b;
-                for (int bit = 0; bit < 8; bit++)
-                    crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320 : crc >> 1;
-            }
-            return ~crc;
         }
     }
 

@@ -70,6 +70,11 @@ namespace Tests
             Server.Stop();
         }
 
+        protected bool Requested(string path)
+        {
+            lock (Server.Sync) return Server.Requests.Any(r => r.Path == path);
+        }
+
         /// <summary>J1's loads: AssetLoader over the CDN that meta/all names (as Initialize starts it), then MasterManager.</summary>
         protected AssetLoader LoadMaster()
         {
@@ -117,6 +122,14 @@ namespace Tests
             Send(home);
             Assert.True(RunUntil(() => json != null));
             GameDataManager.Load(json);
+        }
+
+        /// <summary>The basic story as start-up requests it and the quest map waits for it.</summary>
+        protected static void LoadStory()
+        {
+            var story = GameDataManager.Instance.player.story;
+            story.RequestBasicStory(null);
+            Assert.True(RunUntil(() => story.isLoaded));
         }
     }
 }
