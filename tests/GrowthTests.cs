@@ -392,14 +392,17 @@ namespace Tests
         [Fact]
         public void WeaponDetail_ShowsTheSkillExpLeftToTheNextSkillLevel()
         {
-            Seed("weapon", 201, ("skillLevel", 2), ("skillExp", 2));
-            LoadPlayer();
-            var widget = Widget<WeaponDetailWeaponStatusWidget>();
-            var weapon = Weapon(201);
-            widget.Init(weapon.masterWeapon.id, weapon.level, weapon.skillLevel, 0, 0, 0, weapon);
+            // Skill level 3 takes 3 exp in all, level 4 takes 6.
+            foreach (var (level, exp, left) in new[] { (2, 2, 1), (3, 4, 2) })
+            {
+                Seed("weapon", 201, ("skillLevel", level), ("skillExp", exp));
+                LoadPlayer();
+                var widget = Widget<WeaponDetailWeaponStatusWidget>();
+                var weapon = Weapon(201);
+                widget.Init(weapon.masterWeapon.id, weapon.level, weapon.skillLevel, 0, 0, 0, weapon);
 
-            // Skill level 3 takes 3 exp in all; 2 are in.
-            Assert.Equal(UIUtility.AddColorTag("あと ", UIUtility.UIColor_LightBlue) + "1", widget.weaponSkillGradeUpNum.text);
+                Assert.Equal(UIUtility.AddColorTag("あと ", UIUtility.UIColor_LightBlue) + left, widget.weaponSkillGradeUpNum.text);
+            }
         }
     }
 }

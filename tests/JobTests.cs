@@ -289,6 +289,24 @@ namespace Tests
         }
 
         [Fact]
+        public void J27_TenDraw_GivesTenItems_AtItsFirstTimePrice()
+        {
+            lock (Server.Sync) Server.Document["player"]["hc"] = 1000;
+            GemUpdate();
+            GachaInfo();
+            int characters = Me.characterCollection.Count(), weapons = Me.weaponCollection.Count();
+
+            List<GachaData.Result> result = null;
+            GameDataManager.Instance.gacha.RequestGachaLot(7000002, r => result = r);
+            Assert.True(RunUntil(() => result != null));
+
+            Assert.Equal(10, result.Count);
+            Assert.Equal(100, Me.hc.amount);
+            Assert.Equal(characters + result.Count(r => r.masterObject != null), Me.characterCollection.Count());
+            Assert.Equal(weapons + result.Count(r => r.masterObject != null || r.masterWeapon != null), Me.weaponCollection.Count());
+        }
+
+        [Fact]
         public void J27_GachaDraw_WithTooLittleHc_IsRefusedBeforeAnyRequest()
         {
             GachaInfo();
@@ -403,7 +421,7 @@ namespace Tests
             Assert.Equal(30, ticket.validDays);
             // The header shows the box as its first day.
             Assert.Equal(1, ticket.GetDays(ServerTime.now));
-            Assert.True(ticket.GetDays(ServerTime.now) <= ticket.GetTotal());
+            Assert.Equal(30, ticket.GetTotal());
         }
 
         [Fact]

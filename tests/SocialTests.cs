@@ -398,6 +398,8 @@ namespace Tests
             var applying = Await<List<Friend>>(cb => Friends.RequestGetApplyingList(cb));
             Assert.Equal(3, Assert.Single(applying).playerId);
             Assert.Equal(new[] { 3 }, Doc(d => d["friendRequests"].AsArray().Select(f => (int)f["playerId"]).ToArray()));
+            // The applying list shows "1/20".
+            Assert.Equal(20, Friends.GetFriendRequestCountMax());
         }
 
         [Fact]
@@ -406,6 +408,8 @@ namespace Tests
             var approvals = Await<List<Friend>>(cb => Friends.RequestGetApprovalList(cb));
             Assert.Equal(4, Assert.Single(approvals).playerId);
             Assert.Equal(1, Friends.approvalBadgeNum);
+            // The approval list shows "1/30".
+            Assert.Equal(30, Friends.GetFriendApproveCountMax());
 
             Assert.Equal(ErrorCode.Ok, Await<ErrorCode>(cb => Me.ApproveFriendRequest(4, cb)));
             Await<ErrorCode>(cb => Friends.GetFriendCount((e, c) => cb(e)));

@@ -81,7 +81,7 @@ namespace JalsatoGameLib
                 Tickets.Add(new Ticket
                 {
                     AmenityLabel = p.amenityLabel, ValidDays = 30, AllowNextPurchase = 0,
-                    TicketStartDatetime = jst.ToString("yyyy-MM-dd HH:mm:ss"), TicketEndDatetime = jst.AddDays(30).ToString("yyyy-MM-dd HH:mm:ss"),
+                    TicketStartDatetime = jst.ToString("yyyy-MM-dd HH:mm:ss"), TicketEndDatetime = jst.AddDays(29).ToString("yyyy-MM-dd HH:mm:ss"),
                 });
             return true;
         }
