@@ -333,6 +333,13 @@ namespace Tests
             Assert.Same(info, Me.guildBattle);
             Assert.Equal(801, info.guildId);
 
+            // The guild battle home finds the map's part by the term's episode id, as it finds the episode.
+            LoadStory();
+            var story = StoryUtility.Instance;
+            var part = story.GetPartDataById(info.masterStoryEpisodeId);
+            Assert.Equal("Guild Battle", part.masterStoryPart.partTitle);
+            Assert.Same(story.GetEpisodeDataById(info.masterStoryEpisodeId).chapter.part, part);
+
             // The battle info as the guild battle home builds it for the term's episode: its quest is a duel.
             var battle = new BattleInfo { masterStoryEpisode = MasterStoryEpisode.Get(info.masterStoryEpisodeId) };
             battle.SetModes(BattleInfo.BattleMode.GuildBattle, BattleInfo.PlayMode.Normal, BattleInfo.AttackMode.Offense);
