@@ -43,7 +43,7 @@ public class AESUtility {
 		var ict = rm.CreateDecryptor();
 		var data = ict.TransformFinalBlock(buffer, 0, buffer.Length);
 
-		return Encoding.UTF8.GetString(data);
+		return Encoding.UTF8.GetString(data).TrimEnd('\0');
 	}
     
 	/// <summary>
