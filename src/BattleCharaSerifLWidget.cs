@@ -48,10 +48,9 @@ namespace Jalsato.Service.Noraneco
 
         public void Setup(float showTime, bool tappable)
         {
-            // Always sets tappable to true, whatever the arguments say, and showTime drops back to
-            // 0.
-            this.tappable = true;
-            this.showTime = 0;
+            // Stores both arguments as given.
+            this.tappable = tappable;
+            this.showTime = showTime;
             beginTime = Time.realtimeSinceStartup;
             nextTriangle.gameObject.SetActive(false);
         }
