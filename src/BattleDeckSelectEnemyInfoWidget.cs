@@ -55,11 +55,10 @@ namespace Jalsato.Service.Noraneco
                     // This slot is only made visible, with no image set.
                     icons[i].gameObject.SetActive(true);
                 }
-                else if (i < hugeBossIds.Count)
+                else if (i - characterIds.Count < hugeBossIds.Count)
                 {
-                    // Looks up the boss by the same slot index i, not by a position offset past
-                    // the characters.
-                    var hugeBoss = Jalsato.Master.MasterWrapperBase<HugeBoss, HugeBoss.Element, int>.Get(hugeBossIds[i]);
+                    // Looks up the boss by its position offset past the characters.
+                    var hugeBoss = Jalsato.Master.MasterWrapperBase<HugeBoss, HugeBoss.Element, int>.Get(hugeBossIds[i - characterIds.Count]);
                     icons[i].InitializeHugeBossMode(hugeBoss.id, hugeBoss.element);
                 }
                 else
