@@ -151,18 +151,20 @@ namespace Jalsato.Service.Noraneco
 			var currentDeck = currentDeckCollection.GetCurrentDeck();
 			var i = 0;
 			// The index wraps around both ends. With 5 decks and index 0, prev is 4 and next is 1.
-			// With a single deck, prev, current and next are all 0. In that case only slot 0 is
-			// filled, because the if/else picks the first branch that matches.
+			// With a single deck, prev, current and next are all 0. In that case every slot is
+			// filled with that deck, because each check is tested on its own.
 			var prevInx = currentDeckCollection.index-1 >= 0 ? currentDeckCollection.index-1 : currentDeckCollection.Count()-1;
 			var nextInx = currentDeckCollection.index+1 < currentDeckCollection.Count() ? currentDeckCollection.index+1 : 0;
 			foreach(var deck in currentDeckCollection){
 				if(i == prevInx){
 					charaDeckUnits[0].Init(i, deck, battleInfo.helper);
 
-				}else if(i == currentDeckCollection.index){
+				}
+				if(i == currentDeckCollection.index){
 					charaDeckUnits[1].Init(i, deck, battleInfo.helper);
 				
-				}else if(i == nextInx){
+				}
+				if(i == nextInx){
 					charaDeckUnits[2].Init(i, deck, battleInfo.helper);
 				}
 				i+=1;
