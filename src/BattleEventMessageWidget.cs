@@ -24,9 +24,9 @@ namespace Jalsato.Service.Noraneco
 			canvasGroup.blocksRaycasts = false;
 		}
 		void Update() {
-			// Once the 3 seconds are up, this branch runs every frame after. That means onFinish
-			// keeps firing each frame until ShowMessage is called again.
-			if(showBegin+3.0f < Time.realtimeSinceStartup){
+			// Once the 3 seconds are up, this branch runs once. That means onFinish
+			// fires a single time until ShowMessage is called again.
+			if(!isEnd && showBegin+3.0f < Time.realtimeSinceStartup){
 				canvasGroup.alpha = 0.0f;
 				isEnd = true;
 				if(onFinish != null)
