@@ -98,8 +98,8 @@ namespace Jalsato.Service.Noraneco
 			if (mapEngine.TryGetPlayerCharacterStatusByDeckIndex(deckIndex, out status)) {
 				SetCharacterHpSp(status);
 
-				// Only true when hpPercent is 0 or below. The < 30 check never affects the result.
-				if(status.hpPercent < 30 && status.hpPercent <= 0) {
+				// Only true when hpPercent is above 0.
+				if(status.hpPercent > 0) {
 					currentCharaButton.Alive();
 				}
 
