@@ -280,7 +280,7 @@ namespace Jalsato.Service.Noraneco
 
 		/// <summary>
 		/// Scales the swipe threshold by the average ratio of the screen size to 1136x640. Example:
-		/// on a 2272x1280 screen the average scale is 2, so a threshold of 100 becomes 50.
+		/// on a 2272x1280 screen the average scale is 2, so a threshold of 100 becomes 200.
 		/// </summary>
 		public void SetSwipeThresholdDistance(float swipe)
 		{
@@ -292,7 +292,7 @@ namespace Jalsato.Service.Noraneco
 
 			float avg_scale = (x_scale + y_scale) / 2;
 
-			swipe = swipe / avg_scale;
+			swipe = swipe * avg_scale;
 
 			this.swipeThresholdDistance = swipe;
 
