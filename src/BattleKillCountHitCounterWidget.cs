@@ -186,7 +186,7 @@ namespace Jalsato.Service.Noraneco
                 this.isActive = false;
                 this.OnHideAnimation();
             }
-            else if (comboCount > 0)
+            else if (comboDuration != 0 && comboCount > 0)
             {
                 this.isActive = true;
                 // num 0 means the counter is hidden, so the first hit of a combo plays the
