@@ -126,6 +126,10 @@ namespace Jalsato.Service.Noraneco
             specialExpPercent = bonus;
             killTimeGauge.value = durationPercent;
             killBonus.text = bonus > 0 ? string.Format("スコア +{0}%", bonus) : string.Empty;
+            if (num > maxNum)
+            {
+                num = maxNum;
+            }
             if (num == toCount)
             {
                 return;
@@ -141,11 +145,6 @@ namespace Jalsato.Service.Noraneco
             if(num < toCount && animationState != AnimationState.Hide)
             {
                 return;
-            }
-
-            if (num > maxNum)
-            {
-                num = maxNum;
             }
 
             toCount = num;
