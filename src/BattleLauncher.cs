@@ -133,9 +133,9 @@ namespace Jalsato.Service.Noraneco
 				});
 			}
 
-			// Only a response handler moves the state here, so nothing below runs until the server
+			// Only a response handler sets battleDataReady, so nothing below runs until the server
 			// answers.
-			while(state != PrepareBattleState.WaitingDownloadOtherCategory)
+			while(!battleDataReady)
 			{
 				yield return null;
 			}
