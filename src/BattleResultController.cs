@@ -451,10 +451,13 @@ namespace Jalsato.Service.Noraneco
             cameraUI.transform.localRotation = Quaternion.identity;
             cameraUI.orthographic = true;
 
-            // A 512x512 texture with a 24-bit depth buffer is made on every call, while only the
-            // last one is kept in renderTexture for OnDestroy.
-            renderTexture = new RenderTexture(512, 512, 24);
-            renderTexture.name = "new_weapon";
+            // A 512x512 texture with a 24-bit depth buffer is made on the first call and kept
+            // in renderTexture for OnDestroy.
+            if (renderTexture == null)
+            {
+                renderTexture = new RenderTexture(512, 512, 24);
+                renderTexture.name = "new_weapon";
+            }
             cameraUI.targetTexture = renderTexture;
             weaponImage.texture = renderTexture;
         }
