@@ -53,7 +53,7 @@ namespace Jalsato.Service.Noraneco
       // range's max, which marks a rank-up.
       if (contributionAmount != (double) rankUpList[contribIndex].y)
         return;
-      // Advances to the next range; GetExpToNextLevel adds a range for every max below expAfter,
+      // Advances to the next range; GetExpToNextLevel adds a range for every max at or below expAfter,
       // so the next entry exists whenever this max was reached.
       ++contribIndex;
       ++currentRank;
@@ -98,8 +98,11 @@ namespace Jalsato.Service.Noraneco
       contributionGauge.value = (currentContribExp - rankUpList[contribIndex].x) / (rankUpList[contribIndex].y - rankUpList[contribIndex].x);
       levelUp.gameObject.SetActive(false);
       LeanTween.value(gameObject, 0.0f, (float) (playerData.expAfter - playerData.expBefore), 2f).setOnUpdate(setContributionAmount);
-      // Always fills to the range max, even when only one range exists.
-      StartGauge(rankUpList[contribIndex].x, rankUpList[contribIndex].y);
+      // With a single range no rank is gained, so the gauge fills only to expAfter.
+      if (rankUpList.Count == 1)
+        StartGauge(rankUpList[contribIndex].x, requiredContribExp);
+      else
+        StartGauge(rankUpList[contribIndex].x, rankUpList[contribIndex].y);
     }
 
     public void Initialize(BattleScene.PlayerData playerData)
@@ -130,7 +133,7 @@ namespace Jalsato.Service.Noraneco
     }
 
     /// <summary>
-    /// Adds the current rank's range, then one more for each rank whose max is still below
+    /// Adds the current rank's range, then one more for each rank whose max is still at or below
     /// expAfter; the first argument is unused.
     /// </summary>
     public void GetExpToNextLevel(float currentContribMin, float currentContribMax)
@@ -138,7 +141,7 @@ namespace Jalsato.Service.Noraneco
       Vector2 contributionMinMax = GetRequiredContributionMinMax(currentRank);
       int num = 0;
       rankUpList.Add(contributionMinMax);
-      while (currentContribMax > contributionMinMax.y)
+      while (currentContribMax >= contributionMinMax.y)
       {
         ++num;
         contributionMinMax = GetRequiredContributionMinMax(currentRank + num);
