@@ -13,6 +13,7 @@ public class BattleSerifEvent : UIEvent
     int characterId;
     string serifText;
     BattleCharaSerifController battleSerif;
+    Coroutine coroutine;
     
     public BattleSerifEvent (int characterId, string serifText)
         : base((int)SceneBitFlag.Battle)
@@ -23,8 +24,10 @@ public class BattleSerifEvent : UIEvent
 
 	public override void SetFinish ()
 	{
-        // A new iterator is passed here rather than the running one.
-        UIEventManager.Instance.StopCoroutine (CoroutineExec ());
+        // The running coroutine is stopped here.
+        if (coroutine != null) {
+            UIEventManager.Instance.StopCoroutine (coroutine);
+        }
 		if (battleSerif != null) {
             battleSerif.Cancel ();
         }
@@ -33,7 +36,7 @@ public class BattleSerifEvent : UIEvent
 
     public override void Execute ()
     {
-        UIEventManager.Instance.StartCoroutine (CoroutineExec ());
+        coroutine = UIEventManager.Instance.StartCoroutine (CoroutineExec ());
     }
 
     IEnumerator CoroutineExec ()
