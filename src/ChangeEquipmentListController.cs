@@ -33,6 +33,8 @@ namespace Jalsato.Service.Noraneco
             this.character = chara;
             this.onDicide = onDicide;
             this.onWeaponDetail = onWeaponDetail;
+            this.sortType = sortType;
+            this.sortOrder = sortOrder;
 
             this.statusWidget.Init(chara, chara.weapon);
             this.statusWidget.charaIcon.button.onUpAction = () => { onCharaDetail(character); };
@@ -43,8 +45,8 @@ namespace Jalsato.Service.Noraneco
         }
 
         /// <summary>
-        /// The list is rebuilt only when the sort type or order has changed. The first call always
-        /// compares against the defaults, because Init does not store the sort.
+        /// The list is rebuilt only when the sort type or order has changed. The first call
+        /// compares against the sort given to Init.
         /// </summary>
         public void Sort(WeaponSortType sortType, SortOrder sortOrder)
         {
