@@ -94,7 +94,7 @@ namespace Jalsato.Service.Noraneco
             }
 
             var isTouched = false;
-            if (Input.touchCount > 0)
+            if (Input.touchCount > 0 && Input.GetTouch(0).phase == TouchPhase.Began)
             {
                 isTouched = true;
             }
