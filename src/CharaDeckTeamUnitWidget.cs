@@ -105,8 +105,8 @@ namespace Jalsato.Service.Noraneco
 			ICharacterDeck currentDeck = characterDeckCollection.GetCurrentDeck();
 			int deckIndex = 0;
 			// Wraps around both ways: with 4 decks and index 0, prev is 3 and next is 1. With a
-			// single deck, prev, current and next are all 0, so the else-if order means only unit
-			// 0 gets initialized.
+			// single deck, prev, current and next are all 0, so every unit is initialized with
+			// that deck.
 			int prevIndex = ((characterDeckCollection.index - 1 >= 0) ? (characterDeckCollection.index - 1) : (characterDeckCollection.Count() - 1));
 			int nextIndex = ((characterDeckCollection.index + 1 >= characterDeckCollection.Count()) ? 0 : (characterDeckCollection.index + 1));
 			// Units are fixed to slots: 0 is the previous deck, 1 the current, 2 the next. The
@@ -117,11 +117,11 @@ namespace Jalsato.Service.Noraneco
 				{
 					charaDeckUnits[0].Init(item, onCharaChange, onWeaponChange, onCharaDetail, onWeaponDetail);
 				}
-				else if (deckIndex == characterDeckCollection.index)
+				if (deckIndex == characterDeckCollection.index)
 				{
 					charaDeckUnits[1].Init(item, onCharaChange, onWeaponChange, onCharaDetail, onWeaponDetail);
 				}
-				else if (deckIndex == nextIndex)
+				if (deckIndex == nextIndex)
 				{
 					charaDeckUnits[2].Init(item, onCharaChange, onWeaponChange, onCharaDetail, onWeaponDetail);
 				}
