@@ -109,8 +109,8 @@ namespace Jalsato.Service.Noraneco
             if (!isExecute) return;
 
             var touch = false;
-            // Any active touch counts on every frame it is held, not only on a new press.
-            touch = Input.touchCount > 0;
+            // A touch counts only on the frame it begins, not on every frame it is held.
+            touch = Input.touchCount > 0 && Input.GetTouch(0).phase == TouchPhase.Began;
             if (touch)
             {
                 if (this.isFinished)
