@@ -84,6 +84,8 @@ namespace Jalsato.Service.Noraneco
 
 		public void Sort(CharaSortType sortType, SortOrder sortOrder)
 		{
+			this.sortType = sortType;
+			this.sortOrder = sortOrder;
 			listWidget.Sort(sortType, sortOrder, isDeckList);
 		}
 
