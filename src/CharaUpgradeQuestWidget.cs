@@ -199,8 +199,9 @@ namespace Jalsato.Service.Noraneco
                 itemObject.SetActive(true);
             }
 
-            // Scrolling is enabled only when the rows are taller than the visible area; this reads
-            // layout sizes in the same frame the rows were added.
+            // Scrolling is enabled only when the rows are taller than the visible area; the layout
+            // is rebuilt first so the sizes include the rows just added.
+            LayoutRebuilder.ForceRebuildLayoutImmediate(listContainer);
             bool isScrollable = listContainer.rect.height > (scrollView.transform as RectTransform).rect.height;
             scrollView.vertical = isScrollable;
 
