@@ -198,7 +198,7 @@ namespace Jalsato.Service.Noraneco {
 				}
 			}
 
-			yield return base.OnAfterExit();
+			yield return base.OnExit();
 		}
 
 		/// <summary>[汎用] シーン終了後の処理</summary>
@@ -1203,9 +1203,12 @@ namespace Jalsato.Service.Noraneco {
 
 			if (error == ErrorCode.Ok) {
 				// Compose finishes asynchronously. onFinish and degreeOfSuccess are set only
-				// inside the callback, and the error code it passes in is not checked.
+				// inside the callback, and only when the error code it passes in is Ok.
 				weapon.my.Compose(materials, (ErrorCode e, DegreeOfSuccess response) => {
 					GameSceneManager.Instance.StopUnderCommunication();
+					if (e != ErrorCode.Ok) {
+						throw new NoranecoException("Can not compose weapon :" + e.ToString());
+					}
 					this.degreeOfSuccess = response;
 					onFinish();
 				});
