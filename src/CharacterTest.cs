@@ -150,8 +150,9 @@ namespace Jalsato.Service.Noraneco {
             characterModel.transform.Clear();
             uiCharacter.transform.SetParent(characterModel.transform);
 
-            // One full turn every 5 s, repeating forever. Each call adds another tween on the same
-            // object.
+            // One full turn every 5 s, repeating forever. Earlier tweens on the same object are
+            // cancelled first.
+            LeanTween.cancel(characterModel);
             LeanTween.rotateLocal(characterModel, new Vector3(0, 360, 0), 5.0f).setRepeat(-1);
 
             // 右メニュー
