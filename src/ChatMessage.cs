@@ -62,6 +62,7 @@ namespace Jalsato.Service.Noraneco
             selfBg.gameObject.SetActive(true);
 			bg.gameObject.SetActive(false);
             operatorCharaIcon.gameObject.SetActive(false);
+            commonIcon.gameObject.SetActive(true);
             // Each layout turns on and off every element it uses, since reused rows can keep state
             // from their last layout.
             commonIcon.InitializeCharacterMode(guildChat.masterObjectId, true);
@@ -85,8 +86,8 @@ namespace Jalsato.Service.Noraneco
 
             selfBg.gameObject.SetActive(false);
             bg.gameObject.SetActive(true);
-            // The character icon is hidden only in the system layout; the other two layouts do not
-            // turn it back on, so a row reused after a system message keeps it hidden.
+            // The character icon is hidden only in the system layout; the other two layouts
+            // turn it back on.
             commonIcon.gameObject.SetActive(false);
             operatorCharaIcon.gameObject.SetActive(true);
 
@@ -110,6 +111,7 @@ namespace Jalsato.Service.Noraneco
             selfBg.gameObject.SetActive(false);
             bg.gameObject.SetActive(true);
             operatorCharaIcon.gameObject.SetActive(false);
+            commonIcon.gameObject.SetActive(true);
             commonIcon.InitializeCharacterMode(guildChat.masterObjectId, true);
 
 			// リアクト向け：メッセージと名前の色を戻す
