@@ -42,6 +42,12 @@ namespace Jalsato.Service.Noraneco
 
 		private Transform hcNum;
 
+		private Coroutine hcCoroutine;
+		private Coroutine scCoroutine;
+		private Coroutine gcCoroutine;
+		private Coroutine rankCoroutine;
+		private Coroutine expCoroutine;
+
 		private bool registeredOnChangeHc;
 		private bool registeredOnChangeSc;
 		private bool registeredOnChangeRank;
@@ -762,7 +768,11 @@ namespace Jalsato.Service.Noraneco
 			// set directly with no animation.
 			if (isActiveAndEnabled)
 			{
-				StartCoroutine(ChangeGc(gc));
+				if (null != gcCoroutine)
+				{
+					StopCoroutine(gcCoroutine);
+				}
+				gcCoroutine = StartCoroutine(ChangeGc(gc));
 			}
 			else if (null != guildCoin)
 			{
@@ -774,7 +784,11 @@ namespace Jalsato.Service.Noraneco
 		{
 			if (isActiveAndEnabled)
 			{
-				StartCoroutine(ChangeHc(hc));
+				if (null != hcCoroutine)
+				{
+					StopCoroutine(hcCoroutine);
+				}
+				hcCoroutine = StartCoroutine(ChangeHc(hc));
 			}
 			else if(null != hcNum)
 			{
@@ -786,7 +800,11 @@ namespace Jalsato.Service.Noraneco
 		{
 			if (isActiveAndEnabled)
 			{
-				StartCoroutine(ChangeSc(sc));
+				if (null != scCoroutine)
+				{
+					StopCoroutine(scCoroutine);
+				}
+				scCoroutine = StartCoroutine(ChangeSc(sc));
 			}
 			else
 			{
@@ -799,7 +817,11 @@ namespace Jalsato.Service.Noraneco
 		{
 			if (isActiveAndEnabled)
 			{
-				StartCoroutine(ChangeRank(rank));
+				if (null != rankCoroutine)
+				{
+					StopCoroutine(rankCoroutine);
+				}
+				rankCoroutine = StartCoroutine(ChangeRank(rank));
 			}
 			else if(null != header.playerRankNum)
 			{
@@ -811,7 +833,11 @@ namespace Jalsato.Service.Noraneco
 		{
 			if (isActiveAndEnabled)
 			{
-				StartCoroutine(ChangeExpGauge(exp));
+				if (null != expCoroutine)
+				{
+					StopCoroutine(expCoroutine);
+				}
+				expCoroutine = StartCoroutine(ChangeExpGauge(exp));
 			}
 			else if(null != header.expGauge)
 			{
