@@ -129,6 +129,10 @@ namespace Jalsato.Service.Noraneco
                         // Queued completions are dropped so that a late response cannot be handled
                         // after the timeout popup has appeared.
                         this.actionList.Clear();
+                        if (this.webClient != null)
+                        {
+                            this.webClient.CancelAsync();
+                        }
                     }
                     return;
                 }
@@ -338,6 +342,7 @@ namespace Jalsato.Service.Noraneco
                 () =>
                 {
                     // キャンセル
+                    this.commandsOnTheFly.Remove(this.currentCommand);
                     this.readyForErrorPopup = true;
                 });
         }
@@ -534,7 +539,7 @@ namespace Jalsato.Service.Noraneco
                     chain.ChainPolicy.RevocationFlag = X509RevocationFlag.EntireChain;
                     chain.ChainPolicy.RevocationMode = X509RevocationMode.Online;
                     chain.ChainPolicy.UrlRetrievalTimeout = new TimeSpan(0, 0, 30);
-                    chain.ChainPolicy.VerificationFlags = X509VerificationFlags.AllFlags;
+                    chain.ChainPolicy.VerificationFlags = X509VerificationFlags.NoFlag;
                     // The rebuild checks the whole chain, waits up to 30 s for revocation data,
                     // and accepts a result only if Build returns true.
                     bool chainIsValid = chain.Build((X509Certificate2)certificate);
@@ -567,7 +572,10 @@ namespace Jalsato.Service.Noraneco
             // and the rest is deferred to Update.
             lock (this)
             {
-                this.webClient = null;
+                if (this.webClient == sender)
+                {
+                    this.webClient = null;
+                }
             }
             AddAction(() =>
             {
@@ -589,8 +597,12 @@ namespace Jalsato.Service.Noraneco
             {
                 // Headers are read before the client reference is cleared, because GetPayload
                 // needs them to decode the body.
-                headers = this.webClient.ResponseHeaders;
-                this.webClient = null;
+                var client = (WebClient)sender;
+                headers = client.ResponseHeaders;
+                if (this.webClient == client)
+                {
+                    this.webClient = null;
+                }
             }
 
             AddAction(() =>
