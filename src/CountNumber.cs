@@ -100,9 +100,9 @@ namespace Jalsato.Service.Noraneco
                         }
                         else if (this.countType == CountType.Countdown)
                         {
-                            // Countdown reverses the Lerp ends. So it starts at targetNum and ends
-                            // at startNum until the done branch sets targetNum.
-                            this.currentNum = Mathf.FloorToInt(Mathf.Lerp(this.targetNum, this.startNum, t));
+                            // Countdown uses the same Lerp ends. So it starts at startNum and moves
+                            // down to targetNum.
+                            this.currentNum = Mathf.FloorToInt(Mathf.Lerp(this.startNum, this.targetNum, t));
                         }
                     }
                 }
