@@ -202,8 +202,11 @@ namespace Jalsato.Service.Noraneco
             {
                 tapArea.enabled = false;
                 
-                // This uses the first entry, so the list must not be empty here.
-                eventViewWidget.Init(eventDataList[0].masterStoryPart.id);
+                // This uses the first entry; with no open events the view widget is left as it was.
+                if (eventDataList.Count > 0)
+                {
+                    eventViewWidget.Init(eventDataList[0].masterStoryPart.id);
+                }
                 stageListWidget.OnHideAnimation();
             });
         }
