@@ -173,7 +173,7 @@ namespace Jalsato.Service.Noraneco
 			bool hasBoss = false;
 			bool hasBossDeputy = false;
 			bool hasGimmick = uiInfo.gimmickIndex != null && uiInfo.gimmickIndex.Length > 0;
-			UIInfo[] officerIndex = uiInfo.officerIndex;
+			UIInfo[] officerIndex = uiInfo.officerIndex ?? new UIInfo[0];
             foreach (UIInfo info in officerIndex)
             {
                 // Officer type 0 counts as a normal officer, 1 as boss, 3 as boss deputy; any
@@ -468,13 +468,13 @@ namespace Jalsato.Service.Noraneco
 		}
 
 		/// <summary>
-		/// Gathers the object ids that spawn-point gimmicks can produce. gimmickIndex must not be
-		/// null.
+		/// Gathers the object ids that spawn-point gimmicks can produce. A null gimmickIndex gives
+		/// an empty set.
 		/// </summary>
 		private HashSet<int> GetSpawnPointSoldierHash(Quest.Element masterQuest, UIInfo[] gimmickIndex)
 		{
             HashSet<int> objectIdHash = new HashSet<int>();
-			foreach (UIInfo info in gimmickIndex)
+			foreach (UIInfo info in gimmickIndex ?? new UIInfo[0])
             {
 				int masterObjectId;
 				if (masterQuest.TryGetGimmickObjectId(info.index, out masterObjectId))
