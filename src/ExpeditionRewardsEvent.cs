@@ -79,11 +79,12 @@ namespace Jalsato.Service.Noraneco
         /// </summary>
         private IEnumerator CoroutineExec()
         {
-            // With no reward sets, the event finishes at once and the escape key is left as
-            // Preload set it.
+            // With no reward sets, the event finishes at once and the escape key is enabled
+            // again.
             if(this.masterStoryRewardSetIds == null || this.masterStoryRewardSetIds.Length <= 0)
             {
                 SetFinish();
+                GameSceneManager.Instance.SetEnableEscapeKey(true);
                 yield break;
             }
 
@@ -123,7 +124,7 @@ namespace Jalsato.Service.Noraneco
 
             SetFinish();
 
-            // Escape is re-enabled only on the path that showed rewards.
+            // Escape is re-enabled once the reward flow ends.
             GameSceneManager.Instance.SetEnableEscapeKey(true);
         }
 
