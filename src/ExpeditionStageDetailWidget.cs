@@ -34,8 +34,7 @@ public class ExpeditionStageDetailWidget : Widget
     public List<UIExpeditionEnemyInfo> enemyInfoList;
 
     /// <summary>
-    /// Upper bound on boss slots read from the quest; it also sets the reversed index used in
-    /// SetEnemyInfo.
+    /// Upper bound on boss slots read from the quest.
     /// </summary>
     private int officerCountMax = 3;
 
@@ -89,9 +88,8 @@ public class ExpeditionStageDetailWidget : Widget
             if (i < questOfficerList.Count)
             {
                 // Slots are filled in reverse, so with 3 officers display row 0 gets officer 2 and
-                // row 2 gets officer 0. If the quest has fewer officers than officerCountMax, this
-                // index can go past questOfficerList.
-                var index = officerCountMax - i - 1;
+                // row 2 gets officer 0. The index is counted from the end of questOfficerList.
+                var index = questOfficerList.Count - i - 1;
                 if (index < 0)
                 {
                     Debug.LogError("unexpected index: " + index);
