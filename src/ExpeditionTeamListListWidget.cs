@@ -231,9 +231,9 @@ public class ExpeditionTeamListListWidget : Widget
 
     void OnSelect(UIExpeditionTeamListData data)
     {
-        // A character not in the team is not added once 30 are picked; members can still be
+        // A character not in the team is not added once maxTeamCharacterNum are picked; members can still be
         // removed.
-        if (charaTable.Count >= 30 && charaTable.ContainsKey(data.chara.id) == false)
+        if (charaTable.Count >= maxTeamCharacterNum && charaTable.ContainsKey(data.chara.id) == false)
         {
             return;
         }
@@ -284,8 +284,8 @@ public class ExpeditionTeamListListWidget : Widget
             node.selected.enabled = false;
             node.number.enabled = false;
             node.mask.enabled = false;
-            // Unpicked icons look disabled once the 30 limit is reached, matching OnSelect.
-            if (charaTable.Count >= 30)
+            // Unpicked icons look disabled once the team limit is reached, matching OnSelect.
+            if (charaTable.Count >= maxTeamCharacterNum)
             {
                 node.icon.Disable();
             }
