@@ -124,7 +124,7 @@ namespace Jalsato.Service.Noraneco
             this.menuBasePosition = this.gachaMenuWidget.banners.anchoredPosition;
             this.infoBasePosition = this.gachaInfoRoot.anchoredPosition;
             // currentGachaIndex is still -1 only if Preload did not run. In that case an unknown
-            // id leaves it at -1, and the gachaList lookup that follows throws.
+            // id falls back to index 0, as in Preload.
             if (this.currentGachaIndex < 0)
             {
                 this.LoadGachaData();
@@ -132,6 +132,10 @@ namespace Jalsato.Service.Noraneco
                 if (num >= 0)
                 {
                     this.currentGachaIndex = num;
+                }
+                else
+                {
+                    this.currentGachaIndex = 0;
                 }
             }
             // The current campaign's feature assets are queued first, so they are requested ahead
