@@ -41,9 +41,9 @@ namespace Jalsato.Service.Noraneco.GameData
 			parts					= new Dictionary<int, Player.Part>();
 			startedAt				= 0;
 			battledAt				= 0;
-			// Reads the master parameter; when the parameter is missing it falls back to 0, which
-			// makes the expedition inactive at once.
-			expireAt				= GetAvailableTime();
+			// Runs for the master parameter's time from now; when the parameter is missing it falls
+			// back to 0, which makes the expedition inactive at once.
+			expireAt				= ServerTime.now + GetAvailableTime();
 			canRestartAt			= 86400;
 		}
 
