@@ -112,8 +112,12 @@ namespace Jalsato.Service.Noraneco.GameData
 				return 0f;
 			}
 
-			// LitJson parses decimal literals as double; a whole number such as 3 is neither
-			// double nor float and returns 0.
+			// LitJson parses decimal literals as double; a whole number such as 3 is stored as
+			// an int and is accepted as well.
+			if (result.IsInt)
+			{
+				return result.GetInt();
+			}
 			if (result.IsDouble)
 			{
 				return (float)result.GetDouble();
