@@ -208,9 +208,17 @@ public abstract class GameMain : MonoBehaviour
 
         GC.Collect();
 
-        yield return new WaitForSeconds(1f);
+        float waitUntil = Time.unscaledTime + 1f;
+        while (Time.unscaledTime < waitUntil)
+        {
+            yield return null;
+        }
         
-        yield return Resources.UnloadUnusedAssets();
+        AsyncOperation unloadOperation = Resources.UnloadUnusedAssets();
+        while (!unloadOperation.isDone)
+        {
+            yield return null;
+        }
         if (shouldClearCache)
         {
             ClientCache.Clear();
