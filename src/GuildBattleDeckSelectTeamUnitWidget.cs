@@ -190,7 +190,8 @@ namespace Jalsato.Service.Noraneco
             ICharacterDeck currentDeck = deckCollection.GetCurrentDeck();
             int count = 0;
             // Indices wrap around: with 4 decks and index 0, previous is 3 and next is 1. With a
-            // single deck both equal the index, so the else-if chain fills only page 1.
+            // single deck both equal the index, and each page is checked on its own, so all three
+            // are filled.
             int prevIndex = deckCollection.index - 1 >= 0 ? deckCollection.index - 1 : deckCollection.Count() - 1;
             int nextIndex = deckCollection.index + 1 < deckCollection.Count() ? deckCollection.index + 1 : 0;
             foreach (ICharacterDeck iCharaDeck in deckCollection)
@@ -198,16 +199,13 @@ namespace Jalsato.Service.Noraneco
                 // 前・現在・次のみ更新
                 if (count == prevIndex)
                 {
-                    // Exactly one page is filled per deck; with two decks previous and next are
-                    // the same deck and only page 0 receives it, leaving page 2 with its older
-                    // contents.
                     charaDeckUnits[0].Init(count, iCharaDeck, battleInfo.helper);
                 }
-                else if (count == deckCollection.index)
+                if (count == deckCollection.index)
                 {
                     charaDeckUnits[1].Init(count, iCharaDeck, battleInfo.helper);
                 }
-                else if (count == nextIndex)
+                if (count == nextIndex)
                 {
                     charaDeckUnits[2].Init(count, iCharaDeck, battleInfo.helper);
                 }
