@@ -331,10 +331,13 @@ namespace Jalsato.Service.Noraneco
 
                 GameDataManager.Instance.player.GetGuildBattleInfo((error, info) =>
                 {
-                    // The completion flag is set before the episode id is read, and the error
-                    // argument isn't checked.
+                    // Without battle info the episode id stays 0: no map is built, and OnUpdate
+                    // returns to the guild scene.
+                    if (info != null)
+                    {
+                        guildBattleEpisodeId = info.masterStoryEpisodeId;
+                    }
                     isFinishGuildBattle = true;
-                    guildBattleEpisodeId = info.masterStoryEpisodeId;
                 });
             }
         }
@@ -371,7 +374,10 @@ namespace Jalsato.Service.Noraneco
                 yield return null;
             }
 
-            SetState(State.Initializing);
+            if (guildBattleEpisodeId != 0)
+            {
+                SetState(State.Initializing);
+            }
         }
 
         // アセットの同期ロード、ならびにいらないリソースの開放
@@ -395,7 +401,10 @@ namespace Jalsato.Service.Noraneco
 
         public override IEnumerator OnEnter()
         {
-            questMapController.tapArea.gameObject.SetActive(false);
+            if (questMapController != null)
+            {
+                questMapController.tapArea.gameObject.SetActive(false);
+            }
 
             UIUtility.PlaySceneBGM(sceneType);
 
@@ -404,6 +413,16 @@ namespace Jalsato.Service.Noraneco
             SingletonMonoBehaviour<UIEventManager>.Instance.shouldExecute = true;
 
             yield return base.OnEnter();
+        }
+
+        public override void OnUpdate()
+        {
+            // A scene change asked for during the transition is ignored, so this asks every frame
+            // until the guild scene is accepted.
+            if (isFinishGuildBattle && guildBattleEpisodeId == 0)
+            {
+                SceneChangeUtility.ChangeGuildScene(true);
+            }
         }
 
         public override IEnumerator OnExit()
