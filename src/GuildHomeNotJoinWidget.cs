@@ -36,11 +36,11 @@ namespace Jalsato.Service.Noraneco
         }
 
         /// <summary>
-        /// The onFinish and onVisit arguments are not used; the stored onVisit from Init stays in
-        /// effect for the search popup.
+        /// The onFinish argument is not used; onVisit is stored for the search popup, as Init does.
         /// </summary>
         public void ShowMenu(Action onFinish, Action<GameData.Guild, GuildScene.VisitType> onVisit)
         {
+            this.onVisit = onVisit;
             this.menuWidget.gameObject.SetActive(true);
             menuWidget.Init(false,
                 new Action(this.ShowCreateGuild),
