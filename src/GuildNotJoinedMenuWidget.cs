@@ -35,6 +35,7 @@ namespace Jalsato.Service.Noraneco
 
 			make.button.onUpAction = onCreate;
 			search.button.onUpAction = onSearch;
+			guildRequestCancelButton.button.onUpAction = onCancel;
 		}
 	}
 }
