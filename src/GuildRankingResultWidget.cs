@@ -148,23 +148,14 @@ namespace Jalsato.Service.Noraneco
         }
 
         /// <summary>
-        /// Reward slots are only ever hidden here, never shown again, so a reused instance keeps a
-        /// slot hidden from an earlier call.
+        /// Each reward slot is shown or hidden on every call, so a reused instance shows exactly
+        /// the slots of the latest reward.
         /// </summary>
         private void SetRewards(GuildBattleReward.Element reward)
         {
-            if (reward.category1 == GuildBattleReward.Category.None)
-            {
-                rewardItem1.gameObject.SetActive(false);
-            }
-            if (reward.category2 == GuildBattleReward.Category.None)
-            {
-                rewardItem2.gameObject.SetActive(false);
-            }
-            if (reward.category3 == GuildBattleReward.Category.None)
-            {
-                rewardItem3.gameObject.SetActive(false);
-            }
+            rewardItem1.gameObject.SetActive(reward.category1 != GuildBattleReward.Category.None);
+            rewardItem2.gameObject.SetActive(reward.category2 != GuildBattleReward.Category.None);
+            rewardItem3.gameObject.SetActive(reward.category3 != GuildBattleReward.Category.None);
 
             // SetReward still runs for hidden slots. A None category matches no case, so that
             // slot's icon and text stay as they were.
