@@ -149,7 +149,9 @@ namespace Jalsato.Service.Noraneco
 			InitQuestHeader (masterStoryChapter);
 			
 			//下段エリア
-			InitConditions (masterQuest);
+			if (masterQuest != null) {
+				InitConditions (masterQuest);
+			}
 		}
 		
 		void SetDropItemInfo (Jalsato.Service.Noraneco.Master.Quest.Element masterQuest)
