@@ -49,7 +49,9 @@ namespace Jalsato.Service.Noraneco
 			}
 			
 			//下段エリア
-			InitConditions (masterQuest);
+			if (masterQuest != null) {
+				InitConditions (masterQuest);
+			}
 		}
 		
 		/// <summary>
