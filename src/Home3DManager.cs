@@ -376,7 +376,11 @@ public class Home3DManager : Singleton<Home3DManager>
 
 			//Antialiasingスクリプト追加
 			var cam = this.charaMarker.characterCamera;
-			var aa = cam.gameObject.AddComponent<Antialiasing>();
+			var aa = cam.gameObject.GetComponent<Antialiasing>();
+			if (aa == null)
+			{
+				aa = cam.gameObject.AddComponent<Antialiasing>();
+			}
 			aa.shaderFXAAPreset2 = Shader.Find("Hidden/FXAA Preset 2");
 			aa.shaderFXAAPreset3 = Shader.Find("Hidden/FXAA Preset 3");
 			aa.shaderFXAAII = Shader.Find("Hidden/FXAA II");
@@ -388,7 +392,11 @@ public class Home3DManager : Singleton<Home3DManager>
 
 			//FxProスクリプト追加
 			var hfs = this.homeInfo.fxproSettings;
-			var fxpro = cam.gameObject.AddComponent<FxPro>();
+			var fxpro = cam.gameObject.GetComponent<FxPro>();
+			if (fxpro == null)
+			{
+				fxpro = cam.gameObject.AddComponent<FxPro>();
+			}
 
 			//bloom
 			fxpro.BloomEnabled = hfs.BloomEnabled;
