@@ -364,7 +364,7 @@ namespace Jalsato.Service.Noraneco {
 			}
 
 			if ( metaAll.response.error == ServerAPI.Error.UNDER_MAINTENANCE ) { // ! 404状態はサーバーメンテ中
-				SwitchTo( StateWaitRestart );
+				SwitchTo( StatePopupMaintenance );
 			} else if ( metaAll.response.error != ServerAPI.Error.NONE ) {
 				bool foundNewVersion = metaAll.response.error == ServerAPI.Error.APP_VERSION_INVALID;
 
