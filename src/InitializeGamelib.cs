@@ -138,6 +138,7 @@ namespace Jalsato.Service.Noraneco {
 				gglKeywordFilterLoginDone = true;
 			}, ( code, error ) => {
 				Debug.LogWarning("GGL: " + code + "/" + error);
+				gglKeywordFilterLoginDone = true;
 			} );
 		}
 
