@@ -119,7 +119,7 @@ namespace Izanagi.Common
 		private byte[] GetCryptoDigest(byte[] buffer){
 			try {
 				//---reset hash management
-				sha1Managed.Clear ();
+				sha1Managed.Initialize ();
 
 				//---do transform block
 				int transformCount = buffer.Length - IzanagiHeaderSize;
