@@ -351,15 +351,15 @@ namespace Jalsato.Service.Noraneco
 			string text = string.Empty;
 			if (0 < ts.Hours) text += ts.Hours + Master.MasterText.Localize("time_display_hour");
 			if (0 < ts.Minutes) text += ts.Minutes + Master.MasterText.Localize("time_display_minute");
-			// Seconds are shown only when there is also an hour or minute part. For example, 3725
-			// gives 1h 2m 5s, and 45 gives the zero-second text from the fallback below.
-			if (0 < ts.Hours || 0 < ts.Minutes)
+			// Seconds are shown whenever they are positive. For example, 3725 gives 1h 2m 5s, and
+			// 45 gives 45s.
+			if (0 < ts.Hours || 0 < ts.Minutes || 0 < ts.Seconds)
 			{
 				if (0 < ts.Seconds) text += ts.Seconds + Master.MasterText.Localize("time_display_second");
 			}
 
-			// Reached for anything under a minute, including 0 and negatives, because every
-			// component check above needs a positive value.
+			// Reached for 0 and negatives, because every component check above needs a positive
+			// value.
 			if (string.IsNullOrEmpty(text))
 			{
 				text = string.Format("0{0}", Master.MasterText.Localize("time_display_second"));
@@ -571,7 +571,7 @@ namespace Jalsato.Service.Noraneco
 				case Master.Weapon.Category.LargeSword: return 2;
 				case Master.Weapon.Category.DoubleSword: return 4;
 				case Master.Weapon.Category.Hammer: return 1;
-				case Master.Weapon.Category.Knuckle: return 1;
+				case Master.Weapon.Category.Knuckle: return 3;
 			}
 			// Unknown categories log an error and return 0.
 			Debug.LogError("invalid weapon category.");
