@@ -129,6 +129,8 @@ namespace Jalsato.Service.Common
 
           if (sprite != null) {
             this.sprite = sprite;
+            if (onFinishCallback != null)
+              onFinishCallback();
           }
 
           return;
