@@ -282,8 +282,8 @@ public class UIManager
 
 		string assetPath = GetUIPath( viewName );
 
-		// A path already being loaded gets one more callback, so every caller waiting on it gets
-		// its own instance from the single load.
+		// A path already being loaded gets one more callback, so every caller waiting on it is
+		// served from the single load.
 		if( this.loadRequests.ContainsKey( assetPath ) )
 		{
 			this.loadRequests[ assetPath ].callbacks.Add( ( asset ) => {
@@ -316,12 +316,23 @@ public class UIManager
     
 	private void OnLoad( string name, UnityEngine.Object asset, Action<ViewController> callback )
 	{
-		var obj = GameObject.Instantiate(asset as GameObject);
-		var controller = obj.GetComponent< ViewController >();
+		if( this.ViewControllerList.ContainsKey( name ) )
+		{
+			callback( this.ViewControllerList[ name ] );
+			return;
+		}
 
-		if( obj == null )
+		var prefab = asset as GameObject;
+		var obj = prefab == null ? null : GameObject.Instantiate(prefab);
+		var controller = obj == null ? null : obj.GetComponent< ViewController >();
+
+		if( controller == null )
 		{
 			Debug.LogError( "not found ViewController compoernent:" + name );
+			if( obj != null )
+			{
+				GameObject.Destroy( obj );
+			}
 			return;
 		}
 
@@ -365,11 +376,6 @@ public class UIManager
                 {
                     continue;
                 }
-                
-                foreach( Action< UnityEngine.Object > callback in request.callbacks )
-                {
-                    callback( request.request.asset );
-                }
 
                 removeList.Add( request );
             }
@@ -379,6 +385,14 @@ public class UIManager
             foreach( LoadRequest request in removeList )
             {
                 this.loadRequests.Remove( request.assetPath );
+            }
+
+            foreach( LoadRequest request in removeList )
+            {
+                foreach( Action< UnityEngine.Object > callback in request.callbacks )
+                {
+                    callback( request.request.asset );
+                }
             }
 
             yield return null;
