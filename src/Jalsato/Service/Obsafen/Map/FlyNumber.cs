@@ -63,6 +63,9 @@ namespace Jalsato.Service.Obsafen.Map
 
 		private Vector3 originScale;
 
+		// 再生開始時のスケール
+		private Vector3 playScale;
+
 		// エンド演出にかける時間
 		private const float SCROLL_DURATION = 0.6f;
 		// スクロール下がるときのフェード時間
@@ -176,9 +179,9 @@ namespace Jalsato.Service.Obsafen.Map
 				else
 				{
 					float t = Mathf.Clamp(playDuration, 0.0f, targetDuration) / targetDuration;
-					// Multiplies the current scale every frame instead of the original scale, so
-					// shrinking compounds. At the end t reaches 0 and the factor becomes 0.01.
-					Adjustor.transform.localScale = Adjustor.transform.localScale * Mathf.Lerp(MIN_SCALE_RATIO, 1.0f, t);
+					// Multiplies the scale set at the start of play every frame, so shrinking
+					// eases down. At the end t reaches 0 and the factor becomes 0.01.
+					Adjustor.transform.localScale = playScale * Mathf.Lerp(MIN_SCALE_RATIO, 1.0f, t);
 				}
 
 				// 終わったか
@@ -374,7 +377,8 @@ namespace Jalsato.Service.Obsafen.Map
 			}
 
 			// 最終的なスケール値を適用
-			Adjustor.transform.localScale = originScale * scaleRatio;
+			playScale = originScale * scaleRatio;
+			Adjustor.transform.localScale = playScale;
 
 			// 姿を現そう
 			Enable();
