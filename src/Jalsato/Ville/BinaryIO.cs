@@ -109,7 +109,7 @@ namespace Jalsato.Ville
         /// </summary>
         public static UInt32 ReadUnsignedNumberFromBinary(out bool pResult, BitArray pBin, int pOffset, int pLength)
         {
-            return Convert.ToUInt32(BinaryIO.ReadNumberFromBinary(out pResult, pBin, pOffset, pLength, false));
+            return unchecked((UInt32)BinaryIO.ReadNumberFromBinary(out pResult, pBin, pOffset, pLength, false));
         }
 
     }
