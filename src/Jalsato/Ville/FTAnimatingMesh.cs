@@ -405,7 +405,7 @@ namespace Jalsato.Ville
 				
 				Color[] colors = new Color[mesh.vertices.Length];
 				for(int j = 0; j < mesh.vertices.Length; ++j) {
-					colors[j] = new Color(meshFilters[i].sharedMesh.colors[j].r, meshFilters[i].sharedMesh.colors[j].g, meshFilters[i].sharedMesh.colors[j].b, 127f);
+					colors[j] = new Color(meshFilters[i].sharedMesh.colors[j].r, meshFilters[i].sharedMesh.colors[j].g, meshFilters[i].sharedMesh.colors[j].b, 127f / 255f);
 				}
 				mesh.colors = colors;
 				mesh.triangles = meshFilters[i].sharedMesh.triangles;
@@ -441,7 +441,7 @@ namespace Jalsato.Ville
 		/// 現在のメッシュが指定したイベントを持っているか否かを返します
 		/// </summary>
 		public bool ContainCurrentMeshEvent(string name) {
-			if(current.Count <= 0) {
+			if(current.Count <= 0 || current[0] == null) {
 				return false;
 			}
 			
@@ -459,7 +459,7 @@ namespace Jalsato.Ville
 		/// </summary>
 		public bool GetCurrentMeshEvents(out string[] events) {
 			events = null;
-			if(current.Count <= 0) {
+			if(current.Count <= 0 || current[0] == null) {
 				return false;
 			}
 			events = current[0].events;
@@ -512,7 +512,7 @@ namespace Jalsato.Ville
 		/// </summary>
 		public int PlaySequenceFrame {
 			get {
-				if(current.Count <= 0) {
+				if(current.Count <= 0 || current[0] == null) {
 					return 0;
 				}
 				return current[0].frameNumber;
