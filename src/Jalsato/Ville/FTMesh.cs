@@ -70,8 +70,8 @@ namespace Jalsato.Ville
         {
             isAlive = true;
 
-            loadedMeshes = new List<string>();
-            loadedTextures = new List<string>();
+            loadedMeshes = loadedMeshes ?? new List<string>();
+            loadedTextures = loadedTextures ?? new List<string>();
             data = new Dictionary<string, Data[]>();
 
             // フィルター、レンダラー生成用
@@ -284,9 +284,10 @@ namespace Jalsato.Ville
                     var v = groupName.Value[i];
                     var archivePath = v.archivePath;
                     // All meshes in one archive share a single texture cache entry,
-                    // "<archivePath>/texture".
-                    var textureCacheName = archivePath + "/texture";
-                    var meshCacheName = archivePath + "/" + v.meshFileName;
+                    // "<archivePath>/texture", with the archive path rewritten as on load.
+                    var cachePath = archivePath.Replace("Noraneco/group", ("arc/" + ClientCapability.ArchiveType()));
+                    var textureCacheName = cachePath + "/texture";
+                    var meshCacheName = cachePath + "/" + v.meshFileName;
 
                     Material mat = null;
                     OfflineRenderedMesh mesh = null;
