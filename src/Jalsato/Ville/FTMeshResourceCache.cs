@@ -213,7 +213,7 @@ namespace Jalsato.Ville
             // On a miss with null data, nothing is cached, no reference is taken and null is
             // returned.
             if (m_renderedMeshCache.TryGetValue(cacheName, out cacheItem) == false) {
-                byte[] data = loader(filename, cacheName, filePath);
+                byte[] data = loader != null ? loader(filename, cacheName, filePath) : null;
                 if (data == null) {
                     return null;
                 }
