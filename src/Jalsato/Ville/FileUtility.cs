@@ -238,6 +238,7 @@ namespace Jalsato.Ville
 			if (webResponse != null)
 			{
 				long.TryParse(webResponse.Headers.Get("Content-Length"), out contentLength);
+				webResponse.Close();
 			}
 			return contentLength > 0L;
 		}
