@@ -624,7 +624,8 @@ namespace Jalsato.Ville
 				// The last frame links back to loopTo, forming a ring. For example, 10 frames with
 				// loopTo 3 play 0–9, then 3–9 repeatedly. With no meshes, current is still null
 				// here.
-				current.next = frames[loopTo];
+				if(current != null)
+					current.next = frames[loopTo];
 				this.loopTo = loopTo;
 			}
 			
