@@ -181,7 +181,11 @@ namespace Jalsato
 									var element = Jalsato.Master.MasterWrapperBase<Weapon, Weapon.Element, int>.Get (id);
 									// An entry whose evolve target is itself marks the end of the
 									// chain.
-									if (element == null || id == element.evolveToMasterWeaponId) {
+									if (element == null) {
+										break;
+									}
+									if (id == element.evolveToMasterWeaponId) {
+										count++;
 										break;
 									}
 									id = element.evolveToMasterWeaponId;
