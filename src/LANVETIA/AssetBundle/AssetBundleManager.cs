@@ -1051,6 +1051,7 @@ namespace LANVETIA.AssetBundle
                             waitingAssetBundleLoadRequests.Remove(assetBundleLoadRequest);
                         }
                         RemoveLoadingRequest(assetBundleLoadRequest);
+                        errorBundleRequests.Remove(assetBundleLoadRequest);
                         assetBundleLoadRequestMap.Remove(assetBundleName);
                         assetBundleLoadRequest.Dispose();
                     }
