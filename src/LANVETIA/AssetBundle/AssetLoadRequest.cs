@@ -67,6 +67,7 @@ namespace LANVETIA.AssetBundle
 		public void Init()
 		{
 			asset = null;
+			loadedCallback = null;
 			state = AssetBundleManager.AssetLoadRequestState.Idle;
 			assetBundleLoadRequest = null;
 			assetBundleRequest = null;
