@@ -344,10 +344,9 @@ namespace Jalsato.Service.Noraneco
         /// <param name="progress"></param>
         private UILoginBonusItemElement GetItemElement(int progress) {
 
-            // With a WEEK of 7, progress 7 gives slot 0 and progress 1 gives slot 1, so this slot
-            // is not the same as the requirement match in SetItems. The clamp only matters for
-            // negative progress.
-            int week = progress % UIConstants.WEEK;
+            // With a WEEK of 7, progress 7 gives slot 6 and progress 1 gives slot 0. The clamp
+            // only matters for progress below 1.
+            int week = (progress - 1) % UIConstants.WEEK;
             if (week < 0) {
                 week = 0;
             }else if(week >= UIConstants.WEEK) {
