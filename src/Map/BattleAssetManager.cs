@@ -327,6 +327,22 @@ public class BattleAssetManager : MonoBehaviour
 		DestoryModelPoolInstance();
 		FTMeshResourceCache.SharedInstance().UnloadCachedMesh();
 		isSecondTimePooling = true;
+		hugeBossInfo = null;
+		hasWeaponCharacterList.Clear();
+		noWeaponCharacterList.Clear();
+		hasEffectGimmickList.Clear();
+		noEffectGimmickList.Clear();
+		itemBoxObjectList.Clear();
+		weaponLists.Clear();
+		soldierList.Clear();
+		skillEffectList.Clear();
+		specialAttackEffectList.Clear();
+		enemySpAttackEffectList.Clear();
+		strongEnemiesNormalEffectList.Clear();
+		dropItemList.Clear();
+		playerCharacterAssetIds.Clear();
+		weaponCategoryList.Clear();
+		usingFTMeshes.Clear();
 	}
 
 	/// <summary>
