@@ -374,7 +374,7 @@ namespace Jalsato.Service.Noraneco.Map
         {
             if (this.afterimagePool == null ||
                 this.delayAfterimages == null ||
-                this.createAfterimageNumber == 0)
+                this.afterimagePool.Count == 0)
             {
                 return;
             }
@@ -439,7 +439,7 @@ namespace Jalsato.Service.Noraneco.Map
         {
             if (this.afterimagePool == null ||
                 this.freezeAfterimages == null ||
-                this.createAfterimageNumber == 0)
+                this.afterimagePool.Count == 0)
             {
                 return;
             }
@@ -477,7 +477,7 @@ namespace Jalsato.Service.Noraneco.Map
         {
             if (this.afterimagePool == null ||
                 this.syncAfterimages == null ||
-                this.createAfterimageNumber == 0)
+                this.afterimagePool.Count == 0)
             {
                 return;
             }
