@@ -699,7 +699,7 @@ namespace Jalsato.Service.Noraneco.Map
 		{
 			// A colour change above Low priority cancels any active buff tint. A debuff goes to
 			// Reset so that its multiply colour is restored to white on the next UpdateBuffColor.
-			if(isChangingAddColor && buffFadeState >= (int)BuffColorState.None)
+			if(isChangingAddColor && buffFadeState > (int)BuffColorState.None)
 			{
 				if(playAddColorPriority > (int)ChangedColorPriority.Low)
 				{
