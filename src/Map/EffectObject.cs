@@ -127,6 +127,14 @@ namespace Jalsato.Service.Noraneco.Map
 	        this.enabled = false;
 	        this.gameObject.SetActive(false);
 			isPause = false;
+			isFadeOut = false;
+			waitDuration = 0;
+			// Restores the full alpha that a previous FadeOut lowered.
+			if (meshFilter != null && fadeOutDuration > 0f)
+			{
+				updateMeshColor(fadeOutDuration);
+				fadeOutDuration = 0;
+			}
 	    }
 
 		public void FadeOut(float duration)
