@@ -269,6 +269,11 @@ namespace Jalsato.Service.Noraneco.Map
                 // loaded from the bundle path that EffectUtility.GetAssetBundlePath builds from
                 // the mesh name and elementId.
                 param = AssetLoader.GetLoadedAsset<EffectParameter>(EffectUtility.GetAssetBundlePath(meshName, elementId), paramName);
+                if (param == null)
+                {
+                    FTMeshPool.GetInstance().Retain(mfo);
+                    return 0;
+                }
                 if (MeshEffectParameterCache.GetInstance() != null)
                 {
                     MeshEffectParameterCache.GetInstance().Cache(meshName, param);
