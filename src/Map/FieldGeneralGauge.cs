@@ -57,7 +57,7 @@ namespace Jalsato.Service.Noraneco.Map {
                     SetMainValue(targetValue);
                 }
 
-                currentValue = currentMainValue;
+                currentValue = value;
                 targetValue = value;
             }
         }
@@ -84,7 +84,7 @@ namespace Jalsato.Service.Noraneco.Map {
                 // seconds.
                 float size = Time.deltaTime * maxValue * TWEEN_RETIO;
                 float tweenedValue = Mathf.MoveTowards(currentMainValue, targetValue, size);
-                isTween = IsMeetsTweenCondition(tweenedValue, targetValue);
+                isTween = tweenedValue != targetValue && IsMeetsTweenCondition(tweenedValue, targetValue);
 
                 if(isTween == false) {
                     SetMainValue(targetValue);
