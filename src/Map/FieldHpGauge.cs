@@ -57,8 +57,9 @@ namespace Jalsato.Service.Noraneco.Map
 
         public override void SetValue(float value, bool isImmediately)
         {
-            // A repeated value is ignored entirely, including its isImmediately flag.
-            if (this.currentValue != value)
+            // A value that both currentValue and the main bar already hold is ignored entirely,
+            // including its isImmediately flag.
+            if (this.currentValue != value || this.currentMainValue != value)
             {
                 this.SetMainValue(value);
                 // While a tween runs, a non-immediate call only moves targetValue, and the sub bar
@@ -134,7 +135,7 @@ namespace Jalsato.Service.Noraneco.Map
                 // drain a full bar whatever its max.
                 var current = Time.deltaTime * this.maxValue * TWEEN_RETIO;
                 var next = Mathf.MoveTowards(this.currentSubValue, this.targetValue, current);
-                this.isTween = this.IsMeetsTweenCondition(next, this.targetValue);
+                this.isTween = next != this.targetValue && this.IsMeetsTweenCondition(next, this.targetValue);
                 if (!this.isTween)
                 {
                     // Snaps exactly onto the target when the tween ends, so MoveTowards rounding
