@@ -454,6 +454,10 @@ namespace Jalsato.Service.Noraneco.Map
                 }
                 else
                 {
+                    if (this.elementIcon != null)
+                    {
+                        this.elementIcon.Disappear();
+                    }
                     this.hpGauge.Destory();
                 }
                 this.hpGauge = null;
