@@ -85,11 +85,11 @@ namespace Jalsato.Service.Noraneco.Map
 		{
 			bool result = false;
 			obj = null;
-			if (pools.Count > 0)
+			while (!result && pools.Count > 0)
 			{
 				obj = pools.First.Value;
 				pools.RemoveFirst();
-				result = true;
+				result = obj != null;
 			}
 			return result;
 		}
@@ -118,7 +118,7 @@ namespace Jalsato.Service.Noraneco.Map
 		{
 			foreach (FlyNumber pool in pools)
 			{
-				Object.Destroy(pool.gameObject);
+				if (pool != null) Object.Destroy(pool.gameObject);
 			}
 			Object.Destroy(base.gameObject);
 			pools.Clear();
