@@ -75,7 +75,7 @@ namespace Jalsato.Service.Noraneco.Map
 		/// <param name="isImmediately">追従させず即座に適用する(trueの場合)</param>
 		public override void SetValue(float value, bool isImmediately)
 		{
-			if (currentValue != value) {
+			if (currentValue != value || targetValue != value) {
 				mainParam.value = value;
 				// While a catch-up is running, a new value only moves the main bar and the target;
 				// the trailing bar keeps its catch-up toward the newest target.
