@@ -83,11 +83,11 @@ namespace Jalsato.Service.Noraneco.Map
 		{
 			bool result = false;
 			obj = null;
-			if (pools.Count > 0)
+			while (!result && pools.Count > 0)
 			{
 				obj = pools.First.Value;
 				pools.RemoveFirst();
-				result = true;
+				result = obj != null;
 			}
 			return result;
 		}
@@ -114,7 +114,10 @@ namespace Jalsato.Service.Noraneco.Map
 		{
 			foreach (FieldHpGauge pool in pools)
 			{
-				Object.Destroy(pool.gameObject);
+				if (pool != null)
+				{
+					Object.Destroy(pool.gameObject);
+				}
 			}
 			Object.Destroy(base.gameObject);
 			pools.Clear();
