@@ -378,8 +378,8 @@ public class MapEngine
             field = new Soldier();
             break;
 
-        // Player characters are also indexed by deck slot for the interface; Add on the index
-        // table throws if the same deck index is registered twice without being cleared.
+        // Player characters are also indexed by deck slot for the interface; registering the
+        // same deck index again replaces the earlier entry in the index table.
         case Noraneco.Master.Asset.Type.CHARACTER:
             field = null;
             if( obj.IsPlayersCharacter() ) {
@@ -390,7 +390,7 @@ public class MapEngine
                 // If the id is not in the deck, IndexOf returns whatever the deck reports, and
                 // that value becomes the key.
                 int deckIndex = deck.IndexOf( obj.id );
-                playerDeckIndexToMapObjectIdTable.Add( deckIndex, obj.id );
+                playerDeckIndexToMapObjectIdTable[ deckIndex ] = obj.id;
                 playerCharactersWithDeckIndex[ deckIndex ] = field;
             } else {
                 field = new Character3D();
@@ -532,6 +532,9 @@ public class MapEngine
             }
             else if( targetBoss == garbage ) {
                 targetBoss = null;
+            }
+            foreach( int key in playerCharacters.Where( p => p.Value == garbage ).Select( p => p.Key ).ToList() ) {
+                playerCharacters.Remove( key );
             }
             if( adjustMotionSpeedObjects.Contains(garbage) ) {
                 adjustMotionSpeedObjects.Remove(garbage);
