@@ -515,6 +515,7 @@ namespace Jalsato.Service.Noraneco.Map {
 			effectWaitDuration = effectParam.Duration;
 			effectEndFunc = endFunc;
 			ownerModel = owner;
+			alwaysShowingFront = false;
 
 			// A sound with no delay plays now; a positive delay is counted down in UpdateEffect
 			// instead.
