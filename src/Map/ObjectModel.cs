@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 namespace Jalsato.Service.Noraneco.Map
@@ -242,6 +243,7 @@ namespace Jalsato.Service.Noraneco.Map
 
             // アセット名から末尾の「_posX_posY」を除いたものを取得
             int lastIndex = assetName.LastIndexOf("_");
+            lastIndex = lastIndex > 0 ? assetName.LastIndexOf('_', lastIndex - 1) : -1;
             if (lastIndex < 0)
             {
                 return;
@@ -362,8 +364,8 @@ namespace Jalsato.Service.Noraneco.Map
                             int delay;
                             float aliveDuration;
                             // All numbers must parse, otherwise the command is skipped with no
-                            // error. Parsing uses the current culture.
-                            if (param.Length >= 3 && int.TryParse(param[0], out number) && int.TryParse(param[1], out delay) && float.TryParse(param[2], out aliveDuration))
+                            // error. The duration is parsed with the invariant culture.
+                            if (param.Length >= 3 && int.TryParse(param[0], out number) && int.TryParse(param[1], out delay) && float.TryParse(param[2], NumberStyles.Float, CultureInfo.InvariantCulture, out aliveDuration))
                             {
                                 TriggerPlayAfterimageDelay(number, delay, aliveDuration);
                             }
@@ -377,7 +379,7 @@ namespace Jalsato.Service.Noraneco.Map
                             float up;
                             float angle;
                             float aliveDuration;
-                            if (param.Length >= 5 && float.TryParse(param[0], out forward) && float.TryParse(param[1], out left) && float.TryParse(param[2], out up) && float.TryParse(param[3], out angle) && float.TryParse(param[4], out aliveDuration))
+                            if (param.Length >= 5 && float.TryParse(param[0], NumberStyles.Float, CultureInfo.InvariantCulture, out forward) && float.TryParse(param[1], NumberStyles.Float, CultureInfo.InvariantCulture, out left) && float.TryParse(param[2], NumberStyles.Float, CultureInfo.InvariantCulture, out up) && float.TryParse(param[3], NumberStyles.Float, CultureInfo.InvariantCulture, out angle) && float.TryParse(param[4], NumberStyles.Float, CultureInfo.InvariantCulture, out aliveDuration))
                             {
                                 TriggerPlayAfterimageSync(forward, left, up, angle, aliveDuration);
                             }
@@ -386,7 +388,7 @@ namespace Jalsato.Service.Noraneco.Map
                     case "AF": // 残像(疑似ヒットストップ)
                         {
                             float aliveDuration;
-                            if (float.TryParse(detailText, out aliveDuration))
+                            if (float.TryParse(detailText, NumberStyles.Float, CultureInfo.InvariantCulture, out aliveDuration))
                             {
                                 TriggerPlayAfterimageFreeze(aliveDuration);
                             }
