@@ -560,7 +560,9 @@ namespace Jalsato.Service.Noraneco.Map
 				SetTimeScale(1.0f);
 				if( slowEndFunc != null )
 				{
-					slowEndFunc();
+					Action func = slowEndFunc;
+					slowEndFunc = null;
+					func();
 				}
 			}
 			
@@ -740,6 +742,9 @@ namespace Jalsato.Service.Noraneco.Map
 		/// frozen; EndOfSkillStop returns the camera when the stop ends.
 		/// </summary>
 		public void PlayerSkillStop(bool isPlayer, Vector3 pos) {
+			if( gameState.skillStop ) {
+				return;
+			}
 			gameState.StartSkillStop(isPlayer, EndOfSkillStop);
 			
 			cameraPerformance.MoveSkillPosition(pos);
