@@ -38,7 +38,7 @@ namespace Jalsato.Service.Noraneco.Master
                     {
                         return default(T);
                     }
-                    return (T)conv.ConvertFromString(value);
+                    return (T)conv.ConvertFromInvariantString(value);
                 }
                 catch (Exception ex)
                 {
