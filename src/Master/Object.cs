@@ -235,7 +235,7 @@ namespace Jalsato.Service.Noraneco.Master
                 // Walks the evolve chain from its origin, following evolveToMasterObjectId for at
                 // most 5 steps. A row that points to itself, a missing row or an id of 0 or less
                 // ends the walk. For example, with origin A→B→C where C points to itself, the loop
-                // breaks at i=2, giving a result of 1. A chain with no origin gives -1.
+                // breaks at i=2 and counts C, giving a result of 2. A chain with no origin gives -1.
                 if(maxEvolvedCount_ < 0) {
                     var currentMasterObjectId = this.evolveOriginMasterObjectId;
                     int i;
@@ -246,8 +246,13 @@ namespace Jalsato.Service.Noraneco.Master
                             break;
                         }
                         var currentMasterObject = MasterObject.Get(currentMasterObjectId);
-                        if (currentMasterObject == null || currentMasterObjectId == currentMasterObject.evolveToMasterObjectId)
+                        if (currentMasterObject == null)
                         {
+                            break;
+                        }
+                        if (currentMasterObjectId == currentMasterObject.evolveToMasterObjectId)
+                        {
+                            ++i;
                             break;
                         }
                         currentMasterObjectId = currentMasterObject.evolveToMasterObjectId;
