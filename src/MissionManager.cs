@@ -239,17 +239,22 @@ namespace Jalsato.Service.Noraneco
         }
 
         /// <summary>
-        /// Once a fetch has succeeded, later calls make no request and the stored action is not
-        /// invoked.
+        /// Once a fetch has succeeded, later calls make no request and the action is invoked
+        /// at once with Ok.
         /// </summary>
         public void UpdateCompletedMissionList(System.Action<GameData.ErrorCode> action = null)
         {
-            this.onFinishGetCompletedMissionList = action;
-
-            if (!this.alreadyGetCompletedMissionList)
+            if (this.alreadyGetCompletedMissionList)
             {
-                GameDataManager.Instance.player.GetCompletedMissionList(this.OnFinishGetCompletdMissionList);
+                if (action != null)
+                {
+                    action(GameData.ErrorCode.Ok);
+                }
+                return;
             }
+
+            this.onFinishGetCompletedMissionList += action;
+            GameDataManager.Instance.player.GetCompletedMissionList(this.OnFinishGetCompletdMissionList);
         }
 
         /// <summary>
@@ -263,9 +268,11 @@ namespace Jalsato.Service.Noraneco
                 this.completedMissionList = list;
                 this.alreadyGetCompletedMissionList = true;
             }
-            if (this.onFinishGetCompletedMissionList != null)
+            System.Action<GameData.ErrorCode> onFinish = this.onFinishGetCompletedMissionList;
+            this.onFinishGetCompletedMissionList = null;
+            if (onFinish != null)
             {
-                this.onFinishGetCompletedMissionList(errorCode);
+                onFinish(errorCode);
             }
         }
 
