@@ -166,6 +166,7 @@ namespace Jalsato.Service.Noraneco
             if (errorCode == ErrorCode.Ok)
             {
                 var modalS = UIManager.instance.AddView("modalWindowS", "msg") as ModalWindowSController;
+                modalS.GetComponent<Canvas>().sortingOrder = 9013;
                 modalS.SetMessageOKMode(
                     MasterText.Localize("guild_modal_title_0021"),
                     string.Format(MasterText.Localize("guild_desc_0028"), currentMember.name),
@@ -176,6 +177,7 @@ namespace Jalsato.Service.Noraneco
             else
             {
                 var modalS = UIManager.instance.AddView("modalWindowS", "msg") as ModalWindowSController;
+                modalS.GetComponent<Canvas>().sortingOrder = 9013;
                 modalS.SetMessageOKMode(
                     MasterText.Localize("guild_modal_title_0022"),
                     string.Format(MasterText.Localize("guild_desc_0029"), currentMember.name),
