@@ -57,6 +57,7 @@ namespace Jalsato.Service.Noraneco
 
 			windowBaseWidget.gameObject.SetActive (true);
 			headerWidget.gameObject.SetActive (true);
+			headerWidget.close.gameObject.SetActive (modalType != ModalWindowMType.Tips && modalType != ModalWindowMType.Terms);
 
 			switch (modalType) {
 			case ModalWindowMType.WeaponUpgradeConfirm:
@@ -458,9 +459,8 @@ namespace Jalsato.Service.Noraneco
 		/// <param name="onClose">On close.</param>
 		public void SetTipsMode(List<Master.Tips.Element> tipsList, Dictionary<int, Sprite> spriteDict,  System.Action onClose)
 		{
-			// The header close button is hidden before Open runs. This method never shows it
-			// again, so a later mode on this controller would open with it still hidden unless
-			// something else re-enables it.
+			// The header close button is hidden before Open runs; Initialize shows it again for
+			// the next mode other than tips or terms.
 			headerWidget.close.gameObject.SetActive (false);
 			Open (ModalWindowMType.Tips, () => {
 				// 9101 raises the tips window above the default 9011. It stays at 9101 for later
