@@ -1273,19 +1273,20 @@ namespace Jalsato.Service.Noraneco
         }
 
         /// <summary>
-        /// Also used for the comment modal. It gives interactability back to the shared close
-        /// button before closing.
+        /// Also used for the comment modal. It shows the shared close button again and gives its
+        /// interactability back before closing.
         /// </summary>
         void ClosePlayerNameSetting(Action onClose)
         {
+            headerWidget.close.gameObject.SetActive(true);
             headerWidget.close.button.interactable = true;
             Close(onClose);
         }
         
         public void SetPlayerCommentMode(string comment, Action onClose = null)
         {
-            // Only interactability is restored here. If SetPlayerNameMode ran earlier, the close
-            // GameObject itself may still be inactive.
+            // Only interactability is restored here. The close GameObject hidden by
+            // SetPlayerNameMode is shown again when that name input closes.
             headerWidget.close.button.interactable = true;
             headerWidget.title.text = MasterText.Localize("modal_title_change_comment");
             Open(ModalWindowSType.PlayerCommentInput, () =>
