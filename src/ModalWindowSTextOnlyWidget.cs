@@ -51,7 +51,7 @@ namespace Jalsato.Service.Noraneco
 		/// </summary>
 		private Vector2 middleCenter = new Vector2(0f, 20f);
 
-		private Vector2 upCenter = new Vector2(0f, -70f);
+		private Vector2 upCenter = new Vector2(0f, 70f);
 
 		public void OnEntryAnimation()
 		{
