@@ -567,6 +567,7 @@ public class NoranecoSoundEngine : MonoBehaviour
         this.StopAll(SoundParameter.Category.SE);
         this.StopAll(SoundParameter.Category.ME);
         this.StopAll(SoundParameter.Category.BGM);
+        this.StopAllOtherFading();
         this.ClearCacheAll();
 
         RestoreMixerVolume(SoundParameter.Category.BGM);
