@@ -75,32 +75,41 @@ namespace Jalsato.Service.Noraneco
 
 		public void OnOk()
 		{
+			RestoreBackAction();
 			if (onOk != null) onOk();
 			UIManager.instance.RemoveView(this);
 		}
 
 		public void OnCancel()
 		{
-			// Only the first cancel pops the back-button callback and restores the escape key;
-			// OnOk, OnGeneric and OnDebug skip this restore.
+			RestoreBackAction();
+			if (onCancel != null) onCancel();
+			UIManager.instance.RemoveView(this);
+		}
+
+		/// <summary>
+		/// Only the first close pops the back-button callback and restores the escape key,
+		/// whichever button closes the popup.
+		/// </summary>
+		private void RestoreBackAction()
+		{
 			if(pushBackAction) {
 				UIUtility.PopBackButtonCallback();
 				pushBackAction = false;
 				GameSceneManager.Instance.SetEnableEscapeKeyForce(this.escapeKeyState);
 			}
-
-			if (onCancel != null) onCancel();
-			UIManager.instance.RemoveView(this);
 		}
 
 		public void OnGeneric()
 		{
+			RestoreBackAction();
 			if (onGeneric != null) onGeneric();
 			UIManager.instance.RemoveView(this);
 		}
 
 		public void OnDebug()
 		{
+			RestoreBackAction();
 			if (onDebug != null) onDebug();
 			UIManager.instance.RemoveView(this);
 		}
@@ -115,16 +124,19 @@ namespace Jalsato.Service.Noraneco
 			
 			if (eventName == "popup_ok")
 			{
+				RestoreBackAction();
 				if (onOk != null) onOk();
 				UIManager.instance.RemoveView(this);
 			}
 			else if (eventName == "popup_cancel")
 			{
+				RestoreBackAction();
 				if (onCancel != null) onCancel();
 				UIManager.instance.RemoveView(this);
 			}
 			else if (eventName == "popup_generic")
 			{
+				RestoreBackAction();
 				if (onGeneric != null) onGeneric();
 				UIManager.instance.RemoveView(this);
 			}
