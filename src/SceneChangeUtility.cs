@@ -25,9 +25,10 @@ namespace Jalsato.Service.Noraneco
 		{
 			// ギルドがアンロックされていない場合はホームを再ロードして抜ける
 			if (!TutorialManager.Instance.IsUnlockedFunction(TutorialManager.FunctionType.Guild)) {
-				// Reloads the current scene instead of opening the guild; currentScene must not be
-				// null here, unlike the null check below.
-				ChangeScene(GameSceneManager.Instance.currentScene.sceneType, true);
+				// Reloads the current scene (home if it is the guild) instead of opening the guild;
+				// currentScene must not be null here, unlike the null check below.
+				SceneType reloadType = GameSceneManager.Instance.currentScene.sceneType;
+				ChangeScene(reloadType == SceneType.Guild ? SceneType.Home : reloadType, true);
 				return;
 			}
 			GameSceneManager gs = GameSceneManager.Instance;
@@ -171,8 +172,10 @@ namespace Jalsato.Service.Noraneco
 		{
 			// イベントがアンロックされていない場合はホームを再ロードして抜ける
 			if (!TutorialManager.Instance.IsUnlockedFunction(TutorialManager.FunctionType.Event)) {
-				// Not unlocked: reload the current scene with a forced fade and leave.
-				ChangeScene(GameSceneManager.Instance.currentScene.sceneType, true);
+				// Not unlocked: reload the current scene (home if it is the event scene) with a
+				// forced fade and leave.
+				SceneType reloadType = GameSceneManager.Instance.currentScene.sceneType;
+				ChangeScene(reloadType == SceneType.EventQuest ? SceneType.Home : reloadType, true);
 				return;
 			}
 			GameSceneManager gs = GameSceneManager.Instance;
