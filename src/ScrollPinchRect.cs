@@ -35,6 +35,10 @@ private bool isBeganDrag = false;
 /// </summary>
 private float startPinchDistance = 0.0f;
 
+private bool isScrollStopped = false;
+private bool savedHorizontal = false;
+private bool savedVertical = false;
+
 /// <summary>
 /// ドラッグ開始位置
 /// </summary>
@@ -106,6 +110,12 @@ public override void OnBeginDrag(PointerEventData eventData)
     if (Input.touchCount == 2)
     {
         // With two fingers, normal scrolling stops so the pinch does not also pan.
+        if (!isScrollStopped)
+        {
+            savedHorizontal = horizontal;
+            savedVertical = vertical;
+            isScrollStopped = true;
+        }
         horizontal = vertical = false; //stop normal scroll
         startPinchDistance = Vector2.Distance(Input.GetTouch(0).position, Input.GetTouch(1).position);
     }
@@ -159,6 +169,10 @@ public override void OnDrag(PointerEventData eventData)
         Touch firstTouch = Input.GetTouch(0);
         Touch secondTouch = Input.GetTouch(1);
         float currentPinchDistance = Vector2.Distance(firstTouch.position, secondTouch.position);
+        if (startPinchDistance <= 0.0f)
+        {
+            startPinchDistance = currentPinchDistance;
+        }
 
         // 指の距離の差が閾値（PINCH_THRESHOLD）より大きいかどうか
         var thresholdDistance = Mathf.Abs(currentPinchDistance - startPinchDistance);
@@ -198,6 +212,13 @@ public override void OnEndDrag(PointerEventData eventData)
     // ドラッグ終了でリセット
     isInitialized = false;
     isBeganDrag = false;
+    startPinchDistance = 0.0f;
+    if (isScrollStopped)
+    {
+        horizontal = savedHorizontal;
+        vertical = savedVertical;
+        isScrollStopped = false;
+    }
     base.OnEndDrag(eventData);
 }
 }
