@@ -201,7 +201,7 @@ namespace Jalsato.Service.Noraneco
             bool soldier = false;
             bool spawnPoint = false;
             bool gimmick = uiInfo.gimmickIndex != null && uiInfo.gimmickIndex.Length > 0;
-            foreach (UIInfo info in uiInfo.officerIndex)
+            foreach (UIInfo info in uiInfo.officerIndex ?? new UIInfo[0])
             {
                 if (info.type == 0)
                 {
@@ -605,6 +605,10 @@ namespace Jalsato.Service.Noraneco
         private HashSet<int> GetSpawnPointSoldierHash(Master.Quest.Element masterQuest, UIInfo[] gimmickIndex)
         {
             HashSet<int> objectIdHash = new HashSet<int>();
+            if (gimmickIndex == null)
+            {
+                return objectIdHash;
+            }
 
             foreach (UIInfo info in gimmickIndex)
             {
