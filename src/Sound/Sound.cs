@@ -244,9 +244,9 @@ namespace Jalsato.Service.Noraneco.Sound {
 
 			// Sample-based loop points win whenever either of them is nonzero. The seconds-based
 			// pair is used only when both sample values are 0, and all four at 0 leaves the
-			// playback position alone.
+			// playback position alone, as does a loop end of 0.
 			if (this.loopStartTimeSamples != 0 || this.loopEndTimeSamples != 0) {
-				if (Source.timeSamples >= loopEndTimeSamples) {
+				if (this.loopEndTimeSamples != 0 && Source.timeSamples >= loopEndTimeSamples) {
 					// Carries the overshoot past the loop end over to the loop start, so the wrap
 					// keeps its phase. Example: start 1000, end 5000 and position 5200 give 1200.
 					// A result past the clip's length or below zero falls back to the loop start.
@@ -259,7 +259,7 @@ namespace Jalsato.Service.Noraneco.Sound {
 				}
 			}
 			else if (this.loopStartTime != 0f || this.loopEndTime != 0f) {
-				if (Source.time >= loopEndTime) {
+				if (this.loopEndTime != 0f && Source.time >= loopEndTime) {
 					// Same carry-over in seconds: start 2.0, end 30.0 and time 30.1 give 2.1.
 					float time = this.loopStartTime + (Source.time - this.loopEndTime);
 					if (Source.clip.length <= time || time < 0f) {
