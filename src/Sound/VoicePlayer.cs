@@ -136,6 +136,11 @@ namespace Jalsato.Service.Noraneco.Sound
 					playingVoicePriority	= 9999;
 				}
 			}
+			else
+			{
+				// With no line held, no priority is held either.
+				playingVoicePriority	= 9999;
+			}
 
 			// Lower numbers win: a request replaces the current line only when its priority is
 			// strictly smaller. An equal priority is refused, so a second attack line cannot cut
@@ -154,7 +159,7 @@ namespace Jalsato.Service.Noraneco.Sound
 				playingVoiceUniqueId = -1;
 			}
 			// The priority is stored before the caller sets the new id. If the caller's Play then
-			// fails, this priority still blocks requests until the id check clears it.
+			// fails, the negative id makes the next request clear this priority.
 			playingVoicePriority = comparedPriority;
 
 			return true;
