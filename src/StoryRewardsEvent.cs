@@ -70,16 +70,21 @@ namespace Jalsato.Service.Noraneco
 	        // A 0.2 second delay before the reward display starts.
 	        yield return new WaitForSeconds(0.2f);	// 表示開始の時間を微妙に遅らせる（自信としてはFullScreenTreasureBoxを入れる際と同等の時間）
 
-            // A set id of 0 or less, or a missing modal, finishes at once without removing the
-            // mask or modal and without re-enabling escape.
+            // A set id of 0 or less, or a missing modal, removes the mask and modal,
+            // re-enables escape and finishes at once.
             if (this.masterStoryRewardSetId <= 0)
             {
+                if (modalWindowSController != null) Jalsato.Service.Common.UIManager.instance.RemoveView(modalWindowSController);
+                if (mask != null) Jalsato.Service.Common.UIManager.instance.RemoveView(mask);
+                GameSceneManager.Instance.SetEnableEscapeKey(true);
                 SetFinish();
                 yield break;
             }
 
             if (modalWindowSController == null)
             {
+                if (mask != null) Jalsato.Service.Common.UIManager.instance.RemoveView(mask);
+                GameSceneManager.Instance.SetEnableEscapeKey(true);
                 SetFinish();
                 yield break;
             }
