@@ -151,6 +151,7 @@ public void SetCharacter(Sprite characterSprite, Vector2 faceOffset, Sprite face
     normalCharacterFace.sprite = faceSprite;
     // Hides the holo variant when the normal one is shown.
     normalCharacter.gameObject.SetActive(true);
+    normalCharacterHolder.gameObject.SetActive(true);
     //Disable holo character
     holoCharacter.gameObject.SetActive(false);
 }
