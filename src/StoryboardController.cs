@@ -84,9 +84,12 @@ namespace Jalsato.Service.Noraneco
 			// clear waitForCount and re-enable the progress button, so those stay as the wait left
 			// them. Completion callbacks of both character tweens are fired so a slide or fade
 			// interrupted mid-way still runs its end state.
+			bool frameAlreadyAdvanced = false;
 			if(waitDialogue != null)
 			{
 				this.StopCoroutine( waitDialogue );
+				waitDialogue = null;
+				frameAlreadyAdvanced = true;
 				// fixed end animation not called by next
 				if( characterATransition != null) characterATransition.callOnCompletes();
 				if( characterBTransition != null) characterBTransition.callOnCompletes();
@@ -151,7 +154,11 @@ namespace Jalsato.Service.Noraneco
 			else
 			{
 				// load next frame for next command or end dialog once reached the end of storyboard and run onStoryEnd
-				if( currentFrame < endFrame - 1 )
+				if( frameAlreadyAdvanced && currentFrame < endFrame )
+				{
+					LoadFrame();
+				}
+				else if( currentFrame < endFrame - 1 )
 				{
 					currentFrame ++;
 					LoadFrame();
@@ -749,6 +756,7 @@ namespace Jalsato.Service.Noraneco
 			currentFrame++;
 
 			yield return new WaitForSeconds(timeCount/1000.0f);
+			waitDialogue = null;
 			progressButton.interactable = true;
 			progressButton.gameObject.SetActive(true);
 			waitForCount = false;
