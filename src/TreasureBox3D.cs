@@ -57,10 +57,9 @@ namespace Jalsato.Service.Noraneco
             {
                 Destroy(boxObject);
             }
-            // This adds a BuildingModel to the prefab itself on each call, and the copy below
-            // inherits it.
-            box.AddComponent<Map.BuildingModel>();
+            // Only the copy gets a BuildingModel; the prefab itself is left untouched.
             boxObject = Instantiate(box, Vector3.zero, Quaternion.identity);
+            boxObject.AddComponent<Map.BuildingModel>();
             // The root and all children, including inactive ones, go on the TreasureBox layer so
             // only the box camera sees them.
             boxObject.layer = LayerMask.NameToLayer("TreasureBox");
