@@ -33,10 +33,12 @@ namespace Jalsato.Service.Noraneco {
 		public override void Execute() {
 			HomeController homeController = UIManager.instance.AddView("home") as HomeController;
 			// If the home view cannot be added, the guide is skipped and progress advances anyway.
-			// Note that SetFinish is not called on this path.
+			// The escape key is re-enabled and SetFinish is called on this path too.
 			if (homeController == null) {
 				Singleton<TutorialManager>.Instance.SetNextProgress();
 				Singleton<TutorialManager>.Instance.GoTutorial();
+				SingletonMonoBehaviour<GameSceneManager>.Instance.SetEnableEscapeKey(true);
+				SetFinish();
 				return;
 			}
 			tutorialFrame.ShowGuidButton(homeController.footer.openDeck.gameObject);
@@ -59,6 +61,8 @@ namespace Jalsato.Service.Noraneco {
 					targetPosition = homeController.subMenuDeck.goCharaUpgrade.transform.position;
 					tutorialFrame.ShowCursor(targetPosition, 90.0f);
 					tutorialFrame.guidButton.onUpAction = () => {
+						// Disabled first so a second tap cannot advance progress twice.
+						tutorialFrame.guidButton.enabled = false;
 						Singleton<TutorialManager>.Instance.SetNextProgress();
 						Singleton<TutorialManager>.Instance.GoTutorial();
 						// ここで設定しないと、キャラアップグレードチュートリアルのいいえから戻るときに演出が走る
