@@ -44,10 +44,13 @@ namespace Jalsato.Service.Noraneco
 		protected override void OnFinish()
 		{
 			SingletonMonoBehaviour<GameSceneManager>.Instance.SetEnableEscapeKey(false);
-			// homeController and commonFrame are used without null checks here, though Preload
-			// allowed them to be null.
+			// homeController is used without a null check here, though Preload allowed it to be
+			// null.
 			homeController.canvas.GetComponent<CanvasGroup>().alpha = 1f;
-			commonFrame.gameObject.SetActive(true);
+			if (commonFrame != null)
+			{
+				commonFrame.gameObject.SetActive(true);
+			}
 			tutorialFrame.Show();
 
 			tutorialFrame.ShowGuidButton(homeController.footer.openStory.gameObject);
@@ -58,6 +61,8 @@ namespace Jalsato.Service.Noraneco
 
 			tutorialFrame.guidButton.onUpAction = ()=>
 			{
+				// Disabled first so a second tap cannot advance progress twice.
+				tutorialFrame.guidButton.enabled = false;
 				Singleton<TutorialManager>.Instance.SetNextProgress();
 				Singleton<TutorialManager>.Instance.GoTutorial();
 				SingletonMonoBehaviour<GameSceneManager>.Instance.SetEnableEscapeKey(true);
