@@ -26,19 +26,19 @@ namespace Jalsato.Service.Noraneco
 			bool isStoryCollectionReady = false;
 			StoryboardUtility.LoadStoryboard(genericStorySkitId, StoryCollectionType.Generic, (board) =>
 			{
-				// isStoryCollectionReady is set only for a non-null board, so a missing board
-				// leaves Preload waiting.
+				// isStoryCollectionReady is set for every result; a missing board ends the
+				// event below.
 				if (this != null && board != null)
 				{
 					storyCollection = board;
-					isStoryCollectionReady = true;
 				}
+				isStoryCollectionReady = true;
 			});
 			while (!isStoryCollectionReady)
 				yield return null;
 
 			//storycollectionはあったが会話本体がなかった場合も終了
-			if (!storyCollection.ContainsDialogue(StoryCommands.DialogueType.Generic))
+			if (storyCollection == null || !storyCollection.ContainsDialogue(StoryCommands.DialogueType.Generic))
 			{
 				SetFinish();
 				yield break;
