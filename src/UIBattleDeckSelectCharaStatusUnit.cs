@@ -256,7 +256,7 @@ namespace Jalsato.Service.Noraneco
 					this.lvLimit.alpha = 0f;
 				}
 				this.weaponIcon.InitializeWeaponMode(helper.character.weapon.masterWeaponId);
-				this.weaponIcon.ShowLevel(1, element.maxLevel);
+				this.weaponIcon.ShowLevel(helper.character.weapon.level, element.maxLevel);
 				this.weaponSkillDetailButton.button.onUpAction = delegate
 				{
 					this.ShowWeaponSkillInfo(helper.character.weapon.masterWeaponId, helper.character.weapon.skillLevel);
@@ -325,7 +325,7 @@ namespace Jalsato.Service.Noraneco
 				this.skillRoot.alpha = 1f;
 				this.skillRoot.blocksRaycasts = true;
 				this.statusRoot.alpha = 0f;
-				this.statusRoot.blocksRaycasts = true;
+				this.statusRoot.blocksRaycasts = false;
 			}
 		}
 
