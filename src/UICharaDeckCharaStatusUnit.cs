@@ -16,13 +16,19 @@ namespace Jalsato.Service.Noraneco
 			{
 				// The handler reads the character field when tapped, not when bound, so it
 				// reflects whatever the widget holds at that time.
-				onWeaponDetail(character.weapon);
+				if (onWeaponDetail != null && character != null)
+				{
+					onWeaponDetail(character.weapon);
+				}
 			};
 			if (charaDetail != null)
 			{
 				charaDetail.onPressAction = delegate
 				{
-					onCharaDetail(character);
+					if (onCharaDetail != null)
+					{
+						onCharaDetail(character);
+					}
 				};
 			}
 		}
