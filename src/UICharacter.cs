@@ -104,10 +104,12 @@ namespace Jalsato.Service.Noraneco
 				{
 					SingletonMonoBehaviour<UICharacterCache>.Instance.Release(uiCharacter);
 				}
-
-				// Destroy is deferred to the end of the frame; if a UICharacter was found on the
-				// object itself, the cache now holds an entry whose GameObject is being destroyed.
-				UnityEngine.Object.Destroy(characterGameObject);
+				else
+				{
+					// Destroy is deferred to the end of the frame; only objects the cache did not
+					// take are destroyed.
+					UnityEngine.Object.Destroy(characterGameObject);
+				}
 			}
 
 			characterGameObject = null;
@@ -174,11 +176,11 @@ namespace Jalsato.Service.Noraneco
 				InitCharacterModel(characterModel);
 			}
 
-			// Weapon id 0 means no weapon: the weapon load flags stay false, so the weapon step in
-			// Setting never runs and finishSettingAll stays false while Update keeps calling
-			// Setting.
+			// Weapon id 0 means no weapon: the weapon step is marked done, so Setting finishes as
+			// soon as the character is ready.
 			if (weaponId == 0)
 			{
+				finishSettingWeaponModel = true;
 				return;
 			}
 			loadingWeaponName = Map.WeaponModel.GetWeaponAssetNameByWeaponId(weaponId);
@@ -197,12 +199,13 @@ namespace Jalsato.Service.Noraneco
                 return;
             }
             loadingWeaponName = Map.WeaponModel.GetWeaponAssetNameByWeaponId(weaponId);
+            loadedRightWeaponAsset = false;
+            loadedLeftWeaponAsset = false;
             Map.WeaponModel.LoadAsyncWeaponAssets(loadingWeaponName,
 			                                      new Action<UnityEngine.Object>(OnLoadRightWeaponAsset),
 			                                      new Action<UnityEngine.Object>(OnLoadLeftWeaponAsset));
             // Cleared so Setting builds and equips the new weapon once both new callbacks arrive;
-            // the load flags are not cleared here, so values from an earlier load may still be
-            // true.
+            // the load flags are cleared before the load starts.
             finishSettingWeaponModel = false;
             finishSettingAll = false;
 		}
@@ -325,12 +328,10 @@ namespace Jalsato.Service.Noraneco
 
 				finishSettingAll = true;
 			}
-			
-			// Runs on every Setting call, not only on completion, so onFinishLoad fires each frame
-			// until setup finishes.
-			if (onFinishLoad != null)
+
+			if (finishSettingCharacterModel && finishSettingWeaponModel)
 			{
-				onFinishLoad();
+				finishSettingAll = true;
 			}
 		}
 
@@ -500,9 +501,8 @@ namespace Jalsato.Service.Noraneco
 
 			v = UnityEngine.Quaternion.AngleAxis(180.0f, UnityEngine.Vector3.up) * v;
 
-			// LookAt takes a world position, so the result is a point relative to the world
-			// origin, not to this object.
-			transform.LookAt(v);
+			// LookAt takes a world position, so the direction is offset from this object's position.
+			transform.LookAt(transform.position + v);
 		}
 
 		void Update()
@@ -510,6 +510,11 @@ namespace Jalsato.Service.Noraneco
 			if (!finishSettingAll)
 			{
 				Setting();
+				// Runs once, on the frame setup ends, also when an asset was missing.
+				if (finishSettingAll && onFinishLoad != null)
+				{
+					onFinishLoad();
+				}
 				return;
 			}
 			
