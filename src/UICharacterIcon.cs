@@ -19,7 +19,7 @@ namespace Jalsato.Service.Noraneco
 
 			// The key for the sort type given at construction. It has a setter, so callers may
 			// overwrite it later.
-			sortingOrder = GetSortingOrderValue (sortType);
+			sortingOrder = charaData != null ? GetSortingOrderValue (sortType) : 0;
 			// Must run after charaData is assigned, because every key is read from it.
 			SetupSubSortingOrderValues ();
 
@@ -55,7 +55,7 @@ namespace Jalsato.Service.Noraneco
 
 		public int GetSubSortingOrder(CharaSortType sortType){
 			// A sort type outside the table sorts as 0.
-			if ((int)sortType < subSortingOrders.Length) {
+			if (subSortingOrders != null && (int)sortType < subSortingOrders.Length) {
 				return subSortingOrders[(int)sortType];
 			} else {
 				return 0;
