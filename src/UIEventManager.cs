@@ -121,7 +121,7 @@ namespace Jalsato.Service.Noraneco
 				yield break;
 
 			var sceneType = scene.sceneType;
-			foreach (var info in eventList)
+			foreach (var info in new List<UIEventInfo>(eventList))
 			{
 				// Already loaded events are skipped, so a later Preload loads only new ones.
 				if (info.uiEvent.IsLoaded())
