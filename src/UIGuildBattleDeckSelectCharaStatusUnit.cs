@@ -311,7 +311,7 @@ namespace Jalsato.Service.Noraneco
                 }
 
                 weaponIcon.InitializeWeaponMode(helper.character.weapon.masterWeaponId);
-                weaponIcon.ShowLevel(1, wMaster.maxLevel);
+                weaponIcon.ShowLevel(helper.character.weapon.level, wMaster.maxLevel);
 
                 // These closures capture the helper argument, not the field, so later changes to
                 // the field don't affect them.
@@ -375,7 +375,7 @@ namespace Jalsato.Service.Noraneco
             skillRoot.alpha = 1;
             skillRoot.blocksRaycasts = true;
             statusRoot.alpha = 0;
-            statusRoot.blocksRaycasts = true;
+            statusRoot.blocksRaycasts = false;
 
         }
 
