@@ -92,8 +92,12 @@ namespace Jalsato.Service.Noraneco
 		
 		private void SetupRewards(GuildBattleReward.Element reward)
 		{
-			// Slots are only ever hidden here and never shown again, so a reused item keeps a slot
-			// hidden after an earlier band had no reward there.
+			// All slots are shown first and then hidden where the band has no reward, so a reused
+			// item shows every slot that this band fills.
+			rewardItem1.gameObject.SetActive(true);
+			rewardItem2.gameObject.SetActive(true);
+			rewardItem3.gameObject.SetActive(true);
+			
 			if (reward.category1 == GuildBattleReward.Category.None)
 			{
 				rewardItem1.gameObject.SetActive(false);
