@@ -126,8 +126,8 @@ public abstract class UIIconList<DATA, SORT> : MonoBehaviour
 		public int GetSubSortingOrder(int index)
 		{
 			// A short or missing array yields 0 for out-of-range keys; subSortingOrders stays null
-			// when the data is null, so comparing such a node throws.
-			if (index < subSortingOrders.Length)
+			// when the data is null, and such a node yields 0 for every key.
+			if (subSortingOrders != null && index < subSortingOrders.Length)
 			{
 				return subSortingOrders[index];
 			}
@@ -307,6 +307,7 @@ public abstract class UIIconList<DATA, SORT> : MonoBehaviour
 
 		this.nodeList.Clear();
 		this.initialized = false;
+		this.selectedNode = null;
 
 		// Scrolling is turned off until CreateListCorutine finds the content larger than the
 		// viewport again.
