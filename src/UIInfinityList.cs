@@ -572,10 +572,10 @@ namespace Jalsato.Service.Noraneco
 
 		public void SetScrollPosition(Vector2 pos)
 		{
-			// A zero or negative difference, when the content fits the viewport, makes the
-			// division produce a non-finite position.
+			// A zero difference, when the content exactly fits the viewport on an axis, maps to
+			// the start position on that axis.
 			var diffSize = new Vector2((listContainer.transform as RectTransform).rect.width - (scrollView.transform as RectTransform).rect.width, (listContainer.transform as RectTransform).rect.height - (scrollView.transform as RectTransform).rect.height);
-			scrollView.normalizedPosition = new Vector2(pos.x / diffSize.x, 1f - pos.y / diffSize.y);
+			scrollView.normalizedPosition = new Vector2(diffSize.x != 0f ? pos.x / diffSize.x : 0f, diffSize.y != 0f ? 1f - pos.y / diffSize.y : 1f);
 		}
 
 		public IEnumerable<TData> GetDataList()
@@ -604,6 +604,23 @@ namespace Jalsato.Service.Noraneco
 			tr.sizeDelta = new Vector2(
 				width * lineWidth + padding.left + padding.right,
 				height * lineHeight + padding.top + padding.bottom);
+
+			if (horizontal && tr.rect.width > (scrollView.transform as RectTransform).rect.width)
+			{
+				scrollView.horizontal = true;
+				if (scrollView.horizontalScrollbar != null)
+				{
+					scrollView.horizontalScrollbar.gameObject.SetActive(true);
+				}
+			}
+			if (vertical && tr.rect.height > (scrollView.transform as RectTransform).rect.height)
+			{
+				scrollView.vertical = true;
+				if (scrollView.verticalScrollbar != null)
+				{
+					scrollView.verticalScrollbar.gameObject.SetActive(true);
+				}
+			}
 		}
 	}
 }
