@@ -175,6 +175,7 @@ namespace Jalsato.Service.Noraneco
                     Clear();
 
                     startPosition = touch1.position;
+                    touchStartTime = Time.time;
                     currentPosition = startPosition;
                     onTouchUI = false;
                 }
@@ -183,6 +184,7 @@ namespace Jalsato.Service.Noraneco
                     Clear();
 
                     startPosition = touch0.position;
+                    touchStartTime = Time.time;
                     currentPosition = startPosition;
                     onTouchUI = false;
                 }
@@ -212,8 +214,8 @@ namespace Jalsato.Service.Noraneco
         private bool IsPointerOverEventUI()
         {
             EventSystem eventSystem = EventSystem.current;
-            // Checks the pointer only when some UI object is selected; otherwise it reports false.
-            if (eventSystem != null && eventSystem.currentSelectedGameObject != null)
+            // Checks the pointer only when an event system exists; otherwise it reports false.
+            if (eventSystem != null)
             {
                 if (eventSystem.IsPointerOverGameObject())
                 {
