@@ -42,7 +42,7 @@ namespace Jalsato.Service.Noraneco
 		/// <param name="itemLimit">1ページに配置してある項目数</param>
 		public void Init(int startPage, int itemLimit)
 		{
-			currentPage = Check(startPage);
+			currentPage = Mathf.Max(0, startPage);
 			this.itemLimit = itemLimit;
 			maxPage = 1;
 		}
