@@ -562,9 +562,8 @@ namespace Jalsato.Service.Noraneco
       var lineMaterial = lineRenderer.material;
       LeanTween.value(lineRenderer.gameObject, lineMaterial.color, lineCurrentColor, 0.5f / 3f).setEase(LeanTweenType.easeInOutExpo).setOnUpdate(delegate(Color val)
       {
-        // Unlike the other line tweens, this one writes the "Tint" property instead of the
-        // material's main colour.
-        lineMaterial.SetColor("Tint", val);
+        // Like the other line tweens, this one writes the material's main colour.
+        lineMaterial.color = val;
       });
 
       //波の色
