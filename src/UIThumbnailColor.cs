@@ -82,7 +82,7 @@ namespace Jalsato.Service.Noraneco
 			this.CheckEffectEnd(num);
 			this.CheckEffectStart(num);
 			// Skips the rebuild when the set of conditions has not changed since the last call.
-			if (this.playEffectCondition == playEffectCondition)
+			if (num == playEffectCondition)
 			{
 				return;
 			}
