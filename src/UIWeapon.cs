@@ -51,10 +51,10 @@ namespace Jalsato.Service.Noraneco
 		/// <param name="layer">Layer</param>
 		private void CreateModel(Transform root, int weaponId, int layer)
 		{
-			// modelRoot is the root passed in, so DestroyModel destroys that whole GameObject
-			// along with this component and its children.
-			if(modelRoot != null)
-				DestroyModel ();
+			// modelRoot is the root passed in, so only the previous Rotate node and its children
+			// are destroyed here; the root and this component stay.
+			if(modelRoot != null && modelRotate != null)
+				GameObject.Destroy (modelRotate);
 			
 			// ルート
 			modelRoot = root.gameObject;
