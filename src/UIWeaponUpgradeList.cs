@@ -20,19 +20,17 @@ public class UIWeaponUpgradeList : UIInfinityList<IWeapon, UIWeaponUpgradeListNo
         commonIcon.button.buttonIntervalDuration = 0.1f;
 	}
 	/// <summary>
-	/// A weapon-upgrade twin of UIWeaponIconList, except that a null weapon is logged instead of
-	/// returned early.
+	/// A weapon-upgrade twin of UIWeaponIconList, except that a null weapon is logged before
+	/// returning early.
 	/// </summary>
 	protected override void UpdateListNode (ListNode listNode, IWeapon weapon)
 	{
 		CommonIconWidget commonIcon = listNode.node.icon;
 		if (commonIcon == null) return;
 		
-		// Called before the null check below, so InitializeWeaponMode receives null weapons too.
-		commonIcon.InitializeWeaponMode(weapon);
-        
         if (weapon != null)
         {
+            commonIcon.InitializeWeaponMode(weapon);
             if (weapon.my.GetOwner() != null)
             {
                 var charaId = MasterObject.GetAssetName(weapon.my.GetOwner().masterObject.id);
@@ -52,6 +50,7 @@ public class UIWeaponUpgradeList : UIInfinityList<IWeapon, UIWeaponUpgradeListNo
         {
             Debug.LogError(listNode);
             listNode.node.charaTumbnail.enabled = false;
+            return;
         }
 
         // Below this point the weapon is read without a null check.
