@@ -218,6 +218,8 @@ namespace Jalsato.Service.Noraneco
 
         public void Sort(WeaponSortType sortType, SortOrder sortOrder)
         {
+            this.sortType = sortType;
+            this.sortOrder = sortOrder;
             listWidget.Sort(sortType, sortOrder, isDeckList);
         }
     }
