@@ -1,4 +1,4 @@
-// Stand-in for the UI layout components (layout groups, LayoutElement, CanvasScaler, GraphicRaycaster): settings stored, no layout pass runs.
+// Stand-in for the UI layout components (layout groups, LayoutElement, CanvasScaler, GraphicRaycaster, LayoutRebuilder): settings stored, no layout pass runs.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -37,4 +37,10 @@ namespace UnityEngine.UI
     }
 
     public class GraphicRaycaster : UIBehaviour { }
+
+    public class LayoutRebuilder
+    {
+        // No layout pass runs here, so there is nothing to rebuild.
+        public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot) { }
+    }
 }
