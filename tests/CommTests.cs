@@ -1,5 +1,7 @@
 // Server communication: ServerAPI commands through CommunicationEngine to the game server stand-in and back.
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Jalsato.Service.Common;
 using Jalsato.Service.Noraneco;
 using Jalsato.Service.Noraneco.ServerAPI;
@@ -70,6 +72,28 @@ namespace Tests
         }
 
         [Fact]
+        public void UnexpectedError_OnEveryTry_ThePopupsPassButton_LetsTheQueueGoOn()
+        {
+            // The error catalogue's entry for code 3004 (N00004): retry, or pass (close and go on).
+            var catalogue = ScriptableObject.CreateInstance<ErrorData>();
+            catalogue.errorList = new List<ErrorDetail> { new ErrorDetail { errorCode = "N00004", errorTitle = "Error", errorMessage = "{0}",
+                errorButtons = new List<ErrorButton> { new ErrorButton { buttonAction = ButtonAction.Retry }, new ErrorButton { buttonAction = ButtonAction.Pass } } } };
+            Resources.Place("Error/ErrorData", catalogue);
+            PlacePopupPrefab();
+            Server.FailNext("player/name/set", (int)Error.INVALID_DATA, 10);
+            var set = new PlayerNameSet();
+            set.request.name = "Renamed";
+            var home = new HomeGet();
+            Send(set, home);
+
+            Assert.True(RunUntil(() => UIManager.instance.GetView("popup") != null));
+            ((PopupController)UIManager.instance.GetView("popup")).popupWidget.cancelButton.button.onUpAction();
+
+            Assert.True(RunUntil(() => Requested("home/get")));
+            Assert.Equal(new[] { 0, 1, 2 }, RetryCounts("player/name/set"));
+        }
+
+        [Fact]
         public void ExpectedError_GoesToTheCaller_WithoutRetry()
         {
             Server.FailNext("meta/all", (int)Error.APP_VERSION_INVALID);
@@ -120,7 +144,11 @@ namespace Tests
             widget.genericButton = Child<CommonButtonWidget>(prefab, "popup_generic");
             widget.debugButton = Child<CommonButtonWidget>(prefab, "popup_debug");
             foreach (var button in new[] { widget.okButton, widget.cancelButton, widget.genericButton, widget.debugButton })
+            {
                 button.button = button.gameObject.AddComponent<UIButton>();
+                button.buttonLabel = Child<UIText>(button.gameObject, "label");
+                button.buttonBackground = Child<UIImage>(button.gameObject, "background");
+            }
             var controller = prefab.AddComponent<PopupController>();
             controller.popupWidget = widget;
             controller.title = Child<UIText>(prefab, "title");
@@ -137,6 +165,10 @@ namespace Tests
         public override void Dispose()
         {
             Resources.Place("Prefabs/UI/popup", null);
+            Resources.Place("Error/ErrorData", null);
+            // The catalogue is cached on first use: forget it, as a fresh start does.
+            foreach (var name in new[] { "errorData", "errorDataDict" })
+                typeof(ErrorPopup).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             UIManager.DestroyInstance();
             base.Dispose();
         }
