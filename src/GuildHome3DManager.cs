@@ -240,9 +240,13 @@ namespace Jalsato.Service.Noraneco
 					trList[i].localRotation = this.homeInfo.markerList[i].rotation;
 				}
 				var cam = charaMarker.characterCamera;
-				// Every call adds another Antialiasing and FxPro component to the same camera, so
-				// this should run once per marker instance.
-				var aa = cam.gameObject.AddComponent<Antialiasing>();
+				// The Antialiasing and FxPro components are added once per camera; later calls
+				// set up the same ones again.
+				var aa = cam.gameObject.GetComponent<Antialiasing>();
+				if (aa == null)
+				{
+					aa = cam.gameObject.AddComponent<Antialiasing>();
+				}
 				aa.shaderFXAAPreset2 = Shader.Find("Hidden/FXAA Preset 2");
 				aa.shaderFXAAPreset3 = Shader.Find("Hidden/FXAA Preset 3");
 				aa.shaderFXAAII = Shader.Find("Hidden/FXAA II");
@@ -252,7 +256,11 @@ namespace Jalsato.Service.Noraneco
 				aa.dlaaShader = Shader.Find("Hidden/DLAA");
 				aa.mode = AAMode.FXAA1PresetB;
 				var f = homeInfo.fxproSettings;
-				var fx = cam.gameObject.AddComponent<FxPro>();
+				var fx = cam.gameObject.GetComponent<FxPro>();
+				if (fx == null)
+				{
+					fx = cam.gameObject.AddComponent<FxPro>();
+				}
 				fx.BloomEnabled = f.BloomEnabled;
 				fx.BloomParams = f.BloomParams;
 				fx.LensDirtIntensity = f.LensDirtIntensity;
