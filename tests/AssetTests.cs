@@ -51,6 +51,26 @@ namespace Tests
             Assert.False(manager.HasErrorRequest());
             Assert.True(manager.IsAssetBundleCached(Bundle));
         }
+
+        [Fact]
+        public void AFailedBundleWhoseRequestIsDropped_IsNotLeftForRetry()
+        {
+            var manager = new GameObject("Asset Bundle Manager").AddComponent<AssetBundleManager>();
+            AssetBundleLoadRequest failed = null;
+            manager.SetErrorCallback(r => failed = r);
+            manager.StartCoroutine(manager.Initialize(Server.BaseUrl + "/cdn/1_0/android/AssetBundles", "AssetBundles", null, 20f, 3));
+            Assert.True(RunUntil(() => manager.ready), manager.initError);
+
+            // The connection is lost during the download, then the screen that asked for the bundle lets it go.
+            Server.Stop();
+            var request = new AssetLoadRequest<UnityEngine.Object>(Bundle, null);
+            manager.AddRequest(request);
+            Assert.True(RunUntil(() => failed != null));
+            manager.RemoveRequest(request);
+
+            // The bundle's request went with it, so Retry has nothing left to load again.
+            Assert.False(manager.HasErrorRequest());
+        }
     }
 
     /// <summary>J1's master load: AssetLoader over the CDN that meta/all names, then MasterManager.</summary>
