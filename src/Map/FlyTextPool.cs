@@ -82,13 +82,12 @@ namespace Jalsato.Service.Noraneco.Map
 		public bool TryGet(out FlyText obj)
 		{
 			obj = null;
-			if (pool.Count <= 0)
+			while (obj == null && pool.Count > 0)
 			{
-				return false;
+				obj = pool.First.Value;
+				pool.RemoveFirst();
 			}
-			obj = pool.First.Value;
-			pool.RemoveFirst();
-			return true;
+			return obj != null;
 		}
 
 		/// <summary>
@@ -113,7 +112,10 @@ namespace Jalsato.Service.Noraneco.Map
 		{
 			foreach (FlyText item in pool)
 			{
-				Object.Destroy(item.gameObject);
+				if (item != null)
+				{
+					Object.Destroy(item.gameObject);
+				}
 			}
 			Object.Destroy(base.gameObject);
 		}
