@@ -32,7 +32,7 @@ namespace Jalsato.Service.Noraneco.Master
                     {
                         return default(T);
                     }
-                    return (T)converter.ConvertFromString(this.value);
+                    return (T)converter.ConvertFromInvariantString(this.value);
                 }
                 catch (Exception e)
                 {
