@@ -136,6 +136,24 @@ namespace Tests
         }
 
         [Fact]
+        public void J42_MissionHistory_AFetchAlreadyUnderway_AnswersTheMenuOnce_AndAFetchedListAnswersAtOnce()
+        {
+            const string path = "player/mission/completed/get";
+            var missions = new MissionManager(); // nothing fetched yet, as after start-up
+            // HomeScene's advance fetch, then MissionHistoryMenu's while that one is still under way.
+            missions.UpdateCompletedMissionList();
+            var answers = new List<ErrorCode>();
+            missions.UpdateCompletedMissionList(answers.Add);
+            Assert.True(RunUntil(() => Server.Requests.Count(r => r.Path == path) == 2 && missions.alreadyGetCompletedMissionList));
+            RunUntil(() => answers.Count > 1, 300);
+            Assert.Equal(new[] { ErrorCode.Ok }, answers);
+
+            missions.UpdateCompletedMissionList(answers.Add);
+            Assert.Equal(new[] { ErrorCode.Ok, ErrorCode.Ok }, answers);
+            Assert.Equal(2, Server.Requests.Count(r => r.Path == path));
+        }
+
+        [Fact]
         public void J43_ProviderMessages_CountShowsUnread_AndReadingMarksThemRead()
         {
             Player.ProviderMessageCount count = null;
