@@ -1,6 +1,7 @@
 // Growth jobs (J11, J17-J25): the data calls the deck, upgrade and weapon screens make, through CommunicationEngine to the server stand-in.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text.Json.Nodes;
 using Jalsato.Service.Noraneco;
@@ -294,6 +295,31 @@ namespace Tests
                 Assert.DoesNotContain(Server.Document["weapon"].AsArray(), w => (int)w["id"] == 204);
             Assert.Equal(9950, Player.sc.amount);
             Assert.Equal(9950, DocPlayer("sc"));
+        }
+
+        [Fact]
+        public void J23_ComposePreview_ReadsTheMastersDecimals_AsStored_OnADeviceWithADecimalComma()
+        {
+            LoadPlayer();
+            // The master stores decimals with a point: an exp boost event of 20.5 % and an sc factor of 0.5.
+            var events = MasterEventParameter.instance;
+            events.master.list.Add(new EventParameter.Element { id = 1, key = "weapon_compose_exp_boost", value = "20.5", type = "float", openAt = "2000-01-01 00:00:00", closeAt = "2037-12-31 00:00:00" });
+            events.SetData(events.master);
+            MasterParameter.Get("weapon_compose_sc_exp_factor").value = "0.5";
+            var weapon = Weapon(201);
+            var materials = new[] { Weapon(204) };
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                // 50 exp of material * 1.205 = 60.25, shown rounded up; sc 50 * 0.5.
+                Assert.Equal(61, weapon.my.GetDevotedExpToCompose(materials));
+                Assert.Equal(25, weapon.my.GetScToCompose(materials));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]
