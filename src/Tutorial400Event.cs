@@ -123,6 +123,8 @@ namespace Jalsato.Service.Noraneco
 
 						// 最初のガチャ
 						this.tutorialFrame.guidButton.onUpAction = () => {
+							// Disabled first so a second tap cannot advance progress twice.
+							this.tutorialFrame.guidButton.enabled = false;
 							Singleton<TutorialManager>.Instance.SetNextProgress();
 							Singleton<TutorialManager>.Instance.GoTutorial();
 							this.SetFinish();
@@ -239,11 +241,12 @@ namespace Jalsato.Service.Noraneco
 			// ガチャの間は戻るができない
 			CommonFrameController commonFrame = Common.
 				UIManager.instance.GetView("commonFrame", null) as CommonFrameController;
-			// With no common frame there is no back button, so the tutorial moves on at once;
-			// SetFinish is not called and escape stays disabled.
+			// With no common frame there is no back button, so the tutorial moves on at once.
 			if (commonFrame == null) {
 				Singleton<TutorialManager>.Instance.SetNextProgress();
 				Singleton<TutorialManager>.Instance.GoTutorial();
+				GameSceneManager.Instance.SetEnableEscapeKey(true);
+				this.SetFinish();
 				return;
 			}
 
@@ -252,6 +255,8 @@ namespace Jalsato.Service.Noraneco
 			// no offset.
 			this.tutorialFrame.ShowCursor(this.tutorialFrame.guidButton.transform.position, 0.0f);
 			this.tutorialFrame.guidButton.onUpAction = () => {
+				// Disabled first so a second tap cannot advance progress twice.
+				this.tutorialFrame.guidButton.enabled = false;
 				// 次へ
 				Singleton<TutorialManager>.Instance.SetNextProgress();
 				Singleton<TutorialManager>.Instance.GoTutorial();
