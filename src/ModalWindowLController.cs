@@ -65,6 +65,7 @@ using static Jalsato.Service.Noraneco.Master.Tips;
             for (int i = 0; i < this.transform.childCount; i++) this.transform.GetChild(i).gameObject.SetActive(false);
             this.windowBaseWidget.gameObject.SetActive(true);
             this.headerWidget.gameObject.SetActive(true);
+            this.headerWidget.close.gameObject.SetActive(this.modalType != ModalWindowLType.Tips);
 
             switch (this.modalType)
             {
@@ -788,8 +789,7 @@ using static Jalsato.Service.Noraneco.Master.Tips;
         public void SetReviewReminderMode(Action onClose)
         {
             // This re-shows the close button, because the tips mode may have hidden it on this
-            // same header. Other modes do not restore it, so a window reused after tips may lack
-            // the button.
+            // same header.
             this.headerWidget.close.gameObject.SetActive(true);
             this.Open(
                 ModalWindowLType.ReviewReminder,
