@@ -360,6 +360,26 @@ namespace Tests
         }
 
         [Fact]
+        public void LockedGuildOrEvent_FromTheirOwnScene_GoesHome()
+        {
+            // The seed player has unlocked neither the guild nor the event.
+            StartGame();
+            var tutorial = Singleton<TutorialManager>.Instance;
+            tutorial.Init();
+            Assert.False(tutorial.IsUnlockedFunction(TutorialManager.FunctionType.Guild));
+            Assert.False(tutorial.IsUnlockedFunction(TutorialManager.FunctionType.Event));
+            var current = typeof(GameSceneManager).GetProperty("currentScene");
+
+            // Reloading the current scene would ask for the locked one again: home opens instead.
+            current.SetValue(GameSceneManager.Instance, GuildScene.Create());
+            SceneChangeUtility.ChangeGuildScene();
+            Assert.True(RunUntil(() => Requested("provider/message/count") && Requested("player/present/history/list"), 300));
+            // The same from the event scene; home's change already runs, so this one only has to return.
+            current.SetValue(GameSceneManager.Instance, EventQuestScene.Create());
+            SceneChangeUtility.ChangeEventQuestScene();
+        }
+
+        [Fact]
         public void BackStack_UnwindsInReverseOrder()
         {
             var scene = ShopScene.Create();
