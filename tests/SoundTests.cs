@@ -36,13 +36,13 @@ namespace Tests
             return name.StartsWith("bgm_") ? "Sounds/BGM/" : name.StartsWith("me_") ? "Sounds/ME/common/" : "Sounds/SE/common/";
         }
 
-        /// <summary>The sound's parameter asset, as a file; with seconds > 0 also its prefab, an AudioSource holding a clip that long.</summary>
-        protected AudioSource AddSound(string name, SoundParameter.Category category, float seconds)
+        /// <summary>The sound's parameter asset, as a file (more parameter fields as JSON members); with seconds > 0 also its prefab, an AudioSource holding a clip that long.</summary>
+        protected AudioSource AddSound(string name, SoundParameter.Category category, float seconds, string moreFields = "")
         {
             var dir = Path.Combine(resources, Folder(name));
             Directory.CreateDirectory(dir);
             File.WriteAllText(Path.Combine(dir, name + "_param.asset"),
-                "{\"type\":\"Jalsato.Service.Noraneco.Sound.SoundParameter\",\"fields\":{\"category\":\"" + category + "\",\"useCase\":\"Common\",\"maxNumber\":2}}");
+                "{\"type\":\"Jalsato.Service.Noraneco.Sound.SoundParameter\",\"fields\":{\"category\":\"" + category + "\",\"useCase\":\"Common\",\"maxNumber\":2" + moreFields + "}}");
             if (seconds <= 0f) return null;
             var source = new GameObject(name).AddComponent<AudioSource>();
             source.volume = 0.8f;
@@ -148,6 +148,24 @@ namespace Tests
             Frames(30);
             Assert.Null(Engine.currentFadeBGM);
             Assert.Equal(new[] { "bgm_battle_result" }, Engine.GetPlayingSounds());
+        }
+
+        [Fact]
+        public void BGMWithALoopStartButNoLoopEnd_PlaysOnWithoutJumps()
+        {
+            // A loop start at 10 s with no loop end, in samples and in seconds: the position is left alone.
+            var samples = AddSound("bgm_op", SoundParameter.Category.BGM, 60f, ",\"loopStartTimeSamples\":441000");
+            var seconds = AddSound("bgm_battle_result", SoundParameter.Category.BGM, 60f, ",\"loopStartTime\":10.0");
+            Engine.Init(false);
+
+            Engine.Play("bgm_op");
+            Frames(30);
+            Assert.InRange(Channel(samples).time, 0.5f, 1.5f);
+
+            Engine.StopAll(SoundParameter.Category.BGM);
+            Engine.Play("bgm_battle_result");
+            Frames(30);
+            Assert.InRange(Channel(seconds).time, 0.5f, 1.5f);
         }
 
         [Fact]
