@@ -225,8 +225,7 @@ namespace Jalsato.Service.Noraneco
 						hasStoryCollection = true;
 						StoryboardUtility.LoadStoryboard(_masterStoryEpisode.episodeSkitId, StoryCollectionType.Episode, (StoryCollection board) => 
 					    {
-							// If the board comes back null, isStoryCollectionReady stays false and
-							// storyCollection keeps its earlier value.
+							// A null board counts as no story, so callers waiting for the load go on.
 							if ( this != null && board != null )
 							{
 								this.storyCollection = board;
@@ -237,6 +236,10 @@ namespace Jalsato.Service.Noraneco
 								// start, end or performance dialogue.
 								this.hasBattleStoryPiece = this.storyCollection.ContainsDialogue(StoryCommands.DialogueType.InBattleStart) || this.storyCollection.ContainsDialogue(StoryCommands.DialogueType.InBattleEnd)|| this.storyCollection.ContainsDialogue(StoryCommands.DialogueType.InBattlePerformance);
 								this.isStoryCollectionReady = true;
+							}
+							else
+							{
+								hasStoryCollection = false;
 							}
 						});
 					}
