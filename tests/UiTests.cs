@@ -128,4 +128,47 @@ namespace Tests
             Assert.Equal(UIUtility.AddColorTag("3", UIUtility.NegativeColor) + "/5", UIUtility.GetQuantityFormatString(3, 5));
         }
     }
+
+    /// <summary>The UI event queue that home, the quest maps and the deck screens preload before their events run.</summary>
+    public class UiEventTests : EngineTest
+    {
+        /// <summary>An event whose preload takes a frame (as an asset load does) and may queue another meanwhile.</summary>
+        class SlowEvent : UIEvent
+        {
+            public bool preloaded;
+            readonly System.Action meanwhile;
+
+            public SlowEvent(System.Action meanwhile = null) : base((int)SceneType.Home) { this.meanwhile = meanwhile; }
+
+            public override System.Collections.IEnumerator Preload()
+            {
+                yield return null;
+                if (meanwhile != null) meanwhile();
+                preloaded = true;
+            }
+        }
+
+        static System.Collections.IEnumerator Then(System.Collections.IEnumerator routine, System.Action done)
+        {
+            yield return routine;
+            done();
+        }
+
+        [Fact]
+        public void AnEventQueuedWhileTheQueuePreloads_LetsThePreloadFinish()
+        {
+            // Without prefabs GameSceneManager's Awake stops at its first view; the home scene is made current by hand.
+            var scenes = new GameObject("GameSceneManager").AddComponent<GameSceneManager>();
+            typeof(GameSceneManager).GetProperty("currentScene").SetValue(scenes, HomeScene.Create());
+            var events = new GameObject("UIEventManager").AddComponent<UIEventManager>();
+            var second = new SlowEvent();
+            events.Add(new SlowEvent(() => events.Add(new SlowEvent())));
+            events.Add(second);
+
+            bool done = false;
+            events.StartCoroutine(Then(events.Preload(), () => done = true));
+            Assert.True(RunUntil(() => done, 20));
+            Assert.True(second.preloaded && second.IsLoaded());
+        }
+    }
 }
