@@ -100,7 +100,7 @@ namespace Jalsato.Service.Obsafen.Map
 				}
 
 				// 現在の値をセット
-				currentValue = currentMainValue;
+				currentValue = value;
 
 				// 遷移先の値をセット
 				targetValue = value;
@@ -144,7 +144,7 @@ namespace Jalsato.Service.Obsafen.Map
 
 				float nextValue = Mathf.MoveTowards(currentMainValue, targetValue, distance);
 
-				isTween = IsMeetsTweenCondition(nextValue, targetValue);
+				isTween = nextValue != targetValue && IsMeetsTweenCondition(nextValue, targetValue);
 				if (isTween == false)
 				{
 					SetMainValue(targetValue);
