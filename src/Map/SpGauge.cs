@@ -72,7 +72,7 @@ namespace Jalsato.Service.Noraneco.Map
 		/// <param name="isImmediately">追従させず即座に適用する(trueの場合)</param>
 		public override void SetValue(float value, bool isImmediately)
 		{
-			if (currentValue != value) {
+			if (currentValue != value || targetValue != value) {
 				// Unlike HpGauge, a new value restarts or cancels the catch-up at once, because
 				// there is only one bar.
 				isTween = !isImmediately && IsMeetsTweenCondition(mainParam.value, value);
