@@ -73,7 +73,7 @@ namespace Tests
         }
     }
 
-    /// <summary>J1's master load: AssetLoader over the CDN that meta/all names, then MasterManager.</summary>
+    /// <summary>The start-up's master load: AssetLoader over the CDN that meta/all names, then MasterManager.</summary>
     public class AssetMasterLoadTests : ServerTest
     {
         [Fact]
@@ -88,7 +88,7 @@ namespace Tests
         }
     }
 
-    /// <summary>J45: the full download over the shipped catalogue, up to the loading screen it opens (a prefab: art, not shipped).</summary>
+    /// <summary>The full download over the shipped catalogue, up to the loading screen it opens (a prefab: art, not shipped).</summary>
     public class AssetFullDownloadTests : ServerTest
     {
         [Fact]

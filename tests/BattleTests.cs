@@ -11,7 +11,7 @@ using MasterItem = Jalsato.Service.Noraneco.Master.Item;
 
 namespace Tests
 {
-    /// <summary>J13: a story battle from its start answer, through the native battle stand-in, to its finish request; J14: its answer applied.</summary>
+    /// <summary>A story battle from its start answer, through the native battle stand-in, to its finish request; then its answer applied.</summary>
     public class BattleTests : CommTest
     {
         const int Episode = 110001; // a story episode of the shipped master
@@ -68,7 +68,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J13_PveBattleRunsOnTheNativeEngineAndTheFinishRequestCarriesItsResult()
+        public void PveBattleRunsOnTheNativeEngineAndTheFinishRequestCarriesItsResult()
         {
             var info = StartPve(new BattleInfo());
             var engine = Initialize(info);
@@ -99,7 +99,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J14_BattleResult_TheFinishAnswerGivesExpScDropsAndMissionMarks()
+        public void BattleResult_TheFinishAnswerGivesExpScDropsAndMissionMarks()
         {
             var info = StartPve();
             var engine = Initialize(info);

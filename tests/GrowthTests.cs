@@ -1,4 +1,4 @@
-// Growth jobs (J11, J17-J25): the data calls the deck, upgrade and weapon screens make, through CommunicationEngine to the server stand-in.
+// Growth jobs: the data calls the deck, upgrade and weapon screens make, through CommunicationEngine to the server stand-in.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -85,11 +85,11 @@ namespace Tests
         }
     }
 
-    /// <summary>J11 pre-battle helper list and deck switch, J17 deck formation and its default-slot rule.</summary>
+    /// <summary>The pre-battle helper list and deck switch, deck formation and its default-slot rule.</summary>
     public class GrowthDeckTests : GrowthTest
     {
         [Fact]
-        public void J11_HelperList_ThenNextDeck_GivesTheHelpers_AndSwitchesTheServersDeck()
+        public void HelperList_ThenNextDeck_GivesTheHelpers_AndSwitchesTheServersDeck()
         {
             LoadPlayer();
             List<Helper> helpers = null;
@@ -117,7 +117,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J17_DeckSetThenPreviousDeck_FillsTheThirdDeck_AndMakesItCurrent()
+        public void DeckSetThenPreviousDeck_FillsTheThirdDeck_AndMakesItCurrent()
         {
             LoadPlayer();
             var decks = Player.characterDeckCollection;
@@ -143,7 +143,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J17_TheDefaultSlotCannotBeEmptied_AndNothingIsSent()
+        public void TheDefaultSlotCannotBeEmptied_AndNothingIsSent()
         {
             LoadPlayer();
             var deck = Player.characterDeckCollection.GetCurrentDeck();
@@ -156,11 +156,11 @@ namespace Tests
         }
     }
 
-    /// <summary>J18 equipment change, J19 level-up, J20 skills, J21 evolution, J22 limit break, and a level-up short of sc.</summary>
+    /// <summary>Equipment change, level-up, skills, evolution, limit break, and a level-up short of sc.</summary>
     public class GrowthCharacterTests : GrowthTest
     {
         [Fact]
-        public void J18_Equip_GivesTheCharacterTheFreeWeapon_AndFreesItsOldOne()
+        public void Equip_GivesTheCharacterTheFreeWeapon_AndFreesItsOldOne()
         {
             LoadPlayer();
             var chara = Character(101);
@@ -175,7 +175,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J19_LevelUp_SpendsScAndMaterials_AndTheServerKeepsTheNewLevelsAndBalance()
+        public void LevelUp_SpendsScAndMaterials_AndTheServerKeepsTheNewLevelsAndBalance()
         {
             LoadPlayer();
             var chara = Character(101);
@@ -195,7 +195,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J19_LevelUpWithoutEnoughSc_IsRefused_AndNothingIsSent()
+        public void LevelUpWithoutEnoughSc_IsRefused_AndNothingIsSent()
         {
             Seed("player", 0, ("sc", 400));
             LoadPlayer();
@@ -211,7 +211,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J20_ActiveAndPassiveSkillUpgrade_SpendSkillMaterial_AndRaiseBothLevels()
+        public void ActiveAndPassiveSkillUpgrade_SpendSkillMaterial_AndRaiseBothLevels()
         {
             LoadPlayer();
             var chara = Character(102);
@@ -232,7 +232,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J21_Evolve_AtMaxLevel_TurnsTheCharacterIntoItsNextForm_OnBothSides()
+        public void Evolve_AtMaxLevel_TurnsTheCharacterIntoItsNextForm_OnBothSides()
         {
             Seed("characters", 101, ("attackLevel", 10), ("defenseLevel", 10), ("hpLevel", 10), ("spChargeLevel", 10), ("criticalLevel", 10));
             LoadPlayer();
@@ -252,7 +252,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J22_LimitBreak_UnlocksTheParameter_AndRaisesItsCap()
+        public void LimitBreak_UnlocksTheParameter_AndRaisesItsCap()
         {
             LoadPlayer();
             var chara = Character(103);
@@ -268,11 +268,11 @@ namespace Tests
         }
     }
 
-    /// <summary>J23 compose, J24 evolution, J25 sale, and a sale refused for an equipped weapon.</summary>
+    /// <summary>Weapon compose, evolution and sale, and a sale refused for an equipped weapon.</summary>
     public class GrowthWeaponTests : GrowthTest
     {
         [Fact]
-        public void J23_Compose_UsesUpTheMaterialWeapon_AndTakesTheServersExpAndLevel()
+        public void Compose_UsesUpTheMaterialWeapon_AndTakesTheServersExpAndLevel()
         {
             LoadPlayer();
             var weapon = Weapon(201);
@@ -298,7 +298,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J23_ComposePreview_ReadsTheMastersDecimals_AsStored_OnADeviceWithADecimalComma()
+        public void ComposePreview_ReadsTheMastersDecimals_AsStored_OnADeviceWithADecimalComma()
         {
             LoadPlayer();
             // The master stores decimals with a point: an exp boost event of 20.5 % and an sc factor of 0.5.
@@ -323,7 +323,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J24_Evolve_AtMaxLevel_GivesTheNextForm_AtLevelOne()
+        public void Evolve_AtMaxLevel_GivesTheNextForm_AtLevelOne()
         {
             Seed("weapon", 204, ("level", 50), ("exp", 1000));
             LoadPlayer();
@@ -342,7 +342,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J25_Sell_RemovesTheWeapons_AndPaysTheirPrice()
+        public void Sell_RemovesTheWeapons_AndPaysTheirPrice()
         {
             LoadPlayer();
             // WeaponSaleListController.SellWeapon.
@@ -362,7 +362,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J25_AnEquippedWeapon_IsRefusedByCanSell_AndNothingIsSent()
+        public void AnEquippedWeapon_IsRefusedByCanSell_AndNothingIsSent()
         {
             LoadPlayer();
             var weapons = Player.weaponCollection;

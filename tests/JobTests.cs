@@ -1,7 +1,7 @@
 // Server-backed jobs, each through the data call its screen makes, CommunicationEngine and the
-// game server stand-in: J6 error recovery, J7 home, J8 login bonus, J10 story map, J12 story skit, J15 event quest,
-// J16 expedition, J27 gacha, J29 HC box, J30 item shop, J31 item use, J32 gem history, J41 presents, J42 missions,
-// J43 provider messages.
+// game server stand-in: error recovery, home, login bonus, story map, story skit, event quest,
+// expedition, gacha, HC box, item shop, item use, gem history, presents, missions,
+// provider messages.
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -71,11 +71,11 @@ namespace Tests
         }
     }
 
-    /// <summary>J41 presents, J42 missions, J43 provider messages, J8 login bonus: what home and its header open.</summary>
+    /// <summary>Presents, missions, provider messages, login bonus: what home and its header open.</summary>
     public class JobInboxTests : JobTest
     {
         [Fact]
-        public void J41_PresentBox_ListsThePresents_AndReceivingAllCreditsThePlayer()
+        public void PresentBox_ListsThePresents_AndReceivingAllCreditsThePlayer()
         {
             int sc = Me.sc.amount;
             int count = -1;
@@ -101,7 +101,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J42_Missions_CurrentListAndBadge_ThenCompletingAnAccomplishedOne_PutsItsRewardInThePresentBox()
+        public void Missions_CurrentListAndBadge_ThenCompletingAnAccomplishedOne_PutsItsRewardInThePresentBox()
         {
             var missions = Singleton<MissionManager>.Instance;
             var all = missions.GetMissionAll();
@@ -125,7 +125,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J42_CompletingAMissionNotYetAccomplished_IsRefused()
+        public void CompletingAMissionNotYetAccomplished_IsRefused()
         {
             ErrorCode? result = null;
             Singleton<MissionManager>.Instance.CompleteMission(9000002, error => result = error);
@@ -136,7 +136,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J42_MissionHistory_AFetchAlreadyUnderway_AnswersTheMenuOnce_AndAFetchedListAnswersAtOnce()
+        public void MissionHistory_AFetchAlreadyUnderway_AnswersTheMenuOnce_AndAFetchedListAnswersAtOnce()
         {
             const string path = "player/mission/completed/get";
             var missions = new MissionManager(); // nothing fetched yet, as after start-up
@@ -154,7 +154,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J43_ProviderMessages_CountShowsUnread_AndReadingMarksThemRead()
+        public void ProviderMessages_CountShowsUnread_AndReadingMarksThemRead()
         {
             Player.ProviderMessageCount count = null;
             Me.CountProviderMessage((error, c) => count = c);
@@ -176,7 +176,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J8_LoginBonus_HandsTheDaysRewardsToTheHomePopup_AndGrantsThemAndTheTicketBonus()
+        public void LoginBonus_HandsTheDaysRewardsToTheHomePopup_AndGrantsThemAndTheTicketBonus()
         {
             Set("ticketBonuses", "[{\"amenityLabel\":\"ticket170\",\"day\":3,\"quantity\":170,\"issuingResult\":1}]");
             int hc = Me.hc.amount;
@@ -202,7 +202,7 @@ namespace Tests
         }
     }
 
-    /// <summary>J7: the home screen's work before its view, and the badges it asks for once the view is up.</summary>
+    /// <summary>The home screen's work before its view, and the badges it asks for once the view is up.</summary>
     public class JobHomeTests : JobTest
     {
         static T Held<T>(HomeScene home, string field)
@@ -211,7 +211,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J7_Home_AdvanceRequestsGiveTheHeadersCounts_AndTheBadges()
+        public void Home_AdvanceRequestsGiveTheHeadersCounts_AndTheBadges()
         {
             var home = HomeScene.Create();
             home.ExecuteInAdvance();
@@ -240,11 +240,11 @@ namespace Tests
         }
     }
 
-    /// <summary>J6: the error recovery a player meets during a session.</summary>
+    /// <summary>The error recovery a player meets during a session.</summary>
     public class JobRecoveryTests : JobTest
     {
         [Fact]
-        public void J6_ARefusedCallIsResentOnce_ThenMaintenanceMidSessionStopsTheNextCallAtItsPopup()
+        public void ARefusedCallIsResentOnce_ThenMaintenanceMidSessionStopsTheNextCallAtItsPopup()
         {
             int sc = Me.sc.amount;
             Server.FailNext("player/present/receive", (int)Jalsato.Service.Noraneco.ServerAPI.Error.INVALID_DATA);
@@ -272,7 +272,7 @@ namespace Tests
         }
     }
 
-    /// <summary>J27 gacha, J30 item shop, J31 item use: the HC and item spends.</summary>
+    /// <summary>The gacha, the item shop and item use: the HC and item spends.</summary>
     public class JobGachaAndShopTests : JobTest
     {
         const int Boost = 4000001;
@@ -286,7 +286,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J27_GachaDraw_SpendsHc_AndAddsTheCharacterWithItsWeapon()
+        public void GachaDraw_SpendsHc_AndAddsTheCharacterWithItsWeapon()
         {
             GachaInfo();
             lock (Server.Sync) Server.Document["gacha"][0]["pool"] = JsonNode.Parse("[{\"masterObjectId\":1000002,\"masterWeaponId\":2000002}]");
@@ -307,7 +307,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J27_TenDraw_GivesTenItems_AtItsFirstTimePrice()
+        public void TenDraw_GivesTenItems_AtItsFirstTimePrice()
         {
             lock (Server.Sync) Server.Document["player"]["hc"] = 1000;
             GemUpdate();
@@ -325,7 +325,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J27_GachaDraw_WithTooLittleHc_IsRefusedBeforeAnyRequest()
+        public void GachaDraw_WithTooLittleHc_IsRefusedBeforeAnyRequest()
         {
             GachaInfo();
             var error = Assert.Throws<NoranecoException>(() => GameDataManager.Instance.gacha.RequestGachaLot(7000002, r => { }));
@@ -337,7 +337,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J30_ItemShopBuy_SpendsHc_AndAddsTheItems()
+        public void ItemShopBuy_SpendsHc_AndAddsTheItems()
         {
             ErrorCode? result = null;
             Me.BuyBoostItem(Boost, 2, (error, presentId) => result = error);
@@ -354,7 +354,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J30_ItemShopBuy_BeyondTheHcBalance_IsRefusedBeforeAnyRequest()
+        public void ItemShopBuy_BeyondTheHcBalance_IsRefusedBeforeAnyRequest()
         {
             ErrorCode? result = null;
             Me.BuyBoostItem(Boost, 17, (error, presentId) => result = error);
@@ -366,7 +366,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J31_BoostItemUse_ConsumesOne_AndStartsTheBoost()
+        public void BoostItemUse_ConsumesOne_AndStartsTheBoost()
         {
             ErrorCode? result = null;
             int expireAt = 0;
@@ -386,7 +386,7 @@ namespace Tests
     }
 
     /// <summary>
-    /// J29 HC box, J32 gem history: the store's calls that Shop and GemHistory make between their views (whose first,
+    /// The HC box and gem history: the store's calls that Shop and GemHistory make between their views (whose first,
     /// the communication indicator, is art). The store stays unpaid unless the test lets its orders through.
     /// </summary>
     public class JobGemStoreTests : JobTest
@@ -425,7 +425,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J29_HcBox_AnUnpaidBuyGivesNoTicket_APaidOneTheThirtyDayTicketFromToday()
+        public void HcBox_AnUnpaidBuyGivesNoTicket_APaidOneTheThirtyDayTicketFromToday()
         {
             var box = Products(1).Single();
 
@@ -443,7 +443,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J32_GemHistory_PagesOverThePaidOrders_NewestFirst()
+        public void GemHistory_PagesOverThePaidOrders_NewestFirst()
         {
             Billing.CompletePurchasesForTest(true);
             var packs = Products(0);
@@ -466,13 +466,13 @@ namespace Tests
         }
     }
 
-    /// <summary>J10 story map, J12 story skit, J15 event quest, J16 expedition: the story data the maps read and the battles they start.</summary>
+    /// <summary>The story map, story skit, event quest and expedition: the story data the maps read and the battles they start.</summary>
     public class JobQuestTests : JobTest
     {
         const int EventPart = 30001, EventEpisode = 310001; // the shipped master's open event
 
         [Fact]
-        public void J10_StoryMap_LoadsTheServersProgress_IntoTheEpisodesTheMapShows()
+        public void StoryMap_LoadsTheServersProgress_IntoTheEpisodesTheMapShows()
         {
             Set("story", "{\"parts\":[{\"masterStoryPartId\":10001,\"completed\":false,\"cleared\":false,\"chapters\":[{\"masterStoryChapterId\":11001,\"completed\":false,\"cleared\":false,"
                 + "\"episodes\":[{\"masterStoryEpisodeId\":110001,\"cleared\":true,\"questMissionStatus\":[1,0,1],\"bosses\":[]}]}]}]}");
@@ -488,7 +488,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J10_AClearedEpisodeWithEveryMissionGot_IsComplete()
+        public void AClearedEpisodeWithEveryMissionGot_IsComplete()
         {
             Set("story", "{\"parts\":[{\"masterStoryPartId\":10001,\"completed\":false,\"cleared\":false,\"chapters\":[{\"masterStoryChapterId\":11001,\"completed\":false,\"cleared\":false,"
                 + "\"episodes\":[{\"masterStoryEpisodeId\":110001,\"cleared\":true,\"questMissionStatus\":[1,1,1],\"bosses\":[]}]}]}]}");
@@ -498,7 +498,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J12_StorySkit_TheEpisodesSkitLoadsFromTheCdn_WithItsBeforeBattleDialogue()
+        public void StorySkit_TheEpisodesSkitLoadsFromTheCdn_WithItsBeforeBattleDialogue()
         {
             LoadStory();
             // As the story map starts episode 3's battle: its skit is fetched while the deck is chosen.
@@ -515,7 +515,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J15_EventQuestStart_SendsTheEventEpisodeWithTheCurrentDeck_AndGetsItsBattle()
+        public void EventQuestStart_SendsTheEventEpisodeWithTheCurrentDeck_AndGetsItsBattle()
         {
             LoadStory();
             var part = M.StoryPart.Get(EventPart);
@@ -535,14 +535,14 @@ namespace Tests
         }
 
         [Fact]
-        public void J15_AnEventPastItsCloseTime_IsNotOpen()
+        public void AnEventPastItsCloseTime_IsNotOpen()
         {
             var part = M.StoryPart.Get(EventPart);
             Assert.False(EventQuestController.IsOpen(part, ServerTime.UtcToUnixTime(part.closeAt)));
         }
 
         [Fact]
-        public void J16_Expedition_TeamThenDeckSet_AndGetReturnsThem()
+        public void Expedition_TeamThenDeckSet_AndGetReturnsThem()
         {
             LoadStory();
             ErrorCode? team = null, deck = null, got = null;
@@ -581,7 +581,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J16_DeckSelect_RefillsAFallenMembersSlot_WithTheStrongestLivingMemberNotInTheDeck()
+        public void DeckSelect_RefillsAFallenMembersSlot_WithTheStrongestLivingMemberNotInTheDeck()
         {
             // (id, hp, attack): 103 fell; the living rank 101, 102, 104, and the first two are in the deck already.
             var team = new[] { (101, 100, 40), (102, 100, 30), (103, 0, 20), (104, 100, 10) };

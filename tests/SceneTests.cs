@@ -1,5 +1,5 @@
-// Scene flow and start-up: Initialize (J1), first launch (J2), tutorial gates (J3), account transfer (J4), support menu (J5),
-// gem shop (J28), web pages (J46), scene changes.
+// Scene flow and start-up: Initialize, first launch, tutorial gates, account transfer, support menu,
+// gem shop, web pages, scene changes.
 using System;
 using System.Collections;
 using System.IO;
@@ -87,7 +87,7 @@ namespace Tests
             base.Dispose();
         }
 
-        /// <summary>J1 up to Done, then the basic story the title waits for.</summary>
+        /// <summary>The start-up up to Done, then the basic story the title waits for.</summary>
         protected void StartGame()
         {
             InitAssetsDownloaded();
@@ -101,7 +101,7 @@ namespace Tests
     public class SceneStartupTests : SceneTest
     {
         [Fact]
-        public void J1_Initialize_ReachesDone_WithPlayerLoadedAndServerTime()
+        public void Initialize_ReachesDone_WithPlayerLoadedAndServerTime()
         {
             Server.FixedTime = 1700000000;
             InitAssetsDownloaded();
@@ -117,7 +117,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J1_FirstLaunch_StopsAtDownloadConfirmation_WhosePrefabIsMissing()
+        public void FirstLaunch_StopsAtDownloadConfirmation_WhosePrefabIsMissing()
         {
             var init = new Initialize();
 
@@ -133,7 +133,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J1_Maintenance_StopsAtTheErrorPopup_BeforeMeta()
+        public void Maintenance_StopsAtTheErrorPopup_BeforeMeta()
         {
             Server.Maintenance = true;
             var init = new Initialize();
@@ -148,7 +148,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J1_BadAppVersion_StopsAtMeta()
+        public void BadAppVersion_StopsAtMeta()
         {
             Server.FailNext("meta/all", (int)Jalsato.Service.Noraneco.ServerAPI.Error.APP_VERSION_INVALID);
             var init = new Initialize();
@@ -172,7 +172,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J2_FirstLaunch_TermsAgreed_NameStepStored_AndAnEmptyNameRefused()
+        public void FirstLaunch_TermsAgreed_NameStepStored_AndAnEmptyNameRefused()
         {
             // A new account: no name, no tutorial step.
             lock (Server.Sync) { Server.Document["player"]["name"] = ""; Server.Document["player"]["basicTutorial"] = 0; }
@@ -209,7 +209,7 @@ namespace Tests
     public class SceneTutorialTests : SceneTest
     {
         [Fact]
-        public void J3_SavedProgress_ReachesServer_AndUnlocksByStep()
+        public void SavedProgress_ReachesServer_AndUnlocksByStep()
         {
             // The seed player has not cleared story part 10001, so only progress opens features.
             StartGame();
@@ -233,7 +233,7 @@ namespace Tests
         /// profile with the right ones, migrates and restarts with every login.
         /// </summary>
         [Fact]
-        public void J4_AccountTransfer_SignsTheRestartedStartUpInAsTheAccountThatIssuedTheCode()
+        public void AccountTransfer_SignsTheRestartedStartUpInAsTheAccountThatIssuedTheCode()
         {
             StartGame();
             var failures = new System.Collections.Generic.List<int>();
@@ -283,7 +283,7 @@ namespace Tests
     public class SceneSupportTests : SceneTest
     {
         [Fact]
-        public void J5_SupportCacheClear_WipesPersistentData_AndRestartsWithoutThePlatformLogin()
+        public void SupportCacheClear_WipesPersistentData_AndRestartsWithoutThePlatformLogin()
         {
             StartGame();
             var cache = Path.Combine(Application.DataFolder, "UnityCache");
@@ -304,7 +304,7 @@ namespace Tests
     public class SceneShopTests : SceneTest
     {
         [Fact]
-        public void J28_GemShop_AsksTheSdk_ThenStopsAtTheMissingIndicatorView_Unpaid()
+        public void GemShop_AsksTheSdk_ThenStopsAtTheMissingIndicatorView_Unpaid()
         {
             StartGame();
             var shop = new Shop(Shop.Mode.Gem);
@@ -326,7 +326,7 @@ namespace Tests
     public class SceneWebPageTests : SceneTest
     {
         [Fact]
-        public void J46_WebPages_TakeTheirUrlsFromMetaAll_WithThePlayersId()
+        public void WebPages_TakeTheirUrlsFromMetaAll_WithThePlayersId()
         {
             StartGame();
             int me = NoranecoMain.Instance.UserId;

@@ -1,4 +1,4 @@
-// Social jobs (J33-J40): guilds, guild chat, guild battle, rankings, guild shop, friends and the profile, through the
+// Social jobs: guilds, guild chat, guild battle, rankings, guild shop, friends and the profile, through the
 // data calls the screens make (GameData.Player, GuildDataManager, FriendManager, BattleLauncher) to the server stand-in.
 using System;
 using System.Collections.Generic;
@@ -88,11 +88,11 @@ namespace Tests
         }
     }
 
-    /// <summary>J33 join or browse, J34 management, J35 chat, J37 rankings, J38 guild shop.</summary>
+    /// <summary>Guild join or browse, management, chat, rankings and the guild shop.</summary>
     public class SocialGuildTests : SocialTest
     {
         [Fact]
-        public void J33_RecommendSearchAndJoinRequest_LeavesAPendingRequestForTheClosedGuild()
+        public void RecommendSearchAndJoinRequest_LeavesAPendingRequestForTheClosedGuild()
         {
             var (_, recommended) = Await<(ErrorCode, IList<Guild>)>(cb => Me.RecommendGuilds((e, l) => cb((e, l))));
             Assert.Equal(new[] { 801, 802 }, recommended.Select(g => g.id));
@@ -119,7 +119,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J33_CreateGuild_MakesThePlayerItsOwner()
+        public void CreateGuild_MakesThePlayerItsOwner()
         {
             int changedTo = -1;
             Me.onGuildChange += (id, role) => changedTo = id;
@@ -135,7 +135,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J33_CreateGuild_NameOverTheMastersLimit_IsRefusedBeforeItIsSent()
+        public void CreateGuild_NameOverTheMastersLimit_IsRefusedBeforeItIsSent()
         {
             var guild = new Guild();
             guild.SetName("Thirteen Owls"); // one over the shipped limit of 12
@@ -147,7 +147,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J34_EditGuild_StoresTheNewProfile()
+        public void EditGuild_StoresTheNewProfile()
         {
             CreateGuild("Night Owls");
             var edit = new Guild();
@@ -166,7 +166,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J34_ApproveAndReject_TheJoinRequestsToThePlayersGuild()
+        public void ApproveAndReject_TheJoinRequestsToThePlayersGuild()
         {
             CreateGuild("Night Owls");
             lock (Server.Sync)
@@ -197,7 +197,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J34_AppointOwner_HandsTheGuildOverAndMakesThePlayerAMember()
+        public void AppointOwner_HandsTheGuildOverAndMakesThePlayerAMember()
         {
             CreateGuild("Night Owls");
             SeatInMyGuild(4);
@@ -212,7 +212,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J34_Expel_TakesTheMemberOutOfTheGuild()
+        public void Expel_TakesTheMemberOutOfTheGuild()
         {
             CreateGuild("Night Owls");
             SeatInMyGuild(4);
@@ -225,7 +225,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J34_Leave_ClearsThePlayersGuild()
+        public void Leave_ClearsThePlayersGuild()
         {
             JoinOpenGuild();
             Assert.True(Me.IsMemberOfGuild());
@@ -237,7 +237,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J34_ExpelWithoutTheOwnerRole_IsRefusedAndChangesNothing()
+        public void ExpelWithoutTheOwnerRole_IsRefusedAndChangesNothing()
         {
             JoinOpenGuild();
             Assert.False(Me.IsOwnerOfGuild());
@@ -249,7 +249,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J35_ChatPost_ThenGet_ShowsTheJoinLineAndTheMessage()
+        public void ChatPost_ThenGet_ShowsTheJoinLineAndTheMessage()
         {
             JoinOpenGuild();
 
@@ -264,7 +264,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J37_Rankings_TopInGuildAndWeeklyResult()
+        public void Rankings_TopInGuildAndWeeklyResult()
         {
             JoinOpenGuild();
 
@@ -302,7 +302,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J38_GuildShopBuy_SpendsGuildCoinsAndMarksTheItemBought()
+        public void GuildShopBuy_SpendsGuildCoinsAndMarksTheItemBought()
         {
             JoinOpenGuild();
 
@@ -320,11 +320,11 @@ namespace Tests
         }
     }
 
-    /// <summary>J36: the battle info the guild battle home reads, then the start and finish the battle makes.</summary>
+    /// <summary>The battle info the guild battle home reads, then the start and finish the battle makes.</summary>
     public class SocialGuildBattleTests : SocialTest
     {
         [Fact]
-        public void J36_GuildBattle_GetStartFinish()
+        public void GuildBattle_GetStartFinish()
         {
             JoinOpenGuild();
 
@@ -366,7 +366,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J36_GuildBattleInfo_WithoutAGuild_IsNotFoundAndClearsTheInfo()
+        public void GuildBattleInfo_WithoutAGuild_IsNotFoundAndClearsTheInfo()
         {
             var (error, info) = Await<(ErrorCode, GuildBattle)>(cb => Me.GetGuildBattleInfo((e, b) => cb((e, b))));
 
@@ -376,13 +376,13 @@ namespace Tests
         }
     }
 
-    /// <summary>J39: the friend screen's lists through FriendManager, and the friend actions it sends.</summary>
+    /// <summary>The friend screen's lists through FriendManager, and the friend actions it sends.</summary>
     public class SocialFriendTests : SocialTest
     {
         private static FriendManager Friends => Singleton<FriendManager>.Instance;
 
         [Fact]
-        public void J39_ListAndSearch_FillTheFriendScreensLists()
+        public void ListAndSearch_FillTheFriendScreensLists()
         {
             Await<bool>(cb => Friends.RequestGetFriendList(() => cb(true)));
             var friend = Assert.Single(Friends.GetFriendList());
@@ -398,7 +398,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J39_Request_ShowsInTheApplyingList()
+        public void Request_ShowsInTheApplyingList()
         {
             Assert.Equal(ErrorCode.Ok, Await<ErrorCode>(cb => Me.RequestFriend(3, cb)));
 
@@ -410,7 +410,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J39_Approve_MakesTheRequesterAFriend()
+        public void Approve_MakesTheRequesterAFriend()
         {
             var approvals = Await<List<Friend>>(cb => Friends.RequestGetApprovalList(cb));
             Assert.Equal(4, Assert.Single(approvals).playerId);
@@ -428,7 +428,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J39_Break_EndsTheFriendship()
+        public void Break_EndsTheFriendship()
         {
             Assert.Equal(ErrorCode.Ok, Await<ErrorCode>(cb => Me.BreakFriend(2, cb)));
 
@@ -438,7 +438,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J39_RequestToAFriend_IsRefusedAsDuplicated()
+        public void RequestToAFriend_IsRefusedAsDuplicated()
         {
             Assert.Equal(ErrorCode.FriendDuplicated, Await<ErrorCode>(cb => Me.RequestFriend(2, cb)));
 
@@ -447,11 +447,11 @@ namespace Tests
         }
     }
 
-    /// <summary>J40: the profile's name and comment inputs, and the profile another screen opens.</summary>
+    /// <summary>The profile's name and comment inputs, and the profile another screen opens.</summary>
     public class SocialProfileTests : SocialTest
     {
         [Fact]
-        public void J40_NameAndComment_AreStoredAndShownInTheProfile()
+        public void NameAndComment_AreStoredAndShownInTheProfile()
         {
             string shownName = null;
             Me.onNameChange += n => shownName = n;
@@ -469,7 +469,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J40_BannedName_IsRefusedByModerationBeforeItIsSent()
+        public void BannedName_IsRefusedByModerationBeforeItIsSent()
         {
             var (ok, message) = Await<(bool, string)>(cb => Moderation.Instance.ValidateWord("shithead", (s, m) => cb((s, m))));
 

@@ -75,7 +75,7 @@ namespace Tests
             lock (Server.Sync) return Server.Requests.Any(r => r.Path == path);
         }
 
-        /// <summary>J1's loads: AssetLoader over the CDN that meta/all names (as Initialize starts it), then MasterManager.</summary>
+        /// <summary>The start-up's loads: AssetLoader over the CDN that meta/all names (as Initialize starts it), then MasterManager.</summary>
         protected AssetLoader LoadMaster()
         {
             AssetLoader.Restart(); // the loader's flags are static: clear the last test's, as a restart does

@@ -75,11 +75,11 @@ namespace Tests
         }
     }
 
-    /// <summary>J44: the options window's settings, kept in PlayerPrefs across launches.</summary>
+    /// <summary>The options window's settings, kept in PlayerPrefs across launches.</summary>
     public class UiOptionTests : EngineTest
     {
         [Fact]
-        public void J44_Options_AreReadBackOnTheNextLaunch_AndABadSavedVolumeFallsBackIntoRange()
+        public void Options_AreReadBackOnTheNextLaunch_AndABadSavedVolumeFallsBackIntoRange()
         {
             Settings.DestroyInstance();
             var options = Settings.SharedInstance();
