@@ -169,7 +169,7 @@ namespace Jalsato.Service.Noraneco
 				battleController.battleHudsLeft.UpdateCharacter ();
 				battleController.battleHudsCenter.UpdateWidget ();
 				battleController.battleHudsRight.SetKillCount (status.killCount);
-				battleController.SetBattleHitCounter ((int)status.comboDurationPercent, (int)status.comboCount);
+				battleController.SetBattleHitCounter (status.comboDurationPercent, status.comboCount);
 
 			}
         
