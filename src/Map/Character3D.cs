@@ -787,9 +787,9 @@ namespace Jalsato.Service.Noraneco.Map
 
 		protected override void UpdateSpBonus(ulong trigger)
 		{
-			// Bit 8192 of trigger is the SP bonus flag. Non-player objects grant 6, and bosses
+			// The SpBonusDefeat bit of trigger is the SP bonus flag. Non-player objects grant 6, and bosses
 			// grant 12.
-			if(!isPlayerCharacter && (trigger & 8192ul) != 0) {
+			if(!isPlayerCharacter && (trigger & (ulong)Trigger.SpBonusDefeat) != 0) {
 				int spBonus				= 6;
 
 				if (isBoss) {

@@ -371,7 +371,7 @@ namespace Jalsato.Service.Noraneco.Map
 		}
 
 		protected override void UpdateSpBonus (ulong trigger) {
-			if((trigger & 8192ul) != 0) {
+			if((trigger & (ulong)Trigger.SpBonusDefeat) != 0) {
 				MapEngine.SharedInstance().spBonusPlayer.Play(GetGameObject().transform.position, 3, false);
 			}
 		}
