@@ -11,7 +11,7 @@ namespace Tests
     /// <summary>The bundle manager over the CDN folder the server stand-in serves.</summary>
     public class AssetBundleDownloadTests : ServerTest
     {
-        const string Bundle = "dependencies/shader.unity3d";
+        const string Bundle = AssetLoader.SHADER_BUNDLE_NAME;
 
         [Fact]
         public void ChangedBundleFailsItsCrcCheckAndRetryLoadsItOnceRestored()
@@ -111,7 +111,7 @@ namespace Tests
             Assert.Throws<System.ArgumentException>(() => all.Load());
             RunUntil(() => complete.HasValue, 300);
             Assert.Null(complete);
-            Assert.False(loader.IsAssetBundleCached("dependencies/shader.unity3d"));
+            Assert.False(loader.IsAssetBundleCached(AssetLoader.SHADER_BUNDLE_NAME));
         }
     }
 }

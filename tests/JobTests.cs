@@ -115,7 +115,7 @@ namespace Tests
 
             Assert.Equal(ErrorCode.Ok, result);
             Assert.Equal(0, missions.currentMissionBadge.normalSum);
-            lock (Server.Sync) Assert.Equal(3, (int)Server.Document["missions"][0]["status"]);
+            lock (Server.Sync) Assert.Equal((int)Mission.Status.Completed, (int)Server.Document["missions"][0]["status"]);
             var reward = M.Mission.Get(9000001);
             Assert.Equal(M.Mission.RewardType.Material, reward.rewardType); // so its rewardId names the item
             var present = NewestPresent();
@@ -132,7 +132,7 @@ namespace Tests
             Assert.True(RunUntil(() => result != null));
 
             Assert.Equal(ErrorCode.MissionNotAccomplished, result);
-            lock (Server.Sync) Assert.Equal(1, (int)Server.Document["missions"][1]["status"]);
+            lock (Server.Sync) Assert.Equal((int)Mission.Status.Revealed, (int)Server.Document["missions"][1]["status"]);
         }
 
         [Fact]
