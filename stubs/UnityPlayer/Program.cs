@@ -3,6 +3,7 @@
 using System;
 using System.Diagnostics;
 using System.Threading;
+using JalsatoGameLib;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -22,8 +23,8 @@ namespace UnityPlayer
                 {
                     case "--frames": frames = int.Parse(args[++i]); break;
                     case "--data": Application.DataFolder = args[++i]; break;
-                    case "--server": server = args[++i]; Environment.SetEnvironmentVariable("GAMELIB_SERVER", server); break;
-                    case "--player-id": Environment.SetEnvironmentVariable("GAMELIB_PLAYER_ID", args[++i]); break;
+                    case "--server": server = args[++i]; Environment.SetEnvironmentVariable(GameLibSettings.ServerVariable, server); break;
+                    case "--player-id": Environment.SetEnvironmentVariable(GameLibSettings.PlayerIdVariable, args[++i]); break;
                     case "--fast": fast = true; break;
                     case "--viewer": viewer = true; break;
                     default: Console.Error.WriteLine("unknown argument " + args[i]); return 2;
