@@ -310,15 +310,15 @@ namespace Jalsato.Service.Noraneco
                         finished.rectTransform.sizeDelta = finishedSizeDelta;
 
                         var enabledAnchors = enabled.rectTransform.anchoredPosition;
-                        var enabledSpoe = enabled.rectTransform.sizeDelta;
+                        var enabledSizeDelta = enabled.rectTransform.sizeDelta;
                         // As the finished bar grows cell by cell, the enabled bar shrinks by the
                         // same amount. Its left edge moves so it always starts where the finished
                         // bar ends.
                         int enabledLv = (finishedLv - Mathf.RoundToInt(value));
                         enabledAnchors.x = ((enabledAnchordPosition) + (squareWidth * Mathf.RoundToInt(value)));
-                        enabledSpoe.x = squareWidth * Mathf.RoundToInt(enabledLv);
+                        enabledSizeDelta.x = squareWidth * Mathf.RoundToInt(enabledLv);
                         enabled.rectTransform.anchoredPosition = enabledAnchors;
-                        enabled.rectTransform.sizeDelta = enabledSpoe;
+                        enabled.rectTransform.sizeDelta = enabledSizeDelta;
                     });
                     LeanTween.color(effect.rectTransform, Color.white, currentPerformanceDuration / 2).setDelay(delay)
                         .setEase(LeanTweenType.easeInSine).setLoopPingPong().setRepeat(2);

@@ -33,23 +33,23 @@ namespace Jalsato.Service.Noraneco
         addObj.transform.SetParent(popupListContent.transform, false);
         addObj.SetActive(true);
         
-        Text va = addObj.transform.FindChild("Text").GetComponent<Text>();
-        va.text = elements[i];
+        Text nodeText = addObj.transform.FindChild("Text").GetComponent<Text>();
+        nodeText.text = elements[i];
         
-        Button va2 = addObj.GetComponent<Button>();
+        Button nodeButton = addObj.GetComponent<Button>();
 
         // リスナー登録
-        va2.onClick.AddListener(() => OnClickNode(addObj));
+        nodeButton.onClick.AddListener(() => OnClickNode(addObj));
       }
 
       // 要素の合計に合わせて枠を広げる
-      RectTransform va3 = popupList.transform.FindChild("ScrollView").transform as RectTransform;
+      RectTransform scrollView = popupList.transform.FindChild("ScrollView").transform as RectTransform;
       // The scroll view height becomes its prefab height times the element count, e.g. 30 with 4
       // elements gives 120.
-      va3.sizeDelta = new Vector2(va3.sizeDelta.x, va3.sizeDelta.y * elements.Length);
-      RectTransform va4 = popupList.transform.FindChild("Scrollbar").transform as RectTransform;
+      scrollView.sizeDelta = new Vector2(scrollView.sizeDelta.x, scrollView.sizeDelta.y * elements.Length);
+      RectTransform scrollbar = popupList.transform.FindChild("Scrollbar").transform as RectTransform;
       // The scrollbar takes the new scroll view height.
-      va4.sizeDelta = new Vector2(va4.sizeDelta.x, va3.sizeDelta.y);
+      scrollbar.sizeDelta = new Vector2(scrollbar.sizeDelta.x, scrollView.sizeDelta.y);
     }
 
     // クリックで小要素を表示開始

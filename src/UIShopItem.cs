@@ -67,8 +67,8 @@ namespace Jalsato.Service.Noraneco
 			// The boost item's price is looked up by the item id, so Item and BoostItem must share
 			// ids.
 			Item.Element element = MasterWrapperBase<Item, Item.Element, int>.Get(shopItem.masterItemId);
-			string text = element.icon;
-			this.itemIcon.LoadAssetBundleImage(text, UIUtility.GetUIItemAssetBundlePath(text.ToLower()), null);
+			string icon = element.icon;
+			this.itemIcon.LoadAssetBundleImage(icon, UIUtility.GetUIItemAssetBundlePath(icon.ToLower()), null);
 			this.itemName.text = MasterText.Localize(element.name);
 			this.itemDescription.text = MasterText.Localize(element.description);
 			BoostItem.Element element2 = MasterWrapperBase<BoostItem, BoostItem.Element, int>.Get(element.id);
@@ -94,8 +94,8 @@ namespace Jalsato.Service.Noraneco
 			case GuildShopItem.Category.Item:
 			{
 				Item.Element element = MasterWrapperBase<Item, Item.Element, int>.Get(guildItem.itemId);
-				string text = element.icon;
-				this.itemIcon.LoadAssetBundleImage(text, UIUtility.GetUIItemAssetBundlePath(text.ToLower()), new Action(this.OnFinishLoadIcon));
+				string icon = element.icon;
+				this.itemIcon.LoadAssetBundleImage(icon, UIUtility.GetUIItemAssetBundlePath(icon.ToLower()), new Action(this.OnFinishLoadIcon));
 				// Items and materials show their quantity, e.g. "Potion x3"; weapons and
 				// characters show the name alone.
 				this.itemName.text = string.Format("{0} x{1}", MasterText.Localize(element.name), guildItem.quantity);
@@ -105,8 +105,8 @@ namespace Jalsato.Service.Noraneco
 			case GuildShopItem.Category.Weapon:
 			{
 				Master.Weapon.Element element2 = MasterWrapperBase<Master.Weapon, Master.Weapon.Element, int>.Get(guildItem.itemId);
-				string text2 = element2.assetName;
-				this.itemIcon.LoadAssetBundleImage(string.Format("weaponIcon_{0}", text2), UIUtility.GetUIWeaponAssetBundlePath(text2.ToLower()), new Action(this.OnFinishLoadIcon));
+				string assetName = element2.assetName;
+				this.itemIcon.LoadAssetBundleImage(string.Format("weaponIcon_{0}", assetName), UIUtility.GetUIWeaponAssetBundlePath(assetName.ToLower()), new Action(this.OnFinishLoadIcon));
 				this.itemName.text = MasterText.Localize(element2.name);
 				this.itemDescription.text = MasterText.Localize(element2.description);
 				break;
@@ -116,8 +116,8 @@ namespace Jalsato.Service.Noraneco
 				Object.Element element3 = MasterWrapperBase<Object, Object.Element, int>.Get(guildItem.itemId);
 				// Characters reach their asset name through a second lookup, Object to Asset.
 				Asset.Element element4 = MasterWrapperBase<Asset, Asset.Element, int>.Get(element3.masterAssetId);
-				string text3 = element4.assetName;
-				this.itemIcon.LoadAssetBundleImage(string.Format("charaIcon_{0}", text3), UIUtility.GetUICharacterIconAssetBundlePath(text3.ToLower()), new Action(this.OnFinishLoadIcon));
+				string assetName = element4.assetName;
+				this.itemIcon.LoadAssetBundleImage(string.Format("charaIcon_{0}", assetName), UIUtility.GetUICharacterIconAssetBundlePath(assetName.ToLower()), new Action(this.OnFinishLoadIcon));
 				this.itemName.text = MasterText.Localize(element3.name);
 				this.itemDescription.text = MasterText.Localize(element3.description);
 				break;
@@ -125,8 +125,8 @@ namespace Jalsato.Service.Noraneco
 			case GuildShopItem.Category.Material:
 			{
 				Item.Element element5 = MasterWrapperBase<Item, Item.Element, int>.Get(guildItem.itemId);
-				string text4 = element5.icon;
-				this.itemIcon.LoadAssetBundleImage(text4, UIUtility.GetUIItemAssetBundlePath(text4.ToLower()), new Action(this.OnFinishLoadIcon));
+				string icon = element5.icon;
+				this.itemIcon.LoadAssetBundleImage(icon, UIUtility.GetUIItemAssetBundlePath(icon.ToLower()), new Action(this.OnFinishLoadIcon));
 				this.itemName.text = string.Format("{0} x{1}", MasterText.Localize(element5.name), guildItem.quantity);
 				this.itemDescription.text = MasterText.Localize(element5.description);
 				break;
