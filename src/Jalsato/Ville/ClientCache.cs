@@ -133,36 +133,36 @@ namespace Jalsato.Ville
 							fileInfo.Attributes = FileAttributes.Normal;
 						}
 					}
-					catch (Exception ex2)
+					catch (Exception ex)
 					{
-						Debug.LogError(ex2);
+						Debug.LogError(ex);
 					}
 					try
 					{
 						fileInfo.Delete();
 					}
-					catch (Exception ex3)
+					catch (Exception ex)
 					{
-						Debug.LogError(ex3);
+						Debug.LogError(ex);
 					}
 				}
 			}
-			catch (Exception ex4)
+			catch (Exception ex)
 			{
-				Debug.LogError(ex4);
+				Debug.LogError(ex);
 			}
 			try
 			{
 				DirectoryInfo[] directories = di.GetDirectories();
 				for (int j = 0; j < directories.Length; j++)
 				{
-					DirectoryInfo di2 = directories[j];
-					ClientCache.DeleteAll(di2, false);
+					DirectoryInfo subDirectory = directories[j];
+					ClientCache.DeleteAll(subDirectory, false);
 				}
 			}
-			catch (Exception ex5)
+			catch (Exception ex)
 			{
-				Debug.LogError(ex5);
+				Debug.LogError(ex);
 			}
 			if (!isRoot)
 			{
@@ -170,9 +170,9 @@ namespace Jalsato.Ville
 				{
 					di.Delete(true);
 				}
-				catch (Exception ex6)
+				catch (Exception ex)
 				{
-					Debug.LogError(ex6);
+					Debug.LogError(ex);
 				}
 			}
 		}
