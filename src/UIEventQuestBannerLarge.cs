@@ -53,37 +53,37 @@ namespace Jalsato.Service.Noraneco
             this.banner.LoadAssetBundleImage(imageName, assetBundleName, null);
             // Each weekday type shows that day's label, open all day from 00:00 to 23:59. Any
             // other type shows its close date and time.
-            if (masterStoryPart.type == 5)
+            if (masterStoryPart.type == (int)StoryPart.StoryPartType.MondayEvent)
             {
                 string str3 = this.dayOfWeekTable[masterStoryPart.type];
                 this.period.text = string.Format("{0}00:00〜{1}23:59", str3, str3);
             }
-            else if (masterStoryPart.type == 6)
+            else if (masterStoryPart.type == (int)StoryPart.StoryPartType.TuesdayEvent)
             {
                 string str4 = this.dayOfWeekTable[masterStoryPart.type];
                 this.period.text = string.Format("{0}00:00〜{1}23:59", str4, str4);
             }
-            else if (masterStoryPart.type == 7)
+            else if (masterStoryPart.type == (int)StoryPart.StoryPartType.WednesdayEvent)
             {
                 string str5 = this.dayOfWeekTable[masterStoryPart.type];
                 this.period.text = string.Format("{0}00:00〜{1}23:59", str5, str5);
             }
-            else if (masterStoryPart.type == 8)
+            else if (masterStoryPart.type == (int)StoryPart.StoryPartType.ThursdayEvent)
             {
                 string str6 = this.dayOfWeekTable[masterStoryPart.type];
                 this.period.text = string.Format("{0}00:00〜{1}23:59", str6, str6);
             }
-            else if (masterStoryPart.type == 9)
+            else if (masterStoryPart.type == (int)StoryPart.StoryPartType.FridayEvent)
             {
                 string str7 = this.dayOfWeekTable[masterStoryPart.type];
                 this.period.text = string.Format("{0}00:00〜{1}23:59", str7, str7);
             }
-            else if (masterStoryPart.type == 10)
+            else if (masterStoryPart.type == (int)StoryPart.StoryPartType.SaturdayEvent)
             {
                 string str8 = this.dayOfWeekTable[masterStoryPart.type];
                 this.period.text = string.Format("{0}00:00〜{1}23:59", str8, str8);
             }
-            else if (masterStoryPart.type == 11)
+            else if (masterStoryPart.type == (int)StoryPart.StoryPartType.SundayEvent)
             {
                 string str9 = this.dayOfWeekTable[masterStoryPart.type];
                 this.period.text = string.Format("{0}00:00〜{1}23:59", str9, str9);
