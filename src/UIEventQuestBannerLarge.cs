@@ -55,38 +55,38 @@ namespace Jalsato.Service.Noraneco
             // other type shows its close date and time.
             if (masterStoryPart.type == (int)StoryPart.StoryPartType.MondayEvent)
             {
-                string str3 = this.dayOfWeekTable[masterStoryPart.type];
-                this.period.text = string.Format("{0}00:00〜{1}23:59", str3, str3);
+                string dayOfWeek = this.dayOfWeekTable[masterStoryPart.type];
+                this.period.text = string.Format("{0}00:00〜{1}23:59", dayOfWeek, dayOfWeek);
             }
             else if (masterStoryPart.type == (int)StoryPart.StoryPartType.TuesdayEvent)
             {
-                string str4 = this.dayOfWeekTable[masterStoryPart.type];
-                this.period.text = string.Format("{0}00:00〜{1}23:59", str4, str4);
+                string dayOfWeek = this.dayOfWeekTable[masterStoryPart.type];
+                this.period.text = string.Format("{0}00:00〜{1}23:59", dayOfWeek, dayOfWeek);
             }
             else if (masterStoryPart.type == (int)StoryPart.StoryPartType.WednesdayEvent)
             {
-                string str5 = this.dayOfWeekTable[masterStoryPart.type];
-                this.period.text = string.Format("{0}00:00〜{1}23:59", str5, str5);
+                string dayOfWeek = this.dayOfWeekTable[masterStoryPart.type];
+                this.period.text = string.Format("{0}00:00〜{1}23:59", dayOfWeek, dayOfWeek);
             }
             else if (masterStoryPart.type == (int)StoryPart.StoryPartType.ThursdayEvent)
             {
-                string str6 = this.dayOfWeekTable[masterStoryPart.type];
-                this.period.text = string.Format("{0}00:00〜{1}23:59", str6, str6);
+                string dayOfWeek = this.dayOfWeekTable[masterStoryPart.type];
+                this.period.text = string.Format("{0}00:00〜{1}23:59", dayOfWeek, dayOfWeek);
             }
             else if (masterStoryPart.type == (int)StoryPart.StoryPartType.FridayEvent)
             {
-                string str7 = this.dayOfWeekTable[masterStoryPart.type];
-                this.period.text = string.Format("{0}00:00〜{1}23:59", str7, str7);
+                string dayOfWeek = this.dayOfWeekTable[masterStoryPart.type];
+                this.period.text = string.Format("{0}00:00〜{1}23:59", dayOfWeek, dayOfWeek);
             }
             else if (masterStoryPart.type == (int)StoryPart.StoryPartType.SaturdayEvent)
             {
-                string str8 = this.dayOfWeekTable[masterStoryPart.type];
-                this.period.text = string.Format("{0}00:00〜{1}23:59", str8, str8);
+                string dayOfWeek = this.dayOfWeekTable[masterStoryPart.type];
+                this.period.text = string.Format("{0}00:00〜{1}23:59", dayOfWeek, dayOfWeek);
             }
             else if (masterStoryPart.type == (int)StoryPart.StoryPartType.SundayEvent)
             {
-                string str9 = this.dayOfWeekTable[masterStoryPart.type];
-                this.period.text = string.Format("{0}00:00〜{1}23:59", str9, str9);
+                string dayOfWeek = this.dayOfWeekTable[masterStoryPart.type];
+                this.period.text = string.Format("{0}00:00〜{1}23:59", dayOfWeek, dayOfWeek);
             }
             else
             {
