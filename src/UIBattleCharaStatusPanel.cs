@@ -57,13 +57,11 @@ namespace Jalsato.Service.Noraneco
 			this.maxPage = 0;
 			this.time = 0f;
 			this.canvasGroup = base.gameObject.GetComponent<CanvasGroup>();
-			bool flag = this.canvasGroup == null;
-			if (flag)
+			if (this.canvasGroup == null)
 			{
 				this.canvasGroup = base.gameObject.AddComponent<CanvasGroup>();
 			}
-			bool flag2 = this.currentCharaBuffIcon != null;
-			if (flag2)
+			if (this.currentCharaBuffIcon != null)
 			{
 				this.iconDebuff = this.currentCharaBuffIcon.transform.FindChild("iconDebuff").gameObject;
 				this.iconBuff = this.currentCharaBuffIcon.transform.FindChild("iconBuff").gameObject;
@@ -79,8 +77,7 @@ namespace Jalsato.Service.Noraneco
 		private void Kick()
 		{
 			this.num = this.buffIdList.Count;
-			bool flag = this.num > 0;
-			if (flag)
+			if (this.num > 0)
 			{
 				this.maxPage = this.num;
 				this.page = 0;
@@ -104,17 +101,14 @@ namespace Jalsato.Service.Noraneco
 		/// </summary>
 		public void UpdateBuff(HashSet<int> buffHash)
 		{
-			bool flag = this.buffIdList == null;
-			if (flag)
+			if (this.buffIdList == null)
 			{
 				this.buffIdList = new List<int>();
 			}
-			bool flag2 = !this.CheckChange(buffHash);
-			if (!flag2)
+			if (this.CheckChange(buffHash))
 			{
 				this.buffIdList.Clear();
-				bool flag3 = buffHash != null;
-				if (flag3)
+				if (buffHash != null)
 				{
 					foreach (int current in buffHash)
 					{
@@ -127,8 +121,7 @@ namespace Jalsato.Service.Noraneco
 
 		public void ClearBuffAll()
 		{
-			bool flag = this.buffIdList != null;
-			if (flag)
+			if (this.buffIdList != null)
 			{
 				this.buffIdList.Clear();
 				this.Kick();
@@ -141,23 +134,20 @@ namespace Jalsato.Service.Noraneco
 		/// </summary>
 		private bool CheckChange(HashSet<int> buffHash)
 		{
-			bool flag = this.buffIdList == null;
 			bool result;
-			if (flag)
+			if (this.buffIdList == null)
 			{
 				result = true;
 			}
 			else
 			{
-				bool flag2 = (buffHash == null || buffHash.Count <= 0) && this.buffIdList.Count <= 0;
-				if (flag2)
+				if ((buffHash == null || buffHash.Count <= 0) && this.buffIdList.Count <= 0)
 				{
 					result = false;
 				}
 				else
 				{
-					bool flag3 = buffHash == null || this.buffIdList.Count != buffHash.Count;
-					if (flag3)
+					if (buffHash == null || this.buffIdList.Count != buffHash.Count)
 					{
 						result = true;
 					}
@@ -165,8 +155,7 @@ namespace Jalsato.Service.Noraneco
 					{
 						foreach (int current in buffHash)
 						{
-							bool flag4 = !this.buffIdList.Contains(current);
-							if (flag4)
+							if (!this.buffIdList.Contains(current))
 							{
 								return true;
 							}
@@ -180,8 +169,7 @@ namespace Jalsato.Service.Noraneco
 
 		private void UpdateFadeIn()
 		{
-			bool flag = this.time >= 0.5f;
-			if (flag)
+			if (this.time >= 0.5f)
 			{
 				Color color = this.buffText.color;
 				color.a = 1f;
@@ -205,15 +193,13 @@ namespace Jalsato.Service.Noraneco
 		{
 			// With a single buff the page never changes, so the timer is held at zero and the text
 			// stays shown.
-			bool flag = this.num <= 1;
-			if (flag)
+			if (this.num <= 1)
 			{
 				this.time = 0f;
 			}
 			else
 			{
-				bool flag2 = this.time >= 1f;
-				if (flag2)
+				if (this.time >= 1f)
 				{
 					this.time = 0f;
 					this.state = UIBattleCharaStatusPanel.State.FadeOut;
@@ -227,8 +213,7 @@ namespace Jalsato.Service.Noraneco
 
 		private void UpdateFadeOut()
 		{
-			bool flag = this.time >= 0.5f;
-			if (flag)
+			if (this.time >= 0.5f)
 			{
 				this.time = 0f;
 				Color color = this.buffText.color;
@@ -261,27 +246,23 @@ namespace Jalsato.Service.Noraneco
 			// shows index 2. Callers reach this only with a non-empty list, since a zero maxPage
 			// would divide by zero.
 			page %= this.maxPage;
-			bool flag = page >= this.buffIdList.Count;
-			if (flag)
+			if (page >= this.buffIdList.Count)
 			{
 				page = 0;
 			}
 			int key = this.buffIdList[page];
 			Buff.Element element = Buff.Get(key);
-			bool flag2 = element != null;
-			if (flag2)
+			if (element != null)
 			{
 				this.buffText.text = MasterText.Localize(element.battleUIText);
 				this.buffText.color = MapEngine.SharedInstance().GetBuffUITextColor(element.battleUITextColor);
 				// Type 1 shows the buff icon; every other type shows the debuff icon.
 				bool flag3 = element.type == 1;
-				bool flag4 = this.iconBuff != null;
-				if (flag4)
+				if (this.iconBuff != null)
 				{
 					this.iconBuff.SetActive(flag3);
 				}
-				bool flag5 = this.iconDebuff != null;
-				if (flag5)
+				if (this.iconDebuff != null)
 				{
 					this.iconDebuff.SetActive(!flag3);
 				}
@@ -313,8 +294,7 @@ namespace Jalsato.Service.Noraneco
 
 		public void Dead()
 		{
-			bool flag = this.buffIdList != null;
-			if (flag)
+			if (this.buffIdList != null)
 			{
 				this.buffIdList.Clear();
 			}
@@ -328,8 +308,7 @@ namespace Jalsato.Service.Noraneco
 
 		public void Alive()
 		{
-			bool flag = this.buffIdList != null;
-			if (flag)
+			if (this.buffIdList != null)
 			{
 				this.buffIdList.Clear();
 			}
