@@ -63,13 +63,11 @@ namespace Jalsato.Service.Noraneco
 		public void ObserveCurrentDeckIndex(int characterDeckIndex)
 		{
 			// -1 means no fighter; an index already active is ignored.
-			bool flag = characterDeckIndex > -1 && this.currentDeckIndex != characterDeckIndex;
-			if (flag)
+			if (characterDeckIndex > -1 && this.currentDeckIndex != characterDeckIndex)
 			{
 				int subFrameIndxByDeckIndex = this.battleController.battleCharacter.GetSubFrameIndxByDeckIndex(characterDeckIndex);
 				// An index not shown in any sub frame is ignored and the current index kept.
-				bool flag2 = subFrameIndxByDeckIndex != -1;
-				if (flag2)
+				if (subFrameIndxByDeckIndex != -1)
 				{
 					this.ChangePlayer(subFrameIndxByDeckIndex, this.currentDeckIndex, characterDeckIndex);
 					this.currentDeckIndex = characterDeckIndex;

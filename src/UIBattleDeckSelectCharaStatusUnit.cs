@@ -104,8 +104,7 @@ namespace Jalsato.Service.Noraneco
 			this.bg.Initialize(null);
 			// A null character shows the empty view; the weapon is then not read.
 			this.isEmpty = (chara == null);
-			bool flag = this.isEmpty;
-			if (flag)
+			if (this.isEmpty)
 			{
 				this.ShowCharacterEmpty();
 			}
@@ -141,8 +140,7 @@ namespace Jalsato.Service.Noraneco
 				this.thumbnailFrame.type = Image.Type.Sliced;
 				// Names of 15 or more characters, level prefix included, drop one font size to
 				// fit.
-				bool flag2 = this.charaActiveSkillName.text.Length >= 15;
-				if (flag2)
+				if (this.charaActiveSkillName.text.Length >= 15)
 				{
 					this.charaActiveSkillName.fontSize = 24;
 				}
@@ -169,8 +167,7 @@ namespace Jalsato.Service.Noraneco
 			this.bg.Initialize(null);
 			this.bg.Initialize(null);
 			this.isEmpty = (helper == null);
-			bool flag = this.isEmpty;
-			if (flag)
+			if (this.isEmpty)
 			{
 				this.ShowCharacterEmpty();
 			}
@@ -185,15 +182,13 @@ namespace Jalsato.Service.Noraneco
 				for (int i = 0; i < deck.Count(); i++)
 				{
 					IMyCharacter character = deck.GetCharacter(i);
-					bool flag2 = character != null && num2 < character.level;
-					if (flag2)
+					if (character != null && num2 < character.level)
 					{
 						num2 = character.level;
 					}
 				}
 				int num3 = 100;
-				bool flag3 = helper.character.level > num2;
-				if (flag3)
+				if (helper.character.level > num2)
 				{
 					// Integer percentage, e.g. helper level 80 against a party best of 60 gives
 					// 75. A party with no fighters gives 0, so stats fall to their minimums.
@@ -214,10 +209,9 @@ namespace Jalsato.Service.Noraneco
 				int num9 = helper.character.defense;
 				int num10 = helper.character.spCharge;
 				int num11 = helper.character.critical;
-				bool flag4 = num3 < 100;
 				// Only the growth above each master minimum is scaled, e.g. hpMin 1000, hp 2000 at
 				// 75 gives 1000 + 750 = 1750.
-				if (flag4)
+				if (num3 < 100)
 				{
 					int num12 = helper.character.hp - helper.character.masterObject.hpMin;
 					int num13 = helper.character.attack - helper.character.masterObject.attackMin;
@@ -240,8 +234,7 @@ namespace Jalsato.Service.Noraneco
 				this.SetSpCharge(num10);
 				this.SetCritical(num11 + num6);
 				// Capped values are tinted and the level-limit mark shown.
-				bool flag5 = num < helper.character.level;
-				if (flag5)
+				if (num < helper.character.level)
 				{
 					this.level.text = UIUtility.AddColorTag(this.level.text, UIUtility.NegativeColor);
 					this.hp.text = UIUtility.AddColorTag(this.hp.text, UIUtility.NegativeColor);
@@ -274,8 +267,7 @@ namespace Jalsato.Service.Noraneco
 				this.weaponSkillDetailButton.gameObject.SetActive(false);
 				this.weaponSkillDetailButton.gameObject.SetActive(UIUtility.GetWeaponPassiveSkillCount(element) > 0);
 				this.ShowCharacterStatus();
-				bool flag6 = this.charaActiveSkillName.text.Length >= 15;
-				if (flag6)
+				if (this.charaActiveSkillName.text.Length >= 15)
 				{
 					this.charaActiveSkillName.fontSize = 24;
 				}
@@ -303,8 +295,7 @@ namespace Jalsato.Service.Noraneco
 
 		public void ShowCharacterStatus()
 		{
-			bool flag = this.isEmpty;
-			if (!flag)
+			if (!this.isEmpty)
 			{
 				this.emptyRoot.alpha = 0f;
 				this.emptyRoot.blocksRaycasts = false;
@@ -317,8 +308,7 @@ namespace Jalsato.Service.Noraneco
 
 		public void ShowCharacterSkill()
 		{
-			bool flag = this.isEmpty;
-			if (!flag)
+			if (!this.isEmpty)
 			{
 				this.emptyRoot.alpha = 0f;
 				this.emptyRoot.blocksRaycasts = false;
@@ -392,8 +382,7 @@ namespace Jalsato.Service.Noraneco
 			// a null character means a helper card.
 			this.charaDetail.onUpAction = delegate
 			{
-				bool flag = this.character == null;
-				if (flag)
+				if (this.character == null)
 				{
 					actionForHelper(this.helper);
 				}
@@ -410,8 +399,7 @@ namespace Jalsato.Service.Noraneco
 			{
 				// For a helper card, the helper weapon's self object is passed to the helper
 				// handler.
-				bool flag = this.character == null;
-				if (flag)
+				if (this.character == null)
 				{
 					actionForHelper(this.helper.character.weapon.self);
 				}
@@ -447,8 +435,7 @@ namespace Jalsato.Service.Noraneco
 		public void SetCharaElement(int element)
 		{
 			// Element 0 hides the element icon.
-			bool flag = element == 0;
-			if (flag)
+			if (element == 0)
 			{
 				this.activeSkillElement.enabled = false;
 			}

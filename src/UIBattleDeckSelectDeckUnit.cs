@@ -26,8 +26,7 @@ namespace Jalsato.Service.Noraneco
 		/// </summary>
 		public void SetCharacterStatusUnit(int index, UIBattleDeckSelectCharaStatusUnit unit)
 		{
-			bool flag = index >= this.charaStatusUnits.Length;
-			if (!flag)
+			if (index < this.charaStatusUnits.Length)
 			{
 				this.charaStatusUnits[index] = unit;
 			}
@@ -54,12 +53,10 @@ namespace Jalsato.Service.Noraneco
 			{
 				// Slots past the deck's count all take the helper; a null slot inside the deck
 				// shows an empty card.
-				bool flag = i < charaDeck.Count();
-				if (flag)
+				if (i < charaDeck.Count())
 				{
 					IMyCharacter character = charaDeck.GetCharacter(i);
-					bool flag2 = character != null;
-					if (flag2)
+					if (character != null)
 					{
 						this.charaStatusUnits[i].Init(i, character, character.weapon);
 					}
