@@ -128,9 +128,9 @@ namespace Jalsato.Service.Noraneco
 			weaponName.text = MasterText.Localize(element.name);
 			costValue.text = masterObject.cost.ToString();
 			// A non-zero evolve target marks the character as evolvable.
-			bool flag = masterObject.evolveToMasterObjectId != 0;
-			evolutionDisable.gameObject.SetActive(!flag);
-			evolutionEnable.gameObject.SetActive(flag);
+			bool canEvolve = masterObject.evolveToMasterObjectId != 0;
+			evolutionDisable.gameObject.SetActive(!canEvolve);
+			evolutionEnable.gameObject.SetActive(canEvolve);
 			charaActiveSkillName.text = UIUtility.GetCharacterActiveSkillName(masterObject, activeSkillLevel);
 			charaPassiveSkillName.text = UIUtility.GetCharacterPassiveSkillNames(masterObject, level, passiveSkillLevel);
 			charaSpecialAttackName.text = UIUtility.GetCharacterSpacialAttackName(masterObject);

@@ -898,9 +898,9 @@ namespace Jalsato.Service.Noraneco
         /// </summary>
         public void ShowLevel(int level, int potentialLevel)
         {
-            bool flag = level >= potentialLevel;
+            bool isMaxLevel = level >= potentialLevel;
             this.numLabel.enabled = true;
-            this.numLabel.color = (flag ? UIUtility.UIColor_cf3a3a : Color.white);
+            this.numLabel.color = (isMaxLevel ? UIUtility.UIColor_cf3a3a : Color.white);
             this.numLabel.text = string.Format("Lv.{0}", level);
         }
 

@@ -160,10 +160,10 @@ namespace Jalsato.Service.Noraneco
 			this.priceIcon.gameObject.SetActive(canBuy);
 			this.deco.gameObject.SetActive(!canBuy);
 			// With too few guild coins the row stays visible but greyed and not clickable.
-			bool flag = GameDataManager.Instance.player.gc.amount >= this.masterGuildShopItem.buyGc;
-			this.itemButton.interactable = (flag && canBuy);
-			this.price.color = ((!flag) ? Color.gray : Color.white);
-			this.priceIcon.color = ((!flag) ? Color.gray : Color.white);
+			bool hasEnoughGc = GameDataManager.Instance.player.gc.amount >= this.masterGuildShopItem.buyGc;
+			this.itemButton.interactable = (hasEnoughGc && canBuy);
+			this.price.color = ((!hasEnoughGc) ? Color.gray : Color.white);
+			this.priceIcon.color = ((!hasEnoughGc) ? Color.gray : Color.white);
 		}
 
 		public void InitForHc(HcShop.Element hcItem)
