@@ -110,19 +110,19 @@ namespace Jalsato.Service.Noraneco
 		/// </summary>
 		public void UpdateFriendMark(List<Friend> friendList)
 		{
-			bool flag = false;
+			bool isFriend = false;
 			foreach(var helper in gameObjectList)
 			{
-				flag = false;
+				isFriend = false;
 				foreach(var friend in friendList)
 				{
 					if(helper.GetPlayerId() == friend.playerId)
 					{
-						flag = true;
+						isFriend = true;
 						break;
 					}
 				}
-				helper.UpdateFriendMark(flag);
+				helper.UpdateFriendMark(isFriend);
 			}
 			SortHelper();
 

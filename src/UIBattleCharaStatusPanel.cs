@@ -257,14 +257,14 @@ namespace Jalsato.Service.Noraneco
 				this.buffText.text = MasterText.Localize(element.battleUIText);
 				this.buffText.color = MapEngine.SharedInstance().GetBuffUITextColor(element.battleUITextColor);
 				// Type 1 shows the buff icon; every other type shows the debuff icon.
-				bool flag3 = element.type == 1;
+				bool isBuff = element.type == 1;
 				if (this.iconBuff != null)
 				{
-					this.iconBuff.SetActive(flag3);
+					this.iconBuff.SetActive(isBuff);
 				}
 				if (this.iconDebuff != null)
 				{
-					this.iconDebuff.SetActive(!flag3);
+					this.iconDebuff.SetActive(!isBuff);
 				}
 			}
 		}

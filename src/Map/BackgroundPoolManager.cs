@@ -88,7 +88,7 @@ namespace Jalsato.Service.Noraneco.Map
 			{
 				// Stays true only when no pool is below its count, and that ends all background
 				// filling.
-				bool flag = true;
+				bool allPoolsFilled = true;
 				// These calls assume the FTMeshPool, HpGaugePool, FlyNumberPool and FlyTextPool
 				// singletons exist. Init creates only FTMeshPool.
 				if (FTMeshPool.GetInstance().GetPoolCount() < ftMeshPoolCount)
@@ -98,7 +98,7 @@ namespace Jalsato.Service.Noraneco.Map
 						ftMeshPooler.Pool();
 					}
 					ftMeshPooler.Update();
-					flag = false;
+					allPoolsFilled = false;
 				}
 				else if (HpGaugePool.GetInstance().GetPooledCount() < hpGaugePoolCount)
 				{
@@ -107,7 +107,7 @@ namespace Jalsato.Service.Noraneco.Map
 						hpGaugePooler.Pool();
 					}
 					hpGaugePooler.Update();
-					flag = false;
+					allPoolsFilled = false;
 				}
 				else if (FlyNumberPool.GetInstance().GetPooledCount() < flyNumberPoolCount)
 				{
@@ -116,7 +116,7 @@ namespace Jalsato.Service.Noraneco.Map
 						flyNumberPooler.Pool();
 					}
 					flyNumberPooler.Update();
-					flag = false;
+					allPoolsFilled = false;
 				}
 				else if (FlyTextPool.GetInstance().GetPooledCount() < flyTextPoolCount)
 				{
@@ -125,9 +125,9 @@ namespace Jalsato.Service.Noraneco.Map
 						flyTextPooler.Pool();
 					}
 					flyTextPooler.Update();
-					flag = false;
+					allPoolsFilled = false;
 				}
-				if (flag)
+				if (allPoolsFilled)
 				{
 					Stop();
 				}
