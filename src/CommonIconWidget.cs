@@ -949,36 +949,36 @@ namespace Jalsato.Service.Noraneco
             // For example, 6.0 s becomes 1.25 s, which is still in the hidden phase. In C# the
             // remainder of a negative time stays negative, so negative times fall into the hidden
             // branch and return 0.
-            float num = time % 4.75f;
+            float phase = time % 4.75f;
             float result = 0f;
-            if (num < 1.5f)
+            if (phase < 1.5f)
             {
                 result = 0f;
             }
             else
             {
-                float num2 = num - 1.5f;
-                if (num2 < 1f)
+                float stageTime = phase - 1.5f;
+                if (stageTime < 1f)
                 {
-                    // Quadratic ease-in. For example, time 2.0 gives num2 = 0.5 and alpha 0.25,
+                    // Quadratic ease-in. For example, time 2.0 gives stageTime = 0.5 and alpha 0.25,
                     // and time 2.5 reaches 1.
-                    float num3 = num2 / 1f;
-                    result = num3 * num3;
+                    float fadeIn = stageTime / 1f;
+                    result = fadeIn * fadeIn;
                 }
                 else
                 {
-                    num2 -= 1f;
-                    if (num2 < 1.25f)
+                    stageTime -= 1f;
+                    if (stageTime < 1.25f)
                     {
                         result = 1f;
                     }
                     else
                     {
                         // Quadratic ease-out that mirrors the fade-in. For example, time 4.25
-                        // gives num4 = 0.5 and alpha 0.75, and alpha reaches 0 exactly at 4.75,
+                        // gives fadeOut = 0.5 and alpha 0.75, and alpha reaches 0 exactly at 4.75,
                         // where the next cycle starts hidden.
-                        float num4 = (num2 - 1.25f) / 1f;
-                        result = 1f - num4 * num4;
+                        float fadeOut = (stageTime - 1.25f) / 1f;
+                        result = 1f - fadeOut * fadeOut;
                     }
                 }
             }

@@ -34,16 +34,16 @@ namespace Jalsato.Service.Noraneco.Master
                 return step;
             case GachaSpec.GachaServiceRepeatedlyType.Repeatedly:
             {
-                int num = 0;
-                foreach (GachaService.Element current2 in list)
+                int maxStep = 0;
+                foreach (GachaService.Element current in list)
                 {
-                    num = Math.Max(num, current2.step);
+                    maxStep = Math.Max(maxStep, current.step);
                 }
-                if (num != 0)
+                if (maxStep != 0)
                 {
                     // A multiple of the largest step wraps to 0, so step 5 becomes 0 when the
                     // largest step is 5.
-                    step %= num;
+                    step %= maxStep;
                 }
                 return step;
             }
@@ -74,39 +74,39 @@ namespace Jalsato.Service.Noraneco.Master
             switch (masterGachaSpec.gachaServiceRepeatedly)
             {
             case GachaSpec.GachaServiceRepeatedlyType.Once:
-                foreach (GachaService.Element current2 in list)
+                foreach (GachaService.Element current in list)
                 {
-                    if (current2.step == 0)
+                    if (current.step == 0)
                     {
-                        result = current2;
+                        result = current;
                     }
                     // When the match is found, the loop returns at once, even if a step 0 row was
                     // already noted.
-                    if (current2.step == step)
+                    if (current.step == step)
                     {
-                        return current2;
+                        return current;
                     }
                 }
                 return result;
             case GachaSpec.GachaServiceRepeatedlyType.Repeatedly:
             {
-                int num = 0;
-                foreach (GachaService.Element current3 in list)
+                int maxStep = 0;
+                foreach (GachaService.Element current in list)
                 {
-                    if (current3.step == step)
+                    if (current.step == step)
                     {
-                        return current3;
+                        return current;
                     }
-                    num = Math.Max(num, current3.step);
+                    maxStep = Math.Max(maxStep, current.step);
                 }
-                if (num != 0)
+                if (maxStep != 0)
                 {
-                    step %= num;
-                    foreach (GachaService.Element current4 in list)
+                    step %= maxStep;
+                    foreach (GachaService.Element current in list)
                     {
-                        if (current4.step == step)
+                        if (current.step == step)
                         {
-                            return current4;
+                            return current;
                         }
                     }
                 }
