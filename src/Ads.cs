@@ -42,28 +42,28 @@ namespace Jalsato.Service.Noraneco
 
 		static Ads()
 		{
-			Dictionary<Ads.CVID, int> dictionary = new Dictionary<Ads.CVID, int>();
-			dictionary.Add(Ads.CVID.INITIAL_DATA_DOWNLOAD_START, 9271);
-			dictionary.Add(Ads.CVID.PLAYER_DATA_INIT, 9272);
-			dictionary.Add(Ads.CVID.PLAY_DATA_DOWNLOAD_START, 9273);
-			dictionary.Add(Ads.CVID.TUTORIAL_CLEAR, 9274);
-			dictionary.Add(Ads.CVID.SALE, 9275);
-			dictionary.Add(Ads.CVID.GUILD_JOIN, 9276);
-			dictionary.Add(Ads.CVID.SECTION_1_CLEAR, 9277);
-			dictionary.Add(Ads.CVID.SECTION_2_CLEAR, 9278);
-			dictionary.Add(Ads.CVID.SECTION_3_CLEAR, 9279);
-			Ads.fox = dictionary;
-			Dictionary<Ads.CVID, string> dictionary2 = new Dictionary<Ads.CVID, string>();
-			dictionary2.Add(Ads.CVID.INITIAL_DATA_DOWNLOAD_START, "ADJUST_EVENT_TOKEN_1");
-			dictionary2.Add(Ads.CVID.PLAYER_DATA_INIT, "ADJUST_EVENT_TOKEN_2");
-			dictionary2.Add(Ads.CVID.PLAY_DATA_DOWNLOAD_START, "ADJUST_EVENT_TOKEN_3");
-			dictionary2.Add(Ads.CVID.TUTORIAL_CLEAR, "ADJUST_EVENT_TOKEN_4");
-			dictionary2.Add(Ads.CVID.SALE, "ADJUST_EVENT_TOKEN_5");
-			dictionary2.Add(Ads.CVID.GUILD_JOIN, "ADJUST_EVENT_TOKEN_6");
-			dictionary2.Add(Ads.CVID.SECTION_1_CLEAR, "ADJUST_EVENT_TOKEN_7");
-			dictionary2.Add(Ads.CVID.SECTION_2_CLEAR, "ADJUST_EVENT_TOKEN_8");
-			dictionary2.Add(Ads.CVID.SECTION_3_CLEAR, "ADJUST_EVENT_TOKEN_9");
-			Ads.adjust = dictionary2;
+			Dictionary<Ads.CVID, int> foxIds = new Dictionary<Ads.CVID, int>();
+			foxIds.Add(Ads.CVID.INITIAL_DATA_DOWNLOAD_START, 9271);
+			foxIds.Add(Ads.CVID.PLAYER_DATA_INIT, 9272);
+			foxIds.Add(Ads.CVID.PLAY_DATA_DOWNLOAD_START, 9273);
+			foxIds.Add(Ads.CVID.TUTORIAL_CLEAR, 9274);
+			foxIds.Add(Ads.CVID.SALE, 9275);
+			foxIds.Add(Ads.CVID.GUILD_JOIN, 9276);
+			foxIds.Add(Ads.CVID.SECTION_1_CLEAR, 9277);
+			foxIds.Add(Ads.CVID.SECTION_2_CLEAR, 9278);
+			foxIds.Add(Ads.CVID.SECTION_3_CLEAR, 9279);
+			Ads.fox = foxIds;
+			Dictionary<Ads.CVID, string> adjustTokens = new Dictionary<Ads.CVID, string>();
+			adjustTokens.Add(Ads.CVID.INITIAL_DATA_DOWNLOAD_START, "ADJUST_EVENT_TOKEN_1");
+			adjustTokens.Add(Ads.CVID.PLAYER_DATA_INIT, "ADJUST_EVENT_TOKEN_2");
+			adjustTokens.Add(Ads.CVID.PLAY_DATA_DOWNLOAD_START, "ADJUST_EVENT_TOKEN_3");
+			adjustTokens.Add(Ads.CVID.TUTORIAL_CLEAR, "ADJUST_EVENT_TOKEN_4");
+			adjustTokens.Add(Ads.CVID.SALE, "ADJUST_EVENT_TOKEN_5");
+			adjustTokens.Add(Ads.CVID.GUILD_JOIN, "ADJUST_EVENT_TOKEN_6");
+			adjustTokens.Add(Ads.CVID.SECTION_1_CLEAR, "ADJUST_EVENT_TOKEN_7");
+			adjustTokens.Add(Ads.CVID.SECTION_2_CLEAR, "ADJUST_EVENT_TOKEN_8");
+			adjustTokens.Add(Ads.CVID.SECTION_3_CLEAR, "ADJUST_EVENT_TOKEN_9");
+			Ads.adjust = adjustTokens;
 			Ads.isInitialized = false;
 		}
 

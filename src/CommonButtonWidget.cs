@@ -111,67 +111,67 @@ namespace Jalsato.Service.Noraneco
 		{
 			// Close, Plus and Minus are the only types with an entry here, so only they get an
 			// overlay icon in the three-argument Initialize.
-			Dictionary<CommonButtonType, string> obj = new Dictionary<CommonButtonType, string>();
-			obj.Add(CommonButtonType.Close, "buttonClose");
-			obj.Add(CommonButtonType.Plus, "buttonPlus");
-			obj.Add(CommonButtonType.Minus, "buttonMinus");
-			iconNameDictionary = obj;
+			Dictionary<CommonButtonType, string> names = new Dictionary<CommonButtonType, string>();
+			names.Add(CommonButtonType.Close, "buttonClose");
+			names.Add(CommonButtonType.Plus, "buttonPlus");
+			names.Add(CommonButtonType.Minus, "buttonMinus");
+			iconNameDictionary = names;
 			// Info and XXS share 53x53; every size has an entry, so indexing by size never throws.
-			Dictionary<CommonButtonSize, Vector2> dictionary = new Dictionary<CommonButtonSize, Vector2>();
-			dictionary.Add(CommonButtonSize.XS, new Vector2(158f, 147f));
-			dictionary.Add(CommonButtonSize.S, new Vector2(180f, 79f));
-			dictionary.Add(CommonButtonSize.M, new Vector2(236f, 86f));
-			dictionary.Add(CommonButtonSize.L, new Vector2(333f, 86f));
-			dictionary.Add(CommonButtonSize.Icon, new Vector2(158f, 117f));
-			dictionary.Add(CommonButtonSize.Close, new Vector2(120f, 77f));
-			dictionary.Add(CommonButtonSize.Info, new Vector2(53f, 53f));
-			dictionary.Add(CommonButtonSize.XXS, new Vector2(53f, 53f));
-			sizeDictionary = dictionary;
+			Dictionary<CommonButtonSize, Vector2> sizes = new Dictionary<CommonButtonSize, Vector2>();
+			sizes.Add(CommonButtonSize.XS, new Vector2(158f, 147f));
+			sizes.Add(CommonButtonSize.S, new Vector2(180f, 79f));
+			sizes.Add(CommonButtonSize.M, new Vector2(236f, 86f));
+			sizes.Add(CommonButtonSize.L, new Vector2(333f, 86f));
+			sizes.Add(CommonButtonSize.Icon, new Vector2(158f, 117f));
+			sizes.Add(CommonButtonSize.Close, new Vector2(120f, 77f));
+			sizes.Add(CommonButtonSize.Info, new Vector2(53f, 53f));
+			sizes.Add(CommonButtonSize.XXS, new Vector2(53f, 53f));
+			sizeDictionary = sizes;
 			// Only XS, S, M and L have a font size; any other size hides the label in Initialize.
-			Dictionary<CommonButtonSize, int> dictionary2 = new Dictionary<CommonButtonSize, int>();
-			dictionary2.Add(CommonButtonSize.XS, 30);
-			dictionary2.Add(CommonButtonSize.S, 30);
-			dictionary2.Add(CommonButtonSize.M, 32);
-			dictionary2.Add(CommonButtonSize.L, 36);
-			textSizeDictionary = dictionary2;
+			Dictionary<CommonButtonSize, int> textSizes = new Dictionary<CommonButtonSize, int>();
+			textSizes.Add(CommonButtonSize.XS, 30);
+			textSizes.Add(CommonButtonSize.S, 30);
+			textSizes.Add(CommonButtonSize.M, 32);
+			textSizes.Add(CommonButtonSize.L, 36);
+			textSizeDictionary = textSizes;
 			// None and Confirm2 have no sprite entry, so initialising with either throws
 			// KeyNotFoundException when the sprite is looked up.
-			obj = new Dictionary<CommonButtonType, string>();
-			obj.Add(CommonButtonType.Confirmation, "buttonBase");
-			obj.Add(CommonButtonType.Sub, "buttonBase");
-			obj.Add(CommonButtonType.Normal, "buttonBase");
-			obj.Add(CommonButtonType.Close, "buttonBase");
-			obj.Add(CommonButtonType.Icon, "buttonIcon");
-			obj.Add(CommonButtonType.Info, "buttonInfo");
-			obj.Add(CommonButtonType.InfoS, "buttonInfo");
-			obj.Add(CommonButtonType.Plus, "buttonPlus");
-			obj.Add(CommonButtonType.Minus, "buttonMinus");
-			buttonNameDictionary = obj;
+			names = new Dictionary<CommonButtonType, string>();
+			names.Add(CommonButtonType.Confirmation, "buttonBase");
+			names.Add(CommonButtonType.Sub, "buttonBase");
+			names.Add(CommonButtonType.Normal, "buttonBase");
+			names.Add(CommonButtonType.Close, "buttonBase");
+			names.Add(CommonButtonType.Icon, "buttonIcon");
+			names.Add(CommonButtonType.Info, "buttonInfo");
+			names.Add(CommonButtonType.InfoS, "buttonInfo");
+			names.Add(CommonButtonType.Plus, "buttonPlus");
+			names.Add(CommonButtonType.Minus, "buttonMinus");
+			buttonNameDictionary = names;
 			// Pressed sprites use the same names as the normal sprites.
-			obj = new Dictionary<CommonButtonType, string>();
-			obj.Add(CommonButtonType.Confirmation, "buttonBase");
-			obj.Add(CommonButtonType.Sub, "buttonBase");
-			obj.Add(CommonButtonType.Normal, "buttonBase");
-			obj.Add(CommonButtonType.Close, "buttonBase");
-			obj.Add(CommonButtonType.Icon, "buttonIcon");
-			obj.Add(CommonButtonType.Info, "buttonInfo");
-			obj.Add(CommonButtonType.InfoS, "buttonInfo");
-			obj.Add(CommonButtonType.Plus, "buttonPlus");
-			obj.Add(CommonButtonType.Minus, "buttonMinus");
-			buttonPressedNameDictionary = obj;
+			names = new Dictionary<CommonButtonType, string>();
+			names.Add(CommonButtonType.Confirmation, "buttonBase");
+			names.Add(CommonButtonType.Sub, "buttonBase");
+			names.Add(CommonButtonType.Normal, "buttonBase");
+			names.Add(CommonButtonType.Close, "buttonBase");
+			names.Add(CommonButtonType.Icon, "buttonIcon");
+			names.Add(CommonButtonType.Info, "buttonInfo");
+			names.Add(CommonButtonType.InfoS, "buttonInfo");
+			names.Add(CommonButtonType.Plus, "buttonPlus");
+			names.Add(CommonButtonType.Minus, "buttonMinus");
+			buttonPressedNameDictionary = names;
 			// None and Confirm2 have no colour entry either. Confirmation is a red tint, Sub and
 			// Close grey-blue, Normal and Icon pale yellow.
-			Dictionary<CommonButtonType, Color> dictionary3 = new Dictionary<CommonButtonType, Color>();
-			dictionary3.Add(CommonButtonType.Confirmation, new Color(1f, 0.28235295f, 0.28235295f));
-			dictionary3.Add(CommonButtonType.Sub, new Color(0.5647059f, 0.6666667f, 0.67058825f));
-			dictionary3.Add(CommonButtonType.Normal, new Color(1f, 0.95686275f, 0.6f));
-			dictionary3.Add(CommonButtonType.Close, new Color(0.5647059f, 0.6666667f, 0.67058825f));
-			dictionary3.Add(CommonButtonType.Icon, new Color(1f, 0.95686275f, 0.6f));
-			dictionary3.Add(CommonButtonType.Info, new Color(1f, 1f, 1f));
-			dictionary3.Add(CommonButtonType.InfoS, new Color(1f, 1f, 1f));
-			dictionary3.Add(CommonButtonType.Plus, new Color(1f, 1f, 1f));
-			dictionary3.Add(CommonButtonType.Minus, new Color(1f, 1f, 1f));
-			buttonColorDictionary = dictionary3;
+			Dictionary<CommonButtonType, Color> buttonColors = new Dictionary<CommonButtonType, Color>();
+			buttonColors.Add(CommonButtonType.Confirmation, new Color(1f, 0.28235295f, 0.28235295f));
+			buttonColors.Add(CommonButtonType.Sub, new Color(0.5647059f, 0.6666667f, 0.67058825f));
+			buttonColors.Add(CommonButtonType.Normal, new Color(1f, 0.95686275f, 0.6f));
+			buttonColors.Add(CommonButtonType.Close, new Color(0.5647059f, 0.6666667f, 0.67058825f));
+			buttonColors.Add(CommonButtonType.Icon, new Color(1f, 0.95686275f, 0.6f));
+			buttonColors.Add(CommonButtonType.Info, new Color(1f, 1f, 1f));
+			buttonColors.Add(CommonButtonType.InfoS, new Color(1f, 1f, 1f));
+			buttonColors.Add(CommonButtonType.Plus, new Color(1f, 1f, 1f));
+			buttonColors.Add(CommonButtonType.Minus, new Color(1f, 1f, 1f));
+			buttonColorDictionary = buttonColors;
 		}
 
 		/// <summary>
