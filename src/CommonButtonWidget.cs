@@ -409,7 +409,7 @@ namespace Jalsato.Service.Noraneco
 		/// </summary>
 		public void SetButtonType(CommonButtonType type)
 		{
-			Dictionary<CommonButtonType, Color> dictionary = new Dictionary<CommonButtonType, Color>
+			Dictionary<CommonButtonType, Color> buttonColors = new Dictionary<CommonButtonType, Color>
 			{
 				{
 					CommonButtonType.Confirmation,
@@ -424,10 +424,9 @@ namespace Jalsato.Service.Noraneco
 					new Color(1f, 0.95686275f, 0.6f)
 				}
 			};
-			Dictionary<CommonButtonType, Color> dictionary2 = dictionary;
-			if (dictionary2.ContainsKey(type))
+			if (buttonColors.ContainsKey(type))
 			{
-				buttonBackground.color = dictionary2[type];
+				buttonBackground.color = buttonColors[type];
 			}
 		}
 
