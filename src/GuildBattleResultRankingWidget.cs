@@ -175,7 +175,7 @@ namespace Jalsato.Service.Noraneco
 			int num3 = 0;
 			// Reverse order runs from the worst rank to the best, so the slot number grows as rank
 			// improves.
-			foreach (KeyValuePair<int, BattleScene.GuildRanker> item2 in rankSortedDictionary.Reverse())
+			foreach (KeyValuePair<int, BattleScene.GuildRanker> item in rankSortedDictionary.Reverse())
 			{
 				// Slot 3 is skipped, leaving that height free.
 				if (num2 == 3)
@@ -192,13 +192,13 @@ namespace Jalsato.Service.Noraneco
 				GuildGuildRankUnitWidget component = gameObject.GetComponent<GuildGuildRankUnitWidget>();
 				// Guilds ranked from the new rank up to, but not including, the old rank are the
 				// ones overtaken.
-				if (item2.Value.guildBattleRanking < beforeRank && item2.Value.guildBattleRanking >= afterRank)
+				if (item.Value.guildBattleRanking < beforeRank && item.Value.guildBattleRanking >= afterRank)
 				{
 					component.shouldMove = true;
 					num3++;
 				}
 				component.currentState = GuildGuildRankUnitWidget.UnitState.Other;
-				component.Initialize(item2.Value);
+				component.Initialize(item.Value);
 				rankUnitList.Add(component);
 				num2++;
 			}
@@ -231,27 +231,27 @@ namespace Jalsato.Service.Noraneco
 					rankUnitSelf.Initialize(item);
 				}
 			}
-			foreach (BattleScene.GuildRanker item2 in aroundAfter)
+			foreach (BattleScene.GuildRanker item in aroundAfter)
 			{
-				if (afterRank == item2.guildBattleRanking)
+				if (afterRank == item.guildBattleRanking)
 				{
-					selfAfter = item2;
+					selfAfter = item;
 					continue;
 				}
-				int num = item2.guildBattleRanking;
+				int num = item.guildBattleRanking;
 				// A guild now between the new and old rank was one place higher before, so it is
 				// keyed by rank - 1. This lines it up with its before entry.
-				if (afterRank < item2.guildBattleRanking && beforeRank >= item2.guildBattleRanking)
+				if (afterRank < item.guildBattleRanking && beforeRank >= item.guildBattleRanking)
 				{
 					num--;
 				}
 				if (!sortedDictionary.ContainsKey(num))
 				{
-					sortedDictionary.Add(num, new BattleScene.GuildRanker(item2, num));
+					sortedDictionary.Add(num, new BattleScene.GuildRanker(item, num));
 				}
-				else if (sortedDictionary[num].name != item2.name)
+				else if (sortedDictionary[num].name != item.name)
 				{
-					Debug.LogError("name is different: " + item2.name + ", " + sortedDictionary[num].name);
+					Debug.LogError("name is different: " + item.name + ", " + sortedDictionary[num].name);
 				}
 			}
 			return sortedDictionary;
@@ -269,30 +269,30 @@ namespace Jalsato.Service.Noraneco
 
 		private void TestFew()
 		{
-			List<BattleScene.GuildRanker> list = new List<BattleScene.GuildRanker>();
-			List<BattleScene.GuildRanker> list2 = new List<BattleScene.GuildRanker>();
+			List<BattleScene.GuildRanker> aroundBefore = new List<BattleScene.GuildRanker>();
+			List<BattleScene.GuildRanker> aroundAfter = new List<BattleScene.GuildRanker>();
 			int startRank = 2;
 			int up = 1;
 			for (int i = 1; i < 4; i++)
 			{
-				list.Add(CreateTestRanker(i));
+				aroundBefore.Add(CreateTestRanker(i));
 				if (i <= startRank - up)
 				{
-					list2.Add(CreateTestRanker(i));
+					aroundAfter.Add(CreateTestRanker(i));
 				}
 				else
 				{
-					list2.Add(CreateTestRanker(i, i - 1));
+					aroundAfter.Add(CreateTestRanker(i, i - 1));
 				}
 			}
-			Initialize(startRank, startRank - up, list, list2);
+			Initialize(startRank, startRank - up, aroundBefore, aroundAfter);
 		}
 
 		private void TestTop(int startRank)
 		{
 			int up = startRank - 1;
-			List<BattleScene.GuildRanker> list = new List<BattleScene.GuildRanker>();
-			List<BattleScene.GuildRanker> list2 = new List<BattleScene.GuildRanker>();
+			List<BattleScene.GuildRanker> aroundBefore = new List<BattleScene.GuildRanker>();
+			List<BattleScene.GuildRanker> aroundAfter = new List<BattleScene.GuildRanker>();
 			int num = startRank - AROUND_SIZE_TO_MANY;
 			while (num <= startRank + AROUND_SIZE_TO_FEW)
 			{
@@ -301,7 +301,7 @@ namespace Jalsato.Service.Noraneco
 					num++;
 					continue;
 				}
-				list.Add(CreateTestRanker(num));
+				aroundBefore.Add(CreateTestRanker(num));
 				num++;
 			}
 			int num2 = startRank - up - AROUND_SIZE_TO_FEW;
@@ -314,21 +314,21 @@ namespace Jalsato.Service.Noraneco
 				}
 				if (num2 <= startRank - up)
 				{
-					list2.Add(CreateTestRanker(num2));
+					aroundAfter.Add(CreateTestRanker(num2));
 				}
 				else
 				{
-					list2.Add(CreateTestRanker(num2, num2 - 1));
+					aroundAfter.Add(CreateTestRanker(num2, num2 - 1));
 				}
 				num2++;
 			}
-			Initialize(startRank, startRank - up, list, list2);
+			Initialize(startRank, startRank - up, aroundBefore, aroundAfter);
 		}
 
 		private void TestBottom(int startRank, int up)
 		{
-			List<BattleScene.GuildRanker> list = new List<BattleScene.GuildRanker>();
-			List<BattleScene.GuildRanker> list2 = new List<BattleScene.GuildRanker>();
+			List<BattleScene.GuildRanker> aroundBefore = new List<BattleScene.GuildRanker>();
+			List<BattleScene.GuildRanker> aroundAfter = new List<BattleScene.GuildRanker>();
 			int num = startRank - AROUND_SIZE_TO_MANY;
 			while (num <= startRank + AROUND_SIZE_TO_FEW)
 			{
@@ -337,7 +337,7 @@ namespace Jalsato.Service.Noraneco
 					num++;
 					continue;
 				}
-				list.Add(CreateTestRanker(num));
+				aroundBefore.Add(CreateTestRanker(num));
 				num++;
 			}
 			int num2 = startRank - up - AROUND_SIZE_TO_FEW;
@@ -350,37 +350,37 @@ namespace Jalsato.Service.Noraneco
 				}
 				if (num2 <= startRank - up)
 				{
-					list2.Add(CreateTestRanker(num2));
+					aroundAfter.Add(CreateTestRanker(num2));
 				}
 				else
 				{
-					list2.Add(CreateTestRanker(num2, num2 - 1));
+					aroundAfter.Add(CreateTestRanker(num2, num2 - 1));
 				}
 				num2++;
 			}
-			Initialize(startRank, startRank - up, list, list2);
+			Initialize(startRank, startRank - up, aroundBefore, aroundAfter);
 		}
 
 		private void Test(int startRank, int up)
 		{
-			List<BattleScene.GuildRanker> list = new List<BattleScene.GuildRanker>();
-			List<BattleScene.GuildRanker> list2 = new List<BattleScene.GuildRanker>();
+			List<BattleScene.GuildRanker> aroundBefore = new List<BattleScene.GuildRanker>();
+			List<BattleScene.GuildRanker> aroundAfter = new List<BattleScene.GuildRanker>();
 			for (int i = startRank - AROUND_SIZE_TO_MANY; i <= startRank + AROUND_SIZE_TO_FEW; i++)
 			{
-				list.Add(CreateTestRanker(i));
+				aroundBefore.Add(CreateTestRanker(i));
 			}
 			for (int j = startRank - up - AROUND_SIZE_TO_FEW; j <= startRank - up + AROUND_SIZE_TO_MANY; j++)
 			{
 				if (j <= startRank - up)
 				{
-					list2.Add(CreateTestRanker(j));
+					aroundAfter.Add(CreateTestRanker(j));
 				}
 				else
 				{
-					list2.Add(CreateTestRanker(j, j - 1));
+					aroundAfter.Add(CreateTestRanker(j, j - 1));
 				}
 			}
-			Initialize(startRank, startRank - up, list, list2);
+			Initialize(startRank, startRank - up, aroundBefore, aroundAfter);
 		}
 
 		private void OnHideAnimationEnd()

@@ -26,22 +26,22 @@ namespace Jalsato.Service.Noraneco
 
 			public void Init(Jalsato.Service.Noraneco.Master.Object.Element masterObject, Jalsato.Service.Noraneco.Master.Asset.Element masterAsset, Jalsato.Service.Noraneco.Master.Weapon.Element masterWeapon, int point, int num)
 			{
-				Transform transform = base.transform.Find("enemyPoint");
-				if (transform != null)
+				Transform enemyPointTransform = base.transform.Find("enemyPoint");
+				if (enemyPointTransform != null)
 				{
-					this.point = transform.GetComponent<UIText>();
+					this.point = enemyPointTransform.GetComponent<UIText>();
 					this.point.text = point + "pt";
 				}
-				Transform transform2 = base.transform.Find("enemyNum");
-				if (transform2 != null)
+				Transform enemyNumTransform = base.transform.Find("enemyNum");
+				if (enemyNumTransform != null)
 				{
-					this.num = transform2.GetComponent<UIText>();
+					this.num = enemyNumTransform.GetComponent<UIText>();
 					this.num.text = num.ToString();
 				}
-				Transform transform3 = base.transform.Find("charaIcon/commonIcon");
-				if (transform3 != null)
+				Transform iconTransform = base.transform.Find("charaIcon/commonIcon");
+				if (iconTransform != null)
 				{
-					icon = transform3.GetComponent<CommonIconWidget>();
+					icon = iconTransform.GetComponent<CommonIconWidget>();
 					if (icon == null)
 					{
 						return;
@@ -389,11 +389,11 @@ namespace Jalsato.Service.Noraneco
 			{
 				enemyOther.gameObject.SetActive(false);
 			}
-			Transform transform2 = base.transform.Find("noKill");
-			if (transform2 != null)
+			Transform noKillTransform = base.transform.Find("noKill");
+			if (noKillTransform != null)
 			{
 				// The no-kill label appears only when no enemy row was filled.
-				transform2.gameObject.SetActive(num == 0);
+				noKillTransform.gameObject.SetActive(num == 0);
 			}
 		}
 

@@ -44,20 +44,20 @@ namespace Jalsato.Service.Noraneco
 
 		protected override void UpdateListNode(ListNode node, UICharaIconListData data)
 		{
-			UICharaIconListNode node2 = node.node;
+			UICharaIconListNode charaIconNode = node.node;
 			if (data.character == null)
 			{
-				node2.removeButton.image.enabled = true;
-				node2.removeButton.enabled = true;
-				node2.removeButtonLabel.enabled = true;
-				node2.icon.SetVisible(false);
+				charaIconNode.removeButton.image.enabled = true;
+				charaIconNode.removeButton.enabled = true;
+				charaIconNode.removeButtonLabel.enabled = true;
+				charaIconNode.icon.SetVisible(false);
 				return;
 			}
 			ICharacter character = data.character;
 			CommonIconWidget icon = node.node.icon;
-			node2.removeButton.image.enabled = false;
-			node2.removeButton.enabled = false;
-			node2.removeButtonLabel.enabled = false;
+			charaIconNode.removeButton.image.enabled = false;
+			charaIconNode.removeButton.enabled = false;
+			charaIconNode.removeButtonLabel.enabled = false;
 			icon.SetVisible(true);
 			icon.Enable();
 			icon.EnableTap();
