@@ -187,8 +187,7 @@ namespace Jalsato.Service.Noraneco
 				float num4 = -669f + (float)heightSpace * (float)num2;
 				gameObject.transform.localPosition = new Vector3(0f, num4);
 				gameObject.transform.localScale = Vector3.one;
-				GameObject gameObject2 = gameObject;
-				gameObject2.name += num2.ToString();
+				gameObject.name += num2.ToString();
 				GuildGuildRankUnitWidget component = gameObject.GetComponent<GuildGuildRankUnitWidget>();
 				// Guilds ranked from the new rank up to, but not including, the old rank are the
 				// ones overtaken.
