@@ -273,28 +273,7 @@ namespace Jalsato.Service.Noraneco
 				}
 			}
 
-			if (horizontal)
-			{
-				if (tr.rect.width > (scrollView.transform as RectTransform).rect.width)
-				{
-					scrollView.horizontal = true;
-					if (scrollView.horizontalScrollbar != null)
-					{
-						scrollView.horizontalScrollbar.gameObject.SetActive(true);
-					}
-				}
-			}
-			if (vertical)
-			{
-				if (tr.rect.height > (scrollView.transform as RectTransform).rect.height)
-				{
-					scrollView.vertical = true;
-					if (scrollView.verticalScrollbar != null)
-					{
-						scrollView.verticalScrollbar.gameObject.SetActive(true);
-					}
-				}
-			}
+			EnableScrollIfOverflowing(tr);
 			
 			initialized = true;
 			// initialized must be true before the first forced layout so Update starts
@@ -605,20 +584,35 @@ namespace Jalsato.Service.Noraneco
 				width * lineWidth + padding.left + padding.right,
 				height * lineHeight + padding.top + padding.bottom);
 
-			if (horizontal && tr.rect.width > (scrollView.transform as RectTransform).rect.width)
+			EnableScrollIfOverflowing(tr);
+		}
+
+		/// <summary>
+		/// Turns scrolling and its scrollbar on along each axis where the container is larger
+		/// than the view.
+		/// </summary>
+		private void EnableScrollIfOverflowing(RectTransform tr)
+		{
+			if (horizontal)
 			{
-				scrollView.horizontal = true;
-				if (scrollView.horizontalScrollbar != null)
+				if (tr.rect.width > (scrollView.transform as RectTransform).rect.width)
 				{
-					scrollView.horizontalScrollbar.gameObject.SetActive(true);
+					scrollView.horizontal = true;
+					if (scrollView.horizontalScrollbar != null)
+					{
+						scrollView.horizontalScrollbar.gameObject.SetActive(true);
+					}
 				}
 			}
-			if (vertical && tr.rect.height > (scrollView.transform as RectTransform).rect.height)
+			if (vertical)
 			{
-				scrollView.vertical = true;
-				if (scrollView.verticalScrollbar != null)
+				if (tr.rect.height > (scrollView.transform as RectTransform).rect.height)
 				{
-					scrollView.verticalScrollbar.gameObject.SetActive(true);
+					scrollView.vertical = true;
+					if (scrollView.verticalScrollbar != null)
+					{
+						scrollView.verticalScrollbar.gameObject.SetActive(true);
+					}
 				}
 			}
 		}
