@@ -768,11 +768,7 @@ namespace Jalsato.Service.Noraneco
 			// set directly with no animation.
 			if (isActiveAndEnabled)
 			{
-				if (null != gcCoroutine)
-				{
-					StopCoroutine(gcCoroutine);
-				}
-				gcCoroutine = StartCoroutine(ChangeGc(gc));
+				gcCoroutine = RestartCoroutine(gcCoroutine, ChangeGc(gc));
 			}
 			else if (null != guildCoin)
 			{
@@ -784,11 +780,7 @@ namespace Jalsato.Service.Noraneco
 		{
 			if (isActiveAndEnabled)
 			{
-				if (null != hcCoroutine)
-				{
-					StopCoroutine(hcCoroutine);
-				}
-				hcCoroutine = StartCoroutine(ChangeHc(hc));
+				hcCoroutine = RestartCoroutine(hcCoroutine, ChangeHc(hc));
 			}
 			else if(null != hcNum)
 			{
@@ -800,11 +792,7 @@ namespace Jalsato.Service.Noraneco
 		{
 			if (isActiveAndEnabled)
 			{
-				if (null != scCoroutine)
-				{
-					StopCoroutine(scCoroutine);
-				}
-				scCoroutine = StartCoroutine(ChangeSc(sc));
+				scCoroutine = RestartCoroutine(scCoroutine, ChangeSc(sc));
 			}
 			else
 			{
@@ -817,11 +805,7 @@ namespace Jalsato.Service.Noraneco
 		{
 			if (isActiveAndEnabled)
 			{
-				if (null != rankCoroutine)
-				{
-					StopCoroutine(rankCoroutine);
-				}
-				rankCoroutine = StartCoroutine(ChangeRank(rank));
+				rankCoroutine = RestartCoroutine(rankCoroutine, ChangeRank(rank));
 			}
 			else if(null != header.playerRankNum)
 			{
@@ -833,11 +817,7 @@ namespace Jalsato.Service.Noraneco
 		{
 			if (isActiveAndEnabled)
 			{
-				if (null != expCoroutine)
-				{
-					StopCoroutine(expCoroutine);
-				}
-				expCoroutine = StartCoroutine(ChangeExpGauge(exp));
+				expCoroutine = RestartCoroutine(expCoroutine, ChangeExpGauge(exp));
 			}
 			else if(null != header.expGauge)
 			{
@@ -875,6 +855,19 @@ namespace Jalsato.Service.Noraneco
 				yield return null;
 			}
 			hcText.text = hcAfter.ToString(HC_FORMAT);
+		}
+
+		/// <summary>
+		/// Stops the counter's running animation, if any, and starts the new one, so an older
+		/// target cannot finish last.
+		/// </summary>
+		private Coroutine RestartCoroutine(Coroutine running, IEnumerator routine)
+		{
+			if (null != running)
+			{
+				StopCoroutine(running);
+			}
+			return StartCoroutine(routine);
 		}
 
 		IEnumerator ChangeGc(int gcAfter)
