@@ -488,6 +488,15 @@ namespace Tests
         }
 
         [Fact]
+        public void StoryProgressTable_ListsEachPartsEpisodes_InPlayOrder()
+        {
+            LoadStory();
+
+            // Part 1's chain: 110001, then 110002 (from 110001), then 110003 (from 110002, its end).
+            Assert.Equal(new[] { 110001, 110002, 110003 }, Me.story.partEpisodeProgressTable[10001]);
+        }
+
+        [Fact]
         public void AClearedEpisodeWithEveryMissionGot_IsComplete()
         {
             Set("story", "{\"parts\":[{\"masterStoryPartId\":10001,\"completed\":false,\"cleared\":false,\"chapters\":[{\"masterStoryChapterId\":11001,\"completed\":false,\"cleared\":false,"

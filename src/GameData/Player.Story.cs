@@ -828,16 +828,17 @@ namespace Jalsato.Service.Noraneco.GameData
 					// partからEpisodeのリストを作る
 					int partId = part.masterStoryPart.id;
 					List<int> episodeIdList = new List<int>();
-					Dictionary<int, Episode> episodesByFrom = new Dictionary<int, Episode>();
+					Dictionary<int, Episode> episodesById = new Dictionary<int, Episode>();
 					Episode episode = null;
 					foreach (var chapter in part.chapters)
 					{
 						foreach (var e in chapter.episodes)
 						{
-							// from: 前のエピソードIDをキーに格納する
-							if (!episodesByFrom.ContainsKey(e.masterStoryEpisode.from))
+							// Keyed by the episode's own id, so the walk below finds each episode's
+							// predecessor by its from.
+							if (!episodesById.ContainsKey(e.masterStoryEpisode.id))
 							{
-								episodesByFrom.Add(e.masterStoryEpisode.from, e);
+								episodesById.Add(e.masterStoryEpisode.id, e);
 							}
 
 							// 現在自分が所属しているエピソードを取得する
@@ -855,7 +856,7 @@ namespace Jalsato.Service.Noraneco.GameData
 					episodeIdList.Add(episode.masterStoryEpisode.id);
 					// The loop walks back from the final episode through from links at most
 					// Count-1 times, then reverses the list into play order.
-					for (int i = 1; i < episodesByFrom.Count; ++i)
+					for (int i = 1; i < episodesById.Count; ++i)
 					{
 						// from==0 のはもう先がない
 						if (episode.masterStoryEpisode.from == 0)
@@ -866,7 +867,7 @@ namespace Jalsato.Service.Noraneco.GameData
 						}
 
 						// 1つ前のエピソードを取得する
-						episode = episodesByFrom[episode.masterStoryEpisode.from];
+						episode = episodesById[episode.masterStoryEpisode.from];
 						episodeIdList.Add(episode.masterStoryEpisode.id);
 					}
 					episodeIdList.Reverse();
