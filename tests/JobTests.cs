@@ -497,6 +497,19 @@ namespace Tests
         }
 
         [Fact]
+        public void StoryProgressTable_APartWithTwoStagesThatFollowNoEpisode_KeepsTheLaterPartsEntries()
+        {
+            // The event gets a second stage of its own, after none, as its first one is.
+            var episodes = M.StoryEpisode.instance;
+            episodes.master.list.Add(new M.StoryEpisode.Element { id = 310002, masterStoryChapterId = 31001, type = 4, episodeTitle = "Event Stage 2", masterQuestId = 310001, end = 1 });
+            episodes.SetData(episodes.master);
+            LoadStory();
+
+            Assert.Equal(new[] { 310002 }, Me.story.partEpisodeProgressTable[EventPart]);
+            Assert.Equal(new[] { 410001 }, Me.story.partEpisodeProgressTable[40001]);
+        }
+
+        [Fact]
         public void AClearedEpisodeWithEveryMissionGot_IsComplete()
         {
             Set("story", "{\"parts\":[{\"masterStoryPartId\":10001,\"completed\":false,\"cleared\":false,\"chapters\":[{\"masterStoryChapterId\":11001,\"completed\":false,\"cleared\":false,"

@@ -861,9 +861,7 @@ namespace Jalsato.Service.Noraneco.GameData
 						// from==0 のはもう先がない
 						if (episode.masterStoryEpisode.from == 0)
 						{
-							// This return leaves the whole method, not just this part, so later
-							// parts get no table entry.
-							return;
+							break;
 						}
 
 						// 1つ前のエピソードを取得する
