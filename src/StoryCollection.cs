@@ -571,13 +571,11 @@ namespace Jalsato.Service.Noraneco
                             break;
                         }
 
-                    // Characters loaded with an effect and character introductions add no resource
-                    // here. Their ids are only recorded as handled.
+                    // Characters loaded with an effect and character introductions show the same
+                    // talk sprite as a plain character load, so they queue it the same way.
                     case StoryCommands.Action.LoadCharacterWithEffectL:
                     case StoryCommands.Action.LoadCharacterWithEffectR:
                     case StoryCommands.Action.CharacterIntroduction:
-                        resourceIdList.Add(command.resourceId);
-                        break;
                     case StoryCommands.Action.LoadCharacterL:
                     case StoryCommands.Action.LoadCharacterR:
                         {

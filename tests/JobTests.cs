@@ -537,6 +537,22 @@ namespace Tests
         }
 
         [Fact]
+        public void StorySkit_ACharacterIntroducedBeforeItsLoad_QueuesItsTalkSprite()
+        {
+            var assets = M.Asset.instance;
+            assets.master.list.Add(new M.Asset.Element { id = 9001, name = "Cast A", assetName = "chr_a", castType = (int)M.Asset.CastType.StoryCharacter });
+            assets.SetData(assets.master);
+            var data = new StoryData();
+            data.Initialize();
+            data.AddCharacterIntroduction("9001", 0, 30);
+            data.AddCommand(new StoryData.StoryDataCommand { commandType = StoryCommands.Action.LoadCharacterL, resourceId = "9001" });
+
+            var talk = data.GetResourceList().Single(r => r.type == StoryResourceType.CharacterTalkSprite);
+            Assert.Equal("ui/charatalk/chr_a.unity3d", talk.assetBundleName);
+            Assert.Equal("charaTalk_chr_a", talk.assetKey);
+        }
+
+        [Fact]
         public void EventQuestStart_SendsTheEventEpisodeWithTheCurrentDeck_AndGetsItsBattle()
         {
             LoadStory();
