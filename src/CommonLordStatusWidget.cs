@@ -197,8 +197,8 @@ namespace Jalsato.Service.Noraneco
 
         /// <summary>
         /// Fills the slot from master data and plain levels only, with no ICharacter. The HP,
-        /// attack, defense, SP and skill fields are left as they were. The weapon icon is given the
-        /// stored weapon field, not masterWeapon, and tapping it is turned off.
+        /// attack, defense, SP and skill fields are left as they were. The weapon icon shows
+        /// masterWeapon at weaponLevel, and tapping it is turned off.
         /// </summary>
         public void InitOnlyCharacterIcon(int index, int level, Jalsato.Service.Noraneco.Master.Object.Element masterObject, int weaponLevel, Jalsato.Service.Noraneco.Master.Weapon.Element masterWeapon, bool statusWithWeapon = false)
         {
@@ -212,7 +212,8 @@ namespace Jalsato.Service.Noraneco
             this.SetLevel(this.characterLevel);
             this.SetCost(masterObject.cost);
             this.SetIllustrationByMasterObjectId(masterObject.id);
-            this.weaponIcon.InitializeWeaponMode(this.weapon);
+            this.weaponIcon.InitializeWeaponMode(masterWeapon.id);
+            this.weaponIcon.ShowLevel(weaponLevel, masterWeapon.maxLevel);
             this.weaponIcon.DisableTap();
         }
 

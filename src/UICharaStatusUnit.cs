@@ -139,9 +139,8 @@ namespace Jalsato.Service.Noraneco
 			SetLevel(characterLevel);
 			SetCost(masterObject.cost);
 			SetIllustrationByMasterObjectId(masterObject.id);
-			// This uses the weapon field from an earlier Init, not the masterWeapon passed in
-			// here.
-			weaponIcon.InitializeWeaponMode(weapon);
+			weaponIcon.InitializeWeaponMode(masterWeapon.id);
+			weaponIcon.ShowLevel(weaponLevel, masterWeapon.maxLevel);
 			weaponIcon.DisableTap();
 		}
 

@@ -430,5 +430,26 @@ namespace Tests
                 Assert.Equal(UIUtility.AddColorTag("あと ", UIUtility.UIColor_LightBlue) + left, widget.weaponSkillGradeUpNum.text);
             }
         }
+
+        [Fact]
+        public void StatusPanel_FilledFromMasterData_ShowsThePassedWeaponAtItsLevel()
+        {
+            LoadPlayer();
+            // The pictures wait for their bundles through the scene manager's loading event.
+            new GameObject("GameSceneManager").AddComponent<GameSceneManager>();
+            // Character A with its large sword first, then the panel is refilled with B's master data and a double sword at level 7.
+            var chara = Character(101);
+            var unit = Widget<UICharaStatusUnit>();
+            unit.Init(0, chara, chara.weapon);
+            unit.InitOnlyCharacterIcon(0, 10, MObject.Get(1000002), 7, MasterWeapon.Get(2000002));
+            var slot = Widget<CommonLordStatusWidget>();
+            slot.InitOnlyCharacterIcon(0, 10, MObject.Get(1000002), 7, MasterWeapon.Get(2000002));
+
+            foreach (var icon in new[] { unit.weaponIcon, slot.weaponIcon })
+            {
+                Assert.Equal(Jalsato.Service.Noraneco.Master.Weapon.Category.DoubleSword, icon.weaponCategory);
+                Assert.Equal("Lv.7", icon.numLabel.text);
+            }
+        }
     }
 }
