@@ -131,7 +131,9 @@ namespace Jalsato.Service.Noraneco
 
         private void SetupEvolvedWeaponModel()
         {
-            SetupWeaponModel(ref uiWeaponEvolved, upgradeWeapon);
+            GameData.Weapon evolvedWeapon = new GameData.Weapon();
+            evolvedWeapon.SetMasterWeaponId(upgradeWeapon.masterWeapon.evolveToMasterWeaponId);
+            SetupWeaponModel(ref uiWeaponEvolved, evolvedWeapon);
 
             List<MeshRenderer> meshList = new List<MeshRenderer>();
             if (uiWeaponEvolved.meshLeft != null)

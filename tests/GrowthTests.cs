@@ -342,6 +342,44 @@ namespace Tests
         }
 
         [Fact]
+        public void EvolveScreen_BuildsTheSwapModel_FromTheNextForm()
+        {
+            LoadPlayer();
+            // The two forms' models, named as the art's bundles would name them.
+            MasterWeapon.Get(2000001).assetName = "lsw_001";
+            MasterWeapon.Get(2000011).assetName = "lsw_011";
+            // The tree holds no such bundles: the loader's warning names the bundle each model asks for.
+            new GameObject("Main Root").AddComponent<global::Debug>();
+            PlayerLoop.RunFrame();
+            var requested = new List<string>();
+            Action<string, string> onWarning = (message, stack) => requested.Add(message);
+            global::Debug.onWarningLog += onWarning;
+            try
+            {
+                // WeaponUpgradeMaterialSelectController.InitEvolveMode: the weapon's own model, then the evolved one.
+                var screen = new GameObject("weaponUpgradeMaterialSelect").AddComponent<WeaponUpgradeMaterialSelectController>();
+                screen.modelRoot = new GameObject("modelRoot");
+                screen.materialWidget = new GameObject("material").AddComponent<WeaponUpgradeMaterialWidget>();
+                var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+                UIWeapon model = null;
+                screen.SetupWeaponModel(ref model, Weapon(204));
+                typeof(WeaponUpgradeMaterialSelectController).GetField("uiWeapon", flags).SetValue(screen, model);
+                typeof(WeaponUpgradeMaterialSelectController).GetField("upgradeWeapon", flags).SetValue(screen, Weapon(204));
+                PlayerLoop.RunFrame();
+                requested.Clear();
+                typeof(WeaponUpgradeMaterialSelectController).GetMethod("SetupEvolvedWeaponModel", flags).Invoke(screen, null);
+                PlayerLoop.RunFrame();
+            }
+            finally
+            {
+                global::Debug.onWarningLog -= onWarning;
+            }
+
+            Assert.Contains("no asset bundle info for " + Jalsato.Service.Noraneco.Map.WeaponModel.GetAssetBundlePath("lsw_011"), requested);
+            Assert.DoesNotContain(requested, m => m.Contains("lsw_001"));
+        }
+
+        [Fact]
         public void Sell_RemovesTheWeapons_AndPaysTheirPrice()
         {
             LoadPlayer();
