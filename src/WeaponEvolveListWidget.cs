@@ -109,6 +109,22 @@ namespace Jalsato.Service.Noraneco
 				{
 					continue;
 				}
+				if ((this.filter & WeaponFilter.Fire) == 0 && current.masterWeapon.element == 1)
+				{
+					continue;
+				}
+				if ((this.filter & WeaponFilter.Water) == 0 && current.masterWeapon.element == 2)
+				{
+					continue;
+				}
+				if ((this.filter & WeaponFilter.Thunder) == 0 && current.masterWeapon.element == 3)
+				{
+					continue;
+				}
+				if ((this.filter & WeaponFilter.Plant) == 0 && current.masterWeapon.element == 4)
+				{
+					continue;
+				}
 				UIWeaponEvolveListData uIWeaponEvolveListData = new UIWeaponEvolveListData();
 				uIWeaponEvolveListData.weapon = current;
 				Dictionary<int, int> materialsToEvolve = current.my.GetMaterialsToEvolve();

@@ -110,6 +110,22 @@ namespace Jalsato.Service.Noraneco
                 {
                     continue;
                 }
+                if ((filter & WeaponFilter.Fire) == 0 && (Master.Weapon.ElementType)weapon.masterWeapon.element == Master.Weapon.ElementType.Fire)
+                {
+                    continue;
+                }
+                if ((filter & WeaponFilter.Water) == 0 && (Master.Weapon.ElementType)weapon.masterWeapon.element == Master.Weapon.ElementType.Water)
+                {
+                    continue;
+                }
+                if ((filter & WeaponFilter.Thunder) == 0 && (Master.Weapon.ElementType)weapon.masterWeapon.element == Master.Weapon.ElementType.Thunder)
+                {
+                    continue;
+                }
+                if ((filter & WeaponFilter.Plant) == 0 && (Master.Weapon.ElementType)weapon.masterWeapon.element == Master.Weapon.ElementType.Plant)
+                {
+                    continue;
+                }
                 if ((filter & WeaponFilter.Part) == 0 && weapon.masterWeapon.part == Master.Weapon.Part.Part)
                 {
                     continue;

@@ -9,7 +9,7 @@ namespace Jalsato.Service.Noraneco
 {
     /// <summary>
     /// Upgrade list switchable between an instantiated icon grid and a team view, with a category
-    /// filter; selection and long press are passed straight to the caller.
+    /// and element filter; selection and long press are passed straight to the caller.
     /// </summary>
     public class WeaponUpgradeListWidget : CommonListBaseWidget
     {
@@ -91,8 +91,8 @@ namespace Jalsato.Service.Noraneco
             }
             else
             {
-                // Parts are always hidden in the grid; the filter only covers the four weapon
-                // categories.
+                // Parts are always hidden in the grid; the filter covers the four weapon
+                // categories and the four elements.
                 CreateIconList();
             }
 
@@ -133,6 +133,22 @@ namespace Jalsato.Service.Noraneco
                     continue;
                 }
                 if ((filter & WeaponFilter.Knuckle) == 0 && (Master.Weapon.Category)weapon.masterWeapon.category == Master.Weapon.Category.Knuckle)
+                {
+                    continue;
+                }
+                if ((filter & WeaponFilter.Fire) == 0 && (Master.Weapon.ElementType)weapon.masterWeapon.element == Master.Weapon.ElementType.Fire)
+                {
+                    continue;
+                }
+                if ((filter & WeaponFilter.Water) == 0 && (Master.Weapon.ElementType)weapon.masterWeapon.element == Master.Weapon.ElementType.Water)
+                {
+                    continue;
+                }
+                if ((filter & WeaponFilter.Thunder) == 0 && (Master.Weapon.ElementType)weapon.masterWeapon.element == Master.Weapon.ElementType.Thunder)
+                {
+                    continue;
+                }
+                if ((filter & WeaponFilter.Plant) == 0 && (Master.Weapon.ElementType)weapon.masterWeapon.element == Master.Weapon.ElementType.Plant)
                 {
                     continue;
                 }

@@ -400,6 +400,52 @@ namespace Tests
         }
 
         [Fact]
+        public void WeaponLists_WithFireTurnedOff_ListNoFireWeapon()
+        {
+            LoadPlayer();
+            // The icons' pictures wait for their bundles through the scene manager's loading event.
+            new GameObject("GameSceneManager").AddComponent<GameSceneManager>();
+            // The evolve rows show their material's icon, named here as the art names it.
+            MasterItem.Get(3000001).icon = "itm_001";
+            // The refinement panels' filter with fire switched off; 201 and 204 are fire, 202 and 205 water, 203 thunder.
+            var filter = WeaponFilter.All & ~WeaponFilter.Fire;
+            var sale = GrowthDetailTests.Widget<WeaponSaleListWidget>();
+            sale.listItem = GrowthDetailTests.Widget<UIWeaponMultiSelectListNode>().gameObject;
+            Pool(sale.weaponIconList);
+            sale.Init(WeaponSortType.Level, SortOrder.Ascending, filter, null);
+            var upgrade = GrowthDetailTests.Widget<WeaponUpgradeListWidget>();
+            upgrade.listItem = GrowthDetailTests.Widget<UIWeaponUpgradeListNode>().gameObject;
+            upgrade.deckListeItem = new GameObject("deckItem");
+            Pool(upgrade.weaponUpgradeList);
+            upgrade.Init(WeaponSortType.Level, SortOrder.Ascending, filter, false, null, null);
+            var evolve = GrowthDetailTests.Widget<WeaponEvolveListWidget>();
+            evolve.evolveListItem = GrowthDetailTests.Widget<UIWeaponEvolveListNode>().gameObject;
+            Pool(evolve.weaponEvolveList);
+            evolve.Init(WeaponSortType.Level, SortOrder.Ascending, filter, null, null);
+
+            // The sale list holds the unequipped weapons, the upgrade list all, the evolve list those with a next form (fire only).
+            Assert.Equal(new[] { 205 }, Listed(sale.weaponIconList).Select(w => w.id));
+            Assert.Equal(new[] { 202, 203, 205 }, Listed(upgrade.weaponUpgradeList).Select(w => w.id).OrderBy(id => id));
+            Assert.Empty(Listed(evolve.weaponEvolveList));
+        }
+
+        /// <summary>A one-cell-wide view for the list to fill, as the list prefabs lay it out.</summary>
+        static void Pool<TData, TNode, TSort>(UIInfinityList<TData, TNode, TSort> list) where TNode : MonoBehaviour
+        {
+            list.scrollView = new GameObject("scroll", typeof(RectTransform)).AddComponent<Jalsato.Service.Common.UIScrollView>();
+            ((RectTransform)list.scrollView.transform).sizeDelta = new Vector2(100, 100);
+            list.listContainer = new GameObject("content", typeof(RectTransform)).GetComponent<RectTransform>();
+            list.padding = new RectOffset();
+            list.cellSize = new Vector2(100, 100);
+        }
+
+        /// <summary>The rows the list was given.</summary>
+        static TData[] Listed<TData, TNode, TSort>(UIInfinityList<TData, TNode, TSort> list) where TNode : MonoBehaviour
+        {
+            return (TData[])typeof(UIInfinityList<TData, TNode, TSort>).GetField("source", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(list);
+        }
+
+        [Fact]
         public void AnEquippedWeapon_IsRefusedByCanSell_AndNothingIsSent()
         {
             LoadPlayer();
@@ -420,7 +466,7 @@ namespace Tests
     public class GrowthDetailTests : GrowthTest
     {
         /// <summary>The widget with a bare part in each field that its prefab links (a widget part gets its own).</summary>
-        static T Widget<T>() where T : Component
+        internal static T Widget<T>() where T : Component
         {
             var widget = new GameObject(typeof(T).Name, typeof(RectTransform)).AddComponent<T>();
             Link(widget);
