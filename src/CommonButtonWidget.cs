@@ -134,8 +134,8 @@ namespace Jalsato.Service.Noraneco
 			textSizes.Add(CommonButtonSize.M, 32);
 			textSizes.Add(CommonButtonSize.L, 36);
 			textSizeDictionary = textSizes;
-			// None and Confirm2 have no sprite entry, so initialising with either throws
-			// KeyNotFoundException when the sprite is looked up.
+			// None and Confirm2 have no sprite entry, so initialising with either keeps the
+			// sprites and colour the button already has.
 			names = new Dictionary<CommonButtonType, string>();
 			names.Add(CommonButtonType.Confirmation, "buttonBase");
 			names.Add(CommonButtonType.Sub, "buttonBase");
@@ -287,11 +287,14 @@ namespace Jalsato.Service.Noraneco
 					buttonLabel.rectTransform.anchoredPosition = new Vector2(0f, 0f);
 					buttonLabel.rectTransform.sizeDelta = new Vector2(365f, 73f);
 				}
-				buttonBackground.SetImageName("UIImage/Common", buttonNameDictionary[type]);
-				buttonBackground.sprite = Resources.Load<Sprite>("UIImage/Common/" + buttonNameDictionary[type]);
-				buttonBackground.color = buttonColorDictionary[type];
-				buttonBackgroundPressed.SetImageName("UIImage/Common", buttonPressedNameDictionary[type]);
-				buttonBackgroundPressed.sprite = Resources.Load<Sprite>("UIImage/Common/" + buttonPressedNameDictionary[type]);
+				if (buttonNameDictionary.ContainsKey(type))
+				{
+					buttonBackground.SetImageName("UIImage/Common", buttonNameDictionary[type]);
+					buttonBackground.sprite = Resources.Load<Sprite>("UIImage/Common/" + buttonNameDictionary[type]);
+					buttonBackground.color = buttonColorDictionary[type];
+					buttonBackgroundPressed.SetImageName("UIImage/Common", buttonPressedNameDictionary[type]);
+					buttonBackgroundPressed.sprite = Resources.Load<Sprite>("UIImage/Common/" + buttonPressedNameDictionary[type]);
+				}
 				// The pressed image starts fully transparent.
 				buttonBackgroundPressed.color = new Color(1f, 1f, 1f, 0f);
 				// XS labels get the full 86 height for two lines; this runs after the icon branch

@@ -104,6 +104,45 @@ namespace Tests
         }
     }
 
+    /// <summary>The common button's layout, as a screen lays out a button its prefab set up.</summary>
+    public class UiButtonTests : EngineTest
+    {
+        [Fact]
+        public void ButtonsOfTypeNoneAndConfirm2_TakeTheirLayout_AndKeepTheirLook()
+        {
+            foreach (var type in new[] { CommonButtonWidget.CommonButtonType.None, CommonButtonWidget.CommonButtonType.Confirm2 })
+            {
+                var go = new GameObject("button", typeof(RectTransform));
+                go.SetActive(false);
+                var widget = go.AddComponent<CommonButtonWidget>();
+                widget.button = Part<UIButton>(go);
+                widget.buttonLabel = Part<UIText>(go);
+                widget.buttonIcon = Part<UIImage>(go);
+                widget.buttonCloseIcon = Part<UIImage>(go);
+                widget.buttonBackground = Part<UIImage>(go);
+                widget.buttonBackgroundPressed = Part<UIImage>(go);
+                widget.buttonBackground.color = Color.red;
+                widget.buttonType = type;
+                widget.buttonSize = CommonButtonWidget.CommonButtonSize.M;
+                go.SetActive(true);
+
+                widget.Initialize();
+
+                Assert.Equal(new Vector2(236f, 86f), ((RectTransform)widget.button.transform).sizeDelta);
+                Assert.Equal(Color.red, widget.buttonBackground.color);
+                Assert.Equal(new Color(1f, 1f, 1f, 0f), widget.buttonBackgroundPressed.color);
+                Assert.False(widget.buttonCloseIcon.gameObject.activeSelf);
+            }
+        }
+
+        static T Part<T>(GameObject parent) where T : Component
+        {
+            var child = new GameObject(typeof(T).Name, typeof(RectTransform));
+            child.transform.SetParent(parent.transform, false);
+            return child.AddComponent<T>();
+        }
+    }
+
     /// <summary>The UIUtility rules that screens show.</summary>
     public class UiUtilityTests : EngineTest
     {
