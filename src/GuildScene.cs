@@ -528,8 +528,8 @@ public class GuildScene : BaseScene<GuildScene.State> {
 		}
 
 		Singleton<GuildHome3DManager>.Instance.Show(true);
-		// Chat is shown here without checking isGuildMember.
-		Singleton<GuildChatManager>.Instance.Show(true);
+		// Chat comes back only where it was shown: the home view of a guild member.
+		Singleton<GuildChatManager>.Instance.Show(isGuildMember && currentView == guildHomeController);
 	}
 	NoranecoViewController currentView;
 

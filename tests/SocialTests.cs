@@ -479,4 +479,56 @@ namespace Tests
             Assert.True(cleanOk);
         }
     }
+
+    /// <summary>The guild scene's character detail, as a member plate (UIGuildMemberItem) opens and closes it.</summary>
+    public class SocialGuildSceneTests : EngineTest
+    {
+        static void Set(object target, string field, object value)
+        {
+            target.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(target, value);
+        }
+
+        static T View<T>(string name) where T : UnityEngine.Component
+        {
+            var go = new UnityEngine.GameObject(name);
+            go.SetActive(false);
+            return go.AddComponent<T>();
+        }
+
+        [Fact]
+        public void ClosingTheDetail_ShowsGuildChatOnlyWhereItWasShown()
+        {
+            // The detail camera's stage: the UI container, the scene manager's temporary background, the loader.
+            new UnityEngine.GameObject("UIContainer");
+            var scenes = new UnityEngine.GameObject("GameSceneManager").AddComponent<GameSceneManager>();
+            var background = View<TemporaryBackgroundController>("temporaryBackground");
+            background.panel = new UnityEngine.GameObject("panel");
+            background.panel.AddComponent<UnityEngine.UI.Image>();
+            background.capture = new UnityEngine.GameObject("capture");
+            background.canvas = background.gameObject.AddComponent<UnityEngine.Canvas>();
+            background.animator = background.gameObject.AddComponent<UnityEngine.Animator>();
+            Set(scenes, "temporaryBackground", background);
+            new UnityEngine.GameObject("AssetLoader").AddComponent<AssetLoader>();
+            var chat = View<GuildChatController>("guildChat");
+            Set(Singleton<GuildChatManager>.Instance, "guildChat", chat);
+            var scene = GuildScene.Create();
+            var home = View<GuildHomeController>("guildHome");
+            var profile = View<GuildProfileController>("guildProfile");
+            Set(scene, "guildHomeController", home);
+            Set(scene, "guildProfileController", profile);
+
+            // A non-member at home, a member on a visited guild's profile, a member at home.
+            foreach (var (member, view, shown) in new (bool, NoranecoViewController, bool)[] { (false, home, false), (true, profile, false), (true, home, true) })
+            {
+                Set(scene, "isGuildMember", member);
+                Set(scene, "currentView", view);
+                chat.gameObject.SetActive(shown);
+                scene.OnOpenDetail();
+                Assert.False(chat.gameObject.activeSelf);
+                scene.OnCloseDetail();
+                Assert.Equal(shown, chat.gameObject.activeSelf);
+            }
+            Set(Singleton<GuildChatManager>.Instance, "guildChat", null);
+        }
+    }
 }
