@@ -474,8 +474,8 @@ namespace Jalsato.Service.Noraneco
 		/// </summary>
 		public static void UnregisterBackButtonCallback()
 		{
-			// Calls the scene's OnBack, which runs the back handling.
-			SingletonMonoBehaviour<GameSceneManager>.Instance.currentScene.OnBack();
+			// Drops the scene's back actions without running them.
+			SingletonMonoBehaviour<GameSceneManager>.Instance.currentScene.ClearOnBack();
 		}
 
 		/// <summary>

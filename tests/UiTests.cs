@@ -166,6 +166,23 @@ namespace Tests
             Assert.Equal("5/3", UIUtility.GetQuantityFormatString(5, 3));
             Assert.Equal(UIUtility.AddColorTag("3", UIUtility.NegativeColor) + "/5", UIUtility.GetQuantityFormatString(3, 5));
         }
+
+        [Fact]
+        public void UnregisteredBackCallbacks_AreDroppedWithoutRunning()
+        {
+            // Without prefabs GameSceneManager's Awake stops at its first view; a scene is made current by hand.
+            var scenes = new GameObject("GameSceneManager").AddComponent<GameSceneManager>();
+            var scene = ShopScene.Create();
+            typeof(GameSceneManager).GetProperty("currentScene").SetValue(scenes, scene);
+            var ran = new List<int>();
+            UIUtility.PushBackButtonCallback(() => ran.Add(1));
+            UIUtility.PushBackButtonCallback(() => ran.Add(2));
+
+            UIUtility.UnregisterBackButtonCallback();
+
+            Assert.Empty(ran);
+            Assert.Null(UIUtility.PopBackButtonCallback());
+        }
     }
 
     /// <summary>The UI event queue that home, the quest maps and the deck screens preload before their events run.</summary>
