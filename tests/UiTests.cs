@@ -227,4 +227,30 @@ namespace Tests
             Assert.True(second.preloaded && second.IsLoaded());
         }
     }
+
+    /// <summary>UIImage as the asset loader answers its sprite requests (a loaded bundle answers at once, others later).</summary>
+    public class UiImageTests : EngineTest
+    {
+        static Sprite Named(string name)
+        {
+            return Sprite.Create(new Texture2D(4, 4) { name = name }, new Rect(0, 0, 4, 4), Vector2.zero);
+        }
+
+        [Fact]
+        public void ALateAnswerForAnEarlierName_LeavesTheCurrentSpriteShown()
+        {
+            var image = new GameObject("icon").AddComponent<UIImage>();
+            int finished = 0;
+            typeof(UIImage).GetField("onFinishCallback", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .SetValue(image, (System.Action)(() => finished++));
+            // The icon asked for "itemIcon_a", then for "itemIcon_b", whose bundle was loaded and answered at once.
+            image.SetImageName("itemIcon_b");
+            var b = Named("itemIcon_b");
+            image.SetSprite(b);
+            image.SetSprite(Named("itemIcon_a"));
+
+            Assert.Same(b, image.sprite);
+            Assert.Equal(1, finished);
+        }
+    }
 }

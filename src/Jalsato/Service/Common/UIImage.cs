@@ -214,10 +214,11 @@ namespace Jalsato.Service.Common
         if (onFinishCallback != null)
           onFinishCallback();
       }
-      else if (this != null)
+      else if (this != null && (this.sprite == null || this.sprite.name.Trim(new char[] { '_' }) != this.imageName))
       {
         // When the name no longer matches the request, the dummy sprite is shown, but the finish
-        // callback still runs.
+        // callback still runs. A late answer for an earlier name changes nothing once the sprite
+        // for the current name is shown.
         if (dummy == null)
         {
           dummy = Resources.Load<Sprite>("dummy");
