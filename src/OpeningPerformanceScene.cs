@@ -168,7 +168,7 @@ namespace Jalsato.Service.Noraneco {
             Singleton<TutorialManager>.Instance.Init();
 
             // タップして下さいの文字を表示する。
-            state = State.WaitForTapToStart;
+            state = State.ShowTapToStart;
 
             yield return OpeningUtility.SetupBattleStage();
             
@@ -216,6 +216,7 @@ namespace Jalsato.Service.Noraneco {
             }
 
             titleController.ShowTapToStart();
+            state = State.WaitForTapToStart;
             SingletonMonoBehaviour<GameSceneManager>.Instance.SetEnableEscapeKeyForce( false );
 
             yield return null;

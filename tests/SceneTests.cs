@@ -204,6 +204,46 @@ namespace Tests
             Assert.False(Requested("player/name/set"));
             Assert.False(name.done);
         }
+
+        static void Set(object target, string field, object value)
+        {
+            target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
+        }
+
+        static T Widget<T>(string name) where T : Component
+        {
+            var go = new GameObject(name);
+            go.SetActive(false);
+            return go.AddComponent<T>();
+        }
+
+        [Fact]
+        public void ATapWhileTheBattleStageIsSetUp_IsIgnored()
+        {
+            // The title's views as OnBeforeEnter leaves them (their prefabs are missing), the terms agreed and Initialize
+            // done as OnEnter's loop drives it.
+            var opening = OpeningPerformanceScene.Create();
+            var title = Widget<OpeningTitleController>("openingTitle");
+            title.openingTitleWidget = Widget<OpeningTitleWidget>("openingTitleWidget");
+            title.openingTitleWidget.textAnimator = title.openingTitleWidget.gameObject.AddComponent<Animator>();
+            title.titleSupportButton = Widget<TitleSupportButtonWidget>("support");
+            title.titleSupportButton.support = title.titleSupportButton.gameObject.AddComponent<UIButton>();
+            Set(opening, "titleController", title);
+            Set(opening, "loader", Widget<CommonLoadingController>("commonLoading"));
+            Set(opening, "startInitialization", true);
+            InitAssetsDownloaded();
+            var init = new Initialize();
+            Assert.Null(Step(init));
+            Assert.True(RunUntil(() => GameDataManager.Instance.player.story.isLoaded));
+            Set(opening, "initialize", init);
+
+            // OnEnter up to the battle stage's set-up, which it waits on.
+            var enter = opening.OnEnter();
+            Assert.True(enter.MoveNext() && enter.MoveNext());
+            opening.TapToStart();
+
+            Assert.False((bool)opening.GetType().GetField("isSceneInitiated", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(opening));
+        }
     }
 
     public class SceneTutorialTests : SceneTest
