@@ -102,6 +102,24 @@ namespace Tests
             Assert.Equal(1f, PlayerPrefs.GetFloat("ConfigBGMVolume"));
             Settings.DestroyInstance();
         }
+
+        [Fact]
+        public void AReminderSavedOnPauseComesBackUnderItsOwnKeyOnTheNextLaunch()
+        {
+            var reminders = Jalsato.Ville.LocalPushNotification.dataList;
+            long now = 1700000000;
+            reminders.Clear();
+            reminders[20000001UL] = new Jalsato.Ville.LocalPushData(now + 3600, "full", 20000001UL, Jalsato.Ville.LocalPushData.State.Scheduled);
+            Jalsato.Ville.LocalPushNotification.GoToBackground();
+
+            // The next launch starts with no entries and reads the saved ones back.
+            reminders.Clear();
+            Jalsato.Ville.LocalPushNotification.Initialize(now);
+
+            Assert.Equal(new[] { 20000001UL }, reminders.Keys.ToArray());
+            Assert.Equal(20000001UL, reminders[20000001UL].key);
+            reminders.Clear();
+        }
     }
 
     /// <summary>The common button's layout, as a screen lays out a button its prefab set up.</summary>

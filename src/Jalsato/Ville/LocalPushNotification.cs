@@ -71,9 +71,8 @@ namespace Jalsato.Ville
 				if (time > now && state == LocalPushData.State.Scheduled)
 				{
 					string message = (string)row["message"];
-					// Read through float, so large keys can come back rounded to a different
-					// value.
-					ulong key =  (ulong)(float)row["key"];
+					// Read through long, so the key comes back exactly as it was saved.
+					ulong key =  (ulong)(long)row["key"];
 					LocalPushData localPushData = new LocalPushData(time, message, key, state);
 					dataList[key] = localPushData;
 				}
