@@ -192,4 +192,25 @@ namespace Tests
             Assert.Equal(weapons + 1, player.weaponCollection.Count());
         }
     }
+
+    /// <summary>The battle map's models, driven frame by frame without their art.</summary>
+    public class BattleMapModelTests : EngineTest
+    {
+        [Fact]
+        public void APooledItemModelReusedForANewItemBindsItsEffectsToTheNewItem()
+        {
+            var model = new GameObject("item").AddComponent<ItemModel>();
+            var first = new GameObject("first item");
+            model.Init(first);
+
+            // The item is picked up: its object goes and the model waits in the pool for the next item.
+            GameObject.Destroy(first);
+            PlayerLoop.RunFrame();
+            var second = new GameObject("second item");
+            second.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
+            model.Init(second);
+
+            Assert.True(model.GetEffectPlayer().GetParentObjectQuaternion() == second.transform.rotation);
+        }
+    }
 }

@@ -40,13 +40,12 @@ namespace Jalsato.Service.Noraneco.Map
 
             effectPlayer = base.gameObject.GetComponent<EffectPlayer>();
 
-            // An existing EffectPlayer is reused and not re-initialised, so calling Init again
-            // keeps the first parent object.
+            // An existing EffectPlayer is reused, and is given the new parent object on each Init.
             if (effectPlayer == null)
             {
                 effectPlayer = base.gameObject.AddComponent<EffectPlayer>();
-                effectPlayer.Init(parentObj, this);
             }
+            effectPlayer.Init(parentObj, this);
         }
         public void SetShadow(Transform parent)
         {
