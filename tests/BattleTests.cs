@@ -212,5 +212,22 @@ namespace Tests
 
             Assert.True(model.GetEffectPlayer().GetParentObjectQuaternion() == second.transform.rotation);
         }
+
+        [Fact]
+        public void ChangeAlphaFadesALoadedMeshObjectOnItsNextFrame()
+        {
+            var mesh = new GameObject("mesh").AddComponent<MeshFieldObject>();
+            mesh.ImmediatelyUse();
+            PlayerLoop.RunFrame();
+            var renderer = mesh.GetComponent<Renderer>();
+            renderer.sharedMaterial = new Material((Shader)null) { color = Color.white };
+            // The mesh has loaded, as its loader reports.
+            typeof(Jalsato.Ville.FTMesh).GetMethod("OnLoad", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(mesh, null);
+
+            mesh.ChangeAlpha(0.25f);
+            PlayerLoop.RunFrame();
+
+            Assert.Equal(new Color(1f, 1f, 1f, 0.25f), renderer.material.color);
+        }
     }
 }

@@ -753,6 +753,7 @@ namespace Jalsato.Service.Noraneco.Map {
 				UpdateAnimation();
 				UpdateProgramObject();
 				UpdateMotionSpeed();
+				UpdateMaterialColor();
 				UpdateEventAction();
 				UpdateShadow();
 				UpdateModelAddColor();
