@@ -313,15 +313,16 @@ namespace Jalsato.Service.Noraneco
 		}
 
 		/// <summary>
-		/// This calls onFinishAnimation directly, with no null check. The timed OnFinishAnimation
-		/// still fires afterwards, so the callback can run twice when there is no next chapter.
+		/// With no next chapter to show, the queued OnFinishAnimation is cancelled and the finish
+		/// runs at once, so the callback runs only once.
 		/// </summary>
 		private void showNextStage()
 		{
 			Chapter nextChapter = this.GetNextChapter(this.zoomTargetID);
 			if (nextChapter == null)
 			{
-				this.onFinishAnimation();
+				base.CancelInvoke("OnFinishAnimation");
+				this.OnFinishAnimation();
 				return;
 			}
 			Chapter chapter = nextChapter;
@@ -334,7 +335,8 @@ namespace Jalsato.Service.Noraneco
 			if (!this.mapSymbols.ContainsKey(nextChapter.masterStoryChapter.id))
 			{
 				Debug.LogError("mapSymbol not found:" + nextChapter.masterStoryChapter.id);
-				this.onFinishAnimation();
+				base.CancelInvoke("OnFinishAnimation");
+				this.OnFinishAnimation();
 				return;
 			}
 			UIQuestMapSymbol nextSymbol = this.mapSymbols[nextChapter.masterStoryChapter.id];

@@ -637,6 +637,20 @@ namespace Tests
             Assert.True(RunUntil(() => ServerDeck() == "[101,102,104]"), ServerDeck());
         }
 
+        [Fact]
+        public void ExpeditionMap_ShowingTheNextStageAfterThePartsLastChapter_CallsBackOnce()
+        {
+            // The part's last chapter has no next one: the reveal at 0.83 s finds none, the finish falls due at 1.83 s.
+            var map = new GameObject("expeditionMap3D").AddComponent<ExpeditionMap3DController>();
+            int calls = 0;
+            map.ShowNextStage(() => calls++);
+            for (int i = 0; i < 90; i++) PlayerLoop.RunFrame();
+            Assert.Equal(1, calls);
+            map.ShowNextStage(null);
+            for (int i = 0; i < 90; i++) PlayerLoop.RunFrame();
+            Assert.Empty(LoggedExceptions);
+        }
+
         string ServerDeck()
         {
             lock (Server.Sync) return Server.Document["expedition"]["deckCharacterIds"].ToJsonString();
