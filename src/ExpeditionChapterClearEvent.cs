@@ -21,8 +21,8 @@ public class ExpeditionChapterClearEvent : UIEvent
         // animation.
         GameSceneManager.Instance.SetEnableEscapeKey(false);
         var map = UIManager.instance.GetView("expeditionMap3D") as ExpeditionMap3DController;
-        // Preparing is skipped when the map view is missing, but CoroutineExec uses the map
-        // without a null check.
+        // Preparing is skipped when the map view is missing; CoroutineExec then finishes at
+        // once.
         if (map != null) {
 
             var currentStoryEpisode = StoryEpisode.Get(masterStoryEpisodeId);
@@ -47,11 +47,16 @@ public class ExpeditionChapterClearEvent : UIEvent
             commonFrame.Disable();
         }
         var map = UIManager.instance.GetView("expeditionMap3D") as ExpeditionMap3DController;
-        var currentStoryEpisode = StoryEpisode.Get(masterStoryEpisodeId);
-        map.OnStageClearAnimation(currentStoryEpisode.masterStoryChapterId, 0, () =>
-        {
+        if (map != null) {
+            var currentStoryEpisode = StoryEpisode.Get(masterStoryEpisodeId);
+            map.OnStageClearAnimation(currentStoryEpisode.masterStoryChapterId, 0, () =>
+            {
+                isFinish = true;
+            });
+        } else {
+            // With no expedition map the event finishes right away instead of waiting forever.
             isFinish = true;
-        });
+        }
 
         // Waits frame by frame until the animation callback fires; if it never fires, the event
         // never finishes.

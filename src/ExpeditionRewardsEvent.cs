@@ -92,9 +92,15 @@ namespace Jalsato.Service.Noraneco
 
             Jalsato.Service.Noraneco.Master.StoryEpisode.Element masterStoryEpisode = Jalsato.Service.Noraneco.Master.MasterStoryEpisode.Get(masterStoryEpisodeId);
 
-            // Unlike Preload, this does not check for null, so the expedition map view must be
-            // open when the event runs.
+            // As in Preload, the expedition map view may not be open; the event then finishes at
+            // once.
             ExpeditionMap3DController expeditionMap3DController =  Jalsato.Service.Common.UIManager.instance.GetView("expeditionMap3D") as ExpeditionMap3DController;
+            if (expeditionMap3DController == null)
+            {
+                SetFinish();
+                GameSceneManager.Instance.SetEnableEscapeKey(true);
+                yield break;
+            }
             expeditionMap3DController.OnStageClearAnimation(masterStoryEpisode.masterStoryChapterId, this.masterStoryRewardId,
             () =>
             {

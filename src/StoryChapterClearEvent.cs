@@ -65,12 +65,19 @@ namespace Jalsato.Service.Noraneco
 
             // 章クリアアニメーションが有効な場合
             QuestMap3DController questMap3DController =  Jalsato.Service.Common.UIManager.instance.GetView("questMap3D") as QuestMap3DController;
-            // Unlike Preload, this does not check for null, so the 3D quest map must be open.
-            // Reward id 0 is passed because a chapter clear carries no reward here.
-            questMap3DController.OnStageClearAnimation(this.masterStoryChapterId, 0, () =>
+            // Reward id 0 is passed because a chapter clear carries no reward here. Without the
+            // 3D quest map there is nothing to show, so the event finishes at once.
+            if (questMap3DController != null)
+            {
+                questMap3DController.OnStageClearAnimation(this.masterStoryChapterId, 0, () =>
+                {
+                    isFinish = true;
+                });
+            }
+            else
             {
                 isFinish = true;
-            });
+            }
 
             // コールバック待ち
             while (!isFinish)

@@ -651,6 +651,28 @@ namespace Tests
             Assert.Empty(LoggedExceptions);
         }
 
+        [Fact]
+        public void ChapterClearEvents_WithTheirMapNotOpen_FinishAndGiveTheEscapeKeyBack()
+        {
+            var scenes = new GameObject("GameSceneManager").AddComponent<GameSceneManager>();
+            var events = new GameObject("UIEventManager").AddComponent<UIEventManager>();
+            var stage = M.StoryEpisode.GetAll().Values.First(e => e.type == (int)M.StoryEpisode.EpisodeType.Expedition);
+            foreach (var clear in new UIEvent[] { new ExpeditionChapterClearEvent((int)SceneType.TownSquare, stage.id), new StoryChapterClearEvent((int)SceneType.TownSquare, 11001) })
+            {
+                events.StartCoroutine(clear.Preload());
+                PlayerLoop.RunFrame();
+                Assert.False(scenes.isEnableEscapeKey);
+
+                clear.Execute();
+                Assert.True(RunUntil(() => clear.IsFinish(), 30));
+                Assert.True(scenes.isEnableEscapeKey);
+            }
+            // The rewards event's preload opens views that have no prefab here; its run alone.
+            var rewards = new ExpeditionRewardsEvent((int)SceneType.TownSquare, stage.id, stage.masterStoryRewardId, new[] { 1 });
+            rewards.Execute();
+            Assert.True(RunUntil(() => rewards.IsFinish(), 30));
+        }
+
         string ServerDeck()
         {
             lock (Server.Sync) return Server.Document["expedition"]["deckCharacterIds"].ToJsonString();
