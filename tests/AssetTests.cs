@@ -1,7 +1,9 @@
+using System.Collections.Generic;
 using System.IO;
 using Jalsato.Service.Noraneco;
 using Jalsato.Service.Noraneco.Master;
 using Jalsato.Service.Noraneco.Map;
+using Jalsato.Ville;
 using LANVETIA.AssetBundle;
 using UnityEngine;
 using Xunit;
@@ -112,6 +114,29 @@ namespace Tests
             RunUntil(() => complete.HasValue, 300);
             Assert.Null(complete);
             Assert.False(loader.IsAssetBundleCached(AssetLoader.SHADER_BUNDLE_NAME));
+        }
+    }
+
+    /// <summary>The mesh and texture cache that the map models and the viewer share, by the names their loads give.</summary>
+    public class AssetMeshCacheTests : EngineTest
+    {
+        [Fact]
+        public void ClearingMeshSources_ReleasesTheTextureUnderTheArchivePathItWasLoadedBy()
+        {
+            var cache = FTMeshResourceCache.SharedInstance();
+            // A group archive is loaded, and cached, under its rewritten path.
+            var archive = "arc/" + ClientCapability.ArchiveType() + "/chara_001";
+            cache.LoadTextures(archive + "/texture", "texture", archive, 0, (name, cacheName, path) => null, material => { });
+            var sources = new Dictionary<string, List<FTMesh.MeshSource>> {
+                { "chara_001", new List<FTMesh.MeshSource> { new FTMesh.MeshSource("Noraneco/group/chara_001", "mesh_001") } }
+            };
+
+            FTMesh.ClearTextureAndMesh(sources);
+            Material left;
+            bool cached = cache.TryGetCachedTexture(archive + "/texture", out left);
+            cache.UnloadAll();
+            cache.Destroy();
+            Assert.False(cached);
         }
     }
 }

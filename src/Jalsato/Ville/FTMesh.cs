@@ -480,8 +480,8 @@ namespace Jalsato.Ville
         }
 
         /// <summary>
-        /// Releases one cache reference per source by its raw archive path, whichever instances
-        /// loaded it.
+        /// Releases one cache reference per source by its archive path, rewritten as on load,
+        /// whichever instances loaded it.
         /// </summary>
         public static void ClearTextureAndMesh(Dictionary<string, List<MeshSource>> meshTables)
         {
@@ -491,7 +491,7 @@ namespace Jalsato.Ville
                 foreach (var table in meshSourcesArray)
                 {
                     var meshSource = table;
-                    var archivePath = meshSource.archivePath;
+                    var archivePath = meshSource.archivePath.Replace("Noraneco/group", ("arc/" + ClientCapability.ArchiveType()));
                     var meshCacheName = archivePath + "/" + meshSource.meshFileName;
                     var textureCacheName = archivePath + "/texture";
                     FTMeshResourceCache.SharedInstance().UnloadOfflineRenderedMesh(meshCacheName);
