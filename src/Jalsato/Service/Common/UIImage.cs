@@ -199,12 +199,7 @@ namespace Jalsato.Service.Common
       if (sp == null)
         return;
 
-      var spriteName = sp.name;
-      // Trim strips underscores from both ends, so "_icon_" is compared as "icon".
-      if (spriteName.StartsWith("_"))
-      {
-        spriteName = spriteName.Trim(new char[] { '_' });
-      }
+      var spriteName = ImageNameOf(sp);
 
       // The sprite can arrive after the component is destroyed. Unity's overloaded null check
       // catches that case.
@@ -214,7 +209,7 @@ namespace Jalsato.Service.Common
         if (onFinishCallback != null)
           onFinishCallback();
       }
-      else if (this != null && (this.sprite == null || this.sprite.name.Trim(new char[] { '_' }) != this.imageName))
+      else if (this != null && (this.sprite == null || ImageNameOf(this.sprite) != this.imageName))
       {
         // When the name no longer matches the request, the dummy sprite is shown, but the finish
         // callback still runs. A late answer for an earlier name changes nothing once the sprite
@@ -227,6 +222,17 @@ namespace Jalsato.Service.Common
         if (onFinishCallback != null)
           onFinishCallback();
       }
+    }
+
+    // Trim strips underscores from both ends, so "_icon_" is compared as "icon".
+    private static string ImageNameOf(Sprite sp)
+    {
+      var spriteName = sp.name;
+      if (spriteName.StartsWith("_"))
+      {
+        spriteName = spriteName.Trim(new char[] { '_' });
+      }
+      return spriteName;
     }
 
     public void LoadAssetBundleImage(string assetName, string bundleName, Action onFinish = null)
