@@ -363,8 +363,8 @@ namespace Tests
                 var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
                 UIWeapon model = null;
                 screen.SetupWeaponModel(ref model, Weapon(204));
-                typeof(WeaponUpgradeMaterialSelectController).GetField("uiWeapon", flags).SetValue(screen, model);
-                typeof(WeaponUpgradeMaterialSelectController).GetField("upgradeWeapon", flags).SetValue(screen, Weapon(204));
+                Set(screen, "uiWeapon", model);
+                Set(screen, "upgradeWeapon", Weapon(204));
                 PlayerLoop.RunFrame();
                 requested.Clear();
                 typeof(WeaponUpgradeMaterialSelectController).GetMethod("SetupEvolvedWeaponModel", flags).Invoke(screen, null);

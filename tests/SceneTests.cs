@@ -205,18 +205,6 @@ namespace Tests
             Assert.False(name.done);
         }
 
-        static void Set(object target, string field, object value)
-        {
-            target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
-        }
-
-        static T Widget<T>(string name) where T : Component
-        {
-            var go = new GameObject(name);
-            go.SetActive(false);
-            return go.AddComponent<T>();
-        }
-
         [Fact]
         public void ATapWhileTheBattleStageIsSetUp_IsIgnored()
         {

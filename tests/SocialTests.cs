@@ -483,25 +483,13 @@ namespace Tests
     /// <summary>The guild scene's character detail, as a member plate (UIGuildMemberItem) opens and closes it.</summary>
     public class SocialGuildSceneTests : EngineTest
     {
-        static void Set(object target, string field, object value)
-        {
-            target.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(target, value);
-        }
-
-        static T View<T>(string name) where T : UnityEngine.Component
-        {
-            var go = new UnityEngine.GameObject(name);
-            go.SetActive(false);
-            return go.AddComponent<T>();
-        }
-
         [Fact]
         public void ClosingTheDetail_ShowsGuildChatOnlyWhereItWasShown()
         {
             // The detail camera's stage: the UI container, the scene manager's temporary background, the loader.
             new UnityEngine.GameObject("UIContainer");
             var scenes = new UnityEngine.GameObject("GameSceneManager").AddComponent<GameSceneManager>();
-            var background = View<TemporaryBackgroundController>("temporaryBackground");
+            var background = Widget<TemporaryBackgroundController>("temporaryBackground");
             background.panel = new UnityEngine.GameObject("panel");
             background.panel.AddComponent<UnityEngine.UI.Image>();
             background.capture = new UnityEngine.GameObject("capture");
@@ -509,11 +497,11 @@ namespace Tests
             background.animator = background.gameObject.AddComponent<UnityEngine.Animator>();
             Set(scenes, "temporaryBackground", background);
             new UnityEngine.GameObject("AssetLoader").AddComponent<AssetLoader>();
-            var chat = View<GuildChatController>("guildChat");
+            var chat = Widget<GuildChatController>("guildChat");
             Set(Singleton<GuildChatManager>.Instance, "guildChat", chat);
             var scene = GuildScene.Create();
-            var home = View<GuildHomeController>("guildHome");
-            var profile = View<GuildProfileController>("guildProfile");
+            var home = Widget<GuildHomeController>("guildHome");
+            var profile = Widget<GuildProfileController>("guildProfile");
             Set(scene, "guildHomeController", home);
             Set(scene, "guildProfileController", profile);
 

@@ -49,6 +49,20 @@ namespace Tests
             }
             return condition();
         }
+
+        /// <summary>Sets a private instance field, as the editor's serialized references or a scene's own steps set it.</summary>
+        protected static void Set(object target, string field, object value)
+        {
+            target.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(target, value);
+        }
+
+        /// <summary>A view or widget on its own inactive object, as a missing prefab leaves it to be placed by hand.</summary>
+        protected static T Widget<T>(string name) where T : Component
+        {
+            var go = new GameObject(name);
+            go.SetActive(false);
+            return go.AddComponent<T>();
+        }
     }
 
     /// <summary>An engine test with the game server stand-in running on a free loopback port.</summary>
