@@ -510,6 +510,22 @@ namespace Tests
         }
 
         [Fact]
+        public void LatestStoryEpisode_FollowsThePlayOrder_ToTheLastOneCleared()
+        {
+            // Part 3 goes on from part 1's end, so the story is one chain of four.
+            var episodes = M.StoryEpisode.instance;
+            episodes.master.list.First(e => e.id == 130001).from = 110003;
+            episodes.SetData(episodes.master);
+            Set("story", "{\"parts\":[{\"masterStoryPartId\":10001,\"completed\":false,\"cleared\":false,\"chapters\":[{\"masterStoryChapterId\":11001,\"completed\":false,\"cleared\":false,"
+                + "\"episodes\":[{\"masterStoryEpisodeId\":110001,\"cleared\":true,\"questMissionStatus\":[0,0,0],\"bosses\":[]},{\"masterStoryEpisodeId\":110002,\"cleared\":true,\"questMissionStatus\":[0,0,0],\"bosses\":[]}]}]}]}");
+            LoadStory();
+
+            Assert.Equal(110002, Me.story.GetLatestStoryEpisode().masterStoryEpisode.id);
+            // Each id once, first to last, each one an episode that another follows.
+            Assert.Equal(new[] { 110001, 110002, 110003 }, Me.story.storyEpisodeIdOrder);
+        }
+
+        [Fact]
         public void AClearedEpisodeWithEveryMissionGot_IsComplete()
         {
             Set("story", "{\"parts\":[{\"masterStoryPartId\":10001,\"completed\":false,\"cleared\":false,\"chapters\":[{\"masterStoryChapterId\":11001,\"completed\":false,\"cleared\":false,"

@@ -931,12 +931,12 @@ namespace Jalsato.Service.Noraneco.GameData
 					// loop breaks right after the change.
 					foreach (var episode in episodes)
 					{
-						// This checks whether an episode's predecessor is a key in
-						// nextStoryEpisodes; the order follows dictionary iteration, not a strict
-						// chain.
-						if (nextStoryEpisodes.ContainsKey(episode.Value.masterStoryEpisode.from))
+						// Takes the episode that follows the last id in the order, while another
+						// episode follows it in turn, so the order is the chain from the first
+						// episode and each id it adds is a key of nextStoryEpisodes.
+						if (episode.Key == storyEpisodeIdOrder[storyEpisodeIdOrder.Count - 1] && nextStoryEpisodes.ContainsKey(episode.Value.masterStoryEpisode.id))
 						{
-							storyEpisodeIdOrder.Add(episode.Key);
+							storyEpisodeIdOrder.Add(episode.Value.masterStoryEpisode.id);
 							episodes.Remove(episode.Key);
 							succeeded = true;
 							break;
