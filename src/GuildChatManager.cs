@@ -207,6 +207,7 @@ namespace Jalsato.Service.Noraneco
 
             var now = ServerTime.now;
             var to = (double)now;
+            var from = fromTime;
             if (DebugSettingData.instance.guildChatDebugLogMode)
             {
                 // Times are truncated to whole numbers only for the debug toast.
@@ -221,6 +222,12 @@ namespace Jalsato.Service.Noraneco
                 // Set before the other handlers run, so a throwing callback cannot block later
                 // polls.
                 ready = true;
+                // A failed load hands its window back to the next one, unless another load has
+                // been sent since this one.
+                if (error != ErrorCode.Ok && fromTime == to)
+                {
+                    fromTime = from;
+                }
                 if (error == ErrorCode.Ok)
                 {
                     if (onBuild != null && !stopRefreshList)
@@ -275,9 +282,8 @@ namespace Jalsato.Service.Noraneco
                 }
             });
 
-            // Runs right after the request is sent, not in the callback, so the next load starts
-            // at this request's end time even if this one fails. Messages in a failed window are
-            // not asked for again.
+            // Runs right after the request is sent, not in the callback, so a load sent while this
+            // one is in flight starts at this request's end time.
             fromTime = to;
         }
 

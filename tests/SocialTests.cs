@@ -264,6 +264,21 @@ namespace Tests
         }
 
         [Fact]
+        public void ChatPolling_AfterAFailedLoad_AsksForTheFailedWindowAgain()
+        {
+            JoinOpenGuild();
+            var chat = Singleton<GuildChatManager>.Instance;
+            chat.Init(null, null);
+            Server.FailNext("guild/chat/get", (int)Jalsato.Service.Noraneco.ServerAPI.Error.NOT_JOINED_GUILD);
+
+            Assert.Equal(ErrorCode.NotGuildMember, Await<ErrorCode>(cb => chat.Get(cb)));
+            Assert.Equal(ErrorCode.Ok, Await<ErrorCode>(cb => chat.Get(cb)));
+
+            var loads = Server.Requests.Where(r => r.Path == "guild/chat/get").Select(r => (double)r.Body["fromTime"]).ToArray();
+            Assert.Equal(new[] { 0.0, 0.0 }, loads);
+        }
+
+        [Fact]
         public void Rankings_TopInGuildAndWeeklyResult()
         {
             JoinOpenGuild();
